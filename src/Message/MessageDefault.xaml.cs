@@ -1,0 +1,698 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using System.Runtime.Serialization.Json;
+using System.IO;
+using hello.Misc;
+using syvinor.Network;
+using syvinor.HomePage;
+using syvinor.Misc;
+using LazyListBox;
+using System.Linq;
+
+
+namespace syvinor.Message
+{
+    public partial class MessageDefault : PhoneApplicationPage, INetCallBack,INetImgCallback
+    {
+        private App app = Application.Current as App;
+        private bool isBack;
+        private string isOpenContextMenu = "false";
+        private ProgressBar bar;
+
+        private MessageJosn message2 = null;//感兴趣的人的josn信息
+        private int followMessageOffset2 = 0;
+        private int delWarnRequestId = 0;                           //放弃提醒请求
+        private int addfollowMessage2 = 0;
+        private String message_type = "0";
+        private String folder_type = "4";
+        private int message2Request = 0;
+        private ObservableCollection<MessageItem> messageItems2 = new ObservableCollection<MessageItem>();
+
+        //关注的人发布的josn信息
+        private ContactsJosn message1 = null;
+        private int followMessageOffset1 = 0;
+        private int addfollowMessage1 = 0;
+        private int message1Request = 0;
+        private ObservableCollection<MessageItem> messageItems1 = new ObservableCollection<MessageItem>();
+
+        public MessageDefault()
+        {
+            InitializeComponent();
+
+            app.Action_Chain+="MessageDefault;";
+            this.BackKeyPress += MessageDefault_BackKeyPress;
+            
+            Style progressBarStyle = Application.Current.Resources["PerformanceProgressBar"] as Style;
+            if (progressBarStyle == null)
+            {
+                throw new InvalidOperationException("The style was not found.");
+            }
+            bar = new ProgressBar();
+            bar.IsIndeterminate = true;
+            bar.Style = progressBarStyle;
+            this.LayoutRoot.Children.Add(bar);
+            this.ApplicationBar = (ApplicationBar)this.Resources["MessageAppBar1"];
+            this.ApplicationBar.IsVisible = true;
+
+            app.UpdataTile();
+            isBack = false;
+            BulidApplicationBar();
+        }
+
+        void MessageDefault_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (app.imgMedia != null && !string.IsNullOrEmpty(PlayMedia.previousUri)) //使音乐停止
+                {
+                    Microsoft.Xna.Framework.Media.MediaPlayer.Stop();
+                }
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            bar.IsIndeterminate = true;
+            if (isBack)
+            {
+                if (HomePanorama.SelectedIndex == 1)
+                {
+                    bar.Visibility = Visibility.Visible;
+                    message1Request = app.netWork.GetMessageContacts(10, 0, this);
+                }
+                return;
+            }
+            isBack = true;
+            if (NavigationContext.QueryString.Count > 0)
+            {
+                try
+                {
+                    String type = NavigationContext.QueryString["type"].ToString();
+                    if (!string.IsNullOrEmpty(type))
+                    {
+                       HomePanorama.SelectedIndex = int.Parse(type);
+                    }
+                }
+                catch (Exception ex)
+                {
+                }
+            }
+            base.OnNavigatedTo(e);
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (app.imgMedia != null && !string.IsNullOrEmpty(PlayMedia.previousUri)) //使音乐停止
+            {
+                Microsoft.Xna.Framework.Media.MediaPlayer.Stop();
+            }
+            bar.Visibility = Visibility.Collapsed;
+            bar.IsIndeterminate = false;
+            bar.UpdateLayout();
+            base.OnNavigatedFrom(e);
+        }
+
+        public void BulidApplicationBar()
+        {
+            ApplicationBarIconButton refreshThemeButton = this.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
+            refreshThemeButton.Text = AppResource.Refresh;
+        }
+
+        // 执行请求的回调
+        public void ProgressCallBack(Stream str, int id)
+        {
+            try
+            {
+            bar.Visibility = Visibility.Collapsed;
+            SetAddMoreVisible(false);
+            if (id == message2Request)
+            {
+                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(MessageJosn));
+                message2 = (MessageJosn)dataStructJs.ReadObject(str);
+                InitializeMessages(true);
+                bar.Visibility = Visibility.Collapsed;
+            }
+            else if (id == message1Request)
+            {
+                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(ContactsJosn));
+                message1 = (ContactsJosn)dataStructJs.ReadObject(str);
+                InitializeContacts(true);
+                bar.Visibility = Visibility.Collapsed;
+            }
+            else if (id == addfollowMessage1)
+            {
+                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(ContactsJosn));
+                ContactsJosn temp = (ContactsJosn)dataStructJs.ReadObject(str);
+                followMessageOffset1 = message1.data.data.Count();
+                message1.data.havenextpage = temp.data.havenextpage;
+                int total_count = message1.data.data.Count() + temp.data.data.Count();
+                ContactsJosnDataData[] newdata = new ContactsJosnDataData[total_count];
+                message1.data.data.CopyTo(newdata, 0);
+                for (int i = message1.data.data.Count(); i < newdata.Count(); i++)
+                {
+                    newdata[i] = temp.data.data[i - message1.data.data.Count()];
+                }
+                message1.data.data = newdata;
+                InitializeContacts(false);
+                bar.Visibility = Visibility.Collapsed;
+            }
+            else if (id == addfollowMessage2)
+            {
+                 DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(MessageJosn));
+                 MessageJosn temp = (MessageJosn)dataStructJs.ReadObject(str);
+                 followMessageOffset2 = message2.data.data.Count();
+                 message2.data.havenextpage = temp.data.havenextpage;
+                 message2.data.since_id = temp.data.since_id;
+                 int total_count = message2.data.data.Count() + temp.data.data.Count();
+                 MessageJosnDataData[] newdata = new MessageJosnDataData[total_count];
+                 message2.data.data.CopyTo(newdata, 0);
+                 for (int i = message2.data.data.Count();i < newdata.Count();i++)
+                 {
+                     newdata[i] = temp.data.data[i - message2.data.data.Count()];
+                 }
+                 message2.data.data = newdata;
+                 InitializeMessages(false);
+                 bar.Visibility = Visibility.Collapsed;
+            }
+            else if(delWarnRequestId == id)
+            {
+               DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(DeleteWarnJson));
+               DeleteWarnJson data = (DeleteWarnJson)dataStructJs.ReadObject(str);
+               if (data.data.data == "success")
+               {
+                   MessageBox.Show(AppResource.DeletePicSuccess);
+               }
+               app.UpdataTile();
+               app.message_1="0";
+               TitleControl.SetRemindNum(app.message_1);
+               message_type = "1";
+               folder_type = "1";
+               ApplicationBar.IsVisible = true;
+               message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+            }
+            }
+            catch (Exception ex)
+            {
+                Dispatcher.BeginInvoke(() =>
+                {
+                    MessageBox.Show(AppResource.DataError);
+                });
+            }
+                
+        }
+
+        public bool ProgressCallBackFail(JosnCallBackData str,int id)
+        {
+            bar.Visibility = Visibility.Collapsed;
+            SetAddMoreVisible(false);
+            if (id != 2)                                //2代表用户登录没注册时的，异步回调，此时没有弹框提示
+            {
+                if (str != null && str.msg != null)
+                {
+                    MessageBox.Show(str.msg);
+                    return true;
+                }
+                return false;
+            }
+            return false;
+        }
+        public void ProgressImgCallback(BitmapImage bmp, string id)
+        {
+            int ImageId = int.Parse(id);
+            for (int i = 0; i < messageItems1.Count; i++)
+            {
+                if (ImageId == messageItems1[i].ImageId)
+                {
+                    messageItems1[i].Image = bmp;
+                    return;
+                }
+            }
+            for (int i = 0; i < messageItems2.Count; i++)
+            {
+                if (ImageId == messageItems2[i].ImageId)
+                {
+                    messageItems2[i].Image = bmp;
+                    return;
+                }
+            }
+            for(int i = 0;i < messageItems2.Count;i++)
+            {
+                if (ImageId == messageItems2[i].PictrueImgId)
+                {
+                    messageItems2[i].PictrueImg = bmp;
+                    return;
+                }
+            }
+        }
+        private void Panorama_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            int i = HomePanorama.SelectedIndex;
+            switch (i)
+            {
+                case 0: //感兴趣的人
+                    message_type = "1";
+                    folder_type = "1";
+                    bool is_has_remind = false;
+                    if (!string.IsNullOrEmpty(app.message_1))
+                    {
+                        int count1 = int.Parse(app.message_1);
+                        if (count1 > 0)
+                        {
+                            is_has_remind = true;
+                        }
+                    }
+                    if (messageItems2.Count() <= 0 || is_has_remind)
+                    {
+                        app.UpdataTile();
+                        app.message_1 = "0";
+                        TitleControl.SetRemindNum(app.message_1);
+                        bar.Visibility = Visibility.Visible;
+                        message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+                    }
+                    break;
+                case 1: //关注的人
+                    message_type = "0";
+                    folder_type = "4";
+                    bool is_has_message = false;
+                    if (!string.IsNullOrEmpty(app.message_0))
+                    {
+                        int count0 = int.Parse(app.message_0);
+                        if (count0 > 0)
+                        {
+                            is_has_message = true;
+                        }
+                    }
+                    if (messageItems1.Count() <= 0 || is_has_message)
+                    {
+                        app.UpdataTile();
+                        app.message_0 = "0";
+                        TitleControl.SetMessageNum(app.message_0);
+                        bar.Visibility = Visibility.Visible;
+                        message1Request = app.netWork.GetMessageContacts(10, followMessageOffset1, this);
+                    }
+                    break;
+                default:
+                    break;
+            }
+        }
+        private void SetAddMoreVisible(bool isVisible)
+        {
+            if (isVisible)
+                notesPanel.Visibility = System.Windows.Visibility.Visible;
+            else
+                notesPanel.Visibility = System.Windows.Visibility.Collapsed;
+        }
+        private void ApplicationBarIconRefresh_Click(object sender, EventArgs e)
+        {
+            app.UpdataTile();
+            if (HomePanorama.SelectedIndex == 0)
+            {
+                message_type = "1";
+                folder_type = "1";
+                app.message_1 = "0";
+                bar.Visibility = Visibility.Visible;
+                message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+            }
+            else
+            {
+               app.message_0 = "0";
+               bar.Visibility = Visibility.Visible;
+               message1Request = app.netWork.GetMessageContacts(10, 0, this);
+            }
+        }
+         private void InitializeMessages(bool refresh)
+        {
+            if (message2 == null || message2.data == null || message2.data.data == null)
+            {
+                return;
+            }
+            int count = message2.data.data.Count();
+            if (count > 0)
+            {
+                lstPictures2.Visibility = System.Windows.Visibility.Visible;
+                nowarn.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            else
+            {
+                lstPictures2.Visibility = System.Windows.Visibility.Collapsed;
+                nowarn.Visibility = System.Windows.Visibility.Visible;
+            }
+            if (refresh)
+            {
+                messageItems2.Clear();
+                followMessageOffset2 = 0;
+            }
+            for (int j = followMessageOffset2; j < count; j++)
+            {
+                MessageItem item = new MessageItem();
+                item.TextOne = message2.data.data[j].subject;
+                item.TextTwo = message2.data.data[j].received_date;
+                item.UserId = message2.data.data[j].from_userid;
+                item.PictureId = message2.data.data[j].target_id;
+                item.Tag = message2.data.data[j].id;
+                item.PictureDiscrThickness = new Thickness(0, 0, 0, 5);
+                if (message2.data.data[j].target_type == "addfollow" || message2.data.data[j].target_type == "")              //关注操作    回个关注
+                {
+                    item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                    item.btnShareVisibility = Visibility.Collapsed;
+                    item.btnReplyVisibility = Visibility.Collapsed;
+                }
+                else if (message2.data.data[j].target_type == "addcomment" || message2.data.data[j].target_type == "replycomment" || message2.data.data[j].target_type == "addat") 
+                {            //被评论或回复回去评论
+                    item.Navigation = "/Message/ReplyComment.xaml?id=" + message2.data.data[j].target_id
+                        + "&reply_uid=" + message2.data.data[j].from_userid 
+                        + "&old_comment=" + message2.data.data[j].body;
+                    item.PictrueImg = app.placefilled100;
+                    item.PictureDiscr = message2.data.data[j].target_name;
+                    if (!string.IsNullOrEmpty(item.PictureDiscr))
+                    {
+                        item.PictureDiscrThickness = new Thickness(0, 15, 0, 5);
+                    }
+                    if (!string.IsNullOrEmpty(message2.data.data[j].thumbnail_url))
+                    {
+                        item.PictrueImgId = app.netImg.AddRequest(message2.data.data[j].thumbnail_url, this);
+                    }
+                    item.btnReplyVisibility = Visibility.Visible;
+                    if (message2.data.data[j].target_type == "addat")
+                    {
+                        item.btnReplyVisibility = Visibility.Collapsed;
+                    }
+                }
+                else if(message2.data.data[j].target_type == "addgood" || message2.data.data[j].target_type == "addforward" || message2.data.data[j].target_type == "infocus")
+                {              //赞、转发图片 回个关注
+                     item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                     item.PictrueImg = app.placefilled100;
+                     item.PictureDiscr = message2.data.data[j].target_name;
+                     if (message2.data.data[j].target_type == "infocus")
+                     {
+                         item.PictureDiscr = string.Empty;
+                         item.PictureDiscrThickness = new Thickness(0);
+                     }
+                     if (!string.IsNullOrEmpty(message2.data.data[j].thumbnail_url))
+                     {
+                         item.PictrueImgId = app.netImg.AddRequest(message2.data.data[j].thumbnail_url, this);
+                     }
+                    item.btnReplyVisibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                    item.btnShareVisibility = Visibility.Collapsed;
+                    item.btnReplyVisibility = Visibility.Collapsed;
+                }
+                item.TextThree = message2.data.data[j].body;
+                if (string.IsNullOrEmpty(message2.data.data[j].audio))
+                {
+                    item.commentAudioVis = Visibility.Collapsed;
+                }
+                else
+                {
+                    item.commentAudioVis = Visibility.Visible;
+                    item.commentAudio = message2.data.data[j].audio;
+                    item.commentAudio_Length = message2.data.data[j].audio_length + "\"";
+                    if (StringHelper.GetStringLen(message2.data.data[j].body) > 20)
+                    {
+                        item.TextThree = StringHelper.GetSubString(message2.data.data[j].body,  20) + "... ";
+                    }
+                }
+                item.Image = app.headPictrue;
+                if (!string.IsNullOrEmpty(message2.data.data[j].from_account_image))
+                {
+                    item.ImageId = app.netImg.AddRequest(message2.data.data[j].from_account_image, this);
+                }
+                messageItems2.Add(item);
+            }
+            lstPictures2.ItemsSource = messageItems2;
+            if (refresh)
+            {
+                Dispatcher.BeginInvoke(() =>
+                {
+                    if (lstPictures2 != null && lstPictures2.Items.Count() > 0)
+                    {
+                        lstPictures2.SelectedIndex = 0;
+                        lstPictures2.UpdateLayout();
+                    }
+                });
+            }
+        }
+
+         private void delBtn_Click(object sender, RoutedEventArgs e)
+         {
+             if (((MenuItem)sender).Tag != null)
+             {
+                 MessageBoxResult result = MessageBox.Show(AppResource.DoYouSureDeleteWarn,string.Empty, MessageBoxButton.OKCancel);
+                 if (result == MessageBoxResult.OK)               //点击ok,删除图片
+                 {
+                     String picture_id = ((MenuItem)sender).Tag.ToString();
+                     delWarnRequestId = app.netWork.MessageDeleteRequest(picture_id, this);
+                 }
+             }
+         }
+         private void Lst2_SelectionChanged(object sender, SelectionChangedEventArgs e)
+         {
+         }
+         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
+         {
+             isOpenContextMenu = "true";
+         }
+         private void ContextMenu_Closed(object sender, RoutedEventArgs e)
+         {
+             isOpenContextMenu = "false";
+         }
+         private void GetMoreRemind()
+         {
+             if (message2 == null)
+             {
+                 return;
+             }
+             int count = message2.data.data.Count();
+             if (followMessageOffset2 >= count || message2.data.havenextpage.CompareTo("false") == 0)
+                 return;
+
+             bar.Visibility = Visibility.Visible;
+             SetAddMoreVisible(true);
+             addfollowMessage2 = app.netWork.GetMessageList(message_type, folder_type, 10, count, message2.data.since_id, this);
+         }
+         private void lstPictures2_ScrollingStateChanged(object sender, ScrollingStateChangedEventArgs e)
+         {
+             LazyListBox.LazyListBox box = sender as LazyListBox.LazyListBox;
+                     if (box != null)
+                     {
+                         if (!box.IsScrolling)
+                         {
+                             List<System.Windows.Controls.Primitives.ScrollBar> bars = ConstData.GetVisualChildCollection<System.Windows.Controls.Primitives.ScrollBar>(box);
+                             foreach (var sb in bars)
+                             {
+                                 object localObj1 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
+                                 object localObj2 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
+                                 if (localObj1 != null && localObj2 != null)
+                                 {
+                                     double local1 = (double)localObj1;//代表当前所在位置
+                                     double local2 = (double)localObj2;//代表最大距离
+                                     if (local1 != 0)
+                                     {
+                                         double dis = local1 - local2;
+                                         if (dis >= -1)
+                                         {
+                                             GetMoreRemind();
+                                         }
+                                         else if (local1 * 1.5 > local2)
+                                         {
+                                             GetMoreRemind();
+                                         }
+                                     }
+                                 }
+                             }
+                         }
+                     }
+         }
+
+         private void btnShare_Click(object sender, RoutedEventArgs e)
+         {
+             String target_url = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
+             String picture_id = (((Button)sender).Tag).ToString();
+             target_url += picture_id;
+             PhoneApplicationFrame phoneApplicationFrame = Application.Current.RootVisual as PhoneApplicationFrame;
+             phoneApplicationFrame.Navigate(new Uri(target_url, UriKind.Relative));
+         }
+
+        private void MenuItemReply_Click(object sender, RoutedEventArgs e)
+        {
+            if (((MenuItem)sender).Tag != null)
+            {
+                String url = ((MenuItem)sender).Tag.ToString();
+                this.NavigationService.Navigate(new Uri(url, UriKind.Relative));
+            }
+        }
+        private void InitializeContacts(bool isRefresh)
+        {
+            try
+            {
+                if (message1 == null || message1.data == null || message1.data.data == null)
+                {
+                    return;
+                }
+                int count = message1.data.data.Count();
+                if (count > 0)
+                {
+                    lstPictures1.Visibility = System.Windows.Visibility.Visible;
+                    nomessage.Visibility = System.Windows.Visibility.Collapsed;
+                }
+                else
+                {
+                    lstPictures1.Visibility = System.Windows.Visibility.Collapsed;
+                    nomessage.Visibility = System.Windows.Visibility.Visible;
+                }
+                if (isRefresh)
+                {
+                    messageItems1.Clear();
+                    followMessageOffset1 = 0;
+                }
+                for (int j = followMessageOffset1; j < count; j++)
+                {
+                    MessageItem item = new MessageItem();
+                    ContactsJosnDataData data = message1.data.data[j];
+                    item.TextOne = data.display_name;
+                    item.TextTwo = data.last_contact_time;
+                    item.TextThree = data.content;
+                    item.UserId = data.user_id;
+                    item.Image = app.headPictrue;
+                    if (!string.IsNullOrEmpty(data.thumbnail_url))
+                    {
+                        item.ImageId = app.netImg.AddRequest(data.thumbnail_url, this);    //回调函数赋值
+                    }
+                    messageItems1.Add(item);
+                }
+                lstPictures1.ItemsSource = messageItems1;
+                if (isRefresh)
+                {
+                    Dispatcher.BeginInvoke(() =>
+                    {
+                        if (lstPictures1 != null && lstPictures1.Items.Count() > 0)
+                        {
+                            this.lstPictures1.ScrollIntoView(lstPictures1.Items[0]);
+                        }
+                    });
+                }
+            }
+            catch(Exception ex)
+            {
+                Dispatcher.BeginInvoke(() =>
+                {
+                    MessageBox.Show(AppResource.DataError);
+                });
+            }
+        }
+        private void Lst1_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+        }
+
+        private void GetMoreMessage()
+        {
+            if (message1 == null)
+            {
+                return;
+            }
+            int count = message1.data.data.Count();
+            if (followMessageOffset1 >= count || message1.data.havenextpage.CompareTo("false") == 0)
+                return;
+
+            bar.Visibility = Visibility.Visible;
+            SetAddMoreVisible(true);
+            addfollowMessage1 = app.netWork.GetMessageContacts(10, count, this);
+        }
+        private void lstPictures1_ScrollingStateChanged(object sender, ScrollingStateChangedEventArgs e)
+        {
+            LazyListBox.LazyListBox box = sender as LazyListBox.LazyListBox;
+            if (box != null)
+            {
+                if (!box.IsScrolling)
+                {
+                    List<System.Windows.Controls.Primitives.ScrollBar> bars = ConstData.GetVisualChildCollection<System.Windows.Controls.Primitives.ScrollBar>(box);
+                    foreach (var sb in bars)
+                    {
+                        object localObj1 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
+                        object localObj2 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
+                        if (localObj1 != null && localObj2 != null)
+                        {
+                            double local1 = (double)localObj1;//代表当前所在位置
+                            double local2 = (double)localObj2;//代表最大距离
+                            if (local1 != 0)
+                            {
+                                double dis = local1 - local2;
+                                if (dis >= -1)
+                                {
+                                    GetMoreMessage();
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private void btnReplyContacts_Click(object sender, RoutedEventArgs e)
+        {
+              String target_url = "/Message/TakingPage.xaml?id=";
+              String follow_uid = ((((Button)sender).Tag).ToString());
+              target_url += follow_uid;
+              PhoneApplicationFrame phoneApplicationFrame = Application.Current.RootVisual as PhoneApplicationFrame;
+              phoneApplicationFrame.Navigate(new Uri(target_url, UriKind.Relative));
+        }
+        private void PictureName_LinkClicked(object sender, RoutedEventArgs e)
+         {
+             bar.Visibility = Visibility.Visible;
+             Hyperlink link = (Hyperlink)sender;
+             Run run = (Run)link.Inlines[0];
+             if (run.Text.IndexOf('@') == 0)
+             {
+                 string theUid = run.Text.Substring(1, run.Text.Length - 1);
+                 String target_url = "/Person/OtherPersonPage.xaml?username=" + theUid;
+                 this.NavigationService.Navigate(new Uri(target_url, UriKind.Relative));
+                 bar.Visibility = Visibility.Collapsed;
+             }
+             else
+             {
+                 Microsoft.Phone.Tasks.WebBrowserTask task = new Microsoft.Phone.Tasks.WebBrowserTask();
+                 try
+                 {
+                     task.Uri = new Uri((run.Text));
+                     task.Show();
+                 }
+                 catch (Exception)
+                 {
+                     bar.Visibility = Visibility.Collapsed;
+                 }
+             }
+         }
+        private void btnReply_Click(object sender, RoutedEventArgs e)
+        {
+            if (((Button)sender).Tag != null)
+            {
+                String url = ((Button)sender).Tag.ToString();
+                this.NavigationService.Navigate(new Uri(url, UriKind.Relative));
+            }
+        }
+
+        private void HeadImageBtn_Click1(object sender, RoutedEventArgs e)
+        {
+            String target_url = "/Person/OtherPersonPage.xaml?id=";
+            String uid = ((((Button)sender).Tag).ToString());
+            target_url += uid;
+            PhoneApplicationFrame phoneApplicationFrame = Application.Current.RootVisual as PhoneApplicationFrame;
+            phoneApplicationFrame.Navigate(new Uri(target_url, UriKind.Relative));
+        }
+        //点击播放私信语音
+        private void playbtn_Click(object sender, RoutedEventArgs e)
+        {
+            PlayMedia.PlayMediaAudio("image", sender);
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace syvinor.Camera
+{
+    public enum CamareTipsStation
+    {
+        FlashModeOff,
+        FlashModeOn,
+        FlashModeAuto,
+        CamareModeFace,
+        CamareModePrimary,
+        CamareModeOpening
+    }
+}

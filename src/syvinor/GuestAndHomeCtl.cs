@@ -1,0 +1,8 @@
+namespace syvinor
+{
+    public interface IUpdateMessageCallback
+    {
+        void UpdateMessage();
+		void DoLogin();
+    }
+}
