@@ -19,6 +19,6 @@ namespace syvinor.Person
     public class BadgeListJosnData
     {
         public string total;
-        public ClassDataModel.BadgeListJosnDataData[] data;
+        public Misc.ClassDataModel.BadgeListJosnDataData[] data;
     }
 }

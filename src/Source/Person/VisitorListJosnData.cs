@@ -26,7 +26,7 @@ namespace syvinor.Person
     {
         public string havenextpage;
         public string totno;
-        public ClassDataModel.VisitorListJosnDataArrayItem[] visitorarr;
+        public Misc.ClassDataModel.VisitorListJosnDataArrayItem[] visitorarr;
     }
 
     //------------------------------------------------CalendarListJosn.cs-----------------------------------------------------

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using System.Runtime.Serialization.Json;
 using System.Net.NetworkInformation;
 using Microsoft.Phone.Controls;
-using syvinor.AppDataCache;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
 

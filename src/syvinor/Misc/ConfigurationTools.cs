@@ -8,9 +8,7 @@ using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using System.Windows.Resources;
 using Microsoft.Phone.Shell;
-using syvinor.NetMisc;
 using System.Runtime.Serialization.Json;
-using syvinor.Photo;
 using System.IO.IsolatedStorage;
 using Coding4Fun.Phone.Controls;
 namespace syvinor.Misc

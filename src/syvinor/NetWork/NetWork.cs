@@ -8,13 +8,6 @@ using Microsoft.Phone.Controls;
 
 namespace syvinor.Network
 {
-   public class NetPackage
-    {
-        public int requestId {set; get;}
-        public INetCallBack back {set; get;}
-        public string requestStr { set; get; }
-    }
-
    public class JosnCallBackData
    {
        public string rsp { set; get; }

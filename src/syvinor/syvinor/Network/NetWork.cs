@@ -210,11 +210,11 @@ namespace syvinor.Network
                     {
                         if (resp.Headers["Content-Encoding"].ToLower().Contains("gzip"))
                         {
-                            str = new SharpCompress.Compressor.Deflate.GZipStream(str, SharpCompress.Compressor.CompressionMode.Decompress);
+                            str = new SharpCompress.Compressors.Deflate.GZipStream(str, SharpCompress.Compressors.CompressionMode.Decompress);
                         }
                         else if (resp.Headers["Content-Encoding"].ToLower().Contains("deflate"))
                         {
-                            str = new SharpCompress.Compressor.Deflate.DeflateStream(str, SharpCompress.Compressor.CompressionMode.Decompress);                        
+                            str = new SharpCompress.Compressors.Deflate.DeflateStream(str, SharpCompress.Compressors.CompressionMode.Decompress);                        
                         }
                     }
                     List<byte> msBody = new List<byte>();

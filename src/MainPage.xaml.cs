@@ -18,7 +18,7 @@ using syvinor.Controls;
 using syvinor.Message;
 using syvinor.Misc;
 using syvinor.Network;
-using syvinor.Resources;
+using System.Net;
 
 
 

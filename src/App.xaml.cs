@@ -12,7 +12,6 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using System.Globalization;
 using System.Threading;
-using syvinor.Data;
 using System.Xml.Linq;
 using syvinor.Network;
 using System.Device.Location;

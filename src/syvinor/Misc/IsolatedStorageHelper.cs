@@ -1,0 +1,49 @@
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Runtime.Serialization.Json;
+
+namespace syvinor
+{
+    /// <summary>
+    /// 以JSON保存对象到独立存储
+    /// </summary>
+    public static class IsolatedStorageHelper
+    {
+        public static T GetObject<T>(string key) where T : class
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (!store.FileExists(key))
+                {
+                    return null;
+                }
+                using (IsolatedStorageFileStream stream = store.OpenFile(key, FileMode.Open, FileAccess.Read))
+                {
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+                    return serializer.ReadObject(stream) as T;
+                }
+            }
+        }
+
+        public static void SaveObject<T>(string key, T obj)
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFileStream stream = store.CreateFile(key))
+            {
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+                serializer.WriteObject(stream, obj);
+            }
+        }
+
+        public static void DeleteObject(string key)
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (store.FileExists(key))
+                {
+                    store.DeleteFile(key);
+                }
+            }
+        }
+    }
+}

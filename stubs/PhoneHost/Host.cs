@@ -1,0 +1,254 @@
+// The phone's part: starts syvinor.App on the stand-in phone, raises Launching, navigates to the manifest's start page,
+// pumps the dispatcher, and carries out a person's typed commands, printing what the person would see.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Xml.Linq;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using WindowsPhone;
+
+namespace PhoneHost
+{
+    public class Host
+    {
+        public syvinor.App App { get; private set; }
+        public bool Closed { get; private set; }
+
+        public PhoneApplicationFrame Frame { get { return App.RootFrame; } }
+        public PhoneApplicationPage Page { get { return Frame.CurrentPage; } }
+
+        /// <summary>Starts the app as the phone does: Launching, then the start page that the manifest names.</summary>
+        public void Start()
+        {
+            Deployment.Current.Dispatcher.Attach();
+            Popup.OpenPopups.Clear();
+            IsolatedStorageSettings.Reset();
+            App = new syvinor.App();
+            PhoneApplicationService.Current.RaiseLaunching();
+            Frame.Navigate(new Uri("/" + StartPage(), UriKind.Relative));
+            Pump(0.3);
+        }
+
+        static string StartPage()
+        {
+            using (var s = typeof(syvinor.App).Assembly.GetManifestResourceStream("Properties/WMAppManifest.xml"))
+            {
+                var doc = XDocument.Load(s);
+                return doc.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
+            }
+        }
+
+        /// <summary>Empties the app's isolated store, as on a phone where the app was never run.</summary>
+        public static void ClearStore()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (var d in store.GetDirectoryNames())
+                {
+                    foreach (var f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
+                    store.DeleteDirectory(d);
+                }
+                foreach (var f in store.GetFileNames()) store.DeleteFile(f);
+            }
+            IsolatedStorageSettings.Reset();
+        }
+
+        public void Pump(double seconds) { Deployment.Current.Dispatcher.Pump(TimeSpan.FromSeconds(seconds)); }
+
+        public bool WaitFor(Func<bool> condition, double seconds = 10)
+        {
+            return Deployment.Current.Dispatcher.PumpUntil(condition, TimeSpan.FromSeconds(seconds));
+        }
+
+        /// <summary>Carries out one command line; false for quit.</summary>
+        public bool Run(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            try
+            {
+                switch (words[0])
+                {
+                    case "show": Phone.Show(Show()); break;
+                    case "tap":
+                        if (words.Length >= 4) TapInList(words[1], int.Parse(words[2]), words[3]);
+                        else Tap(Find(words[1]));
+                        break;
+                    case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
+                    case "check": ((ToggleButton)Find(words[1])).IsChecked = words[2] == "on"; break;
+                    case "select": ((Selector)Find(words[1])).SelectedIndex = int.Parse(words[2]); break;
+                    case "appbar": ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]).RaiseClick(); break;
+                    case "menu": ((ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]).RaiseClick(); break;
+                    case "back":
+                        if (!Frame.PressBackKey()) Close();
+                        break;
+                    case "go": Frame.Navigate(new Uri(words[1], UriKind.Relative)); break;
+                    case "answer": Phone.Answers.Enqueue(words[1] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel); break;
+                    case "wait": Pump(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return true;
+                    case "quit": Close(); return false;
+                    default: Phone.Show("Unknown command: " + words[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Phone.Show("Error: " + e.Message);
+            }
+            Pump(0.3);
+            return !Closed;
+        }
+
+        void Close()
+        {
+            PhoneApplicationService.Current.RaiseClosing();
+            Closed = true;
+            Phone.Show("Closed");
+        }
+
+        // ---- finding elements ----
+
+        IEnumerable<DependencyObject> Roots()
+        {
+            if (Page != null) yield return Page;
+            foreach (var p in Popup.OpenPopups.ToList()) yield return p;
+        }
+
+        /// <summary>An element by its x:Name, or by the name of a handler wired on it.</summary>
+        public FrameworkElement Find(string name)
+        {
+            foreach (var root in Roots())
+            {
+                var found = (root as FrameworkElement)?.FindName(name) as FrameworkElement;
+                if (found != null) return found;
+            }
+            foreach (var root in Roots())
+            {
+                var found = Descendants(root).OfType<FrameworkElement>().FirstOrDefault(e => Wired(e, name));
+                if (found != null) return found;
+            }
+            throw new InvalidOperationException("No element " + name);
+        }
+
+        static bool Wired(object e, string handler)
+        {
+            return System.Windows.Xaml.XamlLoader.HandlerNames.TryGetValue(e, out var names) && names.Contains(handler);
+        }
+
+        public static IEnumerable<DependencyObject> Descendants(DependencyObject root)
+        {
+            if (root is Popup p && !p.IsOpen) yield break;
+            int n = VisualTreeHelper.GetChildrenCount(root);
+            for (int i = 0; i < n; i++)
+            {
+                var c = VisualTreeHelper.GetChild(root, i);
+                yield return c;
+                foreach (var d in Descendants(c)) yield return d;
+            }
+        }
+
+        /// <summary>Inside list item N: an element's x:Name, or the name of a handler wired on it.</summary>
+        public FrameworkElement FindInList(string list, int index, string name)
+        {
+            var items = (ItemsControl)Find(list);
+            var container = items.RealizedContainers[index];
+            return Descendants(container).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name || Wired(e, name))
+                ?? throw new InvalidOperationException("No element " + name + " in item " + index + " of " + list);
+        }
+
+        void TapInList(string list, int index, string name) { Tap(FindInList(list, index, name)); }
+
+        static void Tap(UIElement e) { e.RaiseTap(); }
+
+        /// <summary>Focuses the box, then types into whatever has the focus then (as the phone's keyboard does).</summary>
+        void Type(string name, string text)
+        {
+            var target = Find(name);
+            (target as Control)?.Focus();
+            Deployment.Current.Dispatcher.RunPending();
+            var focused = Control.Focused ?? target;
+            if (focused is PasswordBox pb) pb.Password = text;
+            else if (focused is TextBox tb) tb.Text = text;
+            else throw new InvalidOperationException(name + " takes no text");
+        }
+
+        // ---- showing ----
+
+        public string Show()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("Page: " + Frame.CurrentSource);
+            if (Page != null) Describe(Page, 1, sb);
+            var bar = Page?.ApplicationBar;
+            if (bar != null && bar.IsVisible)
+            {
+                int i = 0;
+                foreach (IApplicationBarMenuItem b in bar.Buttons) sb.AppendLine("  AppBar [" + i++ + "] " + b.Text + (b.IsEnabled ? "" : " (disabled)"));
+                i = 0;
+                foreach (IApplicationBarMenuItem m in bar.MenuItems) sb.AppendLine("  Menu [" + i++ + "] " + m.Text + (m.IsEnabled ? "" : " (disabled)"));
+            }
+            foreach (var p in Popup.OpenPopups.Where(p => !Descendants(Page).Contains(p)).ToList())
+            {
+                sb.AppendLine("  Popup " + p.Name + " (open)");
+                Describe(p, 2, sb);
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        static void Describe(DependencyObject e, int depth, StringBuilder sb)
+        {
+            int n = VisualTreeHelper.GetChildrenCount(e);
+            for (int i = 0; i < n; i++)
+            {
+                var c = VisualTreeHelper.GetChild(e, i);
+                var line = Line(c);
+                bool collapsed = c is UIElement u && u.Visibility == Visibility.Collapsed;
+                if (c is Popup p && !p.IsOpen) continue;
+                int next = depth;
+                if (line != null)
+                {
+                    sb.Append(new string(' ', depth * 2)).AppendLine(line);
+                    next = depth + 1;
+                }
+                if (collapsed) continue;
+                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama))
+                    sb.Append(new string(' ', depth * 2)).AppendLine("[" + i + "]");
+                Describe(c, next + (e is ItemsControl && !(e is Pivot) && !(e is Panorama) ? 1 : 0), sb);
+            }
+        }
+
+        /// <summary>One element: type, x:Name and what a person sees of it; null for unnamed layout.</summary>
+        static string Line(DependencyObject o)
+        {
+            var e = o as FrameworkElement;
+            if (e == null) return null;
+            var parts = new List<string> { e.GetType().Name };
+            if (!string.IsNullOrEmpty(e.Name)) parts.Add(e.Name);
+            bool shows = !string.IsNullOrEmpty(e.Name);
+            switch (e)
+            {
+                case TextBlock t: parts.Add("Text=\"" + t.Text + "\""); shows |= t.Text.Length > 0; break;
+                case PasswordBox pb: parts.Add("Password=\"" + new string('*', pb.Password.Length) + "\""); break;
+                case TextBox tb: parts.Add("Text=\"" + tb.Text + "\""); break;
+                case Image img: var src = (img.Source as System.Windows.Media.Imaging.BitmapImage)?.UriSource; if (src != null) parts.Add("Source=" + src); break;
+            }
+            if (e is ToggleButton tg) { parts.Add("IsChecked=" + tg.IsChecked); shows = true; }
+            if (e is ContentControl cc && (cc.Content is string || cc.Content is ValueType)) { parts.Add("Content=\"" + cc.Content + "\""); shows = true; }
+            if (e is PivotItem pi) { parts.Add("Header=\"" + pi.Header + "\""); shows = true; }
+            if (e is PanoramaItem pa) { parts.Add("Header=\"" + pa.Header + "\""); shows = true; }
+            if (e is Selector s) parts.Add("SelectedIndex=" + s.SelectedIndex);
+            if (e is ItemsControl ic) { parts.Add("items=" + ic.RealizedContainers.Count); shows = true; }
+            if (e is ButtonBase) shows = true;
+            if (e is Popup pop) { parts.Add(pop.IsOpen ? "(open)" : "(closed)"); shows = true; }
+            if (e.Visibility == Visibility.Collapsed) parts.Add("(collapsed)");
+            return shows ? string.Join(" ", parts) : null;
+        }
+    }
+}

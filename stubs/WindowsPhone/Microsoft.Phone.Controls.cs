@@ -1,0 +1,249 @@
+// Stand-in for Microsoft.Phone.Controls: the frame, pages, pivots, panoramas and the web browser control.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using Microsoft.Phone.Shell;
+
+namespace Microsoft.Phone.Controls
+{
+    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
+    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
+
+    public class OrientationChangedEventArgs : EventArgs { public PageOrientation Orientation { get; set; } }
+
+    public class PhoneApplicationFrame : ContentControl
+    {
+        readonly List<JournalEntry> backStack = new List<JournalEntry>();
+        readonly NavigationService service;
+
+        public PhoneApplicationFrame() { service = new NavigationService(this); }
+
+        public event NavigatedEventHandler Navigated;
+        public event NavigatingCancelEventHandler Navigating;
+        public event NavigationFailedEventHandler NavigationFailed;
+        public event EventHandler<ObscuredEventArgs> Obscured;
+        public event EventHandler Unobscured;
+        public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
+
+        public Uri Source { get; set; }
+        public Uri CurrentSource { get; private set; }
+        public PageOrientation Orientation { get { return PageOrientation.PortraitUp; } }
+        public bool CanGoBack { get { return backStack.Count > 0; } }
+        public IEnumerable<JournalEntry> BackStack { get { return backStack.AsEnumerable().Reverse().ToList(); } }
+        public PhoneApplicationPage CurrentPage { get { return Content as PhoneApplicationPage; } }
+
+        /// <summary>Navigates on the dispatcher, as the phone does.</summary>
+        public bool Navigate(Uri source)
+        {
+            Deployment.Current.Dispatcher.BeginInvoke(() => NavigateNow(source, NavigationMode.New));
+            return true;
+        }
+
+        public void GoBack()
+        {
+            if (!CanGoBack) throw new InvalidOperationException("No entry in the back stack.");
+            Deployment.Current.Dispatcher.BeginInvoke(() => NavigateNow(backStack[backStack.Count - 1].Source, NavigationMode.Back));
+        }
+
+        public JournalEntry RemoveBackEntry()
+        {
+            if (backStack.Count == 0) return null;
+            var e = backStack[backStack.Count - 1];
+            backStack.RemoveAt(backStack.Count - 1);
+            return e;
+        }
+
+        void NavigateNow(Uri uri, NavigationMode mode)
+        {
+            var navigating = new NavigatingCancelEventArgs(uri, mode);
+            Navigating?.Invoke(this, navigating);
+            if (navigating.Cancel) return;
+            var current = CurrentPage;
+            if (current != null)
+            {
+                current.CallOnNavigatingFrom(navigating);
+                if (navigating.Cancel) return;
+            }
+
+            PhoneApplicationPage page;
+            if (mode == NavigationMode.Back)
+            {
+                page = backStack[backStack.Count - 1].Page;
+                backStack.RemoveAt(backStack.Count - 1);
+            }
+            else
+            {
+                var type = System.Windows.Xaml.XamlLoader.FindPageClass(uri);
+                if (type == null)
+                {
+                    var failed = new NavigationFailedEventArgs(uri, new InvalidOperationException("No XAML file at " + uri));
+                    NavigationFailed?.Invoke(this, failed);
+                    WindowsPhone.Phone.Show("NavigationFailed: " + uri);
+                    return;
+                }
+                page = (PhoneApplicationPage)Activator.CreateInstance(type);
+            }
+
+            var args = new NavigationEventArgs(page, uri) { NavigationMode = mode };
+            if (current != null)
+            {
+                current.CallOnNavigatedFrom(new NavigationEventArgs(page, uri) { NavigationMode = mode });
+                if (mode == NavigationMode.New) backStack.Add(new JournalEntry(CurrentSource, current));
+                current.RaiseUnloaded();
+            }
+            page.Attach(this, service, uri);
+            Content = page;
+            CurrentSource = Source = uri;
+            WindowsPhone.Phone.Show("Navigated: " + uri);
+            Navigated?.Invoke(this, args);
+            page.CallOnNavigatedTo(args);
+            page.RaiseLoaded();
+        }
+
+        /// <summary>The phone's back key: BackKeyPress (cancelable), then back, or the app closes.</summary>
+        public bool PressBackKey()
+        {
+            var page = CurrentPage;
+            var e = new CancelEventArgs();
+            page?.CallOnBackKeyPress(e);
+            if (e.Cancel) return true;
+            if (CanGoBack) { GoBack(); return true; }
+            return false;
+        }
+    }
+
+    public class ObscuredEventArgs : EventArgs { public bool IsLocked { get; set; } }
+
+    public class PhoneApplicationPage : UserControl
+    {
+        public static readonly DependencyProperty ApplicationBarProperty = DependencyProperty.Register("ApplicationBar", typeof(IApplicationBar), typeof(PhoneApplicationPage), null);
+
+        public NavigationService NavigationService { get; private set; }
+        public NavigationContext NavigationContext { get; private set; }
+        public IApplicationBar ApplicationBar { get { return (IApplicationBar)GetValue(ApplicationBarProperty); } set { SetValue(ApplicationBarProperty, value); } }
+        public SupportedPageOrientation SupportedOrientations { get; set; }
+        public PageOrientation Orientation { get; set; }
+        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
+
+        public event EventHandler<CancelEventArgs> BackKeyPress;
+        public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
+
+        internal void Attach(PhoneApplicationFrame frame, NavigationService service, Uri uri)
+        {
+            NavigationService = service;
+            NavigationContext = new NavigationContext(ParseQuery(uri));
+        }
+
+        static IDictionary<string, string> ParseQuery(Uri uri)
+        {
+            var q = new Dictionary<string, string>();
+            var s = uri.OriginalString;
+            int i = s.IndexOf('?');
+            if (i < 0) return q;
+            foreach (var pair in s.Substring(i + 1).Split('&'))
+            {
+                if (pair.Length == 0) continue;
+                int eq = pair.IndexOf('=');
+                var key = eq < 0 ? pair : pair.Substring(0, eq);
+                q[Uri.UnescapeDataString(key)] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
+            }
+            return q;
+        }
+
+        internal void CallOnNavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
+        internal void CallOnNavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
+        internal void CallOnNavigatingFrom(NavigatingCancelEventArgs e) { OnNavigatingFrom(e); }
+        internal void CallOnBackKeyPress(CancelEventArgs e) { OnBackKeyPress(e); }
+
+        protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
+        protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
+        protected virtual void OnBackKeyPress(CancelEventArgs e) { BackKeyPress?.Invoke(this, e); }
+        protected virtual void OnOrientationChanged(OrientationChangedEventArgs e) { OrientationChanged?.Invoke(this, e); }
+    }
+
+    /// <summary>A pivot: its items are PivotItems, one selected at a time.</summary>
+    public class Pivot : Selector
+    {
+        public object Title { get; set; }
+        public DataTemplate HeaderTemplate { get; set; }
+        public DataTemplate TitleTemplate { get; set; }
+        public event EventHandler<PivotItemEventArgs> LoadingPivotItem;
+        public event EventHandler<PivotItemEventArgs> LoadedPivotItem;
+        public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
+        public event EventHandler<PivotItemEventArgs> UnloadedPivotItem;
+
+        internal override void OnItemsRealized()
+        {
+            base.OnItemsRealized();
+            SelectInitially();
+        }
+    }
+
+    public class PivotItemEventArgs : EventArgs { public PivotItem Item { get; set; } }
+
+    public class PivotItem : ContentControl
+    {
+        public object Header { get; set; }
+    }
+
+    public class Panorama : Selector
+    {
+        public object Title { get; set; }
+        public System.Windows.Media.Brush Background { get; set; }
+        public object DefaultItem { get; set; }
+
+        internal override void OnItemsRealized()
+        {
+            base.OnItemsRealized();
+            SelectInitially();
+        }
+    }
+
+    public class PanoramaItem : ContentControl
+    {
+        public object Header { get; set; }
+        public Orientation Orientation { get; set; }
+    }
+
+    /// <summary>Shows no page: keeps and prints the address it is sent to, and raises its navigation events.</summary>
+    public class WebBrowser : Control
+    {
+        public Uri Source { get { return source; } set { Navigate(value); } }
+        Uri source;
+        public bool IsScriptEnabled { get; set; }
+        public bool IsGeolocationEnabled { get; set; }
+        public event EventHandler<NavigatingEventArgs> Navigating;
+        public event EventHandler<NavigationEventArgs> Navigated;
+        public event System.Windows.Navigation.LoadCompletedEventHandler LoadCompleted;
+        public event NavigationFailedEventHandler NavigationFailed;
+        public event EventHandler<NotifyEventArgs> ScriptNotify;
+
+        public void Navigate(Uri uri)
+        {
+            var e = new NavigatingEventArgs { Uri = uri };
+            Navigating?.Invoke(this, e);
+            if (e.Cancel) return;
+            source = uri;
+            WindowsPhone.Phone.Show("Browser: " + uri);
+            Navigated?.Invoke(this, new NavigationEventArgs(null, uri));
+            LoadCompleted?.Invoke(this, new NavigationEventArgs(null, uri));
+        }
+
+        public void NavigateToString(string html) { }
+        public object InvokeScript(string scriptName, params string[] args) { return null; }
+        public string SaveToString() { return ""; }
+    }
+
+    public class NavigatingEventArgs : CancelEventArgs { public Uri Uri { get; set; } }
+    public class NotifyEventArgs : EventArgs { public string Value { get; set; } }
+}
+
+namespace System.Windows.Navigation
+{
+    public delegate void LoadCompletedEventHandler(object sender, NavigationEventArgs e);
+}

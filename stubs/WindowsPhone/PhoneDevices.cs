@@ -1,0 +1,229 @@
+// Stand-in for the phone's camera (Microsoft.Devices), its choosers and launchers (Microsoft.Phone.Tasks):
+// a capture or a chosen photo is the picture file named by PHONE_PICTURE, or a generated plain picture when unset;
+// the web browser task only prints where it was sent.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using SkiaSharp;
+
+namespace WindowsPhone
+{
+    public static class PhonePicture
+    {
+        /// <summary>The picture the camera sees: PHONE_PICTURE, or a generated 640x480 gradient.</summary>
+        public static Stream Open()
+        {
+            var file = Phone.Setting("PHONE_PICTURE");
+            if (!string.IsNullOrEmpty(file)) return new MemoryStream(File.ReadAllBytes(file));
+            using (var bmp = new SKBitmap(640, 480))
+            {
+                for (int y = 0; y < 480; y++)
+                    for (int x = 0; x < 640; x++)
+                        bmp.SetPixel(x, y, new SKColor((byte)(x * 255 / 640), (byte)(y * 255 / 480), 128));
+                using (var img = SKImage.FromBitmap(bmp))
+                using (var data = img.Encode(SKEncodedImageFormat.Jpeg, 90))
+                    return new MemoryStream(data.ToArray());
+            }
+        }
+    }
+}
+
+namespace Microsoft.Devices
+{
+    public enum CameraType { Primary, FrontFacing }
+    public enum FlashMode { On = 1, Off = 2, Auto = 3, RedEyeReduction = 4 }
+
+    public class CameraOperationCompletedEventArgs : EventArgs
+    {
+        public CameraOperationCompletedEventArgs(bool succeeded, Exception exception) { Succeeded = succeeded; Exception = exception; }
+        public bool Succeeded { get; }
+        public Exception Exception { get; }
+    }
+
+    public class ContentReadyEventArgs : EventArgs
+    {
+        public Stream ImageStream { get; internal set; }
+    }
+
+    public abstract class Camera : IDisposable
+    {
+        public CameraType CameraType { get; protected set; }
+        public double Orientation { get { return 90; } }
+        public Size Resolution { get; set; } = new Size(640, 480);
+        public IEnumerable<Size> AvailableResolutions { get { return new[] { new Size(640, 480) }; } }
+        public event EventHandler<CameraOperationCompletedEventArgs> Initialized;
+        public static bool IsCameraTypeSupported(CameraType type) { return true; }
+        protected void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true, null)); }
+        public void Dispose() { }
+    }
+
+    /// <summary>A camera whose capture is PHONE_PICTURE; events arrive on pool threads, as the phone's do.</summary>
+    public sealed class PhotoCamera : Camera
+    {
+        public PhotoCamera() : this(CameraType.Primary) { }
+        public PhotoCamera(CameraType type)
+        {
+            CameraType = type;
+            System.Threading.ThreadPool.QueueUserWorkItem(_ => RaiseInitialized());
+        }
+
+        public FlashMode FlashMode { get; set; } = FlashMode.Off;
+        public bool IsFocusSupported { get { return true; } }
+        public bool IsFocusAtPointSupported { get { return true; } }
+        public event EventHandler<ContentReadyEventArgs> CaptureImageAvailable;
+        public event EventHandler<ContentReadyEventArgs> CaptureThumbnailAvailable;
+        public event EventHandler<CameraOperationCompletedEventArgs> CaptureCompleted;
+        public event EventHandler<CameraOperationCompletedEventArgs> AutoFocusCompleted;
+        public event EventHandler CaptureStarted;
+
+        public bool IsFlashModeSupported(FlashMode mode) { return CameraType == CameraType.Primary; }
+
+        public void CaptureImage()
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                CaptureStarted?.Invoke(this, EventArgs.Empty);
+                CaptureThumbnailAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = WindowsPhone.PhonePicture.Open() });
+                CaptureImageAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = WindowsPhone.PhonePicture.Open() });
+                CaptureCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true, null));
+            });
+        }
+
+        public void Focus() { System.Threading.ThreadPool.QueueUserWorkItem(_ => AutoFocusCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true, null))); }
+        public void FocusAtPoint(double x, double y) { Focus(); }
+        public void CancelFocus() { }
+    }
+
+    public static class CameraButtons
+    {
+        public static event EventHandler ShutterKeyHalfPressed;
+        public static event EventHandler ShutterKeyPressed;
+        public static event EventHandler ShutterKeyReleased;
+    }
+
+    public sealed class VibrateController
+    {
+        public static VibrateController Default { get; } = new VibrateController();
+        public void Start(TimeSpan duration) { }
+        public void Stop() { }
+    }
+}
+
+namespace Microsoft.Phone.Tasks
+{
+    public enum TaskResult { None, OK, Cancel }
+
+    public class TaskEventArgs : EventArgs
+    {
+        public TaskResult TaskResult { get; set; }
+        public Exception Error { get; set; }
+    }
+
+    public class PhotoResult : TaskEventArgs
+    {
+        public Stream ChosenPhoto { get; set; }
+        public string OriginalFileName { get; set; }
+    }
+
+    public abstract class ChooserBase<T> where T : TaskEventArgs
+    {
+        public event EventHandler<T> Completed;
+        protected void RaiseCompleted(T e) { Deployment.Current.Dispatcher.BeginInvoke(() => Completed?.Invoke(this, e)); }
+        public abstract void Show();
+    }
+
+    /// <summary>Hands back PHONE_PICTURE (or a generated plain picture) as the photo taken.</summary>
+    public sealed class CameraCaptureTask : ChooserBase<PhotoResult>
+    {
+        public override void Show()
+        {
+            RaiseCompleted(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = WindowsPhone.PhonePicture.Open(), OriginalFileName = "CameraRoll.jpg" });
+        }
+    }
+
+    /// <summary>Hands back PHONE_PICTURE (or a generated plain picture) as the photo chosen.</summary>
+    public sealed class PhotoChooserTask : ChooserBase<PhotoResult>
+    {
+        public bool ShowCamera { get; set; }
+        public int PixelWidth { get; set; }
+        public int PixelHeight { get; set; }
+
+        public override void Show()
+        {
+            RaiseCompleted(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = WindowsPhone.PhonePicture.Open(), OriginalFileName = "Chosen.jpg" });
+        }
+    }
+
+    /// <summary>Prints the address it was sent to; no browser opens.</summary>
+    public sealed class WebBrowserTask
+    {
+        public Uri Uri { get; set; }
+        public string URL { get { return Uri?.ToString(); } set { Uri = new Uri(value, UriKind.RelativeOrAbsolute); } }
+        public void Show() { WindowsPhone.Phone.Show("Browser: " + Uri); }
+    }
+
+    public sealed class MarketplaceReviewTask { public void Show() { WindowsPhone.Phone.Show("Marketplace: review"); } }
+}
+
+namespace Microsoft.Phone.Controls.Maps
+{
+    using System.Device.Location;
+    using System.Windows.Controls;
+
+    public enum MapMode { Road, Aerial }
+
+    /// <summary>The Bing map control: holds its centre, zoom and pushpins; no map is drawn.</summary>
+    public class Map : Control
+    {
+        public GeoCoordinate Center { get; set; } = new GeoCoordinate(0, 0);
+        public double ZoomLevel { get; set; } = 1;
+        public object CredentialsProvider { get; set; }
+        public bool ZoomBarVisibility { get; set; }
+        public UIElementCollection Children { get; }
+        public Map() { Children = new UIElementCollection(this); }
+        public void SetView(GeoCoordinate center, double zoomLevel) { Center = center; ZoomLevel = zoomLevel; }
+    }
+
+    public class Pushpin : ContentControl
+    {
+        public GeoCoordinate Location { get; set; }
+    }
+}
+
+namespace Microsoft.Phone.Controls.Maps.Platform
+{
+    public class Location
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+}
+
+namespace System.Windows.Ink
+{
+    public class Stroke { }
+}
+
+namespace System.Windows.Documents
+{
+    public class Inline : DependencyObject { }
+    public class Run : Inline { public string Text { get; set; } }
+    public class LineBreak : Inline { }
+}
+
+namespace System.Windows.Automation.Peers
+{
+    public class AutomationPeer { }
+}
+
+namespace System.Windows.Automation.Provider
+{
+    public interface IInvokeProvider { void Invoke(); }
+}
+
+namespace Tencent
+{
+    /// <summary>The Tencent SDK's namespace; the app imports it and calls nothing in it.</summary>
+    public static class TencentSdk { }
+}

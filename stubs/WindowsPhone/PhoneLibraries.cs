@@ -1,0 +1,117 @@
+// Stand-ins for the phone libraries that no registry serves: the Silverlight Toolkit's controls, Coding4Fun's prompts,
+// LazyListBox and the Baidu ad control. Plain: they hold their properties and raise their events; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Microsoft.Phone.Controls
+{
+    public class WrapPanel : Panel
+    {
+        public Orientation Orientation { get; set; } = Orientation.Horizontal;
+        public double ItemWidth { get; set; } = double.NaN;
+        public double ItemHeight { get; set; } = double.NaN;
+    }
+}
+
+namespace Coding4Fun.Phone.Controls
+{
+    public class PopUpEventArgs<T, TPopUpResult> : EventArgs
+    {
+        public T Result { get; set; }
+        public TPopUpResult PopUpResult { get; set; }
+        public Exception Error { get; set; }
+    }
+
+    public enum PopUpResult { Ok, Cancelled, UserDismissed, NoResponse }
+
+    /// <summary>A prompt shows itself through the phone's output; Show, Hide and Completed as in Coding4Fun.</summary>
+    public abstract class PopUp<T, TPopUpResult> : ContentControl
+    {
+        public bool IsOpen { get; private set; }
+        public event EventHandler<PopUpEventArgs<T, TPopUpResult>> Completed;
+        public virtual void Show() { IsOpen = true; }
+        public virtual void Hide() { IsOpen = false; }
+        protected void OnCompleted(PopUpEventArgs<T, TPopUpResult> e) { IsOpen = false; Completed?.Invoke(this, e); }
+    }
+
+    public class ToastPrompt : PopUp<string, PopUpResult>
+    {
+        public string Title { get; set; }
+        public string Message { get; set; }
+        public ImageSource ImageSource { get; set; }
+        public bool IsTimerEnabled { get; set; } = true;
+        public int MillisecondsUntilHidden { get; set; } = 4000;
+        public TextWrapping TextWrapping { get; set; }
+        public Orientation TextOrientation { get; set; }
+
+        public override void Show()
+        {
+            base.Show();
+            WindowsPhone.Phone.Show("Toast: " + Message);
+        }
+    }
+
+    public class MessagePrompt : PopUp<string, PopUpResult>
+    {
+        public string Title { get; set; }
+        public string Message { get; set; }
+        public bool IsCancelVisible { get; set; }
+        public List<Button> ActionPopUpButtons { get; } = new List<Button>();
+
+        /// <summary>Prints the prompt, then presses the button of the person's next answer (OK unless told otherwise).</summary>
+        public override void Show()
+        {
+            base.Show();
+            WindowsPhone.Phone.Show("MessageBox: " + (string.IsNullOrEmpty(Title) ? "" : Title + " | ") + Message);
+            var answer = WindowsPhone.Phone.Answers.Count > 0 ? WindowsPhone.Phone.Answers.Dequeue() : MessageBoxResult.OK;
+            Dispatcher.BeginInvoke(() =>
+            {
+                int index = answer == MessageBoxResult.OK ? 0 : 1;
+                if (index < ActionPopUpButtons.Count) ActionPopUpButtons[index].RaiseTap();
+                else OnCompleted(new PopUpEventArgs<string, PopUpResult> { PopUpResult = answer == MessageBoxResult.OK ? PopUpResult.Ok : PopUpResult.Cancelled });
+            });
+        }
+    }
+}
+
+namespace LazyListBox
+{
+    public class LazyListBox : ListBox
+    {
+        public event EventHandler<EventArgs> ScrollingStateChanged;
+    }
+}
+
+namespace BaiduAd
+{
+    /// <summary>An ad control: holds its properties, shows no ad.</summary>
+    public class AdView : Control
+    {
+        public string AppSid { get; set; }
+        public string AppSec { get; set; }
+    }
+}
+
+namespace Microsoft.Phone.Controls
+{
+    /// <summary>The toolkit's text box with a hint and an action icon; a person's tap on it taps the action icon.</summary>
+    public class PhoneTextBox : TextBox
+    {
+        public string Hint { get; set; }
+        public ImageSource ActionIcon { get; set; }
+        public bool LengthIndicatorVisible { get; set; }
+        public int LengthIndicatorThreshold { get; set; }
+        public int DisplayedMaxLength { get; set; }
+        public event EventHandler ActionIconTapped;
+
+        public override void RaiseTap()
+        {
+            base.RaiseTap();
+            ActionIconTapped?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,677 @@
+// Stand-in for Silverlight's System.Windows core: dependency properties, elements, resources, application.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Resources;
+using System.Windows.Threading;
+
+namespace System.Windows.Markup
+{
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public class XamlParseException : Exception
+    {
+        public XamlParseException(string message, Exception inner = null) : base(message, inner) { }
+    }
+}
+
+namespace System.Windows
+{
+    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
+
+    public class PropertyMetadata
+    {
+        public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
+        public PropertyMetadata(PropertyChangedCallback callback) { PropertyChangedCallback = callback; }
+        public PropertyMetadata(object defaultValue, PropertyChangedCallback callback) { DefaultValue = defaultValue; PropertyChangedCallback = callback; }
+        public object DefaultValue { get; set; }
+        public PropertyChangedCallback PropertyChangedCallback { get; set; }
+    }
+
+    public class DependencyPropertyChangedEventArgs : EventArgs
+    {
+        public DependencyPropertyChangedEventArgs(DependencyProperty p, object oldValue, object newValue) { Property = p; OldValue = oldValue; NewValue = newValue; }
+        public DependencyProperty Property { get; }
+        public object OldValue { get; }
+        public object NewValue { get; }
+    }
+
+    public sealed class DependencyProperty
+    {
+        public static readonly object UnsetValue = new object();
+        internal static readonly Dictionary<(Type, string), DependencyProperty> All = new Dictionary<(Type, string), DependencyProperty>();
+        public string Name { get; private set; }
+        public Type PropertyType { get; private set; }
+        public Type OwnerType { get; private set; }
+        internal PropertyMetadata Metadata;
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
+        {
+            var p = new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = typeMetadata };
+            lock (All) All[(ownerType, name)] = p;
+            return p;
+        }
+
+        public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
+        {
+            return Register(name, propertyType, ownerType, defaultMetadata);
+        }
+
+        internal object DefaultValue
+        {
+            get
+            {
+                if (Metadata != null && Metadata.DefaultValue != null) return Metadata.DefaultValue;
+                return PropertyType.IsValueType ? Activator.CreateInstance(PropertyType) : null;
+            }
+        }
+
+        internal static DependencyProperty Find(Type type, string name)
+        {
+            lock (All)
+                for (var t = type; t != null; t = t.BaseType)
+                    if (All.TryGetValue((t, name), out var p)) return p;
+            return null;
+        }
+    }
+
+    public class DependencyObject
+    {
+        readonly Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();
+
+        public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
+
+        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
+
+        public object GetValue(DependencyProperty dp)
+        {
+            return values.TryGetValue(dp, out var v) ? v : dp.DefaultValue;
+        }
+
+        public object ReadLocalValue(DependencyProperty dp)
+        {
+            return values.TryGetValue(dp, out var v) ? v : DependencyProperty.UnsetValue;
+        }
+
+        public void SetValue(DependencyProperty dp, object value)
+        {
+            var old = GetValue(dp);
+            values[dp] = value;
+            if (!Equals(old, value))
+            {
+                dp.Metadata?.PropertyChangedCallback?.Invoke(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+                OnValueChanged(dp, old, value);
+            }
+        }
+
+        public void ClearValue(DependencyProperty dp) { values.Remove(dp); }
+
+        internal virtual void OnValueChanged(DependencyProperty dp, object oldValue, object newValue) { }
+    }
+
+    public enum Visibility { Visible, Collapsed }
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+    public enum TextWrapping { Wrap, NoWrap }
+    public enum TextAlignment { Center, Left, Right, Justify }
+    public enum FlowDirection { LeftToRight, RightToLeft }
+    public enum GridUnitType { Auto, Pixel, Star }
+    public enum MessageBoxButton { OK, OKCancel }
+    public enum MessageBoxResult { None, OK, Cancel, Yes, No }
+
+    public struct Thickness
+    {
+        public Thickness(double uniform) : this(uniform, uniform, uniform, uniform) { }
+        public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
+
+    public struct CornerRadius
+    {
+        public CornerRadius(double uniform) { TopLeft = TopRight = BottomRight = BottomLeft = uniform; }
+        public double TopLeft, TopRight, BottomRight, BottomLeft;
+    }
+
+    public struct GridLength
+    {
+        public GridLength(double value) : this(value, GridUnitType.Pixel) { }
+        public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
+        public double Value { get; }
+        public GridUnitType GridUnitType { get; }
+        public static GridLength Auto { get { return new GridLength(1, GridUnitType.Auto); } }
+    }
+
+    public struct Point
+    {
+        public Point(double x, double y) { X = x; Y = y; }
+        public double X { get; set; }
+        public double Y { get; set; }
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height) { Width = width; Height = height; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    public struct Duration
+    {
+        public Duration(TimeSpan t) { TimeSpan = t; }
+        public TimeSpan TimeSpan { get; }
+    }
+
+    public struct FontWeight { internal int Weight; }
+    public static class FontWeights
+    {
+        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
+        public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
+    }
+
+    public struct FontStyle { internal int Style; }
+    public static class FontStyles
+    {
+        public static FontStyle Normal { get { return new FontStyle(); } }
+        public static FontStyle Italic { get { return new FontStyle { Style = 1 }; } }
+    }
+
+    public class RoutedEventArgs : EventArgs
+    {
+        public object OriginalSource { get; set; }
+    }
+
+    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+
+    public class ExceptionRoutedEventArgs : RoutedEventArgs
+    {
+        public Exception ErrorException { get; set; }
+    }
+
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs
+    {
+        public ApplicationUnhandledExceptionEventArgs(Exception e, bool handled) { ExceptionObject = e; Handled = handled; }
+        public Exception ExceptionObject { get; set; }
+        public bool Handled { get; set; }
+    }
+
+    public class SizeChangedEventArgs : RoutedEventArgs
+    {
+        public Size NewSize { get; set; }
+        public Size PreviousSize { get; set; }
+    }
+    public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
+
+    public class UIElement : DependencyObject
+    {
+        public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), null);
+        public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
+
+        public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
+        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
+        public bool IsHitTestVisible { get; set; } = true;
+        public Transform RenderTransform { get; set; }
+        public Point RenderTransformOrigin { get; set; }
+        public Projection Projection { get; set; }
+        public Geometry Clip { get; set; }
+        public CacheMode CacheMode { get; set; }
+        public Size DesiredSize { get; internal set; }
+        public Size RenderSize { get; internal set; }
+
+        internal UIElement visualParent;
+
+        public event EventHandler<GestureEventArgs> Tap;
+        public event EventHandler<GestureEventArgs> DoubleTap;
+        public event EventHandler<GestureEventArgs> Hold;
+        public event MouseButtonEventHandler MouseLeftButtonDown;
+        public event MouseButtonEventHandler MouseLeftButtonUp;
+        public event MouseEventHandler MouseMove;
+        public event MouseEventHandler MouseEnter;
+        public event MouseEventHandler MouseLeave;
+        public event RoutedEventHandler GotFocus;
+        public event RoutedEventHandler LostFocus;
+        public event KeyEventHandler KeyDown;
+        public event KeyEventHandler KeyUp;
+        public event TextCompositionEventHandler TextInput;
+        public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
+        public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
+        public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
+
+        /// <summary>A person taps the element: Tap, then the mouse events a finger makes.</summary>
+        public virtual void RaiseTap()
+        {
+            var args = new GestureEventArgs { OriginalSource = this };
+            Tap?.Invoke(this, args);
+            if (!args.Handled)
+            {
+                var m = new MouseButtonEventArgs { OriginalSource = this };
+                MouseEnter?.Invoke(this, m);
+                MouseLeftButtonDown?.Invoke(this, m);
+                MouseLeftButtonUp?.Invoke(this, m);
+            }
+        }
+
+        public void RaiseGotFocus() { GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
+        public void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
+        public void RaiseTextInput(string text) { TextInput?.Invoke(this, new TextCompositionEventArgs { Text = text, OriginalSource = this }); }
+        public void RaiseKeyUp(Key key) { KeyUp?.Invoke(this, new KeyEventArgs { Key = key, OriginalSource = this }); }
+        public void RaiseHold() { Hold?.Invoke(this, new GestureEventArgs { OriginalSource = this }); }
+        public void RaiseMouseMove(MouseEventArgs e) { MouseMove?.Invoke(this, e); }
+        public void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) { MouseLeftButtonDown?.Invoke(this, e); }
+        public void RaiseMouseLeftButtonUp(MouseButtonEventArgs e) { MouseLeftButtonUp?.Invoke(this, e); }
+        public void RaiseManipulationDelta(ManipulationDeltaEventArgs e) { ManipulationDelta?.Invoke(this, e); }
+        public void RaiseManipulationCompleted(ManipulationCompletedEventArgs e) { ManipulationCompleted?.Invoke(this, e); }
+
+        public void UpdateLayout() { }
+        public void InvalidateArrange() { }
+        public void InvalidateMeasure() { }
+        public void Measure(Size availableSize) { DesiredSize = availableSize; }
+        public void Arrange(Rect finalRect) { RenderSize = new Size(finalRect.Width, finalRect.Height); }
+        public bool CaptureMouse() { return true; }
+        public void ReleaseMouseCapture() { }
+
+        public GeneralTransform TransformToVisual(UIElement visual) { return new TranslateTransform(); }
+
+        internal virtual IEnumerable<UIElement> VisualChildren { get { yield break; } }
+
+        internal void SetVisualParent(UIElement child)
+        {
+            if (child == null) return;
+            child.visualParent = this;
+            (child as FrameworkElement)?.OnAttached();
+        }
+    }
+
+    [ContentProperty("Content")]
+    public class FrameworkElement : UIElement
+    {
+        public static readonly DependencyProperty DataContextProperty = DependencyProperty.Register("DataContext", typeof(object), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty MarginProperty = DependencyProperty.Register("Margin", typeof(Thickness), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
+
+        internal Dictionary<string, object> nameScope;
+        readonly List<(DependencyProperty dp, PropertyInfo prop, Binding binding)> bindings = new List<(DependencyProperty, PropertyInfo, Binding)>();
+        INotifyPropertyChanged watched;
+        ResourceDictionary resources;
+        bool loaded;
+
+        public string Name { get; set; }
+        public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
+        public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
+        public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
+        public double MinWidth { get; set; }
+        public double MinHeight { get; set; }
+        public double MaxWidth { get; set; } = double.PositiveInfinity;
+        public double MaxHeight { get; set; } = double.PositiveInfinity;
+        public double ActualWidth { get { return double.IsNaN(Width) ? 480 : Width; } }
+        public double ActualHeight { get { return double.IsNaN(Height) ? 800 : Height; } }
+        public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
+        public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
+        public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
+        public FlowDirection FlowDirection { get; set; }
+        public Style Style { get; set; }
+        public Cursors Cursor { get; set; }
+        public System.Globalization.CultureInfo Language { get; set; }
+
+        public ResourceDictionary Resources
+        {
+            get { return resources ?? (resources = new ResourceDictionary()); }
+            set { resources = value; }
+        }
+
+        public DependencyObject Parent { get { return visualParent; } }
+
+        /// <summary>DataContext is inherited from the parent when not set here.</summary>
+        public object DataContext
+        {
+            get
+            {
+                for (UIElement e = this; e != null; e = e.visualParent)
+                {
+                    var v = e.ReadLocalValue(DataContextProperty);
+                    if (v != DependencyProperty.UnsetValue) return v;
+                }
+                return null;
+            }
+            set { SetValue(DataContextProperty, value); }
+        }
+
+        public event RoutedEventHandler Loaded;
+        public event RoutedEventHandler Unloaded;
+        public event EventHandler LayoutUpdated;
+        public event SizeChangedEventHandler SizeChanged;
+
+        internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            if (dp == DataContextProperty) RefreshBindings();
+        }
+
+        public object FindName(string name)
+        {
+            for (UIElement e = this; e != null; e = e.visualParent)
+            {
+                var fe = e as FrameworkElement;
+                if (fe?.nameScope != null && fe.nameScope.TryGetValue(name, out var found)) return found;
+            }
+            return FindDescendant(this, name);
+        }
+
+        static object FindDescendant(UIElement root, string name)
+        {
+            foreach (var c in root.VisualChildren)
+            {
+                if (c is FrameworkElement fe && fe.Name == name) return fe;
+                var r = FindDescendant(c, name);
+                if (r != null) return r;
+            }
+            return null;
+        }
+
+        internal void RegisterName(string name, object element)
+        {
+            (nameScope ?? (nameScope = new Dictionary<string, object>()))[name] = element;
+        }
+
+        public void SetBinding(DependencyProperty dp, Binding binding) { AddBinding(dp, null, binding); }
+
+        internal void AddBinding(DependencyProperty dp, PropertyInfo prop, Binding binding)
+        {
+            bindings.Add((dp, prop, binding));
+            RefreshBindings();
+        }
+
+        /// <summary>Re-reads the bound values from the DataContext, here and below.</summary>
+        internal void RefreshBindings()
+        {
+            var context = DataContext;
+            if (bindings.Count > 0)
+            {
+                if (!ReferenceEquals(watched, context))
+                {
+                    if (watched != null) watched.PropertyChanged -= Source_PropertyChanged;
+                    watched = context as INotifyPropertyChanged;
+                    if (watched != null) watched.PropertyChanged += Source_PropertyChanged;
+                }
+                foreach (var b in bindings) Apply(b.dp, b.prop, b.binding, context);
+            }
+            foreach (var c in VisualChildren) (c as FrameworkElement)?.RefreshBindings();
+        }
+
+        void Source_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            foreach (var b in bindings)
+                if (string.IsNullOrEmpty(e.PropertyName) || b.binding.Path?.Path == e.PropertyName)
+                    Apply(b.dp, b.prop, b.binding, DataContext);
+        }
+
+        void Apply(DependencyProperty dp, PropertyInfo prop, Binding binding, object context)
+        {
+            object source = binding.Source ?? context;
+            if (binding.ElementName != null) source = FindName(binding.ElementName);
+            object value = Binding.Evaluate(source, binding.Path?.Path);
+            if (binding.Converter != null)
+                value = binding.Converter.Convert(value, prop?.PropertyType ?? dp?.PropertyType, binding.ConverterParameter, null);
+            var type = prop?.PropertyType ?? dp.PropertyType;
+            value = Xaml.XamlLoader.ConvertValue(value, type);
+            if (prop != null) prop.SetValue(this, value);
+            else SetValue(dp, value);
+        }
+
+        internal virtual void OnAttached()
+        {
+            RefreshBindings();
+        }
+
+        /// <summary>Raises Loaded once, here and below, as the phone does when the element enters the visual tree.</summary>
+        public void RaiseLoaded()
+        {
+            if (!loaded)
+            {
+                loaded = true;
+                Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+            }
+            foreach (var c in VisualChildren.ToList()) (c as FrameworkElement)?.RaiseLoaded();
+        }
+
+        internal void RaiseUnloaded()
+        {
+            loaded = false;
+            Unloaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+        }
+    }
+
+    public class Cursors { }
+
+    public class DataTemplate : DependencyObject
+    {
+        internal Func<DependencyObject> Factory;
+        public DependencyObject LoadContent() { return Factory?.Invoke(); }
+    }
+
+    public class ControlTemplate : DataTemplate
+    {
+        public Type TargetType { get; set; }
+    }
+
+    public class Setter
+    {
+        public object Property { get; set; }
+        public object Value { get; set; }
+    }
+
+    [ContentProperty("Setters")]
+    public class Style
+    {
+        public Style() { }
+        public Style(Type targetType) { TargetType = targetType; }
+        public Type TargetType { get; set; }
+        public Style BasedOn { get; set; }
+        public List<Setter> Setters { get; } = new List<Setter>();
+    }
+
+    public class ResourceDictionary : IEnumerable
+    {
+        readonly Dictionary<object, object> items = new Dictionary<object, object>();
+        Uri source;
+
+        public List<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
+
+        /// <summary>Loads the dictionary from the app's embedded XAML.</summary>
+        public Uri Source
+        {
+            get { return source; }
+            set { source = value; Xaml.XamlLoader.LoadDictionary(this, value); }
+        }
+
+        public object this[object key]
+        {
+            get
+            {
+                if (items.TryGetValue(key, out var v)) return v;
+                foreach (var d in MergedDictionaries)
+                {
+                    var m = d[key];
+                    if (m != null) return m;
+                }
+                return null;
+            }
+            set { items[key] = value; }
+        }
+
+        public void Add(object key, object value) { items.Add(key, value); }
+        public bool Contains(object key) { return this[key] != null; }
+        public bool Remove(object key) { return items.Remove(key); }
+        public int Count { get { return items.Count; } }
+
+        public IEnumerator GetEnumerator()
+        {
+            foreach (var kv in items) yield return new DictionaryEntry(kv.Key, kv.Value);
+        }
+    }
+
+    public class StartupEventArgs : EventArgs { }
+
+    public class Application
+    {
+        static Application current;
+        readonly ResourceDictionary resources = new ResourceDictionary();
+        UIElement rootVisual;
+
+        public Application() { current = this; }
+
+        public static Application Current { get { return current; } }
+
+        public ResourceDictionary Resources { get { return resources; } set { } }
+
+        public UIElement RootVisual { get { return rootVisual; } set { rootVisual = value; } }
+
+        public SilverlightHost Host { get; } = new SilverlightHost();
+
+        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+        public event StartupEventHandler Startup;
+        public event EventHandler Exit;
+
+        public List<object> ApplicationLifetimeObjects { get; } = new List<object>();
+
+        /// <summary>Raises UnhandledException for an exception that escaped dispatched work; true when the app handled it.</summary>
+        public bool RaiseUnhandledException(Exception e)
+        {
+            var args = new ApplicationUnhandledExceptionEventArgs(e, false);
+            UnhandledException?.Invoke(this, args);
+            return args.Handled;
+        }
+
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            Xaml.XamlLoader.LoadComponent(component, resourceLocator);
+        }
+
+        public static StreamResourceInfo GetResourceStream(Uri uriResource)
+        {
+            var stream = Xaml.XamlLoader.OpenResource(uriResource);
+            return stream == null ? null : new StreamResourceInfo(stream, null);
+        }
+    }
+
+    public delegate void StartupEventHandler(object sender, StartupEventArgs e);
+
+    public class SilverlightHost
+    {
+        public Settings Settings { get; } = new Settings();
+        public Content Content { get; } = new Content();
+    }
+
+    public class Settings
+    {
+        public bool EnableFrameRateCounter { get; set; }
+        public bool EnableRedrawRegions { get; set; }
+        public bool EnableCacheVisualization { get; set; }
+    }
+
+    public class Content
+    {
+        public double ActualWidth { get { return 480; } }
+        public double ActualHeight { get { return 800; } }
+        public double ScaleFactor { get { return 100; } }
+    }
+
+    public class Deployment
+    {
+        static readonly Deployment current = new Deployment();
+        public static Deployment Current { get { return current; } }
+        public Dispatcher Dispatcher { get; } = new Dispatcher();
+    }
+
+    public static class MessageBox
+    {
+        public static MessageBoxResult Show(string messageBoxText)
+        {
+            return Show(messageBoxText, "", MessageBoxButton.OK);
+        }
+
+        /// <summary>Prints the text and returns the person's next answer (OK unless the host was told otherwise).</summary>
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        {
+            WindowsPhone.Phone.Show("MessageBox: " + (string.IsNullOrEmpty(caption) ? "" : caption + " | ") + messageBoxText);
+            var answer = WindowsPhone.Phone.Answers.Count > 0 ? WindowsPhone.Phone.Answers.Dequeue() : MessageBoxResult.OK;
+            return button == MessageBoxButton.OK ? MessageBoxResult.OK : answer;
+        }
+    }
+}
+
+namespace System.Windows.Resources
+{
+    public class StreamResourceInfo
+    {
+        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public Stream Stream { get; }
+        public string ContentType { get; }
+    }
+}
+
+namespace System.Windows.Data
+{
+    public enum BindingMode { OneWay, OneTime, TwoWay }
+
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+        object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+    }
+
+    public class Binding
+    {
+        public Binding() { }
+        public Binding(string path) { Path = new PropertyPath(path); }
+        public PropertyPath Path { get; set; }
+        public BindingMode Mode { get; set; }
+        public object Source { get; set; }
+        public string ElementName { get; set; }
+        public IValueConverter Converter { get; set; }
+        public object ConverterParameter { get; set; }
+
+        /// <summary>Follows a dotted path of properties (and string indexers) from the source.</summary>
+        internal static object Evaluate(object source, string path)
+        {
+            if (string.IsNullOrEmpty(path) || path == ".") return source;
+            foreach (var part in path.Split('.'))
+            {
+                if (source == null) return null;
+                var p = source.GetType().GetProperty(part);
+                if (p != null) { source = p.GetValue(source); continue; }
+                var f = source.GetType().GetField(part);
+                if (f != null) { source = f.GetValue(source); continue; }
+                return null;
+            }
+            return source;
+        }
+    }
+}

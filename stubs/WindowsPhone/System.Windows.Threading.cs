@@ -1,0 +1,134 @@
+// Stand-in for Silverlight's UI thread: one dispatcher, pumped by the thread that runs the phone (PhoneHost's loop, or a test).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+
+namespace System.Windows.Threading
+{
+    public class DispatcherOperation { }
+
+    public class Dispatcher
+    {
+        readonly Queue<Action> queue = new Queue<Action>();
+        readonly List<DispatcherTimer> timers = new List<DispatcherTimer>();
+        readonly AutoResetEvent signal = new AutoResetEvent(false);
+        Thread owner;
+
+        /// <summary>The thread that pumps this dispatcher from now on; work and timers left from before are dropped.</summary>
+        public void Attach()
+        {
+            owner = Thread.CurrentThread;
+            lock (queue) queue.Clear();
+            lock (timers) timers.Clear();
+        }
+
+        public bool CheckAccess() { return owner == null || owner == Thread.CurrentThread; }
+
+        public DispatcherOperation BeginInvoke(Action a)
+        {
+            lock (queue) queue.Enqueue(a);
+            signal.Set();
+            return new DispatcherOperation();
+        }
+
+        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
+        {
+            return BeginInvoke(() => d.DynamicInvoke(args));
+        }
+
+        internal void AddTimer(DispatcherTimer t) { lock (timers) if (!timers.Contains(t)) timers.Add(t); }
+        internal void RemoveTimer(DispatcherTimer t) { lock (timers) timers.Remove(t); }
+
+        /// <summary>Runs the queued work and the due timer ticks; returns how many ran.</summary>
+        public int RunPending()
+        {
+            int ran = 0;
+            while (true)
+            {
+                Action a;
+                lock (queue)
+                {
+                    if (queue.Count == 0) break;
+                    a = queue.Dequeue();
+                }
+                Run(a);
+                ran++;
+            }
+            List<DispatcherTimer> due;
+            lock (timers) due = timers.FindAll(t => t.Due);
+            foreach (var t in due)
+            {
+                t.Restart();
+                Run(t.RaiseTick);
+                ran++;
+            }
+            return ran;
+        }
+
+        /// <summary>Pumps for the given time, running work as it arrives.</summary>
+        public void Pump(TimeSpan time)
+        {
+            var sw = Stopwatch.StartNew();
+            do
+            {
+                RunPending();
+                var left = time - sw.Elapsed;
+                if (left <= TimeSpan.Zero) break;
+                signal.WaitOne(left < TimeSpan.FromMilliseconds(20) ? left : TimeSpan.FromMilliseconds(20));
+            } while (true);
+        }
+
+        /// <summary>Pumps until the condition holds or the time is up; returns the condition.</summary>
+        public bool PumpUntil(Func<bool> condition, TimeSpan timeout)
+        {
+            var sw = Stopwatch.StartNew();
+            while (true)
+            {
+                RunPending();
+                if (condition()) return true;
+                if (sw.Elapsed > timeout) return false;
+                signal.WaitOne(20);
+            }
+        }
+
+        static void Run(Action a)
+        {
+            try
+            {
+                a();
+            }
+            catch (Exception e)
+            {
+                if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                WindowsPhone.Phone.Show("Unhandled: " + e);
+                Application.Current?.RaiseUnhandledException(e);
+            }
+        }
+    }
+
+    public class DispatcherTimer
+    {
+        DateTime next;
+        public TimeSpan Interval { get; set; }
+        public bool IsEnabled { get; private set; }
+        public event EventHandler Tick;
+
+        public void Start()
+        {
+            IsEnabled = true;
+            Restart();
+            Deployment.Current.Dispatcher.AddTimer(this);
+        }
+
+        public void Stop()
+        {
+            IsEnabled = false;
+            Deployment.Current.Dispatcher.RemoveTimer(this);
+        }
+
+        internal bool Due { get { return IsEnabled && DateTime.UtcNow >= next; } }
+        internal void Restart() { next = DateTime.UtcNow + Interval; }
+        internal void RaiseTick() { if (IsEnabled) Tick?.Invoke(this, EventArgs.Empty); }
+    }
+}
