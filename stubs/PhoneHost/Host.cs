@@ -237,7 +237,11 @@ namespace PhoneHost
                 case TextBlock t: parts.Add("Text=\"" + t.Text + "\""); shows |= t.Text.Length > 0; break;
                 case PasswordBox pb: parts.Add("Password=\"" + new string('*', pb.Password.Length) + "\""); break;
                 case TextBox tb: parts.Add("Text=\"" + tb.Text + "\""); break;
-                case Image img: var src = (img.Source as System.Windows.Media.Imaging.BitmapImage)?.UriSource; if (src != null) parts.Add("Source=" + src); break;
+                case Image img:
+                    var bmp = img.Source as System.Windows.Media.Imaging.BitmapSource;
+                    if (bmp != null && bmp.PixelWidth > 0) parts.Add("Picture=" + bmp.PixelWidth + "x" + bmp.PixelHeight);
+                    else if ((bmp as System.Windows.Media.Imaging.BitmapImage)?.UriSource != null) parts.Add("Source=" + ((System.Windows.Media.Imaging.BitmapImage)bmp).UriSource);
+                    break;
             }
             if (e is ToggleButton tg) { parts.Add("IsChecked=" + tg.IsChecked); shows = true; }
             if (e is ContentControl cc && (cc.Content is string || cc.Content is ValueType)) { parts.Add("Content=\"" + cc.Content + "\""); shows = true; }

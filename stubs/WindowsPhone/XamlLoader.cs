@@ -367,6 +367,7 @@ namespace System.Windows.Xaml
                 {
                     case "Path": b.Path = new PropertyPath(v); break;
                     case "ElementName": b.ElementName = v; break;
+                    case "Source": b.Source = Value(v, typeof(object), ctx); break;
                     case "Mode": b.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), v); break;
                     case "Converter": b.Converter = Value(v, typeof(IValueConverter), ctx) as IValueConverter; break;
                     case "ConverterParameter": b.ConverterParameter = v; break;

@@ -230,6 +230,7 @@ namespace syvinor.Network
 
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(JosnCallBackData));                 //使用一个Json解析的处理
                     josnDataId = (JosnCallBackData)ser.ReadObject(ms);
+                    ms.Position = 0;
 
                     int reqId = 0;
                     if (josnDataId.id != null)

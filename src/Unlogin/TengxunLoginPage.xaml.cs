@@ -515,7 +515,7 @@ namespace syvinor.Unlogin
         /// </summary>
         public void UpdataConnectsns()
         {
-            List<Login1JosnConnestList> conList = (Application.Current as App).login.data.connect_list;
+            List<Login1JosnConnestList> conList = (Application.Current as App).login.data.connect_list.ToList();
             int num = conList.Count();
             for (int i = 0; i < num; i++)
             {
