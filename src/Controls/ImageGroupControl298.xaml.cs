@@ -6,9 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using syvinor.yanjing.tupian2.Utils;
 using Microsoft.Phone.Shell;
-using syvinor.yanjing.tupian2;
 
 
 namespace syvinor.Controls

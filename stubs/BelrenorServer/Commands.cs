@@ -15,6 +15,8 @@ namespace BelrenorServer
         public string Id, Cmd, Sid, Lang;
         public JsonObject Data = new JsonObject();
         public User User;                      // whose known sid came with the request, else null
+        /// <summary>The file parts of a multipart/form-data request, by part name (empty for a form body).</summary>
+        public Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 
         /// <summary>A data value as text: strings as they are, numbers/arrays/objects as JSON; null when absent.</summary>
         public string this[string key] => Data[key] switch
@@ -36,9 +38,19 @@ namespace BelrenorServer
         public Refused(string msg) : base(msg) { }
     }
 
-    public class Commands
+    public enum Sid { Ignored, Optional, Required }
+
+    /// <summary>Marks a handler of Commands (in any of its files) as the one for this cmd.</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public class CmdAttribute : Attribute
     {
-        enum Sid { Ignored, Optional, Required }
+        public CmdAttribute(string name, Sid sid) { Name = name; Sid = sid; }
+        public string Name { get; }
+        public Sid Sid { get; }
+    }
+
+    public partial class Commands
+    {
         delegate void Handler(Request r, JsonObject reply);
 
         static readonly JsonSerializerOptions Out = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -52,25 +64,21 @@ namespace BelrenorServer
         public Commands(ServerState state)
         {
             this.state = state;
-            table = new Dictionary<string, (Handler, Sid)>
-            {
-                ["security_register"] = (Register, Sid.Ignored),
-                ["security_login"] = (Login, Sid.Ignored),
-                ["security_thirdlogin"] = (ThirdLogin, Sid.Ignored),
-                ["security_authlogin"] = (ThirdLogin, Sid.Ignored),
-                ["email_remind"] = (EmailRemind, Sid.Ignored),
-                ["v2_device_active"] = (DeviceActive, Sid.Optional),
-                ["place_detail"] = (PlaceDetail, Sid.Optional),
-                ["message_havenewmsg"] = (HaveNewMessage, Sid.Optional),
-            };
+            table = new Dictionary<string, (Handler, Sid)>();
+            foreach (var m in typeof(Commands).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                foreach (var cmd in m.GetCustomAttributes(typeof(CmdAttribute), false).Cast<CmdAttribute>())
+                    table[cmd.Name] = ((Handler)Delegate.CreateDelegate(typeof(Handler), this, m), cmd.Sid);
         }
 
-        /// <summary>Answers one POST body; returns the reply JSON and the command name (for logging).</summary>
-        public (string Json, string Cmd) Handle(string body)
+        /// <summary>Answers one POST body; returns the reply JSON and the command name (for logging). With
+        /// <paramref name="files"/> (a multipart request), <paramref name="body"/> is the "json" part itself.</summary>
+        public (string Json, string Cmd) Handle(string body, Dictionary<string, byte[]> files = null)
         {
-            string json = FormField(body, "json", out string rest);
+            string rest = null;
+            string json = files != null ? body : FormField(body, "json", out rest);
             Request r = Parse(json) ?? Parse(rest);
             if (r == null) return (Broken(json ?? body), "?");
+            if (files != null) r.Files = files;
 
             var reply = new JsonObject { ["rsp"] = "1" };
             if (!string.IsNullOrEmpty(r.Id)) reply["id"] = r.Id;
@@ -156,6 +164,7 @@ namespace BelrenorServer
 
         // ---- accounts ----
 
+        [Cmd("security_register", Sid.Ignored)]
         void Register(Request r, JsonObject reply)
         {
             string email = r["email"]?.Trim(), pwd = r["pwd"], name = r["dispname"]?.Trim();
@@ -175,6 +184,7 @@ namespace BelrenorServer
             };
         }
 
+        [Cmd("security_login", Sid.Ignored)]
         void Login(Request r, JsonObject reply)
         {
             string name = r["username"]?.Trim(), pwd = r["encrypt"] == "1" ? Crypto.Decrypt(r["password"]) : r["password"];
@@ -187,6 +197,8 @@ namespace BelrenorServer
 
         /// <summary>security_thirdlogin (163, sohu: that site's account name and password) and security_authlogin
         /// (qq2, sina2, facebook...: name and token from the OAuth page). The first log-in makes the linked account.</summary>
+        [Cmd("security_thirdlogin", Sid.Ignored)]
+        [Cmd("security_authlogin", Sid.Ignored)]
         void ThirdLogin(Request r, JsonObject reply)
         {
             string ntype = r["ntype"], name = r["username"]?.Trim();
@@ -229,6 +241,7 @@ namespace BelrenorServer
             };
         }
 
+        [Cmd("email_remind", Sid.Ignored)]
         void EmailRemind(Request r, JsonObject reply)
         {
             var u = state.FindByEmail(r["email"]?.Trim())
@@ -236,6 +249,7 @@ namespace BelrenorServer
             state.PasswordReminders.Add(u.Email);    // the app shows its own "sent" text on rsp 1
         }
 
+        [Cmd("v2_device_active", Sid.Optional)]
         void DeviceActive(Request r, JsonObject reply)
         {
             if (!string.IsNullOrEmpty(r["device_identity"])) state.Devices.Add(r["device_identity"]);
@@ -244,6 +258,7 @@ namespace BelrenorServer
         // ---- messages ----
 
         /// <summary>GetHaveNewMessage / UpLoadAction_Chain / SendErrorLog: HaveNewMessageJson data.</summary>
+        [Cmd("message_havenewmsg", Sid.Optional)]
         void HaveNewMessage(Request r, JsonObject reply)
         {
             if (r["log"] != null) state.ErrorLogs.Add("type " + r["type"] + ": " + r["log"]);
@@ -267,6 +282,7 @@ namespace BelrenorServer
 
         /// <summary>PlaceDetailJosn: data.{havenextpage, tag, placedata, comments{picid,total,havenextpage,commentarray}};
         /// comments newest first, paged by num/offset.</summary>
+        [Cmd("place_detail", Sid.Optional)]
         void PlaceDetail(Request r, JsonObject reply)
         {
             if (!state.Places.TryGetValue(r["id"] ?? "", out Place p))

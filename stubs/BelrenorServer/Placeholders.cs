@@ -1,5 +1,5 @@
 // Stand-in for the Belrenor JSON server that the syvinor app talks to: flat-colour placeholder pictures, made in code
-// as real (tiny) baseline JPEG and PNG files, for head pictures and place photos.
+// as real (tiny) baseline JPEG and PNG files, for head pictures and place photos, and a short WAV tone for place audio.
 using System.IO.Compression;
 using System.Numerics;
 
@@ -70,6 +70,20 @@ namespace BelrenorServer
             Chunk(png, "IDAT", raw.ToArray());
             Chunk(png, "IEND", Array.Empty<byte>());
             return png.ToArray();
+        }
+
+        /// <summary>A PCM WAV (16-bit mono, 8 kHz) of a soft 440 Hz tone, fading in and out: the audio of seeded places.</summary>
+        public static byte[] Wav(int seconds)
+        {
+            const int rate = 8000;
+            int n = rate * seconds;
+            var o = new BinaryWriter(new MemoryStream());
+            o.Write("RIFF"u8); o.Write(36 + 2 * n); o.Write("WAVE"u8);
+            o.Write("fmt "u8); o.Write(16); o.Write((short)1); o.Write((short)1); o.Write(rate); o.Write(2 * rate); o.Write((short)2); o.Write((short)16);
+            o.Write("data"u8); o.Write(2 * n);
+            for (int i = 0; i < n; i++)
+                o.Write((short)(4000 * Math.Min(1, Math.Min(i, n - i) / 800.0) * Math.Sin(2 * Math.PI * 440 * i / rate)));
+            return ((MemoryStream)o.BaseStream).ToArray();
         }
 
         static void Chunk(Stream s, string type, byte[] data)

@@ -1,7 +1,8 @@
 // Stand-in for the Belrenor JSON server that the syvinor app talks to: a minimal HTTP/1.1 server bound to 127.0.0.1
 // only. The app reaches it as an HTTP proxy, so request targets come in absolute form
 // ("POST http://api.belrenor.example/belrenor/index.php HTTP/1.1"); any host is answered.
-// POST .../index.php -> the JSON API (Commands); GET .../belrenor/pic/<name> -> a stored picture or audio file.
+// POST .../index.php -> the JSON API (Commands): a form body (json=...) or, for uploads, multipart/form-data whose
+// "json" part is the envelope and whose other parts are files; GET .../belrenor/pic/<name> -> a stored picture or audio file.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
@@ -111,7 +112,9 @@ namespace BelrenorServer
         {
             if (req.Method == "POST" && req.Path.EndsWith("/index.php", StringComparison.OrdinalIgnoreCase))
             {
-                var (json, cmd) = commands.Handle(Encoding.UTF8.GetString(req.Body));
+                var (json, cmd) = req.Headers.TryGetValue("Content-Type", out string type) && type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase)
+                    ? HandleMultipart(req.Body, type)
+                    : commands.Handle(Encoding.UTF8.GetString(req.Body));
                 return new HttpResponse { ContentType = "application/json; charset=utf-8", Body = Encoding.UTF8.GetBytes(json), Note = cmd };
             }
             if ((req.Method == "GET" || req.Method == "HEAD") && req.Path.StartsWith(ServerState.PicturePath, StringComparison.OrdinalIgnoreCase))
@@ -124,6 +127,38 @@ namespace BelrenorServer
             }
             if (req.Method == "CONNECT") return HttpResponse.Text(405, "no tunnels here");
             return HttpResponse.Text(404, "not found");
+        }
+
+        /// <summary>A multipart/form-data body: the "json" part is the envelope, every other part a file for the handler.</summary>
+        (string Json, string Cmd) HandleMultipart(byte[] body, string contentType)
+        {
+            string boundary = contentType.Split(';').Select(p => p.Trim())
+                .FirstOrDefault(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase))?.Substring(9).Trim('"');
+            if (string.IsNullOrEmpty(boundary)) throw new FormatException("multipart without boundary");
+            byte[] delimiter = Encoding.ASCII.GetBytes("--" + boundary);
+            string json = "";
+            var files = new Dictionary<string, byte[]>();
+            int at = body.AsSpan().IndexOf(delimiter);
+            while (at >= 0)
+            {
+                int start = at + delimiter.Length;
+                if (body.AsSpan(start).StartsWith("--"u8)) break;                          // closing delimiter
+                int next = body.AsSpan(start).IndexOf(delimiter);
+                if (next < 0) break;
+                var part = body.AsSpan(start, next);                                        // CRLF headers CRLF CRLF content CRLF
+                int headEnd = part.IndexOf("\r\n\r\n"u8);
+                if (headEnd >= 0)
+                {
+                    string head = Encoding.UTF8.GetString(part.Slice(0, headEnd));
+                    var content = part.Slice(headEnd + 4);
+                    if (content.EndsWith("\r\n"u8)) content = content.Slice(0, content.Length - 2);
+                    var name = System.Text.RegularExpressions.Regex.Match(head, "[; ]name=\"([^\"]*)\"");
+                    if (name.Success && name.Groups[1].Value == "json") json = Encoding.UTF8.GetString(content);
+                    else if (name.Success) files[name.Groups[1].Value] = content.ToArray();
+                }
+                at = start + next;
+            }
+            return commands.Handle(json, files);
         }
 
         static bool HasToken(HttpRequest req, string header, string token) =>

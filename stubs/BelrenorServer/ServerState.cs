@@ -21,6 +21,13 @@ namespace BelrenorServer
         public string PushToken;       // wptoken of the last log-in
         public HashSet<string> Connected = new HashSet<string>();   // linked share accounts: connect_list "en" values
         public DateTime Created = DateTime.Now;
+        public List<Visit> Visitors = new List<Visit>();            // who opened this user's detail: newest first, one per visitor
+    }
+
+    public class Visit
+    {
+        public string UserId;
+        public DateTime When = DateTime.Now;
     }
 
     public class Comment
@@ -72,6 +79,7 @@ namespace BelrenorServer
         public readonly HashSet<string> Devices = new HashSet<string>();                  // v2_device_active
         public readonly List<string> PasswordReminders = new List<string>();              // e-mails reminded
         public readonly List<string> ErrorLogs = new List<string>();                      // message_havenewmsg logs
+        public readonly List<(string UserId, string PlaceId, DateTime When)> Reports = new List<(string, string, DateTime)>(); // place_inappropriate
         public readonly Dictionary<string, Picture> Pictures = new Dictionary<string, Picture>(StringComparer.OrdinalIgnoreCase);
         /// <summary>Read-only reference data from data.json: countries, provinces, cities, square_categories, hot_tags, filters.</summary>
         public JsonObject Reference = new JsonObject();
@@ -178,7 +186,11 @@ namespace BelrenorServer
                     LocDesc = Str(n, "locdesc") ?? "", Lat = Str(n, "lat") ?? "0", Lon = Str(n, "lon") ?? "0",
                     Picture = PictureUrl(Str(n, "picture")), Created = Date(Str(n, "created")),
                     Forwards = int.Parse(Str(n, "forwards") ?? "0"), PlayCount = int.Parse(Str(n, "play_count") ?? "0"),
+                    AudioLength = int.Parse(Str(n, "audio_length") ?? "0"),
                 };
+                if (Str(n, "audio") is string audio)       // a generated tone of audio_length seconds
+                    p.Audio = state.Pictures.ContainsKey(audio) ? PictureUrl(audio)
+                            : state.AddPicture(audio, "audio/wav", Placeholders.Wav(Math.Max(1, p.AudioLength)));
                 foreach (var t in n["tags"]?.AsArray() ?? new JsonArray()) p.Tags.Add((string)t);
                 foreach (var u in n["praises"]?.AsArray() ?? new JsonArray()) p.Praises.Add((string)u);
                 foreach (var c in n["comments"]?.AsArray() ?? new JsonArray())

@@ -165,7 +165,8 @@ namespace PhoneHost
 
         void TapInList(string list, int index, string name) { Tap(FindInList(list, index, name)); }
 
-        static void Tap(UIElement e) { e.RaiseTap(); }
+        /// <summary>A user control is tapped on its content, as a finger meets what it shows.</summary>
+        static void Tap(UIElement e) { ((e as UserControl)?.Content ?? e).RaiseTap(); }
 
         /// <summary>Focuses the box, then types into whatever has the focus then (as the phone's keyboard does).</summary>
         void Type(string name, string text)
@@ -218,6 +219,7 @@ namespace PhoneHost
                     next = depth + 1;
                 }
                 if (collapsed) continue;
+                if (e is Selector pivot && (e is Pivot || e is Panorama) && i != pivot.SelectedIndex) continue;   // a person sees the selected item
                 if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama))
                     sb.Append(new string(' ', depth * 2)).AppendLine("[" + i + "]");
                 Describe(c, next + (e is ItemsControl && !(e is Pivot) && !(e is Panorama) ? 1 : 0), sb);

@@ -209,6 +209,13 @@ namespace System.Windows.Documents
 {
     public class Inline : DependencyObject { }
     public class Run : Inline { public string Text { get; set; } }
+
+    public class Hyperlink : Inline
+    {
+        public List<Inline> Inlines { get; } = new List<Inline>();
+        public Uri NavigateUri { get; set; }
+        public event RoutedEventHandler Click;
+    }
     public class LineBreak : Inline { }
 }
 

@@ -80,9 +80,18 @@ namespace Coding4Fun.Phone.Controls
 
 namespace LazyListBox
 {
+    /// <summary>A list box that realises its items lazily while scrolling; the stand-in never scrolls.</summary>
     public class LazyListBox : ListBox
     {
-        public event EventHandler<EventArgs> ScrollingStateChanged;
+        public bool IsScrolling { get; private set; }
+        public event EventHandler<ScrollingStateChangedEventArgs> ScrollingStateChanged;
+    }
+
+    public class ScrollingStateChangedEventArgs : EventArgs
+    {
+        public ScrollingStateChangedEventArgs(bool oldValue, bool newValue) { OldValue = oldValue; NewValue = newValue; }
+        public bool OldValue { get; }
+        public bool NewValue { get; }
     }
 }
 
@@ -108,9 +117,8 @@ namespace Microsoft.Phone.Controls
         public int DisplayedMaxLength { get; set; }
         public event EventHandler ActionIconTapped;
 
-        public override void RaiseTap()
+        protected override void OnTapped()
         {
-            base.RaiseTap();
             ActionIconTapped?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -165,6 +165,7 @@ namespace System.Windows.Controls
         internal override IEnumerable<UIElement> VisualChildren { get { if (content is UIElement e) yield return e; } }
     }
 
+    [ContentProperty("Content")]
     public class UserControl : Control
     {
         UIElement content;
@@ -474,10 +475,9 @@ namespace System.Windows.Controls.Primitives
         public event RoutedEventHandler Click;
         public ClickMode ClickMode { get; set; }
 
-        /// <summary>A person taps the button: Click (and Tap) as on the phone.</summary>
-        public override void RaiseTap()
+        /// <summary>A person taps the button: Click, as on the phone.</summary>
+        protected override void OnTapped()
         {
-            base.RaiseTap();
             if (IsEnabled) OnClick();
         }
 
@@ -519,6 +519,7 @@ namespace System.Windows.Controls.Primitives
         public event RoutedPropertyChangedEventHandler<double> ValueChanged;
     }
 
+    [ContentProperty("Child")]
     public class Popup : FrameworkElement
     {
         UIElement child;

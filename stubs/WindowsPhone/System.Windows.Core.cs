@@ -263,19 +263,23 @@ namespace System.Windows
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
 
-        /// <summary>A person taps the element: Tap, then the mouse events a finger makes.</summary>
+        /// <summary>A person taps the element: the mouse events a finger makes, then Tap, bubbling up the tree until handled.</summary>
         public virtual void RaiseTap()
         {
-            var args = new GestureEventArgs { OriginalSource = this };
-            Tap?.Invoke(this, args);
-            if (!args.Handled)
-            {
-                var m = new MouseButtonEventArgs { OriginalSource = this };
-                MouseEnter?.Invoke(this, m);
-                MouseLeftButtonDown?.Invoke(this, m);
-                MouseLeftButtonUp?.Invoke(this, m);
-            }
+            var m = new MouseButtonEventArgs { OriginalSource = this };
+            MouseEnter?.Invoke(this, m);
+            for (var e = this; e != null && !m.Handled; e = e.visualParent) e.MouseLeftButtonDown?.Invoke(e, m);
+            m.Handled = false;
+            for (var e = this; e != null && !m.Handled; e = e.visualParent) e.MouseLeftButtonUp?.Invoke(e, m);
+            OnTapped();
+            var g = new GestureEventArgs { OriginalSource = this };
+            for (var e = this; e != null && !g.Handled; e = e.visualParent) e.Tap?.Invoke(e, g);
         }
+
+        /// <summary>What the element itself does when tapped (a button clicks), before Tap.</summary>
+        protected virtual void OnTapped() { }
+
+        public void RaiseDoubleTap() { DoubleTap?.Invoke(this, new GestureEventArgs { OriginalSource = this }); }
 
         public void RaiseGotFocus() { GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
         public void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
@@ -308,7 +312,6 @@ namespace System.Windows
         }
     }
 
-    [ContentProperty("Content")]
     public class FrameworkElement : UIElement
     {
         public static readonly DependencyProperty DataContextProperty = DependencyProperty.Register("DataContext", typeof(object), typeof(FrameworkElement), null);
@@ -338,7 +341,6 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public FlowDirection FlowDirection { get; set; }
         public Style Style { get; set; }
-        public Cursors Cursor { get; set; }
         public System.Globalization.CultureInfo Language { get; set; }
 
         public ResourceDictionary Resources
@@ -469,6 +471,13 @@ namespace System.Windows
     }
 
     public class Cursors { }
+
+    public class VisualState : DependencyObject { public string Name { get; set; } }
+    public class VisualStateChangedEventArgs : EventArgs
+    {
+        public VisualState OldState { get; set; }
+        public VisualState NewState { get; set; }
+    }
 
     public class DataTemplate : DependencyObject
     {

@@ -310,7 +310,7 @@ namespace System.Windows.Xaml
                 if (obj is IList l) { l.Add(child); return; }
                 throw new XamlParseException(obj.GetType() + " takes no content (" + c.Name + ")");
             }
-            var p = obj.GetType().GetProperty(attr.Name);
+            var p = obj.GetType().GetProperty(attr.Name) ?? throw new XamlParseException(obj.GetType() + " has no " + attr.Name + " for " + c.Name);
             var current = p.GetValue(obj);
             if (current is ResourceDictionary d) d[ResourceKey(c, child)] = child;
             else if (current is IList list && !(child is string && p.PropertyType == typeof(object))) list.Add(child);

@@ -9,18 +9,18 @@ namespace syvinor
     /// </summary>
     public static class IsolatedStorageHelper
     {
-        public static T GetObject<T>(string key) where T : class
+        public static T GetObject<T>(string key)
         {
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 if (!store.FileExists(key))
                 {
-                    return null;
+                    return default(T);
                 }
                 using (IsolatedStorageFileStream stream = store.OpenFile(key, FileMode.Open, FileAccess.Read))
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
-                    return serializer.ReadObject(stream) as T;
+                    return (T)serializer.ReadObject(stream);
                 }
             }
         }
