@@ -24,6 +24,17 @@ namespace BelrenorServer
         public List<Visit> Visitors = new List<Visit>();            // who opened this user's detail: newest first, one per visitor
     }
 
+    /// <summary>A private message (message_write), kept until one side deletes it.</summary>
+    public class Message
+    {
+        public string Id;
+        public string FromId, ToId;
+        public string Body;
+        public DateTime Created = DateTime.Now;
+        public bool Read;
+        public HashSet<string> DeletedBy = new HashSet<string>();   // user ids that deleted it from their side
+    }
+
     public class Visit
     {
         public string UserId;
@@ -79,6 +90,7 @@ namespace BelrenorServer
         public readonly HashSet<string> Devices = new HashSet<string>();                  // v2_device_active
         public readonly List<string> PasswordReminders = new List<string>();              // e-mails reminded
         public readonly List<string> ErrorLogs = new List<string>();                      // message_havenewmsg logs
+        public readonly List<Message> Messages = new List<Message>();                       // message_write, oldest first
         public readonly List<(string UserId, string PlaceId, DateTime When)> Reports = new List<(string, string, DateTime)>(); // place_inappropriate
         public readonly Dictionary<string, Picture> Pictures = new Dictionary<string, Picture>(StringComparer.OrdinalIgnoreCase);
         /// <summary>Read-only reference data from data.json: countries, provinces, cities, square_categories, hot_tags, filters.</summary>

@@ -123,3 +123,14 @@ namespace Microsoft.Phone.Controls
         }
     }
 }
+
+namespace Microsoft.Phone.Controls
+{
+    /// <summary>The toolkit's on/off switch: a header, content, and IsChecked with Checked/Unchecked as a toggle button has.</summary>
+    public class ToggleSwitch : System.Windows.Controls.Primitives.ToggleButton
+    {
+        public object Header { get; set; }
+        public DataTemplate HeaderTemplate { get; set; }
+        public Brush SwitchForeground { get; set; }
+    }
+}
