@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 namespace BelrenorServer
 {
-    public class User
+    public partial class User
     {
         public string Id;
         public string UserName;        // what the person logs in with: the e-mail, or the third-party account name
@@ -25,7 +25,7 @@ namespace BelrenorServer
     }
 
     /// <summary>A private message (message_write), kept until one side deletes it.</summary>
-    public class Message
+    public partial class Message
     {
         public string Id;
         public string FromId, ToId;
@@ -41,7 +41,7 @@ namespace BelrenorServer
         public DateTime When = DateTime.Now;
     }
 
-    public class Comment
+    public partial class Comment
     {
         public string Id;
         public string UserId;
@@ -50,7 +50,7 @@ namespace BelrenorServer
         public DateTime Created = DateTime.Now;
     }
 
-    public class Place
+    public partial class Place
     {
         public string Id;
         public string UserId;
@@ -75,7 +75,7 @@ namespace BelrenorServer
         public byte[] Bytes;
     }
 
-    public class ServerState
+    public partial class ServerState
     {
         /// <summary>Host and path under which pictures and audio are served (through the proxy, any host works).</summary>
         public const string PublicBase = "http://api.belrenor.example";
