@@ -60,6 +60,7 @@ namespace PhoneHost
                 foreach (var f in store.GetFileNames()) store.DeleteFile(f);
             }
             IsolatedStorageSettings.Reset();
+            ShellTile.Reset();
         }
 
         public void Pump(double seconds) { Deployment.Current.Dispatcher.Pump(TimeSpan.FromSeconds(seconds)); }
@@ -74,36 +75,55 @@ namespace PhoneHost
         {
             var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return true;
+            Action act;
             try
             {
-                switch (words[0])
-                {
-                    case "show": Phone.Show(Show()); break;
-                    case "tap":
-                        if (words.Length >= 4) TapInList(words[1], int.Parse(words[2]), words[3]);
-                        else Tap(Find(words[1]));
-                        break;
-                    case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
-                    case "check": ((ToggleButton)Find(words[1])).IsChecked = words[2] == "on"; break;
-                    case "select": ((Selector)Find(words[1])).SelectedIndex = int.Parse(words[2]); break;
-                    case "appbar": ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]).RaiseClick(); break;
-                    case "menu": ((ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]).RaiseClick(); break;
-                    case "back":
-                        if (!Frame.PressBackKey()) Close();
-                        break;
-                    case "go": Frame.Navigate(new Uri(words[1], UriKind.Relative)); break;
-                    case "answer": Phone.Answers.Enqueue(words[1] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel); break;
-                    case "wait": Pump(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return true;
-                    case "quit": Close(); return false;
-                    default: Phone.Show("Unknown command: " + words[0]); break;
-                }
+                act = Command(words, line);
             }
             catch (Exception e)
             {
                 Phone.Show("Error: " + e.Message);
+                return true;
+            }
+            if (act == null) return !Closed;
+            try
+            {
+                act();
+            }
+            catch (Exception e)
+            {
+                // what the app's handlers throw reaches the app as on the phone
+                Phone.Show("Unhandled: " + e);
+                Application.Current?.RaiseUnhandledException(e);
             }
             Pump(0.3);
             return !Closed;
+        }
+
+        /// <summary>Finds what the command acts on (an error for the person if it is not there) and returns the act.</summary>
+        Action Command(string[] words, string line)
+        {
+            switch (words[0])
+            {
+                case "show": return () => Phone.Show(Show());
+                case "tap":
+                    var target = words.Length >= 4 ? FindInList(words[1], int.Parse(words[2]), words[3]) : Find(words[1]);
+                    return () => Tap(target);
+                case "type":
+                    var box = Find(words[1]);
+                    var text = line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart();
+                    return () => Type(box, text);
+                case "check": var toggle = (ToggleButton)Find(words[1]); return () => toggle.IsChecked = words[2] == "on";
+                case "select": var list = (Selector)Find(words[1]); return () => list.SelectedIndex = int.Parse(words[2]);
+                case "appbar": var button = (ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]; return button.RaiseClick;
+                case "menu": var item = (ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]; return item.RaiseClick;
+                case "back": return () => { if (!Frame.PressBackKey()) Close(); };
+                case "go": return () => Frame.Navigate(new Uri(words[1], UriKind.Relative));
+                case "answer": Phone.Answers.Enqueue(words[1] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel); return null;
+                case "wait": Pump(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return null;
+                case "quit": Close(); return null;
+                default: throw new InvalidOperationException("Unknown command: " + words[0]);
+            }
         }
 
         void Close()
@@ -169,15 +189,14 @@ namespace PhoneHost
         static void Tap(UIElement e) { ((e as UserControl)?.Content ?? e).RaiseTap(); }
 
         /// <summary>Focuses the box, then types into whatever has the focus then (as the phone's keyboard does).</summary>
-        void Type(string name, string text)
+        void Type(FrameworkElement target, string text)
         {
-            var target = Find(name);
             (target as Control)?.Focus();
             Deployment.Current.Dispatcher.RunPending();
             var focused = Control.Focused ?? target;
             if (focused is PasswordBox pb) pb.Password = text;
             else if (focused is TextBox tb) tb.Text = text;
-            else throw new InvalidOperationException(name + " takes no text");
+            else throw new InvalidOperationException(target.Name + " takes no text");
         }
 
         // ---- showing ----

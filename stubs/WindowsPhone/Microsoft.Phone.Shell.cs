@@ -109,7 +109,16 @@ namespace Microsoft.Phone.Shell
     /// <summary>The app's tiles: one active (the app's own), and those it pins.</summary>
     public class ShellTile
     {
-        static readonly List<ShellTile> tiles = new List<ShellTile> { new ShellTile { NavigationUri = new Uri("/", UriKind.Relative) } };
+        static readonly List<ShellTile> tiles = new List<ShellTile>();
+        static ShellTile() { Reset(); }
+
+        /// <summary>A phone where the app was never pinned: only its own tile.</summary>
+        public static void Reset()
+        {
+            tiles.Clear();
+            tiles.Add(new ShellTile { NavigationUri = new Uri("/", UriKind.Relative) });
+        }
+
         public Uri NavigationUri { get; private set; }
         public ShellTileData Data { get; private set; }
         public static IEnumerable<ShellTile> ActiveTiles { get { return tiles; } }

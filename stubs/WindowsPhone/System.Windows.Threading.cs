@@ -37,6 +37,12 @@ namespace System.Windows.Threading
             return BeginInvoke(() => d.DynamicInvoke(args));
         }
 
+        /// <summary>The phone's clock moves on: timers fall due as if the time had passed.</summary>
+        public void Elapse(TimeSpan time)
+        {
+            lock (timers) foreach (var t in timers) t.Shift(time);
+        }
+
         internal void AddTimer(DispatcherTimer t) { lock (timers) if (!timers.Contains(t)) timers.Add(t); }
         internal void RemoveTimer(DispatcherTimer t) { lock (timers) timers.Remove(t); }
 
@@ -129,6 +135,7 @@ namespace System.Windows.Threading
 
         internal bool Due { get { return IsEnabled && DateTime.UtcNow >= next; } }
         internal void Restart() { next = DateTime.UtcNow + Interval; }
+        internal void Shift(TimeSpan time) { next -= time; }
         internal void RaiseTick() { if (IsEnabled) Tick?.Invoke(this, EventArgs.Empty); }
     }
 }

@@ -17,6 +17,12 @@ namespace syvinor.Tests
     public class PhoneSession
     {
         static BelrenorServer.Server server;
+
+        /// <summary>This run's own isolated store (the phone's storage), apart from any other run on the machine.</summary>
+        static PhoneSession()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "syvinor-tests-" + Environment.ProcessId));
+        }
         public readonly List<string> Output = new List<string>();
         public readonly Host Host = new Host();
 
