@@ -251,7 +251,7 @@ namespace syvinor.Person
                 return;
             }
             var total = UserData.data.peoplearray.Count();
-            if (offset < total || UserData.data.havenextpage.CompareTo("true") != 0)
+            if (offset < total && UserData.data.havenextpage.CompareTo("true") == 0)
             {
                 bar.Visibility = Visibility.Visible;
                 SetAddMoreVisible(true);

@@ -13,7 +13,6 @@ using hello.Misc;
 using System.Collections.ObjectModel;
 using syvinor.Misc;
 using System.Linq;
-using System.ServiceModel.Web;
 using System.IO;
 using System.Windows.Media.Imaging;
 using syvinor.Controls;
@@ -192,7 +191,7 @@ namespace syvinor.HomePage
             {
                 (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = true;
             }
-            if (placeListJosn.data.havenextpage == "false")
+            if (placeListJosn.data.havenextpage == "false" && offset + SearchPageCount >= placeListJosn.data.data.Count())
             {
                 (ApplicationBar.Buttons[2] as ApplicationBarIconButton).IsEnabled = false;
             }

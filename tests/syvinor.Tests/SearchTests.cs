@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using BelrenorServer;
+using Xunit;
+
+namespace syvinor.Tests
+{
+    public class SearchTests
+    {
+        static ServerState State { get { return PhoneSession.Server.State; } }
+
+        /// <summary>Demo logged in, on the home page once its first requests are answered.</summary>
+        static PhoneSession LoggedIn()
+        {
+            var phone = new PhoneSession();
+            phone.Run("tap tudingbigbtn", "type txtUserName demo@belrenor.example", "type txtPassword demo123", "appbar 0");
+            phone.WaitFor("Navigated: /HomePage/HomePage.xaml");
+            return phone.Run("wait 2");
+        }
+
+        static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+        /// <summary>Places of a new user that nobody follows, older than the seeded ones unless <paramref name="created"/> says.</summary>
+        static Place AddPlace(string title, DateTime? created = null)
+        {
+            lock (State)
+            {
+                var owner = State.Users.Values.FirstOrDefault(u => u.DisplayName == "Searcher")
+                    ?? State.AddUser(new User { DisplayName = "Searcher", Email = Unique("s") + "@example.org" });
+                return State.AddPlace(new Place { UserId = owner.Id, Title = title, Picture = ServerState.PictureUrl("place_1.jpg"),
+                                                  Created = created ?? new DateTime(2000, 1, 1) });
+            }
+        }
+
+        static void WaitForScreen(PhoneSession phone, string text)
+        {
+            Assert.True(phone.Host.WaitFor(() => phone.Show().Contains(text)), "Not on screen: " + text + "\n" + phone.Show());
+        }
+
+        [Fact]
+        public void The_search_page_shows_the_hot_tags_and_a_tag_searches_its_photos()
+        {
+            var phone = LoggedIn().Run("menu 1");
+            phone.WaitFor("Navigated: /HomePage/SearchPage.xaml");
+            WaitForScreen(phone, "ListBox hotTagsList SelectedIndex=-1 items=5");
+            Assert.Contains("TextBlock Text=\"风景\"", phone.Show());
+
+            int found = State.Places.Values.Count(p => p.Tags.Contains("风景"));
+            phone.Run("select hotTagsList 4");
+            phone.WaitFor("Navigated: /HomePage/SearchPlaceResultPage.xaml?searchKey=");
+            WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=" + found);
+            Assert.Contains("TextBlock PageTitle Text=\"风景\"", phone.Show());
+        }
+
+        [Fact]
+        public void Searching_photos_pages_by_24_refreshes_and_opens_one()
+        {
+            string key = Unique("lake");
+            for (int i = 0; i < 30; i++) AddPlace(key + " " + i, new DateTime(2000, 1, 1).AddMinutes(-i));
+            var phone = LoggedIn().Run("menu 1", "wait 1", "type searchImageBox " + key, "tap searchImageBox");
+            phone.WaitFor("Navigated: /HomePage/SearchPlaceResultPage.xaml?searchKey=" + key);
+            WaitForScreen(phone, "items=24");
+            Assert.Contains("AppBar [0] Previous (disabled)", phone.Show());
+
+            phone.Run("appbar 2");
+            WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=6");
+            Assert.Contains("AppBar [2] Next (disabled)", phone.Show());
+            phone.Run("appbar 0");
+            Assert.Contains("items=24", phone.Show());
+            Assert.DoesNotContain("Next (disabled)", phone.Show());
+
+            var newest = AddPlace("new " + key, new DateTime(2000, 1, 2));
+            phone.Run("appbar 1", "wait 1", "select polularlist 0");
+            phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
+        }
+
+        [Fact]
+        public void Searching_people_lists_them_loads_more_refreshes_opens_one_and_a_miss_goes_back()
+        {
+            string key = Unique("Finder");
+            User[] users;
+            lock (State) users = Enumerable.Range(0, 12).Select(i => State.AddUser(new User { DisplayName = key + i })).ToArray();
+            var phone = LoggedIn().Run("menu 1", "wait 1", "select SearchPagePrivot 1", "type searchPersonBox " + key, "tap searchPersonBox");
+            phone.WaitFor("Navigated: /Person/FindPeopleInnerPage.xaml?searchKey=" + key);
+            WaitForScreen(phone, "LazyListBox listUser SelectedIndex=-1 items=10");
+
+            phone.Run("tap BtnMore_Click");
+            WaitForScreen(phone, "listUser SelectedIndex=-1 items=12");
+            var log = new StringWriter();
+            PhoneSession.Server.Log = log;                  // all are shown: no next page to ask for
+            phone.Run("tap BtnMore_Click", "wait 1");
+            PhoneSession.Server.Log = null;
+            Assert.DoesNotContain("search_searchuser", log.ToString());
+
+            lock (State) users[0].DisplayName = key + "renamed";
+            phone.Run("appbar 0");
+            WaitForScreen(phone, "TextBlock Text=\"" + key + "renamed\"");
+            Assert.Contains("items=10", phone.Show());
+            phone.Run("select listUser 0");
+            phone.WaitFor("/Person/OtherPersonPage.xaml?id=" + users[0].Id);
+
+            phone.Run("type searchBox " + Unique("nobody"), "tap searchBox");
+            phone.WaitFor("MessageBox: No users found.");
+            Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "Navigated: /HomePage/SearchPage.xaml") == 2));
+        }
+
+        [Fact]
+        public void The_newest_places_list_refreshes_and_opens_one()
+        {
+            var phone = LoggedIn().Run("go /HomePage/NewPlaceList.xaml");
+            WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=" + Math.Min(24, State.Places.Count));
+
+            var newest = AddPlace(Unique("fresh"), DateTime.Now.AddDays(1));
+            try
+            {
+                phone.Run("appbar 0", "wait 1", "select polularlist 0");
+                phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
+            }
+            finally { lock (State) State.Places.Remove(newest.Id); }
+        }
+    }
+}
