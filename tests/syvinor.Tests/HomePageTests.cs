@@ -144,7 +144,8 @@ namespace syvinor.Tests
             phone.Run("menu 1");
             phone.WaitFor(": /HomePage/SearchPage.xaml");
             if (!(phone.Host.Page is HomePage.Homepage)) phone.Run("back");
-            phone.Run("menu 8");
+            var menu = phone.Host.Page.ApplicationBar.MenuItems.Cast<Microsoft.Phone.Shell.IApplicationBarMenuItem>().ToList();
+            phone.Run("menu " + menu.FindIndex(m => m.Text == "Exit"));
             phone.WaitFor("Navigated: /MainPage.xaml?index=");
             Assert.Null(IsolatedStorageHelper.GetObject<LoginJosn>("LoginInfo"));
         }
