@@ -160,6 +160,8 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Animation
 {
+    using System.Windows.Threading;
+
     public enum FillBehavior { HoldEnd, Stop }
     public enum EasingMode { EaseOut, EaseIn, EaseInOut }
 
@@ -186,18 +188,27 @@ namespace System.Windows.Media.Animation
         bool running;
         public List<Timeline> Children { get; } = new List<Timeline>();
 
+        DispatcherTimer clock;
+
+        /// <summary>Completed follows after the storyboard's duration (a frame when it has none); nothing is animated.</summary>
         public void Begin()
         {
+            Stop();
             running = true;
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            clock = new DispatcherTimer { Interval = Duration.TimeSpan > TimeSpan.FromMilliseconds(16) ? Duration.TimeSpan : TimeSpan.FromMilliseconds(16) };
+            clock.Tick += (s, e) =>
             {
-                if (!running) return;
-                running = false;
+                Stop();
                 RaiseCompleted();
-            });
+            };
+            clock.Start();
         }
 
-        public void Stop() { running = false; }
+        public void Stop()
+        {
+            running = false;
+            clock?.Stop();
+        }
         public void Pause() { }
         public void Resume() { }
         public void Seek(TimeSpan offset) { }

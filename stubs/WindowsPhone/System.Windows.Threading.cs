@@ -50,16 +50,13 @@ namespace System.Windows.Threading
         public int RunPending()
         {
             int ran = 0;
-            while (true)
+            int count;
+            lock (queue) count = queue.Count;
+            for (; ran < count; ran++)      // what this work queues runs on the next round
             {
                 Action a;
-                lock (queue)
-                {
-                    if (queue.Count == 0) break;
-                    a = queue.Dequeue();
-                }
+                lock (queue) a = queue.Dequeue();
                 Run(a);
-                ran++;
             }
             List<DispatcherTimer> due;
             lock (timers) due = timers.FindAll(t => t.Due);
