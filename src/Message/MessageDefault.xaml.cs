@@ -295,7 +295,7 @@ namespace syvinor.Message
                         app.message_0 = "0";
                         TitleControl.SetMessageNum(app.message_0);
                         bar.Visibility = Visibility.Visible;
-                        message1Request = app.netWork.GetMessageContacts(10, followMessageOffset1, this);
+                        message1Request = app.netWork.GetMessageContacts(10, 0, this);
                     }
                     break;
                 default:

@@ -176,7 +176,8 @@ namespace BelrenorServer
         void AddGood(Request r, JsonObject reply)
         {
             var p = FindPlace(r, "placeid");
-            if (!p.Praises.Add(r.User.Id) && r["canreduce"] == "1") p.Praises.Remove(r.User.Id);
+            if (p.Praises.Add(r.User.Id)) p.PraisedAt[r.User.Id] = DateTime.Now;
+            else if (r["canreduce"] == "1") p.Praises.Remove(r.User.Id);
             reply["data"] = new JsonObject
             {
                 ["good_count"] = p.Praises.Count.ToString(), ["comment_good"] = p.Praises.Contains(r.User.Id) ? "true" : "false",

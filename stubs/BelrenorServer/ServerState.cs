@@ -153,8 +153,8 @@ namespace BelrenorServer
         public User UserOfSid(string sid) =>
             sid != null && Sessions.TryGetValue(sid, out string id) && Users.TryGetValue(id, out User u) ? u : null;
 
-        /// <summary>Unread counts shown by the app: (unread_0 messages, unread_1 notices). Nothing counts yet.</summary>
-        public (int Messages, int Notices) Unread(User u) => (0, 0);
+        /// <summary>Unread counts shown by the app: (unread_0 messages, unread_1 notices); see ServerState.Messages.cs.</summary>
+        public (int Messages, int Notices) Unread(User u) => (UnreadMessages(u), UnreadReminders(u));
 
         public static string PictureUrl(string name) => PublicBase + PicturePath + Uri.EscapeDataString(name);
 

@@ -83,6 +83,11 @@ namespace PhoneHost
                         if (words.Length >= 4) TapInList(words[1], int.Parse(words[2]), words[3]);
                         else Tap(Find(words[1]));
                         break;
+                    case "hold":
+                        if (words.Length >= 3) HoldInList(words[1], int.Parse(words[2]));
+                        else Find(words[1]).RaiseHold();
+                        break;
+                    case "scroll": ((LazyListBox.LazyListBox)Find(words[1])).ScrollToEnd(); break;
                     case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
                     case "check": ((ToggleButton)Find(words[1])).IsChecked = words[2] == "on"; break;
                     case "select": ((Selector)Find(words[1])).SelectedIndex = int.Parse(words[2]); break;
@@ -165,6 +170,14 @@ namespace PhoneHost
 
         void TapInList(string list, int index, string name) { Tap(FindInList(list, index, name)); }
 
+        /// <summary>Holds list item N where its template shows it (the root of the item's template).</summary>
+        void HoldInList(string list, int index)
+        {
+            var container = ((ItemsControl)Find(list)).RealizedContainers[index];
+            var root = Descendants(container).FirstOrDefault(d => VisualTreeHelper.GetParent(d) is ContentPresenter) ?? container;
+            ((UIElement)root).RaiseHold();
+        }
+
         /// <summary>A user control is tapped on its content, as a finger meets what it shows.</summary>
         static void Tap(UIElement e) { ((e as UserControl)?.Content ?? e).RaiseTap(); }
 
@@ -220,7 +233,7 @@ namespace PhoneHost
                 }
                 if (collapsed) continue;
                 if (e is Selector pivot && (e is Pivot || e is Panorama) && i != pivot.SelectedIndex) continue;   // a person sees the selected item
-                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama))
+                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama) && list.RealizedContainers.Contains(c))
                     sb.Append(new string(' ', depth * 2)).AppendLine("[" + i + "]");
                 Describe(c, next + (e is ItemsControl && !(e is Pivot) && !(e is Panorama) ? 1 : 0), sb);
             }

@@ -176,6 +176,19 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<PivotItemEventArgs> LoadedPivotItem;
         public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
         public event EventHandler<PivotItemEventArgs> UnloadedPivotItem;
+        bool announced;
+
+        /// <summary>Loaded, the phone's pivot raises SelectionChanged for the item it shows first, unless one was raised already.</summary>
+        public Pivot()
+        {
+            Loaded += (s, e) => { if (!announced && SelectedItem != null) OnSelectionChanged(new SelectionChangedEventArgs(new object[0], new[] { SelectedItem })); };
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            announced = true;
+            base.OnSelectionChanged(e);
+        }
 
         internal override void OnItemsRealized()
         {

@@ -80,8 +80,8 @@ namespace Coding4Fun.Phone.Controls
 
 namespace LazyListBox
 {
-    /// <summary>A list box that realises its items lazily while scrolling; the stand-in never scrolls.</summary>
-    public class LazyListBox : ListBox
+    /// <summary>A list box that realises its items lazily while scrolling (scrolling: LazyListBox.Scrolling.cs).</summary>
+    public partial class LazyListBox : ListBox
     {
         public bool IsScrolling { get; private set; }
         public event EventHandler<ScrollingStateChangedEventArgs> ScrollingStateChanged;

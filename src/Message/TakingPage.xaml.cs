@@ -11,8 +11,6 @@ using Microsoft.Phone.Shell;
 using syvinor.Network;
 using System.IO;
 using syvinor.Misc;
-using syvinor.Users;
-using syvinor.Weibo;
 using hello.Misc;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
