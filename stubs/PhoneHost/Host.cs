@@ -113,6 +113,10 @@ namespace PhoneHost
                     var box = Find(words[1]);
                     var text = line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart();
                     return () => Type(box, text);
+                case "hold":
+                    var held = words.Length >= 3 ? HoldTarget(words[1], int.Parse(words[2])) : Find(words[1]);
+                    return held.RaiseHold;
+                case "scroll": var lazy = (LazyListBox.LazyListBox)Find(words[1]); return lazy.ScrollToEnd;
                 case "check": var toggle = (ToggleButton)Find(words[1]); return () => toggle.IsChecked = words[2] == "on";
                 case "select": var list = (Selector)Find(words[1]); return () => list.SelectedIndex = int.Parse(words[2]);
                 case "appbar": var button = (ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]; return button.RaiseClick;
@@ -185,6 +189,13 @@ namespace PhoneHost
 
         void TapInList(string list, int index, string name) { Tap(FindInList(list, index, name)); }
 
+        /// <summary>Holds list item N where its template shows it (the root of the item's template).</summary>
+        UIElement HoldTarget(string list, int index)
+        {
+            var container = ((ItemsControl)Find(list)).RealizedContainers[index];
+            return (UIElement)Descendants(container).FirstOrDefault(d => VisualTreeHelper.GetParent(d) is ContentPresenter) ?? container;
+        }
+
         /// <summary>A user control is tapped on its content, as a finger meets what it shows.</summary>
         static void Tap(UIElement e) { ((e as UserControl)?.Content ?? e).RaiseTap(); }
 
@@ -239,7 +250,7 @@ namespace PhoneHost
                 }
                 if (collapsed) continue;
                 if (e is Selector pivot && (e is Pivot || e is Panorama) && i != pivot.SelectedIndex) continue;   // a person sees the selected item
-                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama))
+                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama) && list.RealizedContainers.Contains(c))
                     sb.Append(new string(' ', depth * 2)).AppendLine("[" + i + "]");
                 Describe(c, next + (e is ItemsControl && !(e is Pivot) && !(e is Panorama) ? 1 : 0), sb);
             }
