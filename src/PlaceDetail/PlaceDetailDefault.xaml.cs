@@ -908,7 +908,7 @@ namespace syvinor.PlaceDetail
 
 
             int index = commentList.ItemContainerGenerator.IndexFromContainer(listItem);
-            if ((index < 0) || (index > placeDetail.data.comments.commentarray.Count()))
+            if ((index < 0) || (index >= placeDetail.data.comments.commentarray.Count()))
             {
                 return;
             }
@@ -933,7 +933,7 @@ namespace syvinor.PlaceDetail
             }
             bar.Visibility = Visibility.Visible;
             int offset = placeDetail.data.comments.commentarray.Count();
-            getPlaceCommentId = app.netWork.GetPlaceComment(offset, 30, pictureId, this);
+            getPlaceCommentId = app.netWork.GetPlaceComment(30, offset, pictureId, this);
         }
 
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)

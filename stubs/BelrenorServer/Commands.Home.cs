@@ -12,8 +12,9 @@ namespace BelrenorServer
         // ---- the feed ----
 
         /// <summary>EventListJosn: data.{totno, from_date, havenextpage, update_time, data[event]}, one "post" event per
-        /// place, newest first, paged by offset/num. type "follow": the places of the caller and of whom they follow;
-        /// any other type: all places. from_date (echoed, the first page's time) keeps later pages from shifting.</summary>
+        /// place, newest first, paged by offset/num. type "follow": the places of the caller and of whom they follow, and
+        /// their comments, replies and forwards (FeedOf); any other type: all places. from_date (echoed, the first page's
+        /// time) keeps later pages from shifting.</summary>
         [Cmd("event_list", Sid.Required)]
         void EventList(Request r, JsonObject reply)
         {
@@ -23,18 +24,19 @@ namespace BelrenorServer
             var places = state.Places.Values.Where(p => r["type"] != "follow" || p.UserId == r.User.Id || state.Follows.Contains((r.User.Id, p.UserId)))
                 .Where(p => !until || p.Created.ToString(ServerState.DateFormat).CompareTo(fromDate) <= 0)
                 .OrderByDescending(p => p.Created).ThenByDescending(p => int.TryParse(p.Id, out int n) ? n : 0).ToList();
+            var feed = FeedOf(places, r, until ? fromDate : null);
             var events = new JsonArray();
-            foreach (var p in places.Skip(offset).Take(num)) events.Add(EventJson(p, r.User));
+            foreach (var (p, by) in feed.Skip(offset).Take(num)) events.Add(DoneBy(EventJson(p, r.User), by));
             reply["data"] = new JsonObject
             {
-                ["totno"] = places.Count.ToString(), ["from_date"] = fromDate,
-                ["havenextpage"] = offset + num < places.Count ? "true" : "false",
+                ["totno"] = feed.Count.ToString(), ["from_date"] = fromDate,
+                ["havenextpage"] = offset + num < feed.Count ? "true" : "false",
                 ["update_time"] = DateTime.Now.ToString(ServerState.DateFormat), ["data"] = events,
             };
         }
 
         /// <summary>A place as an EventsItemData "post" event: the author is both the actor and the target's creator;
-        /// target_commentlist holds its first three comments; comment_good is the viewer's praise.</summary>
+        /// target_commentlist holds its newest three comments; comment_good is the viewer's praise.</summary>
         public JsonObject EventJson(Place p, User viewer)
         {
             state.Users.TryGetValue(p.UserId ?? "", out User owner);
@@ -43,7 +45,7 @@ namespace BelrenorServer
             var tags = new JsonArray();
             foreach (string t in p.Tags) tags.Add(t);
             var comments = new JsonArray();
-            foreach (var c in p.Comments.Take(3)) comments.Add(CommentJson(c));
+            foreach (var c in Enumerable.Reverse(p.Comments).Take(3)) comments.Add(CommentJson(c));
             return new JsonObject
             {
                 ["event_id"] = p.Id, ["id"] = p.Id, ["operation"] = "post", ["operation_name"] = "post", ["status"] = "1",

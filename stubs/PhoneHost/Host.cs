@@ -53,10 +53,13 @@ namespace PhoneHost
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 foreach (var d in store.GetDirectoryNames())
-                {
-                    foreach (var f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
-                    store.DeleteDirectory(d);
-                }
+                    for (int tries = 0; store.DirectoryExists(d); tries++)      // a late download of the last start may still land in it
+                        try
+                        {
+                            foreach (var f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
+                            store.DeleteDirectory(d);
+                        }
+                        catch (IsolatedStorageException) when (tries < 10) { System.Threading.Thread.Sleep(50); }
                 foreach (var f in store.GetFileNames()) store.DeleteFile(f);
             }
             IsolatedStorageSettings.Reset();
@@ -253,6 +256,7 @@ namespace PhoneHost
             if (e is ItemsControl ic) { parts.Add("items=" + ic.RealizedContainers.Count); shows = true; }
             if (e is ButtonBase) shows = true;
             if (e is Popup pop) { parts.Add(pop.IsOpen ? "(open)" : "(closed)"); shows = true; }
+            if (e is Microsoft.Phone.Controls.Maps.Map map) parts.Add(FormattableString.Invariant($"Center={map.Center.Latitude},{map.Center.Longitude} Zoom={map.ZoomLevel}"));
             if (e.Visibility == Visibility.Collapsed) parts.Add("(collapsed)");
             return shows ? string.Join(" ", parts) : null;
         }

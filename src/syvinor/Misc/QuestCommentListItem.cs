@@ -1,0 +1,11 @@
+using System;
+
+namespace hello.Misc
+{
+    /// <summary>
+    /// 评论页@好友列表项
+    /// </summary>
+    public class QuestCommentListItem
+    {
+    }
+}
