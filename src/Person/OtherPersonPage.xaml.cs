@@ -23,6 +23,7 @@ using LazyListBox;
 using syvinor.Network;
 using System.Xml.Serialization;
 using syvinor.HomePage;
+using ClassDataModel = syvinor.Misc.ClassDataModel;
 
 namespace syvinor.Person
 {

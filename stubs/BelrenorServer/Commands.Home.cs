@@ -99,13 +99,13 @@ namespace BelrenorServer
 
         /// <summary>MyDetailJosn: data.{id, name, thumbnail_url, gender, age, about_me, counts, isfollow, isme, ...,
         /// places[{id, thumbnail_url}] (the latest place_num), badge{total, havenextpage, response_code, list}}.
-        /// Opening someone else's detail records the caller as their visitor.</summary>
+        /// Opening someone else's detail records the caller as their visitor; an unknown id or name gives an empty id.</summary>
         [Cmd("wp_detail", Sid.Required)]
         void PersonDetail(Request r, JsonObject reply)
         {
             User u = !string.IsNullOrEmpty(r["id"]) ? (state.Users.TryGetValue(r["id"], out User byId) ? byId : null)
                    : state.FindByDisplayName(r["display_name"]);
-            if (u == null) throw new Refused(r.T("用户不存在", "This user does not exist"));
+            if (u == null) { reply["data"] = new JsonObject { ["id"] = "" }; return; }   // the app says so and goes back
             bool me = u.Id == r.User.Id;
             if (!me)
             {
@@ -132,7 +132,8 @@ namespace BelrenorServer
                 ["email_address"] = me ? u.Email ?? "" : "", ["member_since"] = u.Created.ToString(ServerState.DateFormat),
                 ["isfollow"] = follows ? "true" : "false", ["isfriend"] = follows && followed ? "true" : "false", ["isme"] = me ? "true" : "false",
                 ["gpoint"] = "0", ["is_tortabex_vip"] = "false", ["is_super_star"] = "false", ["is_organization"] = "false",
-                ["is_zombie"] = "false", ["zombie_activity"] = "0", ["block_to"] = "0", ["block_from"] = "0", ["advdata"] = "",
+                ["is_zombie"] = state.IsZombie(u) ? "true" : "false", ["zombie_activity"] = state.ZombieActivity(r.User, u),
+                ["block_to"] = state.Blocked(u, r.User) ? "1" : "0", ["block_from"] = state.Blocked(r.User, u) ? "1" : "0", ["advdata"] = "",
                 ["locdesc"] = latest?.LocDesc ?? "", ["haveloc"] = string.IsNullOrEmpty(latest?.LocDesc) ? "0" : "1",
                 ["placecount"] = own.Count.ToString(),
                 ["followscount"] = state.Follows.Count(f => f.Follower == u.Id).ToString(),

@@ -86,6 +86,8 @@ namespace PhoneHost
                     case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
                     case "check": ((ToggleButton)Find(words[1])).IsChecked = words[2] == "on"; break;
                     case "select": ((Selector)Find(words[1])).SelectedIndex = int.Parse(words[2]); break;
+                    case "pull": Find(words[1]).RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { TotalManipulation = { Translation = new Point(0, 200) } }); break;
+                    case "scroll": ((LazyListBox.LazyListBox)Find(words[1])).ScrollToEnd(); break;
                     case "appbar": ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]).RaiseClick(); break;
                     case "menu": ((ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]).RaiseClick(); break;
                     case "back":
@@ -220,7 +222,7 @@ namespace PhoneHost
                 }
                 if (collapsed) continue;
                 if (e is Selector pivot && (e is Pivot || e is Panorama) && i != pivot.SelectedIndex) continue;   // a person sees the selected item
-                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama))
+                if (e is ItemsControl list && !(list is Pivot) && !(list is Panorama) && list.RealizedContainers.Contains(c))
                     sb.Append(new string(' ', depth * 2)).AppendLine("[" + i + "]");
                 Describe(c, next + (e is ItemsControl && !(e is Pivot) && !(e is Panorama) ? 1 : 0), sb);
             }

@@ -80,11 +80,29 @@ namespace Coding4Fun.Phone.Controls
 
 namespace LazyListBox
 {
-    /// <summary>A list box that realises its items lazily while scrolling; the stand-in never scrolls.</summary>
+    /// <summary>A list box that realises its items lazily while scrolling. A person's flick to the end (ScrollToEnd)
+    /// starts scrolling, moves its scroll bar to the end and stops, raising ScrollingStateChanged each time.</summary>
     public class LazyListBox : ListBox
     {
+        readonly System.Windows.Controls.Primitives.ScrollBar verticalBar = new System.Windows.Controls.Primitives.ScrollBar();
         public bool IsScrolling { get; private set; }
         public event EventHandler<ScrollingStateChangedEventArgs> ScrollingStateChanged;
+
+        internal override IEnumerable<UIElement> VisualChildren { get { foreach (var c in base.VisualChildren) yield return c; yield return verticalBar; } }
+
+        public void ScrollToEnd()
+        {
+            verticalBar.Maximum = Math.Max(1, RealizedContainers.Count);
+            SetScrolling(true);
+            verticalBar.Value = verticalBar.Maximum;
+            SetScrolling(false);
+        }
+
+        void SetScrolling(bool scrolling)
+        {
+            IsScrolling = scrolling;
+            ScrollingStateChanged?.Invoke(this, new ScrollingStateChangedEventArgs(!scrolling, scrolling));
+        }
     }
 
     public class ScrollingStateChangedEventArgs : EventArgs

@@ -86,8 +86,10 @@ namespace hello.Misc
             }
         }
 
-        public Visibility showAdd { get; set; }
-        public Visibility showFellowed { get; set; }
+        private Visibility _showAdd;
+        private Visibility _showFellowed;
+        public Visibility showAdd { get { return _showAdd; } set { _showAdd = value; NotifyPropertyChanged("showAdd"); } }
+        public Visibility showFellowed { get { return _showFellowed; } set { _showFellowed = value; NotifyPropertyChanged("showFellowed"); } }
 
         // Data bound 
         public int ImageId { get; set; }

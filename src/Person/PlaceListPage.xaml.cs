@@ -17,9 +17,6 @@ using syvinor.Misc;
 using hello.Misc;
 using System.IO;
 
-using syvinor.Communciation;
-using syvinor.Authorize;
-using syvinor.Media;
 
 namespace syvinor.Person
 {
