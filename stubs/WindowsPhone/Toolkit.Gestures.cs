@@ -19,13 +19,22 @@ namespace Microsoft.Phone.Controls
 
     public class GestureListener
     {
+        readonly UIElement element;
+        EventHandler<GestureEventArgs> tap;
+
         internal GestureListener(UIElement element)
         {
-            element.Tap += (s, e) => Tap?.Invoke(element, new GestureEventArgs { OriginalSource = e.OriginalSource });
+            this.element = element;
+            element.Tap += (s, e) => tap?.Invoke(element, new GestureEventArgs { OriginalSource = e.OriginalSource });
         }
 
-        /// <summary>Raised with the element as sender, as the toolkit does.</summary>
-        public event EventHandler<GestureEventArgs> Tap;
+        /// <summary>Raised with the element as sender, as the toolkit does. The handler's name is kept, as for a handler
+        /// wired in XAML, so that the host can tap the element by it.</summary>
+        public event EventHandler<GestureEventArgs> Tap
+        {
+            add { tap += value; System.Windows.Xaml.XamlLoader.HandlerNames.GetOrCreateValue(element).Add(value.Method.Name); }
+            remove { tap -= value; }
+        }
     }
 
     public class GestureEventArgs : RoutedEventArgs

@@ -205,7 +205,7 @@ namespace syvinor.Tests
             Open(phone, Person + "?id=" + ann.Id, () => Text(phone, "PersonName") != "");
             phone.Run("select OtherPersonPanorama 1");
             Assert.True(phone.Host.WaitFor(() => Days(phone) == 1));
-            Host.Descendants(phone.Host.Find("wrapPanel")).OfType<Image>().First().RaiseTap();
+            phone.Run("tap WrapPanelSample_Tap");
             phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + State.PlacesOf(ann)[0].Id);
 
             foreach (var (pivot, list, avatar, who) in new[] { (2, "FellowList", "HeadImageBtn_Click", idol), (3, "FansList", "FansHeadImageBtn_Click", fan) })
