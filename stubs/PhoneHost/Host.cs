@@ -119,6 +119,9 @@ namespace PhoneHost
                 case "hold":
                     var held = words.Length >= 3 ? HoldTarget(words[1], int.Parse(words[2])) : Find(words[1]);
                     return held.RaiseHold;
+                case "pull":
+                    var panel = Find(words[1]);
+                    return () => panel.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { TotalManipulation = { Translation = new Point(0, 200) } });
                 case "scroll": var lazy = (LazyListBox.LazyListBox)Find(words[1]); return lazy.ScrollToEnd;
                 case "check": var toggle = (ToggleButton)Find(words[1]); return () => toggle.IsChecked = words[2] == "on";
                 case "select": var list = (Selector)Find(words[1]); return () => list.SelectedIndex = int.Parse(words[2]);

@@ -98,7 +98,8 @@ namespace syvinor.Tests
             WaitForScreen(phone, "TextBlock Text=\"" + key + "renamed\"");
             Assert.Contains("items=10", phone.Show());
             phone.Run("select listUser 0");
-            phone.WaitFor("/Person/OtherPersonPage.xaml?id=" + users[0].Id);
+            phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=" + users[0].Id);
+            phone.Run("back", "wait 1");
 
             phone.Run("type searchBox " + Unique("nobody"), "tap searchBox");
             phone.WaitFor("MessageBox: No users found.");
