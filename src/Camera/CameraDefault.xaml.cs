@@ -256,6 +256,7 @@ namespace syvinor.Camera
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= PhoneApplicationPage_Loaded;
             if (NavigationContext.QueryString.Count > 0)
             {
                 id = NavigationContext.QueryString["id"].ToString();
@@ -1105,7 +1106,7 @@ namespace syvinor.Camera
         private void ChangeFilter()
         {
             int index = list.SelectedIndex;
-            if (index < 0 || index > ImageListItems.Count())
+            if (index < 0 || index >= ImageListItems.Count())
             {
                 return;
             }
@@ -2559,9 +2560,9 @@ namespace syvinor.Camera
                 return;
             }
             isClicked = true;
-            cam.Focus();
             if (cam != null)
             {
+                cam.Focus();
 
                 try
                 {
@@ -3541,7 +3542,7 @@ namespace syvinor.Camera
                                                 {
                                                     iss.CreateDirectory(path);
                                                 }
-                                                path = System.IO.Path.Combine(path + "\\", fileName.Substring(fileName.LastIndexOf("/") + 1, fileName.Length - fileName.LastIndexOf("/") - 1));
+                                                path = System.IO.Path.Combine(path, fileName.Substring(fileName.LastIndexOf("/") + 1, fileName.Length - fileName.LastIndexOf("/") - 1));
                                                 using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(path, FileMode.OpenOrCreate, iss))
                                                 {
                                                     while ((len = zis.Read(dataBuff, 0, dataBuff.Length)) > 0)

@@ -54,14 +54,17 @@ namespace BelrenorServer
         }
 
         /// <summary>An 8-bit RGB PNG of one colour.</summary>
-        public static byte[] Png(int width, int height, byte r, byte g, byte b)
+        public static byte[] Png(int width, int height, byte r, byte g, byte b) => Png(width, height, (x, y) => (r, g, b));
+
+        /// <summary>An 8-bit RGB PNG whose pixel (x, y) is the given colour.</summary>
+        public static byte[] Png(int width, int height, Func<int, int, (byte R, byte G, byte B)> pixel)
         {
             var raw = new MemoryStream();
             using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
                 for (int y = 0; y < height; y++)
                 {
                     z.WriteByte(0);
-                    for (int x = 0; x < width; x++) { z.WriteByte(r); z.WriteByte(g); z.WriteByte(b); }
+                    for (int x = 0; x < width; x++) { var (r, g, b) = pixel(x, y); z.WriteByte(r); z.WriteByte(g); z.WriteByte(b); }
                 }
             var png = new MemoryStream();
             png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });

@@ -32,6 +32,7 @@ namespace PhoneHost
             Deployment.Current.Dispatcher.Attach();
             Popup.OpenPopups.Clear();
             IsolatedStorageSettings.Reset();
+            Microsoft.Xna.Framework.Audio.Microphone.Reset();
             App = new syvinor.App();
             PhoneApplicationService.Current.RaiseLaunching();
             Frame.Navigate(new Uri("/" + StartPage(), UriKind.Relative));
@@ -52,14 +53,17 @@ namespace PhoneHost
         {
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                foreach (var d in store.GetDirectoryNames())
-                {
-                    foreach (var f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
-                    store.DeleteDirectory(d);
-                }
+                foreach (var d in store.GetDirectoryNames()) DeleteDirectory(store, d);
                 foreach (var f in store.GetFileNames()) store.DeleteFile(f);
             }
             IsolatedStorageSettings.Reset();
+        }
+
+        static void DeleteDirectory(IsolatedStorageFile store, string dir)
+        {
+            foreach (var d in store.GetDirectoryNames(dir + "/*")) DeleteDirectory(store, dir + "/" + d);
+            foreach (var f in store.GetFileNames(dir + "/*")) store.DeleteFile(dir + "/" + f);
+            store.DeleteDirectory(dir);
         }
 
         public void Pump(double seconds) { Deployment.Current.Dispatcher.Pump(TimeSpan.FromSeconds(seconds)); }
@@ -86,6 +90,9 @@ namespace PhoneHost
                     case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
                     case "check": ((ToggleButton)Find(words[1])).IsChecked = words[2] == "on"; break;
                     case "select": ((Selector)Find(words[1])).SelectedIndex = int.Parse(words[2]); break;
+                    case "hold": Find(words[1]).RaiseHold(); break;
+                    case "drag": { var (l, on) = Gesture(words[1]); l.RaiseDrag(on, Num(words[2]), Num(words[3])); } break;
+                    case "pinch": { var (l, on) = Gesture(words[1]); l.RaisePinch(on, Num(words[2])); } break;
                     case "appbar": ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]).RaiseClick(); break;
                     case "menu": ((ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]).RaiseClick(); break;
                     case "back":
@@ -121,7 +128,7 @@ namespace PhoneHost
             foreach (var p in Popup.OpenPopups.ToList()) yield return p;
         }
 
-        /// <summary>An element by its x:Name, or by the name of a handler wired on it.</summary>
+        /// <summary>An element by its x:Name, or by the name of a handler wired on it, or by the text it shows.</summary>
         public FrameworkElement Find(string name)
         {
             foreach (var root in Roots())
@@ -134,8 +141,22 @@ namespace PhoneHost
                 var found = Descendants(root).OfType<FrameworkElement>().FirstOrDefault(e => Wired(e, name));
                 if (found != null) return found;
             }
+            foreach (var root in Roots())
+            {
+                var found = Descendants(root).OfType<FrameworkElement>().FirstOrDefault(e => (e as TextBlock)?.Text == name || (e as ContentControl)?.Content as string == name);
+                if (found != null) return found;
+            }
             throw new InvalidOperationException("No element " + name);
         }
+
+        /// <summary>The toolkit gesture listener on the element or around it, and the element holding it.</summary>
+        (GestureListener, UIElement) Gesture(string name)
+        {
+            var listener = GestureService.FindListener(Find(name), out var holder);
+            return (listener ?? throw new InvalidOperationException("No gestures on " + name), holder);
+        }
+
+        static double Num(string s) { return double.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
         static bool Wired(object e, string handler)
         {
@@ -176,7 +197,7 @@ namespace PhoneHost
             Deployment.Current.Dispatcher.RunPending();
             var focused = Control.Focused ?? target;
             if (focused is PasswordBox pb) pb.Password = text;
-            else if (focused is TextBox tb) tb.Text = text;
+            else if (focused is TextBox tb) { tb.Text = text; tb.SelectionStart = tb.Text.Length; }
             else throw new InvalidOperationException(name + " takes no text");
         }
 

@@ -55,6 +55,14 @@ namespace Microsoft.Xna.Framework.Audio
             timer = null;
         }
 
+        /// <summary>For the host: an app that starts anew finds the microphone stopped, with no one listening.</summary>
+        public static void Reset()
+        {
+            def.Stop();
+            def.BufferReady = null;
+            Interlocked.Exchange(ref def.pending, 0);
+        }
+
         public int GetData(byte[] buffer) { return GetData(buffer, 0, buffer.Length); }
 
         public int GetData(byte[] buffer, int offset, int count)
@@ -84,7 +92,21 @@ namespace Microsoft.Xna.Framework.Audio
         {
             Duration = TimeSpan.FromSeconds(buffer.Length / 2.0 / sampleRate / (int)channels);
         }
+        SoundEffect(TimeSpan duration) { Duration = duration; }
         public TimeSpan Duration { get; }
+
+        /// <summary>A PCM WAV file: its length is read from the header (rate, channels, bits) and the data size.</summary>
+        public static SoundEffect FromStream(Stream stream)
+        {
+            var r = new BinaryReader(stream);
+            r.ReadBytes(22);
+            int channels = r.ReadInt16(), rate = r.ReadInt32();
+            r.ReadBytes(6);
+            int bits = r.ReadInt16();
+            r.ReadBytes(4);
+            return new SoundEffect(TimeSpan.FromSeconds(r.ReadInt32() / (double)(rate * channels * bits / 8)));
+        }
+
         public bool Play() { return true; }
         public SoundEffectInstance CreateInstance() { return new SoundEffectInstance(); }
         public void Dispose() { }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using SkiaSharp;
 
@@ -18,9 +19,7 @@ namespace WindowsPhone
             if (!string.IsNullOrEmpty(file)) return new MemoryStream(File.ReadAllBytes(file));
             using (var bmp = new SKBitmap(640, 480))
             {
-                for (int y = 0; y < 480; y++)
-                    for (int x = 0; x < 640; x++)
-                        bmp.SetPixel(x, y, new SKColor((byte)(x * 255 / 640), (byte)(y * 255 / 480), 128));
+                bmp.Pixels = Enumerable.Range(0, 640 * 480).Select(i => new SKColor((byte)(i % 640 * 255 / 640), (byte)(i / 640 * 255 / 480), 128)).ToArray();
                 using (var img = SKImage.FromBitmap(bmp))
                 using (var data = img.Encode(SKEncodedImageFormat.Jpeg, 90))
                     return new MemoryStream(data.ToArray());

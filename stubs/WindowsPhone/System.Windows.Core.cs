@@ -176,6 +176,7 @@ namespace System.Windows
     public struct Rect
     {
         public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
+        public Rect(Point point1, Point point2) : this(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y), Math.Abs(point2.X - point1.X), Math.Abs(point2.Y - point1.Y)) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Width { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's bitmaps: real pixels through SkiaSharp (decode on SetSource, encode on SaveJpeg), no rendering.
+// Stand-in for Silverlight's bitmaps: real pixels through SkiaSharp (decode on SetSource, encode on SaveJpeg); rendering in Renderer.
 using System;
 using System.IO;
 using System.Linq;
@@ -99,42 +99,23 @@ namespace System.Windows.Media.Imaging
             pixels = (int[])source.pixels.Clone();
         }
 
-        /// <summary>The renderer's part, plain: the element's size, filled from the first Image inside it.</summary>
+        /// <summary>The renderer's part (Renderer): the element's size under the transform, with what it shows.</summary>
         public WriteableBitmap(UIElement element, Transform transform)
         {
-            var fe = element as FrameworkElement;
-            PixelWidth = (int)(fe?.ActualWidth ?? 1);
-            PixelHeight = (int)(fe?.ActualHeight ?? 1);
+            var size = Renderer.SizeOf(element);
+            var scale = Renderer.Scale(transform);
+            PixelWidth = Math.Max(1, (int)(size.Width * scale.X));
+            PixelHeight = Math.Max(1, (int)(size.Height * scale.Y));
             pixels = new int[PixelWidth * PixelHeight];
             Render(element, transform);
         }
 
         public int[] Pixels { get { return pixels; } }
 
-        /// <summary>Draws the first Image inside the element, scaled to this bitmap.</summary>
+        /// <summary>Draws the element over this bitmap (Renderer).</summary>
         public void Render(UIElement element, Transform transform)
         {
-            var img = FirstImage(element)?.Source as BitmapSource;
-            if (img == null || img.PixelWidth == 0) return;
-            using (var src = img.ToSkia())
-            using (var scaled = src.Resize(new SKImageInfo(PixelWidth, PixelHeight), new SKSamplingOptions(SKFilterMode.Linear)))
-                if (scaled != null)
-                {
-                    var drawn = new WriteableBitmap(1, 1);
-                    drawn.FromSkia(scaled);
-                    pixels = drawn.pixels;
-                }
-        }
-
-        static Image FirstImage(UIElement e)
-        {
-            if (e is Image i) return i;
-            foreach (var c in e.VisualChildren)
-            {
-                var f = FirstImage(c);
-                if (f != null) return f;
-            }
-            return null;
+            Renderer.Draw(this, element, transform);
         }
 
         public void Invalidate() { }

@@ -19,6 +19,7 @@ namespace System.Windows.Threading
         public void Attach()
         {
             owner = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(this));
             lock (queue) queue.Clear();
             lock (timers) timers.Clear();
         }
@@ -105,6 +106,16 @@ namespace System.Windows.Threading
                 Application.Current?.RaiseUnhandledException(e);
             }
         }
+    }
+
+    /// <summary>The UI thread's context: work posted to it (WebClient's completion events) runs through the dispatcher.</summary>
+    public class DispatcherSynchronizationContext : SynchronizationContext
+    {
+        readonly Dispatcher dispatcher;
+        public DispatcherSynchronizationContext(Dispatcher dispatcher) { this.dispatcher = dispatcher; }
+        public override void Post(SendOrPostCallback d, object state) { dispatcher.BeginInvoke(() => d(state)); }
+        public override void Send(SendOrPostCallback d, object state) { d(state); }
+        public override SynchronizationContext CreateCopy() { return this; }
     }
 
     public class DispatcherTimer

@@ -5,6 +5,7 @@ using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Windows;
+using syvinor.Camera;
 using syvinor.Misc;
 using syvinor.Network;
 
@@ -44,6 +45,70 @@ namespace syvinor
                 + "\"sid\":\"" + app.login.data.sid + "\",\"data\":{}}";
             Upload(id, json, new[] { "file" }, new[] { ConstData.tmpChooseImgName }, new[] { "image/jpeg" });
             return id;
+        }
+
+        /// <summary>
+        /// 上传独立存储中的照片tmpChooseImg.jpg和录音tmpAudio.wav，服务器返回它们的地址（MediaImageJson），返回请求编号
+        /// </summary>
+        public int UploadImageMedia()
+        {
+            int id = ++requestId;
+            Upload(id, MediaJson(id), new[] { "file", "audio" }, new[] { ConstData.tmpChooseImgName, ConstData.tmpAudioName }, new[] { "image/jpeg", "audio/wav" });
+            return id;
+        }
+
+        /// <summary>
+        /// 上传照片tmpChooseImg.jpg，再用v2_place_addpicdetail发布（没有录音），发布完成时以返回的请求编号回调
+        /// </summary>
+        public int GetAddPlace(string title, string tags, string connect_list, bool setLocation, string loc_desc, bool isBlur, bool isRotate,
+            int effect, double lat, double lon, string is_album, string is_frame)
+        {
+            int id = ++requestId;
+            AddPlaceCallBack addPlace = new AddPlaceCallBack(back, id);
+            addPlace.send = file => app.netWork.v2_place_addpicdetail(file, "", 0, title, tags, connect_list, setLocation, loc_desc,
+                isBlur, isRotate, effect, lat, lon, is_album, is_frame, addPlace);
+            new NetUploadImg(addPlace, app).Upload(id, MediaJson(id), new[] { "file" }, new[] { ConstData.tmpChooseImgName }, new[] { "image/jpeg" });
+            return id;
+        }
+
+        private string MediaJson(int id)
+        {
+            return "{\"id\":\"" + id + "\",\"cmd\":\"v2_place_uploadmedia\"," + NetWork.requestHead
+                + "\"sid\":\"" + app.login.data.sid + "\",\"data\":{\"uid\":\"" + app.login.data.USER_ID + "\"}}";
+        }
+
+        /// <summary>
+        /// GetAddPlace的两步：照片上传完成后发布，发布完成（或失败）时以上传的编号回调页面
+        /// </summary>
+        private class AddPlaceCallBack : INetCallBack
+        {
+            private readonly INetCallBack back;
+            private readonly int id;
+            private bool uploaded;
+            public Func<string, int> send;
+
+            public AddPlaceCallBack(INetCallBack back, int id)
+            {
+                this.back = back;
+                this.id = id;
+            }
+
+            public void ProgressCallBack(Stream str, int reqId)
+            {
+                if (uploaded)
+                {
+                    back.ProgressCallBack(str, id);
+                    return;
+                }
+                uploaded = true;
+                MediaImageJson media = (MediaImageJson)new DataContractJsonSerializer(typeof(MediaImageJson)).ReadObject(str);
+                send(media.data.file);
+            }
+
+            public bool ProgressCallBackFail(JosnCallBackData str, int reqId)
+            {
+                return back.ProgressCallBackFail(str, id);
+            }
         }
 
         private void Upload(int id, string json, string[] fields, string[] files, string[] types)

@@ -138,7 +138,7 @@ namespace syvinor.Network
         public void ResetRequest()
         {
             pkgs.Clear();
-            webRequest.Abort();                 //终止当前的请求操work
+            try { webRequest.Abort(); } catch (NullReferenceException) { }   //终止当前的请求操work（.NET的请求刚发出时Abort会抛空引用）
             webRequest = (HttpWebRequest)HttpWebRequest.Create(new Uri(JosnUrL));                 //重新设置访问地址
             webRequest.Method = "POST";
             webRequest.UserAgent = NetWork.requestUA;

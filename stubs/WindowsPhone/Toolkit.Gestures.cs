@@ -1,0 +1,80 @@
+// Stand-in for the Silverlight Toolkit's gesture service (GestureService.GestureListener): the listener holds the
+// handlers the XAML wires; a person's drag or pinch (the host's drag and pinch commands) raises its events in order.
+using System;
+using System.Windows;
+
+namespace Microsoft.Phone.Controls
+{
+    public class GestureEventArgs : EventArgs
+    {
+        public object OriginalSource { get; set; }
+        public bool Handled { get; set; }
+        public Point GetPosition(UIElement relativeTo) { return new Point(); }
+    }
+
+    public class DragStartedGestureEventArgs : GestureEventArgs { }
+
+    public class DragDeltaGestureEventArgs : GestureEventArgs
+    {
+        public double HorizontalChange { get; set; }
+        public double VerticalChange { get; set; }
+    }
+
+    public class DragCompletedGestureEventArgs : DragDeltaGestureEventArgs { }
+    public class PinchStartedGestureEventArgs : GestureEventArgs { }
+
+    public class PinchGestureEventArgs : GestureEventArgs
+    {
+        public double DistanceRatio { get; set; }
+    }
+
+    public class FlickGestureEventArgs : GestureEventArgs { }
+
+    public class GestureListener : DependencyObject
+    {
+        public event EventHandler<GestureEventArgs> Tap;
+        public event EventHandler<GestureEventArgs> DoubleTap;
+        public event EventHandler<GestureEventArgs> Hold;
+        public event EventHandler<DragStartedGestureEventArgs> DragStarted;
+        public event EventHandler<DragDeltaGestureEventArgs> DragDelta;
+        public event EventHandler<DragCompletedGestureEventArgs> DragCompleted;
+        public event EventHandler<PinchStartedGestureEventArgs> PinchStarted;
+        public event EventHandler<PinchGestureEventArgs> PinchDelta;
+        public event EventHandler<PinchGestureEventArgs> PinchCompleted;
+        public event EventHandler<FlickGestureEventArgs> Flick;
+
+        /// <summary>A finger moves over the element by (dx, dy) and lifts.</summary>
+        public void RaiseDrag(UIElement element, double dx, double dy)
+        {
+            DragStarted?.Invoke(element, new DragStartedGestureEventArgs { OriginalSource = element });
+            DragDelta?.Invoke(element, new DragDeltaGestureEventArgs { OriginalSource = element, HorizontalChange = dx, VerticalChange = dy });
+            DragCompleted?.Invoke(element, new DragCompletedGestureEventArgs { OriginalSource = element, HorizontalChange = dx, VerticalChange = dy });
+        }
+
+        /// <summary>Two fingers move apart (ratio above 1) or together, and lift.</summary>
+        public void RaisePinch(UIElement element, double ratio)
+        {
+            PinchStarted?.Invoke(element, new PinchStartedGestureEventArgs { OriginalSource = element });
+            PinchDelta?.Invoke(element, new PinchGestureEventArgs { OriginalSource = element, DistanceRatio = ratio });
+            PinchCompleted?.Invoke(element, new PinchGestureEventArgs { OriginalSource = element, DistanceRatio = ratio });
+        }
+    }
+
+    public static class GestureService
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, GestureListener> listeners =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, GestureListener>();
+
+        public static GestureListener GetGestureListener(DependencyObject obj) { return listeners.GetValue(obj, _ => new GestureListener()); }
+
+        public static void SetGestureListener(DependencyObject obj, GestureListener listener) { listeners.AddOrUpdate(obj, listener); }
+
+        /// <summary>The listener set on the element or the nearest element holding it that has one, or null (for the host).</summary>
+        public static GestureListener FindListener(UIElement element, out UIElement holder)
+        {
+            for (holder = element; holder != null; holder = System.Windows.Media.VisualTreeHelper.GetParent(holder) as UIElement)
+                if (listeners.TryGetValue(holder, out var l)) return l;
+            return null;
+        }
+    }
+}
