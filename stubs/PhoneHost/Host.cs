@@ -32,6 +32,7 @@ namespace PhoneHost
             Deployment.Current.Dispatcher.Attach();
             Popup.OpenPopups.Clear();
             IsolatedStorageSettings.Reset();
+            Microsoft.Xna.Framework.Audio.Microphone.Reset();
             App = new syvinor.App();
             PhoneApplicationService.Current.RaiseLaunching();
             Frame.Navigate(new Uri("/" + StartPage(), UriKind.Relative));
@@ -56,14 +57,20 @@ namespace PhoneHost
                     for (int tries = 0; store.DirectoryExists(d); tries++)      // a late download of the last start may still land in it
                         try
                         {
-                            foreach (var f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
-                            store.DeleteDirectory(d);
+                            DeleteDirectory(store, d);
                         }
                         catch (IsolatedStorageException) when (tries < 10) { System.Threading.Thread.Sleep(50); }
                 foreach (var f in store.GetFileNames()) store.DeleteFile(f);
             }
             IsolatedStorageSettings.Reset();
             ShellTile.Reset();
+        }
+
+        static void DeleteDirectory(IsolatedStorageFile store, string dir)
+        {
+            foreach (var d in store.GetDirectoryNames(dir + "/*")) DeleteDirectory(store, dir + "/" + d);
+            foreach (var f in store.GetFileNames(dir + "/*")) store.DeleteFile(dir + "/" + f);
+            store.DeleteDirectory(dir);
         }
 
         public void Pump(double seconds) { Deployment.Current.Dispatcher.Pump(TimeSpan.FromSeconds(seconds)); }
@@ -123,6 +130,8 @@ namespace PhoneHost
                     var panel = Find(words[1]);
                     return () => panel.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { TotalManipulation = { Translation = new Point(0, 200) } });
                 case "scroll": var lazy = (LazyListBox.LazyListBox)Find(words[1]); return lazy.ScrollToEnd;
+                case "drag": { var (l, on) = Gesture(words[1]); return () => l.RaiseDrag(on, Num(words[2]), Num(words[3])); }
+                case "pinch": { var (l, on) = Gesture(words[1]); return () => l.RaisePinch(on, Num(words[2])); }
                 case "check": var toggle = (ToggleButton)Find(words[1]); return () => toggle.IsChecked = words[2] == "on";
                 case "select": var list = (Selector)Find(words[1]); return () => list.SelectedIndex = int.Parse(words[2]);
                 case "appbar": var button = (ApplicationBarMenuItem)Page.ApplicationBar.Buttons[int.Parse(words[1])]; return button.RaiseClick;
@@ -151,7 +160,7 @@ namespace PhoneHost
             foreach (var p in Popup.OpenPopups.ToList()) yield return p;
         }
 
-        /// <summary>An element by its x:Name, or by the name of a handler wired on it.</summary>
+        /// <summary>An element by its x:Name, or by the name of a handler wired on it, or by the text it shows.</summary>
         public FrameworkElement Find(string name)
         {
             foreach (var root in Roots())
@@ -164,8 +173,22 @@ namespace PhoneHost
                 var found = Descendants(root).OfType<FrameworkElement>().FirstOrDefault(e => Wired(e, name));
                 if (found != null) return found;
             }
+            foreach (var root in Roots())
+            {
+                var found = Descendants(root).OfType<FrameworkElement>().FirstOrDefault(e => (e as TextBlock)?.Text == name || (e as ContentControl)?.Content as string == name);
+                if (found != null) return found;
+            }
             throw new InvalidOperationException("No element " + name);
         }
+
+        /// <summary>The toolkit gesture listener on the element or around it, and the element holding it.</summary>
+        (GestureListener, UIElement) Gesture(string name)
+        {
+            var listener = GestureService.FindListener(Find(name), out var holder);
+            return (listener ?? throw new InvalidOperationException("No gestures on " + name), holder);
+        }
+
+        static double Num(string s) { return double.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
         static bool Wired(object e, string handler)
         {
@@ -212,7 +235,7 @@ namespace PhoneHost
             Deployment.Current.Dispatcher.RunPending();
             var focused = Control.Focused ?? target;
             if (focused is PasswordBox pb) pb.Password = text;
-            else if (focused is TextBox tb) tb.Text = text;
+            else if (focused is TextBox tb) { tb.Text = text; tb.SelectionStart = tb.Text.Length; }
             else throw new InvalidOperationException(target.Name + " takes no text");
         }
 
