@@ -133,6 +133,18 @@ namespace syvinor.Tests
         }
 
         [Fact]
+        public void The_minute_poll_shows_the_unread_messages_in_the_title()
+        {
+            var me = NewUser();
+            var phone = LogIn(me);
+            Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));
+            lock (PhoneSession.Server.State)
+                PhoneSession.Server.State.Messages.Add(new BelrenorServer.Message { Id = "poll" + me.Id, FromId = "2", ToId = me.Id, Body = "hello" });
+            System.Windows.Deployment.Current.Dispatcher.Elapse(TimeSpan.FromSeconds(60));
+            Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("TextBlock MessageNum Text=\"1\"")));
+        }
+
+        [Fact]
         public void The_app_bar_and_menu_lead_to_their_pages_and_log_out_clears_the_saved_log_in()
         {
             var phone = LogIn(NewUser());
