@@ -177,6 +177,7 @@ namespace PhoneHost
             var focused = Control.Focused ?? target;
             if (focused is PasswordBox pb) pb.Password = text;
             else if (focused is TextBox tb) tb.Text = text;
+            else if (focused is DatePicker dp) dp.Value = DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture);   // the date picked on its page
             else throw new InvalidOperationException(name + " takes no text");
         }
 

@@ -229,6 +229,9 @@ namespace System.Windows.Controls
         public void Select(int start, int length) { SelectionStart = start; SelectionLength = length; }
         public void SelectAll() { }
 
+        /// <summary>A finger on the box gives it the focus.</summary>
+        protected override void OnTapped() { Focus(); }
+
         internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
         {
             if (dp == TextProperty) TextChanged?.Invoke(this, new TextChangedEventArgs { OriginalSource = this });

@@ -10,7 +10,7 @@ namespace syvinor.Tests
     {
         const string Home = "/HomePage/HomePage.xaml";
 
-        static PhoneSession LoggedIn(string user = "demo@belrenor.example", string password = "demo123")
+        internal static PhoneSession LoggedIn(string user = "demo@belrenor.example", string password = "demo123")
         {
             var phone = new PhoneSession();
             phone.Run("tap tudingbigbtn", "type txtUserName " + user, "type txtPassword " + password, "appbar 0");

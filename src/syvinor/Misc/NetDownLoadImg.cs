@@ -570,7 +570,7 @@ namespace syvinor.Misc
 
                         if (isolatedFile.DirectoryExists(imagedirectory))
                         {
-                            string[] dirFiles = isolatedFile.GetFileNames(imagedirectory + "//*");
+                            string[] dirFiles = isolatedFile.GetFileNames(imagedirectory + "/*");
 
 
                             for (int i = 0; i < dirFiles.Length; i++)

@@ -226,6 +226,12 @@ namespace syvinor.Settings
                 {
                     DataContractJsonSerializer dataOp = new DataContractJsonSerializer(typeof(GetSettingJson));
                     setting = (GetSettingJson)dataOp.ReadObject(str);
+                    if (this.NavigationContext.QueryString.ContainsKey("country"))   //SelectAddress选择的地址
+                    {
+                        setting.data.country = this.NavigationContext.QueryString["country"];
+                        setting.data.province = this.NavigationContext.QueryString["province"];
+                        setting.data.city = this.NavigationContext.QueryString["city"];
+                    }
 
                     String THUMBNAILURL = app.login.data.THUMBNAIL_URL;
                     photo.Source = new BitmapImage(new Uri(THUMBNAILURL, UriKind.RelativeOrAbsolute));

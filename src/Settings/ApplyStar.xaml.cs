@@ -33,7 +33,7 @@ namespace syvinor.Settings
                 _condition = enstar + app.login.data.USER_ID;
             }
             webBrowser1.Navigate(new Uri(_condition, UriKind.Absolute));
-            base.OnNavigatedFrom(e);
+            base.OnNavigatedTo(e);
         }
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
