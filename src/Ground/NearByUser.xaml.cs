@@ -15,7 +15,6 @@ using Microsoft.Phone.Shell;
 using syvinor.Controls;
 using syvinor.Misc;
 using syvinor.Network;
-using syvinor.Resources;
 
 namespace syvinor.Ground
 {

@@ -772,7 +772,7 @@ namespace syvinor.Ground
         }
         private void RemovePageItem(bool fromTop)
         {
-            int forPageary = this.detailListItems.Count / 20;
+            int forPageary = this.photoList.Count / 20;
             if (forPageary > maxPageIndex && photoList.Count >= 20)
             {
                 if (fromTop)

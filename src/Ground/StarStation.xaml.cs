@@ -15,8 +15,10 @@ using Microsoft.Phone.Controls;
 using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Windows.Markup;
+using Microsoft.Phone.Shell;
 
 using syvinor.Misc;
+using ClassDataModel = syvinor.Misc.ClassDataModel;
 using syvinor.Network;
 using syvinor.Controls;
 

@@ -12,6 +12,7 @@ namespace BelrenorServer
         {
             var followed = FollowTarget(r);
             state.Follows.Add((r.User.Id, followed.Id));
+            reply["data"] = new JsonObject { ["follow"] = "SUCCESS" };
         }
 
         /// <summary>people_delfollow {uid, followid}: the caller stops following the person.</summary>

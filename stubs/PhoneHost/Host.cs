@@ -81,6 +81,7 @@ namespace PhoneHost
                     case "show": Phone.Show(Show()); break;
                     case "tap":
                         if (words.Length >= 4) TapInList(words[1], int.Parse(words[2]), words[3]);
+                        else if (words.Length == 3) Tap(((Panel)Find(words[1])).Children[int.Parse(words[2])]);
                         else Tap(Find(words[1]));
                         break;
                     case "type": Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).TrimStart()); break;
@@ -241,7 +242,7 @@ namespace PhoneHost
                 case TextBox tb: parts.Add("Text=\"" + tb.Text + "\""); break;
                 case Image img:
                     var bmp = img.Source as System.Windows.Media.Imaging.BitmapSource;
-                    if (bmp != null && bmp.PixelWidth > 0) parts.Add("Picture=" + bmp.PixelWidth + "x" + bmp.PixelHeight);
+                    if (bmp != null && bmp.PixelWidth > 0) { parts.Add("Picture=" + bmp.PixelWidth + "x" + bmp.PixelHeight); shows = true; }
                     else if ((bmp as System.Windows.Media.Imaging.BitmapImage)?.UriSource != null) parts.Add("Source=" + ((System.Windows.Media.Imaging.BitmapImage)bmp).UriSource);
                     break;
             }

@@ -105,10 +105,12 @@ namespace Microsoft.Xna.Framework.Media
         public void Dispose() { }
     }
 
-    /// <summary>Keeps what it is told to play; nothing is heard.</summary>
+    /// <summary>Keeps what it is told to play; nothing is heard. A song starts (State Playing) at the dispatcher's next
+    /// turn, once the phone has opened it, as a song from a URI does.</summary>
     public static class MediaPlayer
     {
         static MediaState state = MediaState.Stopped;
+        static Song starting;
         public static bool IsRepeating { get; set; }
         public static float Volume { get; set; } = 1;
         public static bool GameHasControl { get { return true; } }
@@ -125,8 +127,13 @@ namespace Microsoft.Xna.Framework.Media
             MediaStateChanged?.Invoke(null, EventArgs.Empty);
         }
 
-        public static void Play(Song song) { Current = song; ActiveSongChanged?.Invoke(null, EventArgs.Empty); SetState(MediaState.Playing); }
-        public static void Stop() { SetState(MediaState.Stopped); }
+        public static void Play(Song song)
+        {
+            Current = starting = song;
+            ActiveSongChanged?.Invoke(null, EventArgs.Empty);
+            System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => { if (starting == song) { starting = null; SetState(MediaState.Playing); } });
+        }
+        public static void Stop() { starting = null; SetState(MediaState.Stopped); }
         public static void Pause() { SetState(MediaState.Paused); }
         public static void Resume() { SetState(MediaState.Playing); }
     }

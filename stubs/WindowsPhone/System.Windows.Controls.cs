@@ -511,13 +511,17 @@ namespace System.Windows.Controls.Primitives
 
     public class RangeBase : Control
     {
-        public double Value { get; set; }
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), new PropertyMetadata(0.0));
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(RangeBase), new PropertyMetadata(100.0));
+        public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
         public double Minimum { get; set; }
-        public double Maximum { get; set; } = 100;
+        public double Maximum { get { return (double)GetValue(MaximumProperty); } set { SetValue(MaximumProperty, value); } }
         public double SmallChange { get; set; }
         public double LargeChange { get; set; }
         public event RoutedPropertyChangedEventHandler<double> ValueChanged;
     }
+
+    public class ScrollBar : RangeBase { }
 
     [ContentProperty("Child")]
     public class Popup : FrameworkElement

@@ -179,7 +179,8 @@ namespace System.Windows.Media.Animation
         internal void RaiseCompleted() { Completed?.Invoke(this, EventArgs.Empty); }
     }
 
-    /// <summary>Begin raises Completed through the dispatcher; nothing is animated.</summary>
+    /// <summary>Begin raises Completed at the dispatcher's next timer turn (so a storyboard that begins itself again
+    /// on Completed loops as on the phone instead of holding the dispatcher); nothing is animated.</summary>
     [ContentProperty("Children")]
     public class Storyboard : Timeline
     {
@@ -189,12 +190,15 @@ namespace System.Windows.Media.Animation
         public void Begin()
         {
             running = true;
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            var done = new System.Windows.Threading.DispatcherTimer();
+            done.Tick += (s, e) =>
             {
+                done.Stop();
                 if (!running) return;
                 running = false;
                 RaiseCompleted();
-            });
+            };
+            done.Start();
         }
 
         public void Stop() { running = false; }
