@@ -117,7 +117,8 @@ namespace PhoneHost
             {
                 case "show": return () => Phone.Show(Show());
                 case "tap":
-                    var target = words.Length >= 4 ? FindInList(words[1], int.Parse(words[2]), words[3]) : Find(words[1]);
+                    var target = words.Length >= 4 ? FindInList(words[1], int.Parse(words[2]), words[3])
+                        : words.Length == 3 ? (FrameworkElement)((Panel)Find(words[1])).Children[int.Parse(words[2])] : Find(words[1]);
                     return () => Tap(target);
                 case "type":
                     var box = Find(words[1]);
@@ -301,7 +302,7 @@ namespace PhoneHost
                 case TextBox tb: parts.Add("Text=\"" + tb.Text + "\""); break;
                 case Image img:
                     var bmp = img.Source as System.Windows.Media.Imaging.BitmapSource;
-                    if (bmp != null && bmp.PixelWidth > 0) parts.Add("Picture=" + bmp.PixelWidth + "x" + bmp.PixelHeight);
+                    if (bmp != null && bmp.PixelWidth > 0) { parts.Add("Picture=" + bmp.PixelWidth + "x" + bmp.PixelHeight); shows = true; }
                     else if ((bmp as System.Windows.Media.Imaging.BitmapImage)?.UriSource != null) parts.Add("Source=" + ((System.Windows.Media.Imaging.BitmapImage)bmp).UriSource);
                     break;
             }

@@ -181,7 +181,8 @@ namespace System.Windows.Media.Animation
         internal void RaiseCompleted() { Completed?.Invoke(this, EventArgs.Empty); }
     }
 
-    /// <summary>Begin raises Completed through the dispatcher; nothing is animated.</summary>
+    /// <summary>Begin raises Completed at the dispatcher's next timer turn (so a storyboard that begins itself again
+    /// on Completed loops as on the phone instead of holding the dispatcher); nothing is animated.</summary>
     [ContentProperty("Children")]
     public class Storyboard : Timeline
     {
