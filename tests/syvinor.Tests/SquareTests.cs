@@ -46,6 +46,7 @@ namespace syvinor.Tests
             var phone = new PhoneSession();
             phone.Run("tap tudingbigbtn", "type txtUserName " + email, "type txtPassword " + password, "appbar 0");
             phone.WaitFor("Navigated: /HomePage/HomePage.xaml");
+            phone.Run("wait 1");   // the home page's own requests: the app sends one at a time, a new one drops the last
             return phone;
         }
 
@@ -122,9 +123,11 @@ namespace syvinor.Tests
             phone.Run("go /Ground/SquareCategory.xaml?Type=elite&sub_type=latest&title=Latest");
             Until(phone, () => phone.Show().Contains("TextBlock Text=\"Mine\""));
 
-            phone.Run("tap lazyDetailList 0 PraiseBtn", "tap lazyDetailList 0 playbtn");
+            phone.Run("tap lazyDetailList 0 PraiseBtn");
             Assert.Contains("Button PraiseBtn Content=\"1 Like\"", phone.Show());
-            Until(phone, () => { lock (State) return mine.Praises.Contains(me.Id) && mine.PlayCount == 1; });
+            Until(phone, () => { lock (State) return mine.Praises.Contains(me.Id); });
+            phone.Run("tap lazyDetailList 0 playbtn");
+            Until(phone, () => { lock (State) return mine.PlayCount == 1; });
             phone.Run("tap lazyDetailList 0 MoreBtn", "tap savePhoto1");
             phone.WaitFor("MessageBox: Photo saved.");
             phone.Run("tap lazyDetailList 0 MoreBtn", "tap delete");
