@@ -234,10 +234,10 @@ namespace syvinor.Tests
             var phone = LoggedIn(me.Email, me.Password);
             phone.Run("go /Settings/StarSquarePage.xaml");
             Until(phone, () => Items(phone, "Newestlist") == 20);
-            phone.Run("tap AddMorePanel_RefreshRequested");
+            phone.Run("pull AddMorePanel_RefreshRequested");
             int stars = ((JsonArray)State.Reference["stars"]).Count;
             Until(phone, () => Items(phone, "Newestlist") == Math.Min(40, stars));
-            phone.Run("tap refreshPanel");
+            phone.Run("pull refreshPanel");
             Until(phone, () => Items(phone, "Newestlist") == 20);
             phone.Run("tap Newestlist 0 Fellow1");
             phone.WaitFor("MessageBox: Followed.");
