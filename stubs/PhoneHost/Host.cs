@@ -233,7 +233,6 @@ namespace PhoneHost
         void Type(FrameworkElement target, string text)
         {
             (target as Control)?.Focus();
-            Deployment.Current.Dispatcher.RunPending();
             var focused = Control.Focused ?? target;
             if (focused is PasswordBox pb) pb.Password = text;
             else if (focused is TextBox tb) { tb.Text = text; tb.SelectionStart = tb.Text.Length; }
