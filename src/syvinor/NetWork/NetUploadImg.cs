@@ -148,7 +148,7 @@ namespace syvinor
                 }
                 catch (Exception)
                 {
-                    Fail(id, null);
+                    Fail(id);
                 }
             }, null);
         }
@@ -176,7 +176,7 @@ namespace syvinor
             }
             catch (Exception)
             {
-                Fail(id, null);
+                Fail(id);
                 return;
             }
             Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -195,7 +195,7 @@ namespace syvinor
             });
         }
 
-        private void Fail(int id, JosnCallBackData data)
+        private void Fail(int id)
         {
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
