@@ -10,13 +10,6 @@ namespace syvinor.Tests
     {
         const string Home = "/HomePage/HomePage.xaml";
 
-        internal static PhoneSession LoggedIn(string user = "demo@belrenor.example", string password = "demo123")
-        {
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName " + user, "type txtPassword " + password, "appbar 0");
-            return phone;
-        }
-
         [Fact]
         public void Registering_logs_in_and_goes_home_and_differing_passwords_send_nothing()
         {
@@ -38,11 +31,11 @@ namespace syvinor.Tests
         [Fact]
         public void Logging_in_saves_the_log_in_and_a_wrong_password_shows_the_servers_message()
         {
-            var phone = LoggedIn(password: "nope999");
+            var phone = PhoneSession.LoggedIn(password: "nope999");
             phone.WaitFor("MessageBox: Wrong password");
             Assert.Null(IsolatedStorageHelper.GetObject<LoginJosn>("LoginInfo"));
 
-            phone = LoggedIn();
+            phone = PhoneSession.LoggedIn();
             phone.WaitFor(Home);
             var saved = IsolatedStorageHelper.GetObject<LoginJosn>("LoginInfo");
             Assert.Equal("1", saved.data.USER_ID);
@@ -53,7 +46,7 @@ namespace syvinor.Tests
         [Fact]
         public void A_saved_log_in_starts_on_the_home_page()
         {
-            LoggedIn().WaitFor(Home);
+            PhoneSession.LoggedIn().WaitFor(Home);
             var again = new PhoneSession(keepStore: true);
             again.WaitFor(Home);
             Assert.DoesNotContain(again.Lines(), l => l.StartsWith("Navigated: /MainPage.xaml"));

@@ -27,8 +27,7 @@ namespace syvinor.Tests
         /// <summary>Logs in and opens the camera page; ?id=2 (the album) waits for the picture in the edit panel.</summary>
         static PhoneSession Camera(string id = "2", string user = "demo@belrenor.example", string password = "demo123")
         {
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName " + user, "type txtPassword " + password, "appbar 0");
+            var phone = PhoneSession.LoggedIn(user, password);
             phone.WaitFor(Home);
             phone.Run("go /Camera/CameraDefault.xaml?id=" + id);
             if (id == "2") Edit(phone);
@@ -224,8 +223,7 @@ namespace syvinor.Tests
             int mid = new WriteableBitmap(picture).Pixels[308 * 616 + 308];
             Assert.Equal((616, true), (picture.PixelWidth, R(mid) > B(mid) + 20));
 
-            var lina = new PhoneSession();
-            lina.Run("tap tudingbigbtn", "type txtUserName lina@belrenor.example", "type txtPassword lina123", "appbar 0");
+            var lina = PhoneSession.LoggedIn("lina@belrenor.example", "lina123");
             lina.WaitFor(Home);
             Shows(lina, title);
         }

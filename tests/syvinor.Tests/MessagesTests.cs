@@ -21,7 +21,7 @@ namespace syvinor.Tests
 
         static PhoneSession LoggedIn(User u)
         {
-            var phone = AccountTests.LoggedIn(u.Email, Password);
+            var phone = PhoneSession.LoggedIn(u.Email, Password);
             phone.WaitFor(Home);
             return phone;
         }

@@ -30,8 +30,7 @@ namespace syvinor.Tests
 
         static PhoneSession LoggedIn(string email = "demo@belrenor.example", string password = "demo123")
         {
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName " + email, "type txtPassword " + password, "appbar 0");
+            var phone = PhoneSession.LoggedIn(email, password);
             phone.WaitFor("Navigated: /HomePage/HomePage.xaml");
             return phone.Run("wait 1");       // the home page's requests answered: a new request aborts the one under way
         }

@@ -50,6 +50,12 @@ namespace syvinor.Tests
             Host.Start();
         }
 
+        /// <summary>A new start that logs in on the login page with the user name and password (the home page follows).</summary>
+        public static PhoneSession LoggedIn(string user = "demo@belrenor.example", string password = "demo123")
+        {
+            return new PhoneSession().Run("tap tudingbigbtn", "type txtUserName " + user, "type txtPassword " + password, "appbar 0");
+        }
+
         public PhoneSession Run(params string[] commands)
         {
             foreach (var c in commands) Host.Run(c);

@@ -13,8 +13,7 @@ namespace syvinor.Tests
         /// <summary>Demo logged in, on the home page once its first requests are answered.</summary>
         static PhoneSession LoggedIn()
         {
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName demo@belrenor.example", "type txtPassword demo123", "appbar 0");
+            var phone = PhoneSession.LoggedIn();
             phone.WaitFor("Navigated: /HomePage/HomePage.xaml");
             return phone.Run("wait 2");
         }

@@ -27,7 +27,7 @@ namespace syvinor.Tests
         /// being set up aborts it, and .NET's HttpWebRequest.Abort can fail then).</summary>
         static PhoneSession LoggedIn(User u)
         {
-            var phone = AccountTests.LoggedIn(u.Email, "pass123");
+            var phone = PhoneSession.LoggedIn(u.Email, "pass123");
             phone.WaitFor("Navigated: " + Home);
             phone.Run("wait 1");
             return phone;
@@ -84,7 +84,7 @@ namespace syvinor.Tests
             phone.Run("type txtNewPwd2 newpass1", "appbar 0");
             phone.WaitFor("MessageBox: Password changed.");
             Assert.Equal("newpass1", u.Password);
-            AccountTests.LoggedIn(u.Email, "newpass1").WaitFor("Navigated: " + Home);
+            PhoneSession.LoggedIn(u.Email, "newpass1").WaitFor("Navigated: " + Home);
         }
 
         [Fact]
@@ -184,7 +184,7 @@ namespace syvinor.Tests
         [Fact]
         public void Feedback_is_capped_sent_and_closes_and_the_star_and_about_pages_show_their_content()
         {
-            var phone = AccountTests.LoggedIn();
+            var phone = PhoneSession.LoggedIn();
             phone.WaitFor("Navigated: " + Home);
             phone.Run("menu 5");
             phone.WaitFor("Navigated: /Settings/FeedbackPage.xaml");
@@ -217,7 +217,7 @@ namespace syvinor.Tests
             Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "Navigated: " + Home) == 2));
             Assert.NotEqual(before, u.HeadPicture);
 
-            AccountTests.LoggedIn(u.Email, "pass123").WaitFor("Navigated: " + Home);
+            PhoneSession.LoggedIn(u.Email, "pass123").WaitFor("Navigated: " + Home);
             Assert.Equal(u.HeadPicture, IsolatedStorageHelper.GetObject<LoginJosn>("LoginInfo").data.THUMBNAIL_URL);
         }
     }

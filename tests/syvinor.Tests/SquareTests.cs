@@ -43,8 +43,7 @@ namespace syvinor.Tests
         static PhoneSession LoggedIn(string email = "demo@belrenor.example", string password = "demo123")
         {
             Crowd();
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName " + email, "type txtPassword " + password, "appbar 0");
+            var phone = PhoneSession.LoggedIn(email, password);
             phone.WaitFor("Navigated: /HomePage/HomePage.xaml");
             phone.Run("wait 1");   // the home page's own requests: the app sends one at a time, a new one drops the last
             return phone;
