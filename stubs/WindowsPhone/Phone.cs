@@ -16,6 +16,13 @@ namespace WindowsPhone
 
         public static void Show(string text) { Output?.Invoke(text); }
 
+        /// <summary>Shows a message box and takes the person's next answer (OK unless one was queued).</summary>
+        public static MessageBoxResult Ask(string caption, string text)
+        {
+            Show("MessageBox: " + (string.IsNullOrEmpty(caption) ? "" : caption + " | ") + text);
+            return Answers.Count > 0 ? Answers.Dequeue() : MessageBoxResult.OK;
+        }
+
         public static string Setting(string name) { return Environment.GetEnvironmentVariable(name); }
     }
 }

@@ -66,8 +66,7 @@ namespace Coding4Fun.Phone.Controls
         public override void Show()
         {
             base.Show();
-            WindowsPhone.Phone.Show("MessageBox: " + (string.IsNullOrEmpty(Title) ? "" : Title + " | ") + Message);
-            var answer = WindowsPhone.Phone.Answers.Count > 0 ? WindowsPhone.Phone.Answers.Dequeue() : MessageBoxResult.OK;
+            var answer = WindowsPhone.Phone.Ask(Title, Message);
             Dispatcher.BeginInvoke(() =>
             {
                 int index = answer == MessageBoxResult.OK ? 0 : 1;

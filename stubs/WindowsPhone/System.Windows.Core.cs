@@ -630,8 +630,7 @@ namespace System.Windows
         /// <summary>Prints the text and returns the person's next answer (OK unless the host was told otherwise).</summary>
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
-            WindowsPhone.Phone.Show("MessageBox: " + (string.IsNullOrEmpty(caption) ? "" : caption + " | ") + messageBoxText);
-            var answer = WindowsPhone.Phone.Answers.Count > 0 ? WindowsPhone.Phone.Answers.Dequeue() : MessageBoxResult.OK;
+            var answer = WindowsPhone.Phone.Ask(caption, messageBoxText);
             return button == MessageBoxButton.OK ? MessageBoxResult.OK : answer;
         }
     }
