@@ -32,8 +32,7 @@ namespace syvinor.Tests
 
         static PhoneSession LogIn(User u)
         {
-            var phone = new PhoneSession();
-            phone.Run("tap tudingbigbtn", "type txtUserName " + u.Email, "type txtPassword " + u.Password, "appbar 0");
+            var phone = PhoneSession.LoggedIn(u.Email, u.Password);
             phone.WaitFor(Home);
             return phone;
         }
@@ -111,6 +110,7 @@ namespace syvinor.Tests
         public void The_square_shows_its_categories_and_opens_one()
         {
             var phone = LogIn(NewUser());
+            Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));   // the feed's request answered first
             phone.Run("select HomePanorama 1");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("Fashion")));
             phone.Run("tap fashion");
