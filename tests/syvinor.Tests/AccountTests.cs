@@ -104,7 +104,7 @@ namespace syvinor.Tests
             phone.Run("select main 1", "tap txbRead");
             phone.WaitFor("Browser: http://wap.example/termsforclient.php?comefrom=WP&lan=en-us");
             phone.Run("go /Settings/Privacy_Statement.xaml");
-            phone.Host.WaitFor(() => phone.Show().Contains("never shown to others"));
+            Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("never shown to others")));
             phone.Run("go /Unlogin/NewUserLoadPage.xaml", "tap image8_Tap");
             phone.WaitFor(Home);
         }

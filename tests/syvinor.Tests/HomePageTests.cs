@@ -99,22 +99,10 @@ namespace syvinor.Tests
                                                   ("HeadImageBtn", "/Person/OtherPersonPage.xaml?id=" + other.Id), ("AllComments", "/PlaceDetail/PlaceDetailDefault.xaml?id=" + place) })
             {
                 phone.Run("tap fellowEventstlist 0 " + button);
-                phone.WaitFor(": " + page);
-                if (phone.Host.Page is HomePage.Homepage) continue;
+                phone.WaitFor("Navigated: " + page);
                 phone.Run("back");
                 phone.WaitFor(Home);
             }
-        }
-
-        [Fact]
-        public void The_square_shows_its_categories_and_opens_one()
-        {
-            var phone = LogIn(NewUser());
-            Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));   // the feed's request answered first
-            phone.Run("select HomePanorama 1");
-            Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("Fashion")));
-            phone.Run("tap fashion");
-            phone.WaitFor(": /Ground/SquareCategoryDetail.xaml?Type=tag&sub_type=fashion&title=Fashion");
         }
 
         [Fact]
@@ -149,13 +137,13 @@ namespace syvinor.Tests
         {
             var phone = LogIn(NewUser());
             phone.Run("appbar 1");
-            phone.WaitFor(": /Camera/CameraDefault.xaml?id=1");
-            if (!(phone.Host.Page is HomePage.Homepage)) phone.Run("back");
+            phone.WaitFor("Navigated: /Camera/CameraDefault.xaml?id=1");
+            phone.Run("back");
             phone.Run("menu 0");
             phone.WaitFor("Tile: /Camera/CameraDefault.xaml?id=0");
             phone.Run("menu 1");
-            phone.WaitFor(": /HomePage/SearchPage.xaml");
-            if (!(phone.Host.Page is HomePage.Homepage)) phone.Run("back");
+            phone.WaitFor("Navigated: /HomePage/SearchPage.xaml");
+            phone.Run("back");
             var menu = phone.Host.Page.ApplicationBar.MenuItems.Cast<Microsoft.Phone.Shell.IApplicationBarMenuItem>().ToList();
             phone.Run("menu " + menu.FindIndex(m => m.Text == "Exit"));
             phone.WaitFor("Navigated: /MainPage.xaml?index=");

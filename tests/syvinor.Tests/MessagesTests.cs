@@ -43,12 +43,12 @@ namespace syvinor.Tests
             return box.ItemsSource.Cast<T>().ToArray();
         }
 
-        /// <summary>Taps, sees the page open (or fail, for a page not built yet) and comes back to the messages.</summary>
+        /// <summary>Taps, sees the page open and comes back to the messages.</summary>
         static void Opens(PhoneSession phone, string tap, string uri)
         {
             phone.Run(tap);
-            phone.WaitFor(uri);
-            if (!(phone.Host.Page is syvinor.Message.MessageDefault)) phone.Run("back");
+            phone.WaitFor("Navigated: " + uri);
+            phone.Run("back");
         }
 
         [Fact]

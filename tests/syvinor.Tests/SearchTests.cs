@@ -71,7 +71,7 @@ namespace syvinor.Tests
 
             var newest = AddPlace("new " + key, new DateTime(2000, 1, 2));
             phone.Run("appbar 1", "wait 1", "select polularlist 0");
-            phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
+            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
         }
 
         [Fact]
@@ -115,7 +115,7 @@ namespace syvinor.Tests
             try
             {
                 phone.Run("appbar 0", "wait 1", "select polularlist 0");
-                phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
+                phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
             }
             finally { lock (State) State.Places.Remove(newest.Id); }
         }

@@ -138,7 +138,11 @@ namespace syvinor.Network
         public void ResetRequest()
         {
             pkgs.Clear();
-            try { webRequest.Abort(); } catch (NullReferenceException) { }                 //终止当前的请求操work (.NET's Abort throws while the body is being sent; the phone's did not)
+            try                 //.NET 的 Abort 在请求体发送中会抛出异常，手机上不会
+            {
+                webRequest.Abort();                 //终止当前的请求操work
+            }
+            catch (NullReferenceException) { }
             webRequest = (HttpWebRequest)HttpWebRequest.Create(new Uri(JosnUrL));                 //重新设置访问地址
             webRequest.Method = "POST";
             webRequest.UserAgent = NetWork.requestUA;
