@@ -325,6 +325,7 @@ namespace syvinor.Camera
                             {
                                 TitleBoxText.SelectionStart = i + s.Length;
                             }                            
+                            app.atFriend = null;
                         }
                     }
                     else

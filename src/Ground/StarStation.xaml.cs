@@ -354,7 +354,7 @@ namespace syvinor.Ground
         /// </summary>
         private void GetPageInfo(bool isRefresh)
         {
-            if (resList.data != null && resList.data.has_next != null && resList.data.has_next == "false")
+            if (!isRefresh && resList.data != null && resList.data.has_next != null && resList.data.has_next == "false")
                 return;
 
             bar.Visibility = Visibility.Visible;

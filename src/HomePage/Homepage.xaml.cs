@@ -2820,9 +2820,7 @@ namespace syvinor.HomePage
 
         private void BageBtn_Click(object sender, RoutedEventArgs e)
         {
-            string strGotoPage = "/Person/OtherPersonPage.xaml?id=";
-            strGotoPage += app.login.data.USER_ID;
-            strGotoPage += "&index=5";
+            string strGotoPage = ConstData.MyBadgesPage;
             var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
             rootFrame.Navigate(new Uri(strGotoPage, UriKind.Relative));
         }

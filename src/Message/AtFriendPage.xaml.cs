@@ -208,7 +208,7 @@ namespace syvinor.Message
                 int indexOfFriend;
                 for (indexOfFriend = 0; indexOfFriend < friendCount; indexOfFriend++)
                 {
-                    if (item == app.login.data.nearAtfriend[indexOfFriend])
+                    if (item.userid == app.login.data.nearAtfriend[indexOfFriend].userid)
                     {
                         break;
                     }

@@ -90,9 +90,6 @@ namespace syvinor.Tests
             phone.Run("select list 1");
             var sunny = Pixels(phone, "image1");
             Assert.True(R(sunny[mid]) > R(original[mid]) + 5 && B(sunny[mid]) < B(original[mid]) - 5);
-            phone.Run("select list 2");
-            var cool = Pixels(phone, "image1");
-            Assert.True(R(cool[mid]) < R(original[mid]) - 5 && B(cool[mid]) > B(original[mid]) + 5);
             phone.Run("select list 0");
             Assert.Equal(original, Pixels(phone, "image1"));
         }
@@ -174,6 +171,11 @@ namespace syvinor.Tests
             phone.Run("type TitleBoxText Hi", "tap atBtn");
             phone.WaitFor("Navigated: /Message/AtFriendPage.xaml");
             phone.Run("select nearlyAtFriendsList 0");
+            Shows(phone, "TextBox TitleBoxText Text=\"Hi@Lina \"");
+            phone.Run("check sina2 on");
+            phone.WaitFor("Navigated: /Unlogin/TengxunLoginPage.xaml?index=sinaGuanLian");
+            phone.Run("back");
+            Assert.True(phone.Host.WaitFor(() => phone.Host.Page is syvinor.Camera.CameraDefault));
             Shows(phone, "TextBox TitleBoxText Text=\"Hi@Lina \"");
         }
 

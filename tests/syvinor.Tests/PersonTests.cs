@@ -85,6 +85,23 @@ namespace syvinor.Tests
         }
 
         [Fact]
+        public void The_profiles_button_follows_and_unfollows_and_on_ones_own_page_edits_the_profile()
+        {
+            var kim = NewUser("Kim");
+            var phone = LoggedIn();
+            Open(phone, Person + "?id=" + kim.Id, () => Text(phone, "PersonName") != "");
+            phone.Run("tap PersonBtn");
+            Assert.True(phone.Host.WaitFor(() => (string)((Button)Named(phone, "PersonBtn")).Content == "Unfollow"));
+            Assert.Contains(("1", kim.Id), State.Follows);
+            phone.Run("tap PersonBtn");
+            Assert.True(phone.Host.WaitFor(() => !State.Follows.Contains(("1", kim.Id))));
+
+            Open(phone, Person + "?id=1", () => Text(phone, "PersonName") != "");
+            phone.Run("tap PersonBtn");
+            phone.WaitFor("Navigated: /Settings/SettingPage.xaml");
+        }
+
+        [Fact]
         public void Following_and_unfollowing_from_the_lists_flips_the_row_and_refresh_and_more_page_the_lists()
         {
             var fay = NewUser("Fay");
@@ -141,7 +158,7 @@ namespace syvinor.Tests
             phone.WaitFor("MessageBox: User unblocked.");
             Assert.DoesNotContain(("1", wes.Id), State.Blocks);
             phone.Run("appbar 2");
-            phone.WaitFor("/Message/ReplyMessage.xaml?id=" + wes.Id);
+            phone.WaitFor("Navigated: /Message/ReplyMessage.xaml?id=" + wes.Id);
 
             Open(phone, Person + "?id=" + zed.Id, () => Text(phone, "PersonName") != "");
             Assert.Equal(Visibility.Visible, phone.Host.Find("jiangshiImage").Visibility);
@@ -179,7 +196,7 @@ namespace syvinor.Tests
             phone.Run("appbar 0");
             phone.WaitFor("MessageBox: This is the first page.");
             phone.Run("select placelist 3");
-            phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=" + State.PlacesOf(pat)[3].Id);
+            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + State.PlacesOf(pat)[3].Id);
         }
 
         [Fact]
@@ -188,7 +205,9 @@ namespace syvinor.Tests
             var bo = NewUser("Bo", places: 5);
             lock (State) State.PlacesOf(bo)[0].Praises.Add("2");
             var phone = LoggedIn(bo.Email, "pw1234");
-            Open(phone, "/Person/MybadgesPage.xaml", () => Items(phone, "Badgelist") == 2);
+            phone.Run("select HomePanorama 2", "tap BageBtn");
+            phone.WaitFor("Navigated: /Person/MybadgesPage.xaml");
+            Assert.True(phone.Host.WaitFor(() => Items(phone, "Badgelist") == 2));
             Assert.Equal("Photographer level 2 2013-01-01 00:00 15 more to reach level 3", Row(phone, "Badgelist", 0));
             Assert.StartsWith("Popular level 1 2013-01-01 00:00 9 more", Row(phone, "Badgelist", 1));
         }

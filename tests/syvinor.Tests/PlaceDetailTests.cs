@@ -170,6 +170,10 @@ namespace syvinor.Tests
             phone.Run("select SearchAtFriendsList 0");
             Assert.True(phone.Host.WaitFor(() => phone.Host.Page is syvinor.Message.ReplyComment));
             Assert.Contains("TextBox textBox1 Text=\"@" + friend.DisplayName + " \"", phone.Show());
+            phone.Run("appbar 1", "type searchBox " + friend.DisplayName.Substring(0, 6), "tap searchBox");     // found and picked again
+            WaitShows(phone, "ListBox SearchAtFriendsList SelectedIndex=-1 items=1");
+            phone.Run("select SearchAtFriendsList 0");
+            Assert.True(phone.Host.WaitFor(() => phone.Host.Page is syvinor.Message.ReplyComment));
 
             phone.Run("go /Message/ForwardPage.xaml?id=1", "appbar 1");
             WaitShows(phone, "ListBox nearlyAtFriendsList SelectedIndex=-1 items=1");
@@ -202,7 +206,7 @@ namespace syvinor.Tests
             phone.WaitFor("MessageBox: Photo reported.");
             Assert.Contains((me.Id, theirs.Id), State.Reports.Select(r => (r.UserId, r.PlaceId)));
             phone.Run("menu 1");
-            phone.WaitFor("/Message/ReplyMessage.xaml?id=" + other.Id);
+            phone.WaitFor("Navigated: /Message/ReplyMessage.xaml?id=" + other.Id);
         }
 
         [Fact]
@@ -224,7 +228,7 @@ namespace syvinor.Tests
             Assert.Contains("Map map Center=36.06,120.32", phone.Show());
 
             phone.Run("back", "tap HeadImg");
-            phone.WaitFor("/Person/OtherPersonPage.xaml?id=" + author.Id);
+            phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=" + author.Id);
         }
     }
 }

@@ -54,13 +54,12 @@ namespace syvinor.Tests
             lock (State) return State.AddUser(new User { Email = name + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", DisplayName = name, Password = "pw1234" });
         }
 
-        /// <summary>A tap that opens another page (another issue's page may not be built yet); back to this page after.</summary>
+        /// <summary>A tap that opens another page; back to this page after.</summary>
         static void Opens(PhoneSession phone, string tap, string uri)
         {
-            var here = phone.Host.Page;
             phone.Run(tap);
-            phone.WaitFor(uri);
-            if (phone.Host.Page != here) phone.Run("back");
+            phone.WaitFor("Navigated: " + uri);
+            phone.Run("back");
         }
 
         /// <summary>Pumps until the condition holds; fails with what the phone printed.</summary>
@@ -98,7 +97,7 @@ namespace syvinor.Tests
             Until(phone, () => wall.Children.Count == 20);
             Assert.Equal("3", ((Image)wall.Children[0]).Tag);
             phone.Run("tap wrapPanel 0");
-            phone.WaitFor("/PlaceDetail/PlaceDetailDefault.xaml?id=3");
+            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=3");
 
             Environment.SetEnvironmentVariable("PHONE_LOCATION", Near);
             try
@@ -188,6 +187,14 @@ namespace syvinor.Tests
             Opens(phone, "tap lazyStarStation 0 txtPhotos", "/Person/OtherPersonPage.xaml?id=1&index=1");
             Opens(phone, "tap lazyStarStation 0 txtFans", "/Person/OtherPersonPage.xaml?id=1&index=3");
             Opens(phone, "tap lazyStarStation 0 HotPlace1", "/PlaceDetail/PlaceDetailDefault.xaml?id=" + phone.Host.FindInList("lazyStarStation", 0, "HotPlace1").Tag);
+            int stars = ((JsonArray)State.Reference["stars"]).Count;
+            phone.Run("tap lazyStarStation 9 ListBtnPictureMore");
+            Until(phone, () => Items(phone, "lazyStarStation") == 20);
+            phone.Run("tap lazyStarStation 19 ListBtnPictureMore");
+            Until(phone, () => Items(phone, "lazyStarStation") == stars);      // the whole list: has_next "false"
+            lock (State) State.Follows.Add((NewUser("Late").Id, "1"));
+            phone.Run("appbar 0");
+            Until(phone, () => Items(phone, "lazyStarStation") == 10 && ((TextBlock)phone.Host.FindInList("lazyStarStation", 0, "txtFans")).Text == State.Follows.Count(f => f.Followed == "1").ToString());
 
             phone.Run("go /Ground/StarStation.xaml?Type=hotuser");
             Until(phone, () => Items(phone, "lazyStarStation") == 10);
@@ -201,7 +208,7 @@ namespace syvinor.Tests
             phone.Run("go /Ground/StarStation.xaml?Type=star");
             Until(phone, () => Items(phone, "lazyStarStation") == 10);
             phone.Run("tap lazyStarStation 0 btnAddAttention");
-            phone.WaitFor("/Settings/SettingPage.xaml");
+            phone.WaitFor("Navigated: /Settings/SettingPage.xaml");
         }
 
         [Fact]
@@ -220,7 +227,7 @@ namespace syvinor.Tests
                 phone.Run("appbar 0");
                 Until(phone, () => phone.Show().Contains("TextBlock Text=\"Crowd 0\""));
                 phone.Run("appbar 1", "wait 1", "select lstPhotoWall 1");
-                phone.WaitFor("/Person/OtherPersonPage.xaml?id=" + State.FindByEmail("crowd1@example.org").Id + "&index=0");
+                phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=" + State.FindByEmail("crowd1@example.org").Id + "&index=0");
             }
             finally { Environment.SetEnvironmentVariable("PHONE_LOCATION", null); }
         }
@@ -248,7 +255,7 @@ namespace syvinor.Tests
             phone.Run("select StarPanorama 2");
             Until(phone, () => Stars(phone, "Activestlist").Any(i => i.TextThree.StartsWith("Admirer ")));
             phone.Run("select StarPanorama 1", "select Popularlist 0");
-            var open = phone.WaitFor("/Person/OtherPersonPage.xaml?id=");
+            var open = phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=");
             Assert.StartsWith(State.Users[open.Substring(open.IndexOf("id=") + 3)].DisplayName + " ", top);
         }
     }
