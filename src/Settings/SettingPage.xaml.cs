@@ -272,6 +272,7 @@ namespace syvinor.Settings
                     }
 
                     txtPhone.Text = setting.data.phone_number;
+                    txtaddress.Text = (setting.data.country + " " + setting.data.province + " " + setting.data.city).Trim();
                     if (string.IsNullOrEmpty(setting.data.about_me))
                     {
                         this.txtIntroduce.Text = AppResource.PersonSignedTips;
@@ -320,6 +321,7 @@ namespace syvinor.Settings
 
         private void btnChange_Click(object sender, RoutedEventArgs e)
         {
+            NavigationService.Navigate(new Uri(ConstData.UploadHeadImagePage, UriKind.Relative));
         }
         private void appbar_btnEnter_Click(object sender, EventArgs e)
         {
@@ -531,6 +533,8 @@ namespace syvinor.Settings
 
         private void txtaddress_GotFocus(object sender, RoutedEventArgs e)
         {
+            this.Focus();
+            NavigationService.Navigate(new Uri(ConstData.SelectAddress, UriKind.Relative));
         }
 
         private void cancelsex_Click(object sender, RoutedEventArgs e)

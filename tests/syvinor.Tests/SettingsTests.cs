@@ -53,7 +53,8 @@ namespace syvinor.Tests
                       "type txtPhone 13800138000", "type txtIntroduce Tea & cakes", "type txtNiCheng " + u.DisplayName + "_x", "appbar 0");
             phone.WaitFor("MessageBox: Profile saved.");
 
-            phone.Run("go /Settings/SelectAddress.xaml");
+            phone.Run("tap txtaddress");
+            phone.WaitFor("Navigated: /Settings/SelectAddress.xaml");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("ListPicker city SelectedIndex=0 items=1")));
             phone.Run("select country 1");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("San Francisco")));
@@ -72,6 +73,7 @@ namespace syvinor.Tests
             Assert.Contains("txtSex Text=\"Female\"", screen);
             Assert.Contains("txtBirthdayView Text=\"" + new DateTime(1990, 5, 3).ToString("d") + "\"", screen);
             Assert.Contains("txtIntroduce Text=\"Tea & cakes\"", screen);
+            Assert.Contains("txtaddress Text=\"United States California San Francisco\"", screen);
         }
 
         [Fact]
@@ -209,12 +211,13 @@ namespace syvinor.Tests
         {
             var u = NewUser();
             string before = u.HeadPicture;
-            var phone = LoggedIn(u);
-            phone.Run("go /Settings/UploadHeadImagePage.xaml");
+            var phone = Settings(u, 1);
+            phone.Run("tap btnChange");
+            phone.WaitFor("Navigated: /Settings/UploadHeadImagePage.xaml");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("Image image1 Picture=")));
             phone.Run("tap button1");
             phone.WaitFor("MessageBox: Photo uploaded.");
-            Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "Navigated: " + Home) == 2));
+            Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l.StartsWith("Navigated: /Settings/SettingPage.xaml")) == 2));
             Assert.NotEqual(before, u.HeadPicture);
 
             PhoneSession.LoggedIn(u.Email, "pass123").WaitFor("Navigated: " + Home);
