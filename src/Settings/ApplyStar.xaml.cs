@@ -11,8 +11,8 @@ namespace syvinor.Settings
     public partial class ApplyStar : PhoneApplicationPage
     {
         private App app = Application.Current as App;
-        private string star = "http://m.pinapp.example/star.php?id=%@";
-        private string enstar = "http://m.pinapp.example/enstar.php?id=%@";
+        private string star = "http://m.pinapp.example/star.php?id=";
+        private string enstar = "http://m.pinapp.example/enstar.php?id=";
         private ProgressBar bar;
         public ApplyStar()
         {

@@ -200,10 +200,13 @@ namespace syvinor.Tests
             Assert.Contains(PhoneSession.Server.State.Feedbacks, f => f.UserId == "1" && f.Text == text);
 
             phone.Run("menu 4");
-            phone.WaitFor("Browser: http://m.pinapp.example/enstar.php?id=");
+            Assert.Equal("Browser: http://m.pinapp.example/enstar.php?id=1", phone.WaitFor("Browser: "));
             phone.Run("back", "menu 7");
             phone.WaitFor("Navigated: /Settings/AboutBelrenorPage.xaml");
-            Assert.Contains("Image image1 Source=/syvinor;component/Images/logoen.png", phone.Show());
+            var screen = phone.Show();
+            Assert.Contains("Image image1 Picture=", screen);
+            Assert.Contains("TextBlock textBlock1 Text=\"Belrenor is a photo sharing app.\"", screen);
+            Assert.Contains("TextBlock textBlock6 Text=\"Belrenor for Windows Phone\"", screen);
         }
 
         [Fact]
