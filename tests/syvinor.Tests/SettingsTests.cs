@@ -120,7 +120,6 @@ namespace syvinor.Tests
             var u = NewUser();
             u.LocPermissions = "PRIVATE";
             string location = Environment.GetEnvironmentVariable("PHONE_LOCATION");
-            var (culture, uiCulture) = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture);
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "30.25,120.15");
             try
             {
@@ -139,11 +138,6 @@ namespace syvinor.Tests
                 var channel = HttpNotificationChannel.Find("BelrenorChannel");
                 Assert.True(channel.IsShellTileBound && !channel.IsShellToastBound);
 
-                phone.Run("select languageChoose 1");
-                Assert.Equal(("zh-CN", false), (AppSettingHelper.GetValueOrDefault("language", ""), app.isEnglish));
-                phone.Run("select languageChoose 0");
-                Assert.True(app.isEnglish);
-
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     store.CreateDirectory("imageTmp");
@@ -156,6 +150,29 @@ namespace syvinor.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("PHONE_LOCATION", location);
+            }
+        }
+
+        [Fact]
+        public void Chinese_chosen_in_settings_shows_on_new_pages_and_after_a_restart()
+        {
+            var (culture, uiCulture) = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture);
+            try
+            {
+                var phone = Settings(NewUser(), 0);
+                phone.Run("select languageChoose 1", "back", "menu 7");
+                Assert.Equal(("zh-CN", false), (AppSettingHelper.GetValueOrDefault("language", ""), phone.Host.App.isEnglish));
+                phone.WaitFor("Navigated: /Settings/AboutBelrenorPage.xaml");
+                Assert.Contains("TextBlock textBlock1 Text=\"Belrenor是一款照片分享应用。\"", phone.Show());
+
+                (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, AppResource.Culture) = (culture, uiCulture, null);   // a new start of the app
+                var again = new PhoneSession(keepStore: true);
+                again.WaitFor("Navigated: " + Home);
+                Assert.True(again.Host.WaitFor(() => again.Show().Contains("PivotItem Header=\"关注\"")));
+            }
+            finally
+            {
+                AppSettingHelper.AddOrUpdateValue("language", "");
                 (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, AppResource.Culture) = (culture, uiCulture, null);   // as the app found them
             }
         }
