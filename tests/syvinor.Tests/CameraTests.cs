@@ -200,11 +200,13 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void Uploading_posts_the_filtered_picture_and_the_voice_note_as_a_place_that_followers_see()
+        public void Uploading_posts_the_filtered_framed_picture_and_the_voice_note_as_a_place_that_followers_see()
         {
             var phone = Camera();
             string title = "Lake" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            phone.Run("select list 1", "appbar 0");
+            phone.Run("select list 1");
+            int unframed = Pixels(phone, "image1")[6 * 640 + 320];
+            phone.Run("appbar 1", "appbar 0");
             Shows(phone, "TextBlock tbAudioLen Text=\"Recording 1\"\"");
             phone.Run("wait 0.5", "tap Done", "appbar 3");
             Shows(phone, "TextBlock locationDesc Text=\"Location:杭州 西湖\"");
@@ -215,13 +217,14 @@ namespace syvinor.Tests
             Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == Home) == 2));
 
             var place = PhoneSession.Server.State.Places.Values.Single(p => p.Title == title);
-            Assert.Equal(("1", "10", "杭州 西湖", 1), (place.UserId, place.Effect, place.LocDesc, place.AudioLength));
+            Assert.Equal(("1", "10", "杭州 西湖", 1, true), (place.UserId, place.Effect, place.LocDesc, place.AudioLength, place.Framed));
             Assert.Equal(new[] { "旅行" }, place.Tags);
             Assert.StartsWith("RIFF", System.Text.Encoding.ASCII.GetString(PhoneSession.Server.State.Pictures[place.Audio.Split('/').Last()].Bytes, 0, 4));
             var picture = new BitmapImage();
             picture.SetSource(new MemoryStream(PhoneSession.Server.State.Pictures[place.Picture.Split('/').Last()].Bytes));
-            int mid = new WriteableBitmap(picture).Pixels[308 * 616 + 308];
-            Assert.Equal((616, true), (picture.PixelWidth, R(mid) > B(mid) + 20));
+            var pixels = new WriteableBitmap(picture).Pixels;
+            int mid = pixels[308 * 616 + 308], edge = pixels[8 * 616 + 308];
+            Assert.Equal((616, true, true), (picture.PixelWidth, R(mid) > B(mid) + 20, B(edge) > B(unframed) + 100));
 
             var lina = PhoneSession.LoggedIn("lina@belrenor.example", "lina123");
             lina.WaitFor(Home);
