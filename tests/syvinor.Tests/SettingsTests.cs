@@ -53,7 +53,8 @@ namespace syvinor.Tests
                       "type txtPhone 13800138000", "type txtIntroduce Tea & cakes", "type txtNiCheng " + u.DisplayName + "_x", "appbar 0");
             phone.WaitFor("MessageBox: Profile saved.");
 
-            phone.Run("go /Settings/SelectAddress.xaml");
+            phone.Run("tap txtaddress");
+            phone.WaitFor("Navigated: /Settings/SelectAddress.xaml");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("ListPicker city SelectedIndex=0 items=1")));
             phone.Run("select country 1");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("San Francisco")));
@@ -72,6 +73,7 @@ namespace syvinor.Tests
             Assert.Contains("txtSex Text=\"Female\"", screen);
             Assert.Contains("txtBirthdayView Text=\"" + new DateTime(1990, 5, 3).ToString("d") + "\"", screen);
             Assert.Contains("txtIntroduce Text=\"Tea & cakes\"", screen);
+            Assert.Contains("txtaddress Text=\"United States California San Francisco\"", screen);
         }
 
         [Fact]
@@ -118,7 +120,6 @@ namespace syvinor.Tests
             var u = NewUser();
             u.LocPermissions = "PRIVATE";
             string location = Environment.GetEnvironmentVariable("PHONE_LOCATION");
-            var (culture, uiCulture) = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture);
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "30.25,120.15");
             try
             {
@@ -137,11 +138,6 @@ namespace syvinor.Tests
                 var channel = HttpNotificationChannel.Find("BelrenorChannel");
                 Assert.True(channel.IsShellTileBound && !channel.IsShellToastBound);
 
-                phone.Run("select languageChoose 1");
-                Assert.Equal(("zh-CN", false), (AppSettingHelper.GetValueOrDefault("language", ""), app.isEnglish));
-                phone.Run("select languageChoose 0");
-                Assert.True(app.isEnglish);
-
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     store.CreateDirectory("imageTmp");
@@ -154,6 +150,29 @@ namespace syvinor.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("PHONE_LOCATION", location);
+            }
+        }
+
+        [Fact]
+        public void Chinese_chosen_in_settings_shows_on_new_pages_and_after_a_restart()
+        {
+            var (culture, uiCulture) = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture);
+            try
+            {
+                var phone = Settings(NewUser(), 0);
+                phone.Run("select languageChoose 1", "back", "menu 7");
+                Assert.Equal(("zh-CN", false), (AppSettingHelper.GetValueOrDefault("language", ""), phone.Host.App.isEnglish));
+                phone.WaitFor("Navigated: /Settings/AboutBelrenorPage.xaml");
+                Assert.Contains("TextBlock textBlock1 Text=\"Belrenor是一款照片分享应用。\"", phone.Show());
+
+                (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, AppResource.Culture) = (culture, uiCulture, null);   // a new start of the app
+                var again = new PhoneSession(keepStore: true);
+                again.WaitFor("Navigated: " + Home);
+                Assert.True(again.Host.WaitFor(() => again.Show().Contains("PivotItem Header=\"关注\"")));
+            }
+            finally
+            {
+                AppSettingHelper.AddOrUpdateValue("language", "");
                 (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, AppResource.Culture) = (culture, uiCulture, null);   // as the app found them
             }
         }
@@ -198,10 +217,13 @@ namespace syvinor.Tests
             Assert.Contains(PhoneSession.Server.State.Feedbacks, f => f.UserId == "1" && f.Text == text);
 
             phone.Run("menu 4");
-            phone.WaitFor("Browser: http://m.pinapp.example/enstar.php?id=");
+            Assert.Equal("Browser: http://m.pinapp.example/enstar.php?id=1", phone.WaitFor("Browser: "));
             phone.Run("back", "menu 7");
             phone.WaitFor("Navigated: /Settings/AboutBelrenorPage.xaml");
-            Assert.Contains("Image image1 Source=/syvinor;component/Images/logoen.png", phone.Show());
+            var screen = phone.Show();
+            Assert.Contains("Image image1 Picture=", screen);
+            Assert.Contains("TextBlock textBlock1 Text=\"Belrenor is a photo sharing app.\"", screen);
+            Assert.Contains("TextBlock textBlock6 Text=\"Belrenor for Windows Phone\"", screen);
         }
 
         [Fact]
@@ -209,12 +231,13 @@ namespace syvinor.Tests
         {
             var u = NewUser();
             string before = u.HeadPicture;
-            var phone = LoggedIn(u);
-            phone.Run("go /Settings/UploadHeadImagePage.xaml");
+            var phone = Settings(u, 1);
+            phone.Run("tap btnChange");
+            phone.WaitFor("Navigated: /Settings/UploadHeadImagePage.xaml");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("Image image1 Picture=")));
             phone.Run("tap button1");
             phone.WaitFor("MessageBox: Photo uploaded.");
-            Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "Navigated: " + Home) == 2));
+            Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l.StartsWith("Navigated: /Settings/SettingPage.xaml")) == 2));
             Assert.NotEqual(before, u.HeadPicture);
 
             PhoneSession.LoggedIn(u.Email, "pass123").WaitFor("Navigated: " + Home);
