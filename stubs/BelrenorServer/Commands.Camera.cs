@@ -26,7 +26,8 @@ namespace BelrenorServer
 
         static double Num(string s) => double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0;
 
-        /// <summary>v2_place_getnewfilter: the market of the reference "filters", in one group (version: how many). Each
+        /// <summary>v2_place_getnewfilter: the market of the reference "filters", in one group (version: how many), with each
+        /// entry's startdate/enddate (Unix seconds, "" for none) and is_push ("1": the app fetches it by itself). Each
         /// filter's zip (filter.txt, render.png: the 256 outputs of each channel from its black to its white colour,
         /// icon_filter.png), icon and sample photo are made from its entry and served.</summary>
         [Cmd("v2_place_getnewfilter", Sid.Optional)]
@@ -38,13 +39,14 @@ namespace BelrenorServer
             {
                 string id = (string)n["id"], zh = (string)n["name"], en = (string)n["name_en"] ?? zh;
                 string descZh = (string)n["desc"] ?? "", descEn = (string)n["desc_en"] ?? descZh;
+                string start = (string)n["startdate"] ?? "", end = (string)n["enddate"] ?? "", push = (string)n["is_push"] ?? "0";
                 byte[] black = Rgb((string)n["black"] ?? "#000000"), white = Rgb((string)n["white"] ?? "#FFFFFF");
                 byte[] icon = Placeholders.Png(64, 64, white[0], white[1], white[2]);
                 byte[] render = Placeholders.Png(256, 1, (x, y) => (Level(black[0], white[0], x), Level(black[1], white[1], x), Level(black[2], white[2], x)));
                 var info = new JsonObject
                 {
                     ["id"] = id, ["name_zh"] = zh, ["name_en"] = en, ["is_delete"] = "0", ["activity_pos"] = "1",
-                    ["startdate"] = "", ["enddate"] = "", ["icon"] = "icon_filter.png", ["render"] = "render.png",
+                    ["startdate"] = start, ["enddate"] = end, ["icon"] = "icon_filter.png", ["render"] = "render.png",
                     ["hasphotoframe"] = "0", ["photoframe_model"] = "0", ["version"] = "1", ["showdesc"] = "0",
                     ["desc_zh"] = descZh, ["desc_en"] = descEn,
                 };
@@ -58,8 +60,8 @@ namespace BelrenorServer
                     ["filters_url"] = state.AddPicture("filter_" + id + ".zip", "application/zip", zip.ToArray()),
                     ["icon_url"] = state.AddPicture("filter_" + id + "_icon.png", "image/png", icon),
                     ["filtercase"] = state.AddPicture("filter_" + id + "_case.jpg", "image/jpeg", Placeholders.Jpeg(64, 64, white[0], white[1], white[2])),
-                    ["startdate"] = "", ["enddate"] = "", ["version"] = "1", ["min_version"] = "", ["max_version"] = "",
-                    ["is_delete"] = "0", ["activity_pos"] = "1", ["activity_sort"] = group.Count.ToString(), ["is_push"] = "0",
+                    ["startdate"] = start, ["enddate"] = end, ["version"] = "1", ["min_version"] = "", ["max_version"] = "",
+                    ["is_delete"] = "0", ["activity_pos"] = "1", ["activity_sort"] = group.Count.ToString(), ["is_push"] = push,
                 });
             }
             reply["data"] = new JsonObject

@@ -36,7 +36,7 @@ namespace BelrenorServer
         }
 
         /// <summary>A place as an EventsItemData "post" event: the author is both the actor and the target's creator;
-        /// target_commentlist holds its newest three comments; comment_good is the viewer's praise.</summary>
+        /// target_commentlist holds its newest three comments; comment_good and is_play are the viewer's.</summary>
         public JsonObject EventJson(Place p, User viewer)
         {
             state.Users.TryGetValue(p.UserId ?? "", out User owner);
@@ -49,8 +49,8 @@ namespace BelrenorServer
             return new JsonObject
             {
                 ["event_id"] = p.Id, ["id"] = p.Id, ["operation"] = "post", ["operation_name"] = "post", ["status"] = "1",
-                ["user_id"] = p.UserId, ["display_name"] = name, ["user_thumbnail_url"] = head, ["is_tortabex_vip"] = "false",
-                ["is_super_star"] = "false", ["is_organization"] = "false",
+                ["user_id"] = p.UserId, ["display_name"] = name, ["user_thumbnail_url"] = head, ["is_tortabex_vip"] = Star(owner, "vip"),
+                ["is_super_star"] = Star(owner, "super_star"), ["is_organization"] = Star(owner, "organization"),
                 ["target_user_id"] = p.UserId, ["target_display_name"] = name, ["target_creator_thumbnail_url"] = head,
                 ["target_creator_is_tortabex_vip"] = "false",
                 ["target_id"] = p.Id, ["target_name"] = WebUtility.HtmlEncode(p.Title),     // the app HtmlDecodes it
@@ -62,7 +62,7 @@ namespace BelrenorServer
                 ["target_platform"] = p.Platform, ["target_platform_new"] = p.Platform,
                 ["target_tag"] = string.Join(";", p.Tags), ["target_tag_new"] = tags, ["target_effect_type_name"] = "",
                 ["comment_good"] = viewer != null && p.Praises.Contains(viewer.Id) ? "true" : "false",
-                ["play_count"] = p.PlayCount.ToString(), ["is_play"] = "false",
+                ["play_count"] = p.PlayCount.ToString(), ["is_play"] = viewer != null && p.PlayedBy.Contains(viewer.Id) ? "true" : "false",
                 ["audio"] = p.Audio, ["audio_length"] = p.AudioLength.ToString(),
                 ["target_commentlist"] = comments,
             };
@@ -133,7 +133,7 @@ namespace BelrenorServer
                 ["relationship"] = u.Relationship, ["country"] = u.Country, ["province"] = u.Province, ["city"] = u.City,
                 ["email_address"] = me ? u.Email ?? "" : "", ["member_since"] = u.Created.ToString(ServerState.DateFormat),
                 ["isfollow"] = follows ? "true" : "false", ["isfriend"] = follows && followed ? "true" : "false", ["isme"] = me ? "true" : "false",
-                ["gpoint"] = "0", ["is_tortabex_vip"] = "false", ["is_super_star"] = "false", ["is_organization"] = "false",
+                ["gpoint"] = "0", ["is_tortabex_vip"] = Star(u, "vip"), ["is_super_star"] = Star(u, "super_star"), ["is_organization"] = Star(u, "organization"),
                 ["is_zombie"] = state.IsZombie(u) ? "true" : "false", ["zombie_activity"] = state.ZombieActivity(r.User, u),
                 ["block_to"] = state.Blocked(u, r.User) ? "1" : "0", ["block_from"] = state.Blocked(r.User, u) ? "1" : "0", ["advdata"] = "",
                 ["locdesc"] = latest?.LocDesc ?? "", ["haveloc"] = string.IsNullOrEmpty(latest?.LocDesc) ? "0" : "1",
@@ -208,11 +208,12 @@ namespace BelrenorServer
             foreach (string id in ids) state.Places.Remove(id);
         }
 
-        /// <summary>V2_Place_Play {user_id, place_id}: the place's audio was played once more.</summary>
+        /// <summary>V2_Place_Play {user_id, place_id}: the caller played the place's audio; each viewer's plays count once.</summary>
         [Cmd("v2_place_play", Sid.Required)]
         void PlacePlay(Request r, JsonObject reply)
         {
-            FindPlace(r, "place_id").PlayCount++;
+            var p = FindPlace(r, "place_id");
+            if (p.PlayedBy.Add(r.User.Id)) p.PlayCount++;
         }
     }
 }

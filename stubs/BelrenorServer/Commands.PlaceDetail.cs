@@ -55,6 +55,7 @@ namespace BelrenorServer
             string words = r["comment"]?.Trim() ?? "";
             if (r["is_comment"] == "true" && words != "") Comment(r, p, words, null);
             p.Forwards++;
+            p.ForwardedBy.Add((r.User.Id, DateTime.Now));
             Happened(r, p, "forward", words).Accounts.AddRange(accounts);
         }
 
@@ -96,6 +97,9 @@ namespace BelrenorServer
             item["user_id"] = by.UserId;
             item["display_name"] = u?.DisplayName ?? "";
             item["user_thumbnail_url"] = u?.HeadPicture ?? ServerState.PictureUrl(ServerState.DefaultHead);
+            item["is_tortabex_vip"] = Star(u, "vip");
+            item["is_super_star"] = Star(u, "super_star");
+            item["is_organization"] = Star(u, "organization");
             item["creation_datetime"] = by.Created.ToString(ServerState.DateFormat);
             return item;
         }

@@ -44,16 +44,15 @@ namespace BelrenorServer
                 state.Messages.Add(new Message { Id = state.NewId("message"), FromId = r.User.Id, ToId = id, Body = body });
         }
 
-        /// <summary>people_gettags: PeopleTagsJosn, the hot tags of the data file and the tags of the places.</summary>
+        /// <summary>people_gettags: PeopleTagsJosn, the tags of the places, those that most places carry first.</summary>
         [Cmd("people_gettags", Sid.Optional)]
         void GetTags(Request r, JsonObject reply)
         {
-            var hot = (state.Reference["hot_tags"] as JsonArray)?.Select(n => n.ToString()).ToList() ?? new List<string>();
-            var all = hot.Concat(state.Places.Values.SelectMany(p => p.Tags)).Distinct().ToList();
+            var hot = state.Places.Values.SelectMany(p => p.Tags.Distinct()).GroupBy(t => t).OrderByDescending(g => g.Count()).Select(g => g.Key).ToList();
             reply["data"] = new JsonObject
             {
                 ["hot_tag_list"] = new JsonArray(hot.Select(t => (JsonNode)t).ToArray()),
-                ["tag_list"] = new JsonArray(all.Select(t => (JsonNode)t).ToArray()),
+                ["tag_list"] = new JsonArray(hot.Select(t => (JsonNode)t).ToArray()),
                 ["user_tag_list"] = new JsonArray(),
                 ["activity_tag_list"] = new JsonArray(),
             };

@@ -198,6 +198,8 @@ namespace BelrenorServer
                 .Select(s => (state.Users[(string)s["user_id"]], (string)s["kind"] ?? ""));
 
         string StarKind(User u) => Stars().FirstOrDefault(s => s.User == u).Kind ?? "";
+        /// <summary>A star mark (is_tortabex_vip: "vip", is_super_star, is_organization) of the user (null: none).</summary>
+        string Star(User u, string kind) => StarKind(u) == kind ? "true" : "false";
         int Fans(User u) => state.Follows.Count(f => f.Followed == u.Id);
         int Praised(User u) => state.Places.Values.Where(p => p.UserId == u.Id).Sum(p => p.Praises.Count);
         DateTime LatestPhoto(User u) => state.Places.Values.Where(p => p.UserId == u.Id).Select(p => p.Created).DefaultIfEmpty(DateTime.MinValue).Max();

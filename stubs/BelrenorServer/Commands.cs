@@ -322,8 +322,9 @@ namespace BelrenorServer
                 ["good_count"] = p.Praises.Count.ToString(),
                 ["comment_good"] = viewer != null && p.Praises.Contains(viewer.Id) ? "true" : "false",
                 ["platform"] = p.Platform, ["target_platform_new"] = p.Platform,
-                ["is_tortabex_vip"] = "false", ["is_recommended"] = "false", ["share_msg"] = "",
-                ["is_organization"] = "false", ["is_super_star"] = "false", ["is_play"] = "false",
+                ["is_tortabex_vip"] = Star(owner, "vip"), ["is_recommended"] = "false", ["share_msg"] = "",
+                ["is_organization"] = Star(owner, "organization"), ["is_super_star"] = Star(owner, "super_star"),
+                ["is_play"] = viewer != null && p.PlayedBy.Contains(viewer.Id) ? "true" : "false",
                 ["tags"] = string.Join(";", p.Tags), ["target_tag_new"] = tags, ["target_effect_type_name"] = "",
                 ["play_count"] = p.PlayCount.ToString(), ["audio"] = p.Audio, ["audio_length"] = p.AudioLength.ToString(),
                 ["picarray"] = new JsonArray(new JsonObject

@@ -2,7 +2,8 @@
 // only. The app reaches it as an HTTP proxy, so request targets come in absolute form
 // ("POST http://api.belrenor.example/belrenor/index.php HTTP/1.1"); any host is answered.
 // POST .../index.php -> the JSON API (Commands): a form body (json=...) or, for uploads, multipart/form-data whose
-// "json" part is the envelope and whose other parts are files; GET .../belrenor/pic/<name> -> a stored picture or audio file.
+// "json" part is the envelope and whose other parts are files; GET .../belrenor/pic/<name> -> a stored picture or audio file;
+// GET .../webview/facebook3/index.php?uid=&action= -> {"url": the facebook sign-in page of that web view}.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
@@ -125,8 +126,19 @@ namespace BelrenorServer
                 return pic == null ? HttpResponse.Text(404, "no such picture")
                                    : new HttpResponse { ContentType = pic.ContentType, Body = pic.Bytes };
             }
+            if (req.Method == "GET" && req.Path.EndsWith("/webview/facebook3/index.php", StringComparison.OrdinalIgnoreCase))
+                return new HttpResponse { ContentType = "application/json; charset=utf-8", Body = Encoding.UTF8.GetBytes(FacebookUrl(req)) };
             if (req.Method == "CONNECT") return HttpResponse.Text(405, "no tunnels here");
             return HttpResponse.Text(404, "not found");
+        }
+
+        /// <summary>The facebook web view's answer: the sign-in page's address, built as the app builds the other networks'
+        /// (webview/NETWORK/index.php?en=&amp;uid=&amp;action=&amp;platform=) on the host that was asked.</summary>
+        static string FacebookUrl(HttpRequest req)
+        {
+            var query = System.Web.HttpUtility.ParseQueryString(req.Query);
+            string page = "http://" + req.Headers.GetValueOrDefault("Host") + req.Path.Replace("/facebook3/", "/facebook/");
+            return new System.Text.Json.Nodes.JsonObject { ["url"] = page + "?en=facebook&uid=" + query["uid"] + "&action=" + query["action"] + "&platform=" }.ToJsonString();
         }
 
         /// <summary>A multipart/form-data body: the "json" part is the envelope, every other part a file for the handler.</summary>

@@ -67,6 +67,7 @@ namespace BelrenorServer
         public HashSet<string> Praises = new HashSet<string>(); // user ids
         public int Forwards;
         public int PlayCount;
+        public HashSet<string> PlayedBy = new HashSet<string>(); // user ids that played its audio (v2_place_play)
     }
 
     public class Picture
@@ -93,7 +94,7 @@ namespace BelrenorServer
         public readonly List<Message> Messages = new List<Message>();                       // message_write, oldest first
         public readonly List<(string UserId, string PlaceId, DateTime When)> Reports = new List<(string, string, DateTime)>(); // place_inappropriate
         public readonly Dictionary<string, Picture> Pictures = new Dictionary<string, Picture>(StringComparer.OrdinalIgnoreCase);
-        /// <summary>Read-only reference data from data.json: countries, provinces, cities, square_categories, hot_tags, filters.</summary>
+        /// <summary>Read-only reference data from data.json: countries, provinces, cities, square_categories, filters.</summary>
         public JsonObject Reference = new JsonObject();
 
         readonly Dictionary<string, int> lastIds = new Dictionary<string, int>();

@@ -70,6 +70,11 @@ namespace syvinor.Tests
             browser.Navigate(new Uri("http://www.webview-portal.example/belrenor/webview/sina/done.php?username=weibo_fan&password=tok123"));
             phone.WaitFor(Home);
             Assert.NotNull(PhoneSession.Server.State.FindThirdParty("sina2", "weibo_fan"));
+
+            phone = new PhoneSession();
+            phone.Run("tap facebookbigbtn");
+            phone.WaitFor("Navigated: /Unlogin/TengxunLoginPage.xaml?index=4");
+            phone.WaitFor("Browser: http://www.webview-portal.example/belrenor/webview/facebook/index.php?en=facebook&uid=&action=authlogin");
         }
 
         [Fact]

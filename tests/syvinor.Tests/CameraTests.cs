@@ -34,12 +34,14 @@ namespace syvinor.Tests
             return phone;
         }
 
-        /// <summary>Waits for the album's picture in the edit panel, with the filter market's reply in.</summary>
+        /// <summary>Waits for the album's picture in the edit panel, with the filter market's reply in and its pushed
+        /// filter (data.json's Lomo) fetched into the list.</summary>
         static void Edit(PhoneSession phone)
         {
             Shows(phone, "AppBar [3] OK");
             Shows(phone, "Image image1 Picture=640x480");
             Assert.True(phone.Host.WaitFor(() => Stored("FiltersList/FilterMarket.txt")));
+            Assert.True(phone.Host.WaitFor(() => Filters(phone).Contains("Lomo")));
         }
 
         static void Shows(PhoneSession phone, string text)
@@ -84,7 +86,7 @@ namespace syvinor.Tests
         public void A_filter_from_the_list_changes_the_pixels_and_the_original_brings_them_back()
         {
             var phone = Camera();
-            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Market" }, Filters(phone));
+            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Lomo", "Market" }, Filters(phone));
             var original = Pixels(phone, "image1");
             int mid = 240 * 640 + 320;
             phone.Run("select list 1");
@@ -229,15 +231,16 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void A_filter_from_the_market_is_downloaded_into_the_list_and_can_be_deleted()
+        public void A_filter_from_the_market_is_downloaded_into_the_list_and_can_be_deleted_and_an_expired_one_is_not_offered()
         {
             var phone = Camera();
-            phone.Run("select list 3");
+            phone.Run("select list 4");
             Shows(phone, "PivotItem Header=\"Filters\"");
             Shows(phone, "TextBlock Text=\"Vintage\"");
+            Assert.DoesNotContain("TextBlock Text=\"Faded\"", phone.Show());
             phone.Run("tap btnn02");
             Shows(phone, "Button btnn02 Content=\"Downloaded\"");
-            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Vintage", "Market" }, Filters(phone));
+            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Vintage", "Lomo", "Market" }, Filters(phone));
             Assert.True(Stored("FiltersList/3/render.png"));
 
             phone.Run("back");
@@ -245,7 +248,7 @@ namespace syvinor.Tests
             phone.Run("select list 3");
             Assert.NotEqual(original, Pixels(phone, "image1"));
             phone.Run("hold list", "tap list 3 delIcon_Tap_1");
-            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Market" }, Filters(phone));
+            Assert.Equal(new[] { "Original", "Sunny", "Cool", "Lomo", "Market" }, Filters(phone));
         }
     }
 }

@@ -82,6 +82,9 @@ namespace syvinor.Tests
             phone.Run("go " + Person + "?id=999999");
             phone.WaitFor("MessageBox: This user does not exist.");
             Assert.True(phone.Host.WaitFor(() => phone.Host.Frame.CurrentSource.OriginalString.Contains(pia.DisplayName)));
+
+            Open(phone, Person + "?id=2", () => Text(phone, "PersonName") == "Lina");      // data.json makes Lina an organization
+            Assert.Equal(Visibility.Visible, Named(phone, "starImage_blue").Visibility);
         }
 
         [Fact]

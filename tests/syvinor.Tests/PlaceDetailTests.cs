@@ -79,11 +79,12 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void Praising_and_taking_it_back_and_playing_the_audio_counts_a_play()
+        public void Praising_and_taking_it_back_and_playing_the_audio_counts_a_viewers_play_once()
         {
             var (phone, me) = LogIn163();
-            var p = NewPlace(Someone());
-            lock (State) { p.Audio = State.AddPicture(Unique("tone") + ".wav", "audio/wav", State.Pictures["place_3.wav"].Bytes); p.AudioLength = 2; p.PlayCount = 7; }
+            var (p, q) = (NewPlace(Someone()), NewPlace(Someone()));
+            lock (State) foreach (var x in new[] { p, q }) { x.Audio = State.AddPicture(Unique("tone") + ".wav", "audio/wav", State.Pictures["place_3.wav"].Bytes); x.AudioLength = 2; }
+            p.PlayCount = 7;
             Open(phone, p);
 
             phone.Run("tap PraiseBtn");
@@ -98,6 +99,19 @@ namespace syvinor.Tests
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
             Assert.Equal(p.Audio, MediaPlayer.Current.Uri.ToString());
             Assert.True(phone.Host.WaitFor(() => p.PlayCount == 8));
+
+            Open(phone, q);                                       // another audio between: p's is played and sent anew
+            phone.Run("tap btnPlay");
+            Assert.True(phone.Host.WaitFor(() => q.PlayCount == 1));
+            Open(phone, p);
+            WaitShows(phone, "TextBlock playCount Text=\"8x\"");
+            var log = new StringWriter();
+            var server = PhoneSession.Server.Log = TextWriter.Synchronized(log);   // the server's lines, written from its threads
+            phone.Run("tap btnPlay");
+            Assert.True(phone.Host.WaitFor(() => { lock (server) return log.ToString().Contains("v2_place_play"); }));
+            PhoneSession.Server.Log = null;
+            Assert.Equal(8, p.PlayCount);
+            Assert.Contains("TextBlock playCount Text=\"8x\"", phone.Show());
         }
 
         [Fact]
@@ -128,12 +142,13 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void Forwarding_to_a_linked_account_reaches_the_followers_feed_and_an_unlinked_switch_leads_to_linking()
+        public void Forwarding_to_a_linked_account_reaches_the_followers_feed_and_the_authors_reminders_and_an_unlinked_switch_leads_to_linking()
         {
             string myName = Unique("fw");
             var fan = LogIn163().Me;
+            var author = LogIn163().Me;
             var (phone, me) = LogIn163(myName);
-            var p = NewPlace(Someone());
+            var p = NewPlace(author);
             Open(phone, p);
 
             phone.Run("tap ForwardBtn");
@@ -154,6 +169,9 @@ namespace syvinor.Tests
             var fanPhone = LogIn163(fan.UserName).Phone;
             WaitShows(fanPhone, "TextBlock Text=\"" + me.DisplayName + "\"");
             Assert.Contains("TextBlock Text=\"" + p.Title + "\"", fanPhone.Show());
+
+            var authorPhone = LogIn163(author.UserName).Phone.Run("tap RemindBtn");
+            WaitShows(authorPhone, "TextBlock Text=\"" + me.DisplayName + " forwarded your photo\"");
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Controls;
 using BelrenorServer;
+using hello.Misc;
 using Xunit;
 
 namespace syvinor.Tests
@@ -40,16 +42,20 @@ namespace syvinor.Tests
         [Fact]
         public void The_search_page_shows_the_hot_tags_and_a_tag_searches_its_photos()
         {
+            string tag = Unique("shell");
+            lock (State) AddPlace("Shells").Tags.Add(tag);
             var phone = LoggedIn().Run("menu 1");
             phone.WaitFor("Navigated: /HomePage/SearchPage.xaml");
-            WaitForScreen(phone, "ListBox hotTagsList SelectedIndex=-1 items=5");
-            Assert.Contains("TextBlock Text=\"风景\"", phone.Show());
+            var hot = (ItemsControl)phone.Host.Find("hotTagsList");
+            Assert.True(phone.Host.WaitFor(() => hot.ItemsSource?.Cast<MessageItem>().Any(t => t.TextOne == tag) == true));
 
-            int found = State.Places.Values.Count(p => p.Tags.Contains("风景"));
-            phone.Run("select hotTagsList 4");
+            string first = hot.ItemsSource.Cast<MessageItem>().First().TextOne;        // a tag that most places carry
+            int found = State.Places.Values.Count(p => p.Tags.Contains(first));
+            Assert.Equal(State.Places.Values.SelectMany(p => p.Tags.Distinct()).GroupBy(t => t).Max(g => g.Count()), found);
+            phone.Run("select hotTagsList 0");
             phone.WaitFor("Navigated: /HomePage/SearchPlaceResultPage.xaml?searchKey=");
-            WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=" + found);
-            Assert.Contains("TextBlock PageTitle Text=\"风景\"", phone.Show());
+            WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=" + Math.Min(found, 24));
+            Assert.Contains("TextBlock PageTitle Text=\"" + first + "\"", phone.Show());
         }
 
         [Fact]
