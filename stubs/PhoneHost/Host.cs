@@ -64,6 +64,7 @@ namespace PhoneHost
             }
             IsolatedStorageSettings.Reset();
             ShellTile.Reset();
+            Microsoft.Phone.Notification.HttpNotificationChannel.Reset();
         }
 
         static void DeleteDirectory(IsolatedStorageFile store, string dir)
@@ -139,6 +140,10 @@ namespace PhoneHost
                 case "menu": var item = (ApplicationBarMenuItem)Page.ApplicationBar.MenuItems[int.Parse(words[1])]; return item.RaiseClick;
                 case "back": return () => { if (!Frame.PressBackKey()) Close(); };
                 case "go": return () => Frame.Navigate(new Uri(words[1], UriKind.Relative));
+                case "push":
+                    var channel = Microsoft.Phone.Notification.HttpNotificationChannel.Opened ?? throw new InvalidOperationException("No push channel is open");
+                    var raw = line.Trim().Substring(words[0].Length).TrimStart();
+                    return () => channel.RaiseRawNotification(raw);
                 case "answer": Phone.Answers.Enqueue(words[1] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel); return null;
                 case "wait": Pump(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return null;
                 case "quit": Close(); return null;

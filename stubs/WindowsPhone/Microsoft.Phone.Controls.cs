@@ -132,10 +132,11 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<CancelEventArgs> BackKeyPress;
         public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
 
+        /// <summary>A page navigated back to keeps its NavigationContext, as on the phone.</summary>
         internal void Attach(PhoneApplicationFrame frame, NavigationService service, Uri uri)
         {
             NavigationService = service;
-            NavigationContext = new NavigationContext(ParseQuery(uri));
+            NavigationContext = NavigationContext ?? new NavigationContext(ParseQuery(uri));
         }
 
         static IDictionary<string, string> ParseQuery(Uri uri)

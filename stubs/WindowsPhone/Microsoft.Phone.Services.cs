@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Net;
 using System.Text.Json;
 
@@ -61,7 +62,8 @@ namespace Microsoft.Phone.Notification
     public class NotificationChannelErrorEventArgs : EventArgs { public string Message { get; set; } public int ErrorCode { get; set; } }
     public class NotificationEventArgs : EventArgs { public IDictionary<string, string> Collection { get; } = new Dictionary<string, string>(); }
 
-    /// <summary>A push channel that never gets a URI: no push service is reached from here.</summary>
+    /// <summary>A push channel: opened, it gets an address on this machine (no push service is reached from here), and
+    /// the host's push command hands it raw notifications, as the push service would.</summary>
     public class HttpNotificationChannel
     {
         static readonly Dictionary<string, HttpNotificationChannel> channels = new Dictionary<string, HttpNotificationChannel>();
@@ -70,7 +72,7 @@ namespace Microsoft.Phone.Notification
         public HttpNotificationChannel(string channelName, string serviceName) { ChannelName = channelName; }
 
         public string ChannelName { get; }
-        public Uri ChannelUri { get { return null; } }
+        public Uri ChannelUri { get; private set; }
         public bool IsShellTileBound { get; private set; }
         public bool IsShellToastBound { get; private set; }
 
@@ -84,8 +86,28 @@ namespace Microsoft.Phone.Notification
             lock (channels) return channels.TryGetValue(channelName, out var c) ? c : null;
         }
 
-        public void Open() { lock (channels) channels[ChannelName] = this; }
+        /// <summary>The channel open now (the app opens one), or null: for the host's push command.</summary>
+        public static HttpNotificationChannel Opened { get { lock (channels) return channels.Values.FirstOrDefault(); } }
+
+        /// <summary>A phone where the app was never run: no channel.</summary>
+        public static void Reset() { lock (channels) channels.Clear(); }
+
+        public void Open()
+        {
+            lock (channels) channels[ChannelName] = this;
+            ChannelUri = new Uri("http://localhost/push/" + Uri.EscapeDataString(ChannelName));
+            ChannelUriUpdated?.Invoke(this, new NotificationChannelUriEventArgs { ChannelUri = ChannelUri });
+        }
+
         public void Close() { lock (channels) channels.Remove(ChannelName); }
+
+        /// <summary>The push service's part: the text reaches the app as a raw notification.</summary>
+        public void RaiseRawNotification(string text)
+        {
+            var body = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
+            HttpNotificationReceived?.Invoke(this, new HttpNotificationEventArgs { Notification = new HttpNotification { Body = body } });
+        }
+
         public void BindToShellTile() { IsShellTileBound = true; }
         public void BindToShellTile(System.Collections.ObjectModel.Collection<Uri> baseUri) { IsShellTileBound = true; }
         public void BindToShellToast() { IsShellToastBound = true; }

@@ -53,19 +53,16 @@ namespace Microsoft.Devices
         public IEnumerable<Size> AvailableResolutions { get { return new[] { new Size(640, 480) }; } }
         public event EventHandler<CameraOperationCompletedEventArgs> Initialized;
         public static bool IsCameraTypeSupported(CameraType type) { return true; }
-        protected void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true, null)); }
+        internal void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true, null)); }
         public void Dispose() { }
     }
 
-    /// <summary>A camera whose capture is PHONE_PICTURE; events arrive on pool threads, as the phone's do.</summary>
+    /// <summary>A camera whose capture is PHONE_PICTURE; events arrive on pool threads, as the phone's do. It starts
+    /// (Initialized) once a VideoBrush shows it.</summary>
     public sealed class PhotoCamera : Camera
     {
         public PhotoCamera() : this(CameraType.Primary) { }
-        public PhotoCamera(CameraType type)
-        {
-            CameraType = type;
-            System.Threading.ThreadPool.QueueUserWorkItem(_ => RaiseInitialized());
-        }
+        public PhotoCamera(CameraType type) { CameraType = type; }
 
         public FlashMode FlashMode { get; set; } = FlashMode.Off;
         public bool IsFocusSupported { get { return true; } }

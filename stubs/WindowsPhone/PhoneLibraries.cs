@@ -80,20 +80,23 @@ namespace Coding4Fun.Phone.Controls
 namespace LazyListBox
 {
     /// <summary>A list box that realises its items lazily while scrolling. A person's flick to the end (ScrollToEnd)
-    /// starts scrolling, moves its scroll bar to the end and stops, raising ScrollingStateChanged each time.</summary>
+    /// starts scrolling, moves its scroll viewer and scroll bar to the end (one unit an item) and stops, raising
+    /// ScrollingStateChanged each time.</summary>
     public class LazyListBox : ListBox
     {
         readonly System.Windows.Controls.Primitives.ScrollBar verticalBar = new System.Windows.Controls.Primitives.ScrollBar();
+        readonly ScrollViewer viewer = new ScrollViewer();
         public bool IsScrolling { get; private set; }
         public event EventHandler<ScrollingStateChangedEventArgs> ScrollingStateChanged;
 
-        internal override IEnumerable<UIElement> VisualChildren { get { foreach (var c in base.VisualChildren) yield return c; yield return verticalBar; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { foreach (var c in base.VisualChildren) yield return c; yield return viewer; yield return verticalBar; } }
 
         public void ScrollToEnd()
         {
-            verticalBar.Maximum = Math.Max(1, RealizedContainers.Count);
+            verticalBar.Maximum = viewer.ExtentHeight = Math.Max(1, RealizedContainers.Count);
             SetScrolling(true);
             verticalBar.Value = verticalBar.Maximum;
+            viewer.ScrollToVerticalOffset(viewer.ExtentHeight);
             SetScrolling(false);
         }
 

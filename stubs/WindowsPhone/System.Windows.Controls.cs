@@ -179,7 +179,7 @@ namespace System.Windows.Controls
         public double HorizontalOffset { get; private set; }
         public double ScrollableHeight { get { return 0; } }
         public double ViewportHeight { get { return 800; } }
-        public double ExtentHeight { get { return 800; } }
+        public double ExtentHeight { get; internal set; } = 800;
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
         public void ScrollToVerticalOffset(double offset) { VerticalOffset = offset; }

@@ -79,11 +79,17 @@ namespace System.Windows.Media
         public ImageSource ImageSource { get; set; }
     }
 
-    /// <summary>Shows what a camera sees; the stand-in only keeps its source.</summary>
+    /// <summary>Shows what a camera sees; the stand-in keeps its source, and a camera it takes starts (Initialized,
+    /// on a pool thread) as on the phone.</summary>
     public class VideoBrush : TileBrush
     {
         public object Source { get; private set; }
-        public void SetSource(object source) { Source = source; }
+
+        public void SetSource(object source)
+        {
+            Source = source;
+            if (source is Microsoft.Devices.Camera camera) System.Threading.ThreadPool.QueueUserWorkItem(_ => camera.RaiseInitialized());
+        }
     }
 
     public class GradientStop : DependencyObject { public Color Color { get; set; } public double Offset { get; set; } }

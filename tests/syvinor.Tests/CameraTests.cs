@@ -70,7 +70,11 @@ namespace syvinor.Tests
         {
             var phone = Camera("1");
             Assert.Equal(Visibility.Visible, phone.Host.Find("ChooseImage").Visibility);
-            Assert.IsType<PhotoCamera>(((VideoBrush)phone.Host.Page.FindName("viewfinderBrush")).Source);
+            var brush = (VideoBrush)phone.Host.Page.FindName("viewfinderBrush");
+            var opening = (Popup)phone.Host.Find("ProgressPopupCamera");
+            Assert.True(phone.Host.WaitFor(() => brush.Source is PhotoCamera && !opening.IsOpen));
+            phone.Run("tap AFButton");                     // the front camera opens as the back one did
+            Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == CameraType.FrontFacing && !opening.IsOpen));
             phone.Run("tap ShutterButton");
             Shows(phone, "Image image1 Picture=480x480");
             Assert.Equal(Visibility.Collapsed, phone.Host.Find("ChooseImage").Visibility);

@@ -42,12 +42,14 @@ namespace syvinor.Tests
         [Fact]
         public void The_feed_shows_followed_places_newest_first_loads_more_at_the_end_and_tells_when_empty()
         {
-            var author = NewUser(places: 12);
+            var author = NewUser(places: 22);
             var phone = LogIn(NewUser(follows: author.Id));
             Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 10));
-            Assert.Contains("place 11", phone.Show().Split('\n').First(l => l.Contains(author.DisplayName + " place")));
+            Assert.Contains("place 21", phone.Show().Split('\n').First(l => l.Contains(author.DisplayName + " place")));
             phone.Run("tap fellowEventstlist 9 BtnMore");
-            Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 12));
+            Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 20));
+            phone.Run("scroll fellowEventstlist");        // a flick to the end
+            Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 22));
 
             phone = LogIn(NewUser());
             Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));
@@ -133,7 +135,7 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void The_minute_poll_shows_the_unread_messages_in_the_title()
+        public void The_minute_poll_and_a_push_show_the_unread_messages_in_the_title()
         {
             var me = NewUser();
             var phone = LogIn(me);
@@ -142,6 +144,9 @@ namespace syvinor.Tests
                 PhoneSession.Server.State.Messages.Add(new BelrenorServer.Message { Id = "poll" + me.Id, FromId = "2", ToId = me.Id, Body = "hello" });
             System.Windows.Deployment.Current.Dispatcher.Elapse(TimeSpan.FromSeconds(60));
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("TextBlock MessageNum Text=\"1\"")));
+
+            phone.Run("push <BelrenorUpdate><message_0>3</message_0><message_1>5</message_1></BelrenorUpdate>");
+            Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("TextBlock MessageNum Text=\"3\"") && phone.Show().Contains("TextBlock RemindNum Text=\"5\"")));
         }
 
         [Fact]
@@ -163,10 +168,16 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void The_back_key_closes_an_open_popup_then_asks_before_quitting()
+        public void The_back_key_leaves_a_deep_linked_place_closes_an_open_popup_then_asks_before_quitting()
         {
             var other = NewUser(places: 1);
             var phone = LogIn(NewUser(follows: other.Id));
+            string place = PhoneSession.Server.State.Places.Values.Single(p => p.UserId == other.Id).Id;
+            phone.Run("go /HomePage/HomePage.xaml?jump=place/detail/" + place);
+            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + place);
+            phone.Run("back", "wait 1");
+            Assert.IsType<HomePage.Homepage>(phone.Host.Page);
+            Assert.Single(phone.Lines(), l => l.StartsWith("Navigated: /PlaceDetail/"));
             Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 1));
             phone.Run("tap fellowEventstlist 0 MoreBtn");
             Assert.True(((System.Windows.Controls.Primitives.Popup)phone.Host.Find("ProgressPopupOther")).IsOpen);
