@@ -25,15 +25,9 @@ namespace Microsoft.Phone.Controls
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
         public event NavigationFailedEventHandler NavigationFailed;
-        public event EventHandler<ObscuredEventArgs> Obscured;
-        public event EventHandler Unobscured;
-        public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
 
-        public Uri Source { get; set; }
         public Uri CurrentSource { get; private set; }
-        public PageOrientation Orientation { get { return PageOrientation.PortraitUp; } }
         public bool CanGoBack { get { return backStack.Count > 0; } }
-        public IEnumerable<JournalEntry> BackStack { get { return backStack.AsEnumerable().Reverse().ToList(); } }
         public PhoneApplicationPage CurrentPage { get { return Content as PhoneApplicationPage; } }
 
         /// <summary>Navigates on the dispatcher, as the phone does.</summary>
@@ -59,7 +53,7 @@ namespace Microsoft.Phone.Controls
 
         void NavigateNow(Uri uri, NavigationMode mode)
         {
-            var navigating = new NavigatingCancelEventArgs(uri, mode);
+            var navigating = new NavigatingCancelEventArgs(uri);
             Navigating?.Invoke(this, navigating);
             if (navigating.Cancel) return;
             var current = CurrentPage;
@@ -80,24 +74,23 @@ namespace Microsoft.Phone.Controls
                 var type = System.Windows.Xaml.XamlLoader.FindPageClass(uri);
                 if (type == null)
                 {
-                    var failed = new NavigationFailedEventArgs(uri, new InvalidOperationException("No XAML file at " + uri));
-                    NavigationFailed?.Invoke(this, failed);
+                    NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                     WindowsPhone.Phone.Show("NavigationFailed: " + uri);
                     return;
                 }
                 page = (PhoneApplicationPage)Activator.CreateInstance(type);
             }
 
-            var args = new NavigationEventArgs(page, uri) { NavigationMode = mode };
+            var args = new NavigationEventArgs(uri);
             if (current != null)
             {
-                current.CallOnNavigatedFrom(new NavigationEventArgs(page, uri) { NavigationMode = mode });
+                current.CallOnNavigatedFrom(new NavigationEventArgs(uri));
                 if (mode == NavigationMode.New) backStack.Add(new JournalEntry(CurrentSource, current));
                 current.RaiseUnloaded();
             }
             page.Attach(this, service, uri);
             Content = page;
-            CurrentSource = Source = uri;
+            CurrentSource = uri;
             WindowsPhone.Phone.Show("Navigated: " + uri);
             Navigated?.Invoke(this, args);
             page.CallOnNavigatedTo(args);
@@ -116,8 +109,6 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public class ObscuredEventArgs : EventArgs { public bool IsLocked { get; set; } }
-
     public class PhoneApplicationPage : UserControl
     {
         public static readonly DependencyProperty ApplicationBarProperty = DependencyProperty.Register("ApplicationBar", typeof(IApplicationBar), typeof(PhoneApplicationPage), null);
@@ -127,10 +118,8 @@ namespace Microsoft.Phone.Controls
         public IApplicationBar ApplicationBar { get { return (IApplicationBar)GetValue(ApplicationBarProperty); } set { SetValue(ApplicationBarProperty, value); } }
         public SupportedPageOrientation SupportedOrientations { get; set; }
         public PageOrientation Orientation { get; set; }
-        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
 
         public event EventHandler<CancelEventArgs> BackKeyPress;
-        public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
 
         /// <summary>A page navigated back to keeps its NavigationContext, as on the phone.</summary>
         internal void Attach(PhoneApplicationFrame frame, NavigationService service, Uri uri)
@@ -164,25 +153,19 @@ namespace Microsoft.Phone.Controls
         protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
         protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
         protected virtual void OnBackKeyPress(CancelEventArgs e) { BackKeyPress?.Invoke(this, e); }
-        protected virtual void OnOrientationChanged(OrientationChangedEventArgs e) { OrientationChanged?.Invoke(this, e); }
+        protected virtual void OnOrientationChanged(OrientationChangedEventArgs e) { }
     }
 
     /// <summary>A pivot: its items are PivotItems, one selected at a time.</summary>
     public class Pivot : Selector
     {
         public object Title { get; set; }
-        public DataTemplate HeaderTemplate { get; set; }
-        public DataTemplate TitleTemplate { get; set; }
-        public event EventHandler<PivotItemEventArgs> LoadingPivotItem;
-        public event EventHandler<PivotItemEventArgs> LoadedPivotItem;
-        public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
-        public event EventHandler<PivotItemEventArgs> UnloadedPivotItem;
         bool announced;
 
         /// <summary>Loaded, the phone's pivot raises SelectionChanged for the item it shows first, unless one was raised already.</summary>
         public Pivot()
         {
-            Loaded += (s, e) => { if (!announced && SelectedItem != null) OnSelectionChanged(new SelectionChangedEventArgs(new object[0], new[] { SelectedItem })); };
+            Loaded += (s, e) => { if (!announced && SelectedItem != null) OnSelectionChanged(new SelectionChangedEventArgs(new[] { SelectedItem })); };
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
@@ -198,8 +181,6 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public class PivotItemEventArgs : EventArgs { public PivotItem Item { get; set; } }
-
     public class PivotItem : ContentControl
     {
         public object Header { get; set; }
@@ -209,7 +190,6 @@ namespace Microsoft.Phone.Controls
     {
         public object Title { get; set; }
         public System.Windows.Media.Brush Background { get; set; }
-        public object DefaultItem { get; set; }
 
         internal override void OnItemsRealized()
         {
@@ -224,37 +204,21 @@ namespace Microsoft.Phone.Controls
         public Orientation Orientation { get; set; }
     }
 
-    /// <summary>Shows no page: keeps and prints the address it is sent to, and raises its navigation events.</summary>
+    /// <summary>Shows no page: keeps and prints the address it is sent to, and raises LoadCompleted.</summary>
     public class WebBrowser : Control
     {
         public Uri Source { get { return source; } set { Navigate(value); } }
         Uri source;
         public bool IsScriptEnabled { get; set; }
-        public bool IsGeolocationEnabled { get; set; }
-        public event EventHandler<NavigatingEventArgs> Navigating;
-        public event EventHandler<NavigationEventArgs> Navigated;
         public event System.Windows.Navigation.LoadCompletedEventHandler LoadCompleted;
-        public event NavigationFailedEventHandler NavigationFailed;
-        public event EventHandler<NotifyEventArgs> ScriptNotify;
 
         public void Navigate(Uri uri)
         {
-            var e = new NavigatingEventArgs { Uri = uri };
-            Navigating?.Invoke(this, e);
-            if (e.Cancel) return;
             source = uri;
             WindowsPhone.Phone.Show("Browser: " + uri);
-            Navigated?.Invoke(this, new NavigationEventArgs(null, uri));
-            LoadCompleted?.Invoke(this, new NavigationEventArgs(null, uri));
+            LoadCompleted?.Invoke(this, new NavigationEventArgs(uri));
         }
-
-        public void NavigateToString(string html) { }
-        public object InvokeScript(string scriptName, params string[] args) { return null; }
-        public string SaveToString() { return ""; }
     }
-
-    public class NavigatingEventArgs : CancelEventArgs { public Uri Uri { get; set; } }
-    public class NotifyEventArgs : EventArgs { public string Value { get; set; } }
 }
 
 namespace System.Windows.Navigation

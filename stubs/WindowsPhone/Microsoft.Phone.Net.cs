@@ -6,6 +6,5 @@ namespace Microsoft.Phone.Net.NetworkInformation
     public static class NetworkInterface
     {
         public static NetworkInterfaceType NetworkInterfaceType { get { return NetworkInterfaceType.Wireless80211; } }
-        public static bool GetIsNetworkAvailable() { return true; }
     }
 }

@@ -14,12 +14,9 @@ namespace Microsoft.Phone.Info
     {
         public static string DeviceManufacturer { get { return "StandIn"; } }
         public static string DeviceName { get { return "StandInPhone"; } }
-        public static string DeviceFirmwareVersion { get { return "1.0"; } }
-        public static string DeviceHardwareVersion { get { return "1.0"; } }
         public static long DeviceTotalMemory { get { return 512L << 20; } }
         public static long ApplicationCurrentMemoryUsage { get { return 40L << 20; } }
         public static long ApplicationPeakMemoryUsage { get { return 50L << 20; } }
-        public static long ApplicationMemoryUsageLimit { get { return 90L << 20; } }
     }
 
     public static class DeviceExtendedProperties
@@ -40,12 +37,6 @@ namespace Microsoft.Phone.Info
             }
             return propertyValue != null;
         }
-
-        public static object GetValue(string propertyName)
-        {
-            TryGetValue(propertyName, out var v);
-            return v;
-        }
     }
 }
 
@@ -54,13 +45,10 @@ namespace Microsoft.Phone.Notification
     public class HttpNotification
     {
         public Stream Body { get; set; }
-        public IDictionary<string, string> Headers { get; } = new Dictionary<string, string>();
     }
 
     public class HttpNotificationEventArgs : EventArgs { public HttpNotification Notification { get; set; } }
     public class NotificationChannelUriEventArgs : EventArgs { public Uri ChannelUri { get; set; } }
-    public class NotificationChannelErrorEventArgs : EventArgs { public string Message { get; set; } public int ErrorCode { get; set; } }
-    public class NotificationEventArgs : EventArgs { public IDictionary<string, string> Collection { get; } = new Dictionary<string, string>(); }
 
     /// <summary>A push channel: opened, it gets an address on this machine (no push service is reached from here), and
     /// the host's push command hands it raw notifications, as the push service would.</summary>
@@ -69,7 +57,6 @@ namespace Microsoft.Phone.Notification
         static readonly Dictionary<string, HttpNotificationChannel> channels = new Dictionary<string, HttpNotificationChannel>();
 
         public HttpNotificationChannel(string channelName) { ChannelName = channelName; }
-        public HttpNotificationChannel(string channelName, string serviceName) { ChannelName = channelName; }
 
         public string ChannelName { get; }
         public Uri ChannelUri { get; private set; }
@@ -77,9 +64,7 @@ namespace Microsoft.Phone.Notification
         public bool IsShellToastBound { get; private set; }
 
         public event EventHandler<NotificationChannelUriEventArgs> ChannelUriUpdated;
-        public event EventHandler<NotificationChannelErrorEventArgs> ErrorOccurred;
         public event EventHandler<HttpNotificationEventArgs> HttpNotificationReceived;
-        public event EventHandler<NotificationEventArgs> ShellToastNotificationReceived;
 
         public static HttpNotificationChannel Find(string channelName)
         {
@@ -109,9 +94,7 @@ namespace Microsoft.Phone.Notification
         }
 
         public void BindToShellTile() { IsShellTileBound = true; }
-        public void BindToShellTile(System.Collections.ObjectModel.Collection<Uri> baseUri) { IsShellTileBound = true; }
         public void BindToShellToast() { IsShellToastBound = true; }
-        public void UnbindToShellTile() { IsShellTileBound = false; }
         public void UnbindToShellToast() { IsShellToastBound = false; }
     }
 }
@@ -123,7 +106,6 @@ namespace System.Net
     {
         public static string UrlEncode(string url) { return WebUtility.UrlEncode(url); }
         public static string UrlDecode(string url) { return WebUtility.UrlDecode(url); }
-        public static string HtmlEncode(string html) { return WebUtility.HtmlEncode(html); }
         public static string HtmlDecode(string html) { return WebUtility.HtmlDecode(html); }
     }
 }
@@ -167,17 +149,6 @@ namespace System.IO.IsolatedStorage
         public object this[string key] { get { return values[key]; } set { values[key] = value; } }
         public void Add(string key, object value) { values.Add(key, value); }
         public bool Contains(string key) { return values.ContainsKey(key); }
-        public bool Remove(string key) { return values.Remove(key); }
-        public void Clear() { values.Clear(); }
-        public int Count { get { return values.Count; } }
-        public ICollection<string> Keys { get { return values.Keys; } }
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            if (values.TryGetValue(key, out var v) && v is T t) { value = t; return true; }
-            value = default(T);
-            return false;
-        }
 
         public void Save()
         {

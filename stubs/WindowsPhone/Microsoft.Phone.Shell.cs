@@ -9,28 +9,15 @@ using System.Windows.Media;
 
 namespace Microsoft.Phone.Shell
 {
-    public enum ApplicationBarMode { Default, Minimized }
-
     public interface IApplicationBarMenuItem
     {
         bool IsEnabled { get; set; }
         string Text { get; set; }
-        event EventHandler Click;
-    }
-
-    public interface IApplicationBarIconButton : IApplicationBarMenuItem
-    {
-        Uri IconUri { get; set; }
     }
 
     public interface IApplicationBar
     {
         bool IsVisible { get; set; }
-        bool IsMenuEnabled { get; set; }
-        double Opacity { get; set; }
-        Color BackgroundColor { get; set; }
-        Color ForegroundColor { get; set; }
-        ApplicationBarMode Mode { get; set; }
         IList Buttons { get; }
         IList MenuItems { get; }
     }
@@ -40,21 +27,13 @@ namespace Microsoft.Phone.Shell
     {
         public bool IsVisible { get; set; } = true;
         public bool IsMenuEnabled { get; set; } = true;
-        public double Opacity { get; set; } = 1;
-        public Color BackgroundColor { get; set; }
-        public Color ForegroundColor { get; set; }
-        public ApplicationBarMode Mode { get; set; }
         public IList Buttons { get; } = new ArrayList();
         public IList MenuItems { get; } = new ArrayList();
-        public event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged;
     }
-
-    public class ApplicationBarStateChangedEventArgs : EventArgs { public bool IsMenuVisible { get; set; } }
 
     public class ApplicationBarMenuItem : DependencyObject, IApplicationBarMenuItem
     {
         public ApplicationBarMenuItem() { }
-        public ApplicationBarMenuItem(string text) { Text = text; }
         public bool IsEnabled { get; set; } = true;
         public string Text { get; set; }
         public event EventHandler Click;
@@ -63,7 +42,7 @@ namespace Microsoft.Phone.Shell
         public void RaiseClick() { if (IsEnabled) Click?.Invoke(this, EventArgs.Empty); }
     }
 
-    public class ApplicationBarIconButton : ApplicationBarMenuItem, IApplicationBarIconButton
+    public class ApplicationBarIconButton : ApplicationBarMenuItem
     {
         public ApplicationBarIconButton() { }
         public ApplicationBarIconButton(Uri iconUri) { IconUri = iconUri; }
@@ -74,22 +53,8 @@ namespace Microsoft.Phone.Shell
     {
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.RegisterAttached("IsVisible", typeof(bool), typeof(SystemTray), new PropertyMetadata(true));
         public static bool IsVisible { get; set; } = true;
-        public static double Opacity { get; set; }
-        public static Color BackgroundColor { get; set; }
-        public static Color ForegroundColor { get; set; }
-        public static ProgressIndicator ProgressIndicator { get; set; }
         public static void SetIsVisible(DependencyObject element, bool value) { element.SetValue(IsVisibleProperty, value); IsVisible = value; }
         public static bool GetIsVisible(DependencyObject element) { return (bool)element.GetValue(IsVisibleProperty); }
-        public static void SetProgressIndicator(DependencyObject element, ProgressIndicator value) { ProgressIndicator = value; }
-        public static void SetOpacity(DependencyObject element, double value) { Opacity = value; }
-    }
-
-    public class ProgressIndicator : DependencyObject
-    {
-        public bool IsVisible { get; set; }
-        public bool IsIndeterminate { get; set; }
-        public string Text { get; set; }
-        public double Value { get; set; }
     }
 
     public abstract class ShellTileData
@@ -101,9 +66,6 @@ namespace Microsoft.Phone.Shell
     {
         public int? Count { get; set; }
         public Uri BackgroundImage { get; set; }
-        public string BackTitle { get; set; }
-        public string BackContent { get; set; }
-        public Uri BackBackgroundImage { get; set; }
     }
 
     /// <summary>The app's tiles: one active (the app's own), and those it pins.</summary>
@@ -120,23 +82,20 @@ namespace Microsoft.Phone.Shell
         }
 
         public Uri NavigationUri { get; private set; }
-        public ShellTileData Data { get; private set; }
         public static IEnumerable<ShellTile> ActiveTiles { get { return tiles; } }
-        public void Update(ShellTileData data) { Data = data; }
+        public void Update(ShellTileData data) { }
         public void Delete() { tiles.Remove(this); }
         public static void Create(Uri navigationUri, ShellTileData initialData)
         {
-            tiles.Add(new ShellTile { NavigationUri = navigationUri, Data = initialData });
+            tiles.Add(new ShellTile { NavigationUri = navigationUri });
             WindowsPhone.Phone.Show("Tile: " + navigationUri);
         }
     }
 
     public class LaunchingEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs { public bool IsApplicationInstancePreserved { get; set; } }
+    public class ActivatedEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
-
-    public enum IdleDetectionMode { Enabled, Disabled }
 
     /// <summary>The application's life-cycle events, which the host raises, and the state kept across deactivation.</summary>
     public class PhoneApplicationService
@@ -144,16 +103,12 @@ namespace Microsoft.Phone.Shell
         public PhoneApplicationService() { Current = this; }
         public static PhoneApplicationService Current { get; private set; }
         public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
-        public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;
         public event EventHandler<DeactivatedEventArgs> Deactivated;
         public event EventHandler<ClosingEventArgs> Closing;
 
         public void RaiseLaunching() { Launching?.Invoke(this, new LaunchingEventArgs()); }
-        public void RaiseActivated() { Activated?.Invoke(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
-        public void RaiseDeactivated() { Deactivated?.Invoke(this, new DeactivatedEventArgs()); }
         public void RaiseClosing() { Closing?.Invoke(this, new ClosingEventArgs()); }
     }
 }

@@ -35,9 +35,8 @@ namespace Microsoft.Devices
 
     public class CameraOperationCompletedEventArgs : EventArgs
     {
-        public CameraOperationCompletedEventArgs(bool succeeded, Exception exception) { Succeeded = succeeded; Exception = exception; }
+        public CameraOperationCompletedEventArgs(bool succeeded) { Succeeded = succeeded; }
         public bool Succeeded { get; }
-        public Exception Exception { get; }
     }
 
     public class ContentReadyEventArgs : EventArgs
@@ -53,7 +52,7 @@ namespace Microsoft.Devices
         public IEnumerable<Size> AvailableResolutions { get { return new[] { new Size(640, 480) }; } }
         public event EventHandler<CameraOperationCompletedEventArgs> Initialized;
         public static bool IsCameraTypeSupported(CameraType type) { return true; }
-        internal void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true, null)); }
+        internal void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true)); }
         public void Dispose() { }
     }
 
@@ -68,10 +67,8 @@ namespace Microsoft.Devices
         public bool IsFocusSupported { get { return true; } }
         public bool IsFocusAtPointSupported { get { return true; } }
         public event EventHandler<ContentReadyEventArgs> CaptureImageAvailable;
-        public event EventHandler<ContentReadyEventArgs> CaptureThumbnailAvailable;
         public event EventHandler<CameraOperationCompletedEventArgs> CaptureCompleted;
         public event EventHandler<CameraOperationCompletedEventArgs> AutoFocusCompleted;
-        public event EventHandler CaptureStarted;
 
         public bool IsFlashModeSupported(FlashMode mode) { return CameraType == CameraType.Primary; }
 
@@ -79,30 +76,13 @@ namespace Microsoft.Devices
         {
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
-                CaptureStarted?.Invoke(this, EventArgs.Empty);
-                CaptureThumbnailAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = WindowsPhone.PhonePicture.Open() });
                 CaptureImageAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = WindowsPhone.PhonePicture.Open() });
-                CaptureCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true, null));
+                CaptureCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true));
             });
         }
 
-        public void Focus() { System.Threading.ThreadPool.QueueUserWorkItem(_ => AutoFocusCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true, null))); }
+        public void Focus() { System.Threading.ThreadPool.QueueUserWorkItem(_ => AutoFocusCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true))); }
         public void FocusAtPoint(double x, double y) { Focus(); }
-        public void CancelFocus() { }
-    }
-
-    public static class CameraButtons
-    {
-        public static event EventHandler ShutterKeyHalfPressed;
-        public static event EventHandler ShutterKeyPressed;
-        public static event EventHandler ShutterKeyReleased;
-    }
-
-    public sealed class VibrateController
-    {
-        public static VibrateController Default { get; } = new VibrateController();
-        public void Start(TimeSpan duration) { }
-        public void Stop() { }
     }
 }
 
@@ -113,13 +93,11 @@ namespace Microsoft.Phone.Tasks
     public class TaskEventArgs : EventArgs
     {
         public TaskResult TaskResult { get; set; }
-        public Exception Error { get; set; }
     }
 
     public class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; set; }
-        public string OriginalFileName { get; set; }
     }
 
     public abstract class ChooserBase<T> where T : TaskEventArgs
@@ -127,15 +105,6 @@ namespace Microsoft.Phone.Tasks
         public event EventHandler<T> Completed;
         protected void RaiseCompleted(T e) { Deployment.Current.Dispatcher.BeginInvoke(() => Completed?.Invoke(this, e)); }
         public abstract void Show();
-    }
-
-    /// <summary>Hands back PHONE_PICTURE (or a generated plain picture) as the photo taken.</summary>
-    public sealed class CameraCaptureTask : ChooserBase<PhotoResult>
-    {
-        public override void Show()
-        {
-            RaiseCompleted(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = WindowsPhone.PhonePicture.Open(), OriginalFileName = "CameraRoll.jpg" });
-        }
     }
 
     /// <summary>Hands back PHONE_PICTURE (or a generated plain picture) as the photo chosen.</summary>
@@ -147,7 +116,7 @@ namespace Microsoft.Phone.Tasks
 
         public override void Show()
         {
-            RaiseCompleted(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = WindowsPhone.PhonePicture.Open(), OriginalFileName = "Chosen.jpg" });
+            RaiseCompleted(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = WindowsPhone.PhonePicture.Open() });
         }
     }
 
@@ -155,11 +124,8 @@ namespace Microsoft.Phone.Tasks
     public sealed class WebBrowserTask
     {
         public Uri Uri { get; set; }
-        public string URL { get { return Uri?.ToString(); } set { Uri = new Uri(value, UriKind.RelativeOrAbsolute); } }
         public void Show() { WindowsPhone.Phone.Show("Browser: " + Uri); }
     }
-
-    public sealed class MarketplaceReviewTask { public void Show() { WindowsPhone.Phone.Show("Marketplace: review"); } }
 }
 
 namespace Microsoft.Phone.Controls.Maps
@@ -167,33 +133,19 @@ namespace Microsoft.Phone.Controls.Maps
     using System.Device.Location;
     using System.Windows.Controls;
 
-    public enum MapMode { Road, Aerial }
-
-    /// <summary>The Bing map control: holds its centre, zoom and pushpins; no map is drawn.</summary>
+    /// <summary>The Bing map control: holds its centre and zoom; no map is drawn.</summary>
     public class Map : Control
     {
         public GeoCoordinate Center { get; set; } = new GeoCoordinate(0, 0);
         public double ZoomLevel { get; set; } = 1;
-        public object CredentialsProvider { get; set; }
-        public bool ZoomBarVisibility { get; set; }
-        public UIElementCollection Children { get; }
-        public Map() { Children = new UIElementCollection(this); }
         public void SetView(GeoCoordinate center, double zoomLevel) { Center = center; ZoomLevel = zoomLevel; }
-    }
-
-    public class Pushpin : ContentControl
-    {
-        public GeoCoordinate Location { get; set; }
     }
 }
 
 namespace Microsoft.Phone.Controls.Maps.Platform
 {
-    public class Location
-    {
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-    }
+    /// <summary>The app imports this namespace and uses nothing in it.</summary>
+    public class Location { }
 }
 
 namespace System.Windows.Ink
@@ -209,10 +161,7 @@ namespace System.Windows.Documents
     public class Hyperlink : Inline
     {
         public List<Inline> Inlines { get; } = new List<Inline>();
-        public Uri NavigateUri { get; set; }
-        public event RoutedEventHandler Click;
     }
-    public class LineBreak : Inline { }
 }
 
 namespace System.Windows.Automation.Peers
@@ -222,7 +171,7 @@ namespace System.Windows.Automation.Peers
 
 namespace System.Windows.Automation.Provider
 {
-    public interface IInvokeProvider { void Invoke(); }
+    public interface IInvokeProvider { }
 }
 
 namespace Tencent

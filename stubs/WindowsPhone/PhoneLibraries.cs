@@ -12,45 +12,27 @@ namespace Microsoft.Phone.Controls
     public class WrapPanel : Panel
     {
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
-        public double ItemWidth { get; set; } = double.NaN;
-        public double ItemHeight { get; set; } = double.NaN;
     }
 }
 
 namespace Coding4Fun.Phone.Controls
 {
-    public class PopUpEventArgs<T, TPopUpResult> : EventArgs
-    {
-        public T Result { get; set; }
-        public TPopUpResult PopUpResult { get; set; }
-        public Exception Error { get; set; }
-    }
-
     public enum PopUpResult { Ok, Cancelled, UserDismissed, NoResponse }
 
-    /// <summary>A prompt shows itself through the phone's output; Show, Hide and Completed as in Coding4Fun.</summary>
+    /// <summary>A prompt shows itself through the phone's output; Show and Hide as in Coding4Fun.</summary>
     public abstract class PopUp<T, TPopUpResult> : ContentControl
     {
-        public bool IsOpen { get; private set; }
-        public event EventHandler<PopUpEventArgs<T, TPopUpResult>> Completed;
-        public virtual void Show() { IsOpen = true; }
-        public virtual void Hide() { IsOpen = false; }
-        protected void OnCompleted(PopUpEventArgs<T, TPopUpResult> e) { IsOpen = false; Completed?.Invoke(this, e); }
+        public virtual void Show() { }
+        public virtual void Hide() { }
     }
 
     public class ToastPrompt : PopUp<string, PopUpResult>
     {
-        public string Title { get; set; }
         public string Message { get; set; }
-        public ImageSource ImageSource { get; set; }
         public bool IsTimerEnabled { get; set; } = true;
-        public int MillisecondsUntilHidden { get; set; } = 4000;
-        public TextWrapping TextWrapping { get; set; }
-        public Orientation TextOrientation { get; set; }
 
         public override void Show()
         {
-            base.Show();
             WindowsPhone.Phone.Show("Toast: " + Message);
         }
     }
@@ -59,19 +41,16 @@ namespace Coding4Fun.Phone.Controls
     {
         public string Title { get; set; }
         public string Message { get; set; }
-        public bool IsCancelVisible { get; set; }
         public List<Button> ActionPopUpButtons { get; } = new List<Button>();
 
         /// <summary>Prints the prompt, then presses the button of the person's next answer (OK unless told otherwise).</summary>
         public override void Show()
         {
-            base.Show();
             var answer = WindowsPhone.Phone.Ask(Title, Message);
             Dispatcher.BeginInvoke(() =>
             {
                 int index = answer == MessageBoxResult.OK ? 0 : 1;
                 if (index < ActionPopUpButtons.Count) ActionPopUpButtons[index].RaiseTap();
-                else OnCompleted(new PopUpEventArgs<string, PopUpResult> { PopUpResult = answer == MessageBoxResult.OK ? PopUpResult.Ok : PopUpResult.Cancelled });
             });
         }
     }
@@ -103,26 +82,17 @@ namespace LazyListBox
         void SetScrolling(bool scrolling)
         {
             IsScrolling = scrolling;
-            ScrollingStateChanged?.Invoke(this, new ScrollingStateChangedEventArgs(!scrolling, scrolling));
+            ScrollingStateChanged?.Invoke(this, new ScrollingStateChangedEventArgs());
         }
     }
 
-    public class ScrollingStateChangedEventArgs : EventArgs
-    {
-        public ScrollingStateChangedEventArgs(bool oldValue, bool newValue) { OldValue = oldValue; NewValue = newValue; }
-        public bool OldValue { get; }
-        public bool NewValue { get; }
-    }
+    public class ScrollingStateChangedEventArgs : EventArgs { }
 }
 
 namespace BaiduAd
 {
-    /// <summary>An ad control: holds its properties, shows no ad.</summary>
-    public class AdView : Control
-    {
-        public string AppSid { get; set; }
-        public string AppSec { get; set; }
-    }
+    /// <summary>An ad control: shows no ad (the app imports its namespace and places none).</summary>
+    public class AdView : Control { }
 }
 
 namespace Microsoft.Phone.Controls
@@ -130,11 +100,7 @@ namespace Microsoft.Phone.Controls
     /// <summary>The toolkit's text box with a hint and an action icon; a person's tap on it taps the action icon.</summary>
     public class PhoneTextBox : TextBox
     {
-        public string Hint { get; set; }
         public ImageSource ActionIcon { get; set; }
-        public bool LengthIndicatorVisible { get; set; }
-        public int LengthIndicatorThreshold { get; set; }
-        public int DisplayedMaxLength { get; set; }
         public event EventHandler ActionIconTapped;
 
         protected override void OnTapped()
@@ -150,7 +116,5 @@ namespace Microsoft.Phone.Controls
     public class ToggleSwitch : System.Windows.Controls.Primitives.ToggleButton
     {
         public object Header { get; set; }
-        public DataTemplate HeaderTemplate { get; set; }
-        public Brush SwitchForeground { get; set; }
     }
 }

@@ -4,8 +4,5 @@ using System.Windows.Controls;
 
 namespace System.Windows.Controls.Primitives
 {
-    public class ScrollBar : RangeBase
-    {
-        public Orientation Orientation { get; set; } = Orientation.Vertical;
-    }
+    public class ScrollBar : RangeBase { }
 }

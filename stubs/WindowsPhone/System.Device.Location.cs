@@ -6,34 +6,19 @@ namespace System.Device.Location
 {
     public enum GeoPositionAccuracy { Default, High }
     public enum GeoPositionStatus { Ready, Initializing, NoData, Disabled }
-    public enum GeoPositionPermission { Unknown, Granted, Denied }
 
     public class GeoCoordinate
     {
         public static readonly GeoCoordinate Unknown = new GeoCoordinate(double.NaN, double.NaN);
-        public GeoCoordinate() : this(double.NaN, double.NaN) { }
         public GeoCoordinate(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public double Altitude { get; set; }
-        public double HorizontalAccuracy { get; set; }
-        public bool IsUnknown { get { return double.IsNaN(Latitude) || double.IsNaN(Longitude); } }
-
-        /// <summary>The great-circle distance in metres.</summary>
-        public double GetDistanceTo(GeoCoordinate other)
-        {
-            double r = 6371000, d2r = Math.PI / 180;
-            double dLat = (other.Latitude - Latitude) * d2r, dLon = (other.Longitude - Longitude) * d2r;
-            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(Latitude * d2r) * Math.Cos(other.Latitude * d2r) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
-            return 2 * r * Math.Asin(Math.Sqrt(a));
-        }
     }
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T location) { Timestamp = timestamp; Location = location; }
+        public GeoPosition(T location) { Location = location; }
         public T Location { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
     }
 
     public class GeoPositionChangedEventArgs<T> : EventArgs
@@ -50,13 +35,10 @@ namespace System.Device.Location
 
     public class GeoCoordinateWatcher : IDisposable
     {
-        public GeoCoordinateWatcher() { }
-        public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy) { DesiredAccuracy = desiredAccuracy; }
-        public GeoPositionAccuracy DesiredAccuracy { get; }
+        public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy) { }
         public double MovementThreshold { get; set; }
         public GeoPositionStatus Status { get; private set; } = GeoPositionStatus.NoData;
-        public GeoPositionPermission Permission { get { return GeoPositionPermission.Granted; } }
-        public GeoPosition<GeoCoordinate> Position { get; private set; } = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, GeoCoordinate.Unknown);
+        public GeoPosition<GeoCoordinate> Position { get; private set; } = new GeoPosition<GeoCoordinate>(GeoCoordinate.Unknown);
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
 
@@ -74,15 +56,13 @@ namespace System.Device.Location
 
         public void Start() { Start(false); }
 
-        public bool TryStart(bool suppressPermissionPrompt, TimeSpan timeout) { Start(); return Status == GeoPositionStatus.Ready; }
-
         public void Start(bool suppressPermissionPrompt)
         {
             var here = Configured;
             Status = here == null ? GeoPositionStatus.NoData : GeoPositionStatus.Ready;
             StatusChanged?.Invoke(this, new GeoPositionStatusChangedEventArgs(Status));
             if (here == null) return;
-            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, here);
+            Position = new GeoPosition<GeoCoordinate>(here);
             PositionChanged?.Invoke(this, new GeoPositionChangedEventArgs<GeoCoordinate>(Position));
         }
 

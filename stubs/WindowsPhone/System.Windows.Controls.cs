@@ -14,8 +14,6 @@ namespace System.Windows.Controls
 {
     public enum Orientation { Vertical, Horizontal }
     public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
-    public enum SelectionMode { Single, Multiple, Extended }
-    public enum ClickMode { Release, Press, Hover }
 
     public class UIElementCollection : Collection<UIElement>
     {
@@ -36,24 +34,21 @@ namespace System.Windows.Controls
         internal override IEnumerable<UIElement> VisualChildren { get { return Children; } }
     }
 
-    public class RowDefinition { public GridLength Height { get; set; } public double MinHeight { get; set; } public double MaxHeight { get; set; } }
-    public class ColumnDefinition { public GridLength Width { get; set; } public double MinWidth { get; set; } public double MaxWidth { get; set; } }
+    public class RowDefinition { public GridLength Height { get; set; } public double MinHeight { get; set; } }
+    public class ColumnDefinition { public GridLength Width { get; set; } }
 
     public class Grid : Panel
     {
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public List<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
         public List<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
-        public bool ShowGridLines { get; set; }
         public static void SetRow(UIElement e, int v) { e.SetValue(RowProperty, v); }
         public static int GetRow(UIElement e) { return (int)e.GetValue(RowProperty); }
         public static void SetColumn(UIElement e, int v) { e.SetValue(ColumnProperty, v); }
         public static int GetColumn(UIElement e) { return (int)e.GetValue(ColumnProperty); }
         public static void SetRowSpan(UIElement e, int v) { e.SetValue(RowSpanProperty, v); }
-        public static void SetColumnSpan(UIElement e, int v) { e.SetValue(ColumnSpanProperty, v); }
     }
 
     public class StackPanel : Panel
@@ -61,20 +56,7 @@ namespace System.Windows.Controls
         public Orientation Orientation { get; set; }
     }
 
-    public class VirtualizingStackPanel : StackPanel { }
-
-    public class Canvas : Panel
-    {
-        public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), null);
-        public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), null);
-        public static readonly DependencyProperty ZIndexProperty = DependencyProperty.RegisterAttached("ZIndex", typeof(int), typeof(Canvas), null);
-        public static void SetLeft(UIElement e, double v) { e.SetValue(LeftProperty, v); }
-        public static double GetLeft(UIElement e) { return (double)e.GetValue(LeftProperty); }
-        public static void SetTop(UIElement e, double v) { e.SetValue(TopProperty, v); }
-        public static double GetTop(UIElement e) { return (double)e.GetValue(TopProperty); }
-        public static void SetZIndex(UIElement e, int v) { e.SetValue(ZIndexProperty, v); }
-        public static int GetZIndex(UIElement e) { return (int)e.GetValue(ZIndexProperty); }
-    }
+    public class Canvas : Panel { }
 
     [ContentProperty("Child")]
     public class Border : FrameworkElement
@@ -84,7 +66,6 @@ namespace System.Windows.Controls
         public Brush Background { get; set; }
         public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public CornerRadius CornerRadius { get; set; }
         public Thickness Padding { get; set; }
         internal override IEnumerable<UIElement> VisualChildren { get { if (child != null) yield return child; } }
     }
@@ -100,15 +81,8 @@ namespace System.Windows.Controls
         public Thickness Padding { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
-        public FontStyle FontStyle { get; set; }
         public HorizontalAlignment HorizontalContentAlignment { get; set; }
-        public VerticalAlignment VerticalContentAlignment { get; set; }
-        public ControlTemplate Template { get; set; }
-        public bool IsTabStop { get; set; } = true;
-        public int TabIndex { get; set; }
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
-        public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         internal static Control focused;
 
@@ -125,20 +99,13 @@ namespace System.Windows.Controls
             RaiseGotFocus();
             return true;
         }
-
-        public bool ApplyTemplate() { return true; }
-        protected virtual void OnApplyTemplate() { }
-        protected DependencyObject GetTemplateChild(string childName) { return FindName(childName) as DependencyObject; }
     }
-
-    public delegate void DependencyPropertyChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e);
 
     [ContentProperty("Content")]
     public class ContentControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), null);
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
-        public DataTemplate ContentTemplate { get; set; }
 
         internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
         {
@@ -161,7 +128,6 @@ namespace System.Windows.Controls
     {
         object content;
         public object Content { get { return content; } set { if (content is UIElement o) o.visualParent = null; content = value; SetVisualParent(value as UIElement); } }
-        public DataTemplate ContentTemplate { get; set; }
         internal override IEnumerable<UIElement> VisualChildren { get { if (content is UIElement e) yield return e; } }
     }
 
@@ -176,14 +142,11 @@ namespace System.Windows.Controls
     public class ScrollViewer : ContentControl
     {
         public double VerticalOffset { get; private set; }
-        public double HorizontalOffset { get; private set; }
         public double ScrollableHeight { get { return 0; } }
-        public double ViewportHeight { get { return 800; } }
         public double ExtentHeight { get; internal set; } = 800;
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
         public void ScrollToVerticalOffset(double offset) { VerticalOffset = offset; }
-        public void ScrollToHorizontalOffset(double offset) { HorizontalOffset = offset; }
     }
 
     public class TextBlock : FrameworkElement
@@ -193,13 +156,10 @@ namespace System.Windows.Controls
         public Brush Foreground { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
-        public FontStyle FontStyle { get; set; }
         public TextWrapping TextWrapping { get; set; }
         public TextAlignment TextAlignment { get; set; }
         public TextTrimming TextTrimming { get; set; }
         public Thickness Padding { get; set; }
-        public double LineHeight { get; set; }
     }
 
     public enum TextTrimming { None, WordEllipsis }
@@ -211,23 +171,15 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata(""));
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
-        public int MaxLength { get; set; }
         public bool AcceptsReturn { get; set; }
-        public bool IsReadOnly { get; set; }
         public TextWrapping TextWrapping { get; set; }
         public TextAlignment TextAlignment { get; set; }
         public InputScope InputScope { get; set; }
         public int SelectionStart { get; set; }
         public int SelectionLength { get; set; }
-        public string SelectedText { get { return ""; } }
-        public Brush SelectionBackground { get; set; }
-        public Brush SelectionForeground { get; set; }
-        public Brush CaretBrush { get; set; }
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public event TextChangedEventHandler TextChanged;
         public event RoutedEventHandler SelectionChanged;
-        public void Select(int start, int length) { SelectionStart = start; SelectionLength = length; }
-        public void SelectAll() { }
 
         /// <summary>A finger on the box gives it the focus.</summary>
         protected override void OnTapped() { Focus(); }
@@ -242,11 +194,7 @@ namespace System.Windows.Controls
     public class PasswordBox : Control
     {
         string password = "";
-        public string Password { get { return password; } set { password = value ?? ""; PasswordChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); } }
-        public int MaxLength { get; set; }
-        public char PasswordChar { get; set; } = '●';
-        public event RoutedEventHandler PasswordChanged;
-        public void SelectAll() { }
+        public string Password { get { return password; } set { password = value ?? ""; } }
     }
 
     public class Image : FrameworkElement
@@ -255,37 +203,11 @@ namespace System.Windows.Controls
         public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Stretch Stretch { get; set; } = Stretch.Uniform;
         public event EventHandler<RoutedEventArgs> ImageOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-    }
-
-    public class MediaElement : FrameworkElement
-    {
-        public Uri Source { get; set; }
-        public bool AutoPlay { get; set; }
-        public double Volume { get; set; }
-        public void Play() { }
-        public void Stop() { }
-        public void Pause() { }
-        public void SetSource(System.IO.Stream stream) { }
-        public event RoutedEventHandler MediaEnded;
-        public event RoutedEventHandler MediaOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
     }
 
     public class Button : ButtonBase { }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-        public string TargetName { get; set; }
-    }
-
     public class CheckBox : ToggleButton { }
-
-    public class RadioButton : ToggleButton
-    {
-        public string GroupName { get; set; }
-    }
 
     public class ProgressBar : RangeBase
     {
@@ -299,9 +221,6 @@ namespace System.Windows.Controls
         readonly ItemsControl owner;
         internal ItemContainerGenerator(ItemsControl owner) { this.owner = owner; }
         public int IndexFromContainer(DependencyObject container) { return owner.containers.IndexOf(container as UIElement); }
-        public DependencyObject ContainerFromIndex(int index) { return index >= 0 && index < owner.containers.Count ? owner.containers[index] : null; }
-        public DependencyObject ContainerFromItem(object item) { return ContainerFromIndex(owner.IndexOfItem(item)); }
-        public object ItemFromContainer(DependencyObject container) { int i = IndexFromContainer(container); return i < 0 ? null : owner.ItemAt(i); }
     }
 
     public class ItemsPanelTemplate : DataTemplate { }
@@ -336,7 +255,6 @@ namespace System.Windows.Controls
             }
         }
         public ItemsPanelTemplate ItemsPanel { get; set; }
-        public string DisplayMemberPath { get; set; }
 
         public IEnumerable ItemsSource
         {
@@ -397,8 +315,7 @@ namespace System.Windows.Controls
                 else
                 {
                     c.DataContext = item;
-                    var root = ItemTemplate?.LoadContent() as UIElement
-                        ?? new TextBlock { Text = Convert.ToString(DisplayMemberPath == null ? item : Data.Binding.Evaluate(item, DisplayMemberPath)) };
+                    var root = ItemTemplate?.LoadContent() as UIElement ?? new TextBlock { Text = Convert.ToString(item) };
                     c.Content = new Border { Child = new ContentControl { Content = new ContentPresenter { Content = root } } };
                 }
                 container = c;
@@ -413,9 +330,8 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; }
-        public IList RemovedItems { get; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -431,10 +347,9 @@ namespace System.Windows.Controls
             set
             {
                 if (value == selectedIndex) return;
-                var old = SelectedItem;
                 selectedIndex = value;
                 var now = SelectedItem;
-                OnSelectionChanged(new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }));
+                OnSelectionChanged(new SelectionChangedEventArgs(now == null ? new object[0] : new[] { now }));
             }
         }
 
@@ -461,14 +376,10 @@ namespace System.Windows.Controls
     public class ListBox : Selector
     {
         protected override bool IsItemItsOwnContainerOverride(object item) { return item is ListBoxItem; }
-        public SelectionMode SelectionMode { get; set; }
         public void ScrollIntoView(object item) { }
     }
 
-    public class ListBoxItem : ContentControl
-    {
-        public bool IsSelected { get; set; }
-    }
+    public class ListBoxItem : ContentControl { }
 }
 
 namespace System.Windows.Controls.Primitives
@@ -476,7 +387,6 @@ namespace System.Windows.Controls.Primitives
     public class ButtonBase : ContentControl
     {
         public event RoutedEventHandler Click;
-        public ClickMode ClickMode { get; set; }
 
         /// <summary>A person taps the button: Click, as on the phone.</summary>
         protected override void OnTapped()
@@ -491,7 +401,6 @@ namespace System.Windows.Controls.Primitives
     {
         public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false));
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
-        public bool IsThreeState { get; set; }
         public event RoutedEventHandler Checked;
         public event RoutedEventHandler Unchecked;
 
@@ -517,10 +426,7 @@ namespace System.Windows.Controls.Primitives
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), null);
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(RangeBase), new PropertyMetadata(100.0));
         public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public double Minimum { get; set; }
         public double Maximum { get { return (double)GetValue(MaximumProperty); } set { SetValue(MaximumProperty, value); } }
-        public double SmallChange { get; set; }
-        public double LargeChange { get; set; }
         public event RoutedPropertyChangedEventHandler<double> ValueChanged;
     }
 
@@ -530,8 +436,6 @@ namespace System.Windows.Controls.Primitives
         UIElement child;
         bool isOpen;
         public UIElement Child { get { return child; } set { if (child != null) child.visualParent = null; child = value; SetVisualParent(value); } }
-        public double HorizontalOffset { get; set; }
-        public double VerticalOffset { get; set; }
         public event EventHandler Opened;
         public event EventHandler Closed;
 
@@ -556,11 +460,6 @@ namespace System.Windows.Controls.Primitives
 
 namespace System.Windows
 {
-    public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
-    {
-        public RoutedPropertyChangedEventArgs(T oldValue, T newValue) { OldValue = oldValue; NewValue = newValue; }
-        public T OldValue { get; }
-        public T NewValue { get; }
-    }
+    public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs { }
     public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
 }

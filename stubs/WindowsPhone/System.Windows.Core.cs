@@ -32,37 +32,22 @@ namespace System.Windows.Markup
 
 namespace System.Windows
 {
-    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
-
     public class PropertyMetadata
     {
         public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
-        public PropertyMetadata(PropertyChangedCallback callback) { PropertyChangedCallback = callback; }
-        public PropertyMetadata(object defaultValue, PropertyChangedCallback callback) { DefaultValue = defaultValue; PropertyChangedCallback = callback; }
         public object DefaultValue { get; set; }
-        public PropertyChangedCallback PropertyChangedCallback { get; set; }
-    }
-
-    public class DependencyPropertyChangedEventArgs : EventArgs
-    {
-        public DependencyPropertyChangedEventArgs(DependencyProperty p, object oldValue, object newValue) { Property = p; OldValue = oldValue; NewValue = newValue; }
-        public DependencyProperty Property { get; }
-        public object OldValue { get; }
-        public object NewValue { get; }
     }
 
     public sealed class DependencyProperty
     {
         public static readonly object UnsetValue = new object();
         internal static readonly Dictionary<(Type, string), DependencyProperty> All = new Dictionary<(Type, string), DependencyProperty>();
-        public string Name { get; private set; }
         public Type PropertyType { get; private set; }
-        public Type OwnerType { get; private set; }
         internal PropertyMetadata Metadata;
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            var p = new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = typeMetadata };
+            var p = new DependencyProperty { PropertyType = propertyType, Metadata = typeMetadata };
             lock (All) All[(ownerType, name)] = p;
             return p;
         }
@@ -96,8 +81,6 @@ namespace System.Windows
 
         public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
 
-        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
-
         public object GetValue(DependencyProperty dp)
         {
             return values.TryGetValue(dp, out var v) ? v : dp.DefaultValue;
@@ -112,14 +95,8 @@ namespace System.Windows
         {
             var old = GetValue(dp);
             values[dp] = value;
-            if (!Equals(old, value))
-            {
-                dp.Metadata?.PropertyChangedCallback?.Invoke(this, new DependencyPropertyChangedEventArgs(dp, old, value));
-                OnValueChanged(dp, old, value);
-            }
+            if (!Equals(old, value)) OnValueChanged(dp, old, value);
         }
-
-        public void ClearValue(DependencyProperty dp) { values.Remove(dp); }
 
         internal virtual void OnValueChanged(DependencyProperty dp, object oldValue, object newValue) { }
     }
@@ -129,7 +106,6 @@ namespace System.Windows
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextWrapping { Wrap, NoWrap }
     public enum TextAlignment { Center, Left, Right, Justify }
-    public enum FlowDirection { LeftToRight, RightToLeft }
     public enum GridUnitType { Auto, Pixel, Star }
     public enum MessageBoxButton { OK, OKCancel }
     public enum MessageBoxResult { None, OK, Cancel, Yes, No }
@@ -210,24 +186,12 @@ namespace System.Windows
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
-    public class ExceptionRoutedEventArgs : RoutedEventArgs
-    {
-        public Exception ErrorException { get; set; }
-    }
-
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
         public ApplicationUnhandledExceptionEventArgs(Exception e, bool handled) { ExceptionObject = e; Handled = handled; }
         public Exception ExceptionObject { get; set; }
         public bool Handled { get; set; }
     }
-
-    public class SizeChangedEventArgs : RoutedEventArgs
-    {
-        public Size NewSize { get; set; }
-        public Size PreviousSize { get; set; }
-    }
-    public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
 
     public class UIElement : DependencyObject
     {
@@ -238,12 +202,7 @@ namespace System.Windows
         public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public bool IsHitTestVisible { get; set; } = true;
         public Transform RenderTransform { get; set; }
-        public Point RenderTransformOrigin { get; set; }
-        public Projection Projection { get; set; }
         public Geometry Clip { get; set; }
-        public CacheMode CacheMode { get; set; }
-        public Size DesiredSize { get; internal set; }
-        public Size RenderSize { get; internal set; }
 
         internal UIElement visualParent;
 
@@ -254,14 +213,9 @@ namespace System.Windows
         public event MouseButtonEventHandler MouseLeftButtonUp;
         public event MouseEventHandler MouseMove;
         public event MouseEventHandler MouseEnter;
-        public event MouseEventHandler MouseLeave;
         public event RoutedEventHandler GotFocus;
         public event RoutedEventHandler LostFocus;
-        public event KeyEventHandler KeyDown;
-        public event KeyEventHandler KeyUp;
         public event TextCompositionEventHandler TextInput;
-        public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
-        public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
 
         /// <summary>A person taps the element: the mouse events a finger makes, then Tap, bubbling up the tree until handled.</summary>
@@ -280,28 +234,12 @@ namespace System.Windows
         /// <summary>What the element itself does when tapped (a button clicks), before Tap.</summary>
         protected virtual void OnTapped() { }
 
-        public void RaiseDoubleTap() { DoubleTap?.Invoke(this, new GestureEventArgs { OriginalSource = this }); }
-
         public void RaiseGotFocus() { GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
         public void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        public void RaiseTextInput(string text) { TextInput?.Invoke(this, new TextCompositionEventArgs { Text = text, OriginalSource = this }); }
-        public void RaiseKeyUp(Key key) { KeyUp?.Invoke(this, new KeyEventArgs { Key = key, OriginalSource = this }); }
         public void RaiseHold() { Hold?.Invoke(this, new GestureEventArgs { OriginalSource = this }); }
-        public void RaiseMouseMove(MouseEventArgs e) { MouseMove?.Invoke(this, e); }
-        public void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) { MouseLeftButtonDown?.Invoke(this, e); }
-        public void RaiseMouseLeftButtonUp(MouseButtonEventArgs e) { MouseLeftButtonUp?.Invoke(this, e); }
-        public void RaiseManipulationDelta(ManipulationDeltaEventArgs e) { ManipulationDelta?.Invoke(this, e); }
         public void RaiseManipulationCompleted(ManipulationCompletedEventArgs e) { ManipulationCompleted?.Invoke(this, e); }
 
         public void UpdateLayout() { }
-        public void InvalidateArrange() { }
-        public void InvalidateMeasure() { }
-        public void Measure(Size availableSize) { DesiredSize = availableSize; }
-        public void Arrange(Rect finalRect) { RenderSize = new Size(finalRect.Width, finalRect.Height); }
-        public bool CaptureMouse() { return true; }
-        public void ReleaseMouseCapture() { }
-
-        public GeneralTransform TransformToVisual(UIElement visual) { return new TranslateTransform(); }
 
         internal virtual IEnumerable<UIElement> VisualChildren { get { yield break; } }
 
@@ -331,18 +269,13 @@ namespace System.Windows
         public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
-        public double MinWidth { get; set; }
         public double MinHeight { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
         public double ActualWidth { get { return double.IsNaN(Width) ? 480 : Width; } }
         public double ActualHeight { get { return double.IsNaN(Height) ? 800 : Height; } }
         public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
-        public FlowDirection FlowDirection { get; set; }
         public Style Style { get; set; }
-        public System.Globalization.CultureInfo Language { get; set; }
 
         public ResourceDictionary Resources
         {
@@ -368,9 +301,6 @@ namespace System.Windows
         }
 
         public event RoutedEventHandler Loaded;
-        public event RoutedEventHandler Unloaded;
-        public event EventHandler LayoutUpdated;
-        public event SizeChangedEventHandler SizeChanged;
 
         internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
         {
@@ -402,8 +332,6 @@ namespace System.Windows
         {
             (nameScope ?? (nameScope = new Dictionary<string, object>()))[name] = element;
         }
-
-        public void SetBinding(DependencyProperty dp, Binding binding) { AddBinding(dp, null, binding); }
 
         internal void AddBinding(DependencyProperty dp, PropertyInfo prop, Binding binding)
         {
@@ -467,28 +395,15 @@ namespace System.Windows
         internal void RaiseUnloaded()
         {
             loaded = false;
-            Unloaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
     }
 
-    public class Cursors { }
-
-    public class VisualState : DependencyObject { public string Name { get; set; } }
-    public class VisualStateChangedEventArgs : EventArgs
-    {
-        public VisualState OldState { get; set; }
-        public VisualState NewState { get; set; }
-    }
+    public class VisualStateChangedEventArgs : EventArgs { }
 
     public class DataTemplate : DependencyObject
     {
         internal Func<DependencyObject> Factory;
         public DependencyObject LoadContent() { return Factory?.Invoke(); }
-    }
-
-    public class ControlTemplate : DataTemplate
-    {
-        public Type TargetType { get; set; }
     }
 
     public class Setter
@@ -500,10 +415,7 @@ namespace System.Windows
     [ContentProperty("Setters")]
     public class Style
     {
-        public Style() { }
-        public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; set; }
-        public Style BasedOn { get; set; }
         public List<Setter> Setters { get; } = new List<Setter>();
     }
 
@@ -537,17 +449,12 @@ namespace System.Windows
         }
 
         public void Add(object key, object value) { items.Add(key, value); }
-        public bool Contains(object key) { return this[key] != null; }
-        public bool Remove(object key) { return items.Remove(key); }
-        public int Count { get { return items.Count; } }
 
         public IEnumerator GetEnumerator()
         {
             foreach (var kv in items) yield return new DictionaryEntry(kv.Key, kv.Value);
         }
     }
-
-    public class StartupEventArgs : EventArgs { }
 
     public class Application
     {
@@ -566,8 +473,6 @@ namespace System.Windows
         public SilverlightHost Host { get; } = new SilverlightHost();
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
-        public event StartupEventHandler Startup;
-        public event EventHandler Exit;
 
         public List<object> ApplicationLifetimeObjects { get; } = new List<object>();
 
@@ -587,30 +492,18 @@ namespace System.Windows
         public static StreamResourceInfo GetResourceStream(Uri uriResource)
         {
             var stream = Xaml.XamlLoader.OpenResource(uriResource);
-            return stream == null ? null : new StreamResourceInfo(stream, null);
+            return stream == null ? null : new StreamResourceInfo(stream);
         }
     }
-
-    public delegate void StartupEventHandler(object sender, StartupEventArgs e);
 
     public class SilverlightHost
     {
         public Settings Settings { get; } = new Settings();
-        public Content Content { get; } = new Content();
     }
 
     public class Settings
     {
         public bool EnableFrameRateCounter { get; set; }
-        public bool EnableRedrawRegions { get; set; }
-        public bool EnableCacheVisualization { get; set; }
-    }
-
-    public class Content
-    {
-        public double ActualWidth { get { return 480; } }
-        public double ActualHeight { get { return 800; } }
-        public double ScaleFactor { get { return 100; } }
     }
 
     public class Deployment
@@ -640,9 +533,8 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public StreamResourceInfo(Stream stream) { Stream = stream; }
         public Stream Stream { get; }
-        public string ContentType { get; }
     }
 }
 
@@ -653,13 +545,10 @@ namespace System.Windows.Data
     public interface IValueConverter
     {
         object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
-        object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
     }
 
     public class Binding
     {
-        public Binding() { }
-        public Binding(string path) { Path = new PropertyPath(path); }
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; }
         public object Source { get; set; }

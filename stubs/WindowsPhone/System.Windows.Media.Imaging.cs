@@ -7,9 +7,6 @@ using SkiaSharp;
 
 namespace System.Windows.Media.Imaging
 {
-    [Flags]
-    public enum BitmapCreateOptions { None = 0, DelayCreation = 2, IgnoreImageCache = 8, BackgroundCreation = 16 }
-
     public class BitmapSource : ImageSource
     {
         public int PixelWidth { get; protected set; }
@@ -51,12 +48,6 @@ namespace System.Windows.Media.Imaging
         Uri uriSource;
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
-        public BitmapCreateOptions CreateOptions { get; set; }
-        public int DecodePixelWidth { get; set; }
-        public int DecodePixelHeight { get; set; }
-        public event EventHandler<RoutedEventArgs> ImageOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-        public event EventHandler<DownloadProgressEventArgs> DownloadProgress;
 
         /// <summary>A picture of the app's own (an embedded file) is decoded; a web address is only kept, as nothing is shown.</summary>
         public Uri UriSource
@@ -73,15 +64,7 @@ namespace System.Windows.Media.Imaging
                 }
             }
         }
-
-        public override void SetSource(Stream streamSource)
-        {
-            base.SetSource(streamSource);
-            ImageOpened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
-        }
     }
-
-    public class DownloadProgressEventArgs : EventArgs { public int Progress { get; set; } }
 
     public class WriteableBitmap : BitmapSource
     {
@@ -137,26 +120,6 @@ namespace System.Windows.Media.Imaging
         {
             bitmap.SaveJpeg(targetStream, targetWidth, targetHeight, quality);
         }
-
-        public static void LoadJpeg(this WriteableBitmap bitmap, Stream sourceStream)
-        {
-            bitmap.SetSource(sourceStream);
-        }
-    }
-
-    public static class PictureDecoder
-    {
-        public static WriteableBitmap DecodeJpeg(Stream source)
-        {
-            var b = new WriteableBitmap(1, 1);
-            b.SetSource(source);
-            return b;
-        }
-
-        public static WriteableBitmap DecodeJpeg(Stream source, int maxPixelWidth, int maxPixelHeight)
-        {
-            return DecodeJpeg(source);
-        }
     }
 }
 
@@ -172,7 +135,6 @@ namespace System.Windows.Shapes
         public Stretch Stretch { get; set; }
     }
 
-    public class Rectangle : Shape { public double RadiusX { get; set; } public double RadiusY { get; set; } }
+    public class Rectangle : Shape { }
     public class Ellipse : Shape { }
-    public class Line : Shape { public double X1 { get; set; } public double Y1 { get; set; } public double X2 { get; set; } public double Y2 { get; set; } }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Silverlight's renderer, plain, for WriteableBitmap(element, transform) and WriteableBitmap.Render: the
 // pictures of the visible Images inside the element, drawn one over another from its top left through SkiaSharp, with
-// each element's RenderTransform (rotate, scale, composite) and Clip (rectangle, ellipse). Layout offsets, text and
+// each element's RenderTransform (rotate, composite) and Clip (rectangle, ellipse). Layout offsets, text and
 // shapes are not drawn.
 using System.Windows.Controls;
 using SkiaSharp;
@@ -28,7 +28,6 @@ namespace System.Windows.Media.Imaging
         internal static (double X, double Y) Scale(Transform t)
         {
             if (t is CompositeTransform c) return (c.ScaleX, c.ScaleY);
-            if (t is ScaleTransform s) return (s.ScaleX, s.ScaleY);
             return (1, 1);
         }
 
@@ -83,8 +82,6 @@ namespace System.Windows.Media.Imaging
         {
             if (t is RotateTransform rt)
                 canvas.RotateDegrees((float)rt.Angle, (float)rt.CenterX, (float)rt.CenterY);
-            else if (t is ScaleTransform st)
-                canvas.Scale((float)st.ScaleX, (float)st.ScaleY, (float)st.CenterX, (float)st.CenterY);
             else if (t is CompositeTransform c)
             {
                 canvas.Translate((float)(c.TranslateX + c.CenterX), (float)(c.TranslateY + c.CenterY));

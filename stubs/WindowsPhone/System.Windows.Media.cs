@@ -36,23 +36,10 @@ namespace System.Windows.Media
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
         public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
-        public static Color Green { get { return Color.FromArgb(255, 0, 128, 0); } }
-        public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
-        public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
-        public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
-        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
-        public static Color Orange { get { return Color.FromArgb(255, 255, 165, 0); } }
-        public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
-        public static Color Brown { get { return Color.FromArgb(255, 165, 42, 42); } }
-        public static Color Purple { get { return Color.FromArgb(255, 128, 0, 128); } }
-        public static Color Magenta { get { return Color.FromArgb(255, 255, 0, 255); } }
-        public static Color Cyan { get { return Color.FromArgb(255, 0, 255, 255); } }
     }
 
     public class Brush : DependencyObject
     {
-        public double Opacity { get; set; } = 1;
-        public Transform Transform { get; set; }
         public Transform RelativeTransform { get; set; }
     }
 
@@ -64,14 +51,10 @@ namespace System.Windows.Media
     }
 
     public enum Stretch { None, Fill, Uniform, UniformToFill }
-    public enum AlignmentX { Left, Center, Right }
-    public enum AlignmentY { Top, Center, Bottom }
 
     public class TileBrush : Brush
     {
         public Stretch Stretch { get; set; } = Stretch.Fill;
-        public AlignmentX AlignmentX { get; set; }
-        public AlignmentY AlignmentY { get; set; }
     }
 
     public class ImageBrush : TileBrush
@@ -92,16 +75,6 @@ namespace System.Windows.Media
         }
     }
 
-    public class GradientStop : DependencyObject { public Color Color { get; set; } public double Offset { get; set; } }
-
-    [ContentProperty("GradientStops")]
-    public class LinearGradientBrush : Brush
-    {
-        public List<GradientStop> GradientStops { get; } = new List<GradientStop>();
-        public Point StartPoint { get; set; }
-        public Point EndPoint { get; set; }
-    }
-
     public class ImageSource : DependencyObject { }
 
     public class FontFamily
@@ -110,17 +83,10 @@ namespace System.Windows.Media
         public string Source { get; }
     }
 
-    public abstract class GeneralTransform : DependencyObject
-    {
-        public Point Transform(Point point) { return point; }
-    }
+    public abstract class GeneralTransform : DependencyObject { }
 
     public class Transform : GeneralTransform { }
-    public class TranslateTransform : Transform { public double X { get; set; } public double Y { get; set; } }
-    public class ScaleTransform : Transform { public double ScaleX { get; set; } = 1; public double ScaleY { get; set; } = 1; public double CenterX { get; set; } public double CenterY { get; set; } }
     public class RotateTransform : Transform { public double Angle { get; set; } public double CenterX { get; set; } public double CenterY { get; set; } }
-    public class SkewTransform : Transform { public double AngleX { get; set; } public double AngleY { get; set; } }
-    public class MatrixTransform : Transform { }
     public class CompositeTransform : Transform
     {
         public double ScaleX { get; set; } = 1;
@@ -130,17 +96,10 @@ namespace System.Windows.Media
         public double TranslateY { get; set; }
         public double CenterX { get; set; }
         public double CenterY { get; set; }
-        public double SkewX { get; set; }
-        public double SkewY { get; set; }
     }
 
-    [ContentProperty("Children")]
-    public class TransformGroup : Transform { public List<Transform> Children { get; } = new List<Transform>(); }
-
-    public class Projection : DependencyObject { }
-    public class PlaneProjection : Projection { public double RotationX { get; set; } public double RotationY { get; set; } public double RotationZ { get; set; } }
     public class Geometry : DependencyObject { }
-    public class RectangleGeometry : Geometry { public Rect Rect { get; set; } public double RadiusX { get; set; } public double RadiusY { get; set; } }
+    public class RectangleGeometry : Geometry { public Rect Rect { get; set; } }
     public class EllipseGeometry : Geometry { public Point Center { get; set; } public double RadiusX { get; set; } public double RadiusY { get; set; } }
     public class CacheMode : DependencyObject { }
     public class BitmapCache : CacheMode { }
@@ -159,8 +118,6 @@ namespace System.Windows.Media
         {
             return ((UIElement)reference).VisualChildren.ElementAt(childIndex);
         }
-
-        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point p, UIElement subtree) { return Enumerable.Empty<UIElement>(); }
     }
 }
 
@@ -168,21 +125,9 @@ namespace System.Windows.Media.Animation
 {
     using System.Windows.Threading;
 
-    public enum FillBehavior { HoldEnd, Stop }
-    public enum EasingMode { EaseOut, EaseIn, EaseInOut }
-
-    public struct RepeatBehavior
-    {
-        public static RepeatBehavior Forever { get { return new RepeatBehavior(); } }
-    }
-
     public class Timeline : DependencyObject
     {
         public Duration Duration { get; set; }
-        public TimeSpan? BeginTime { get; set; }
-        public bool AutoReverse { get; set; }
-        public RepeatBehavior RepeatBehavior { get; set; }
-        public FillBehavior FillBehavior { get; set; }
         public event EventHandler Completed;
         internal void RaiseCompleted() { Completed?.Invoke(this, EventArgs.Empty); }
     }
@@ -192,7 +137,6 @@ namespace System.Windows.Media.Animation
     [ContentProperty("Children")]
     public class Storyboard : Timeline
     {
-        bool running;
         public List<Timeline> Children { get; } = new List<Timeline>();
 
         DispatcherTimer clock;
@@ -201,7 +145,6 @@ namespace System.Windows.Media.Animation
         public void Begin()
         {
             Stop();
-            running = true;
             clock = new DispatcherTimer { Interval = Duration.TimeSpan > TimeSpan.FromMilliseconds(16) ? Duration.TimeSpan : TimeSpan.FromMilliseconds(16) };
             clock.Tick += (s, e) =>
             {
@@ -211,44 +154,14 @@ namespace System.Windows.Media.Animation
             clock.Start();
         }
 
-        public void Stop()
-        {
-            running = false;
-            clock?.Stop();
-        }
-        public void Pause() { }
-        public void Resume() { }
-        public void Seek(TimeSpan offset) { }
-        public ClockState GetCurrentState() { return running ? ClockState.Active : ClockState.Stopped; }
-
-        public static void SetTarget(Timeline timeline, DependencyObject target) { }
-        public static void SetTargetName(Timeline timeline, string name) { }
-        public static void SetTargetProperty(Timeline timeline, PropertyPath path) { }
+        public void Stop() { clock?.Stop(); }
     }
-
-    public enum ClockState { Active, Filling, Stopped }
-
-    public class DoubleAnimation : Timeline
-    {
-        public double? From { get; set; }
-        public double? To { get; set; }
-        public double? By { get; set; }
-        public IEasingFunction EasingFunction { get; set; }
-    }
-
-    public interface IEasingFunction { }
-    public class EasingFunctionBase : DependencyObject, IEasingFunction { public EasingMode EasingMode { get; set; } }
-    public class CubicEase : EasingFunctionBase { }
-    public class ExponentialEase : EasingFunctionBase { public double Exponent { get; set; } }
-    public class QuadraticEase : EasingFunctionBase { }
-    public class SineEase : EasingFunctionBase { }
 }
 
 namespace System.Windows
 {
     public class PropertyPath
     {
-        public PropertyPath(object parameter) { Path = Convert.ToString(parameter); }
         public PropertyPath(string path, params object[] pathParameters) { Path = path; }
         public string Path { get; set; }
     }

@@ -12,28 +12,17 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
-        public object Content { get; }
+        public NavigationEventArgs(Uri uri) { Uri = uri; }
         public Uri Uri { get; }
-        public NavigationMode NavigationMode { get; internal set; }
-        public bool IsNavigationInitiator { get { return true; } }
     }
 
     public class NavigatingCancelEventArgs : CancelEventArgs
     {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
+        public NavigatingCancelEventArgs(Uri uri) { Uri = uri; }
         public Uri Uri { get; }
-        public NavigationMode NavigationMode { get; }
-        public bool IsCancelable { get { return true; } }
     }
 
-    public class NavigationFailedEventArgs : EventArgs
-    {
-        public NavigationFailedEventArgs(Uri uri, Exception e) { Uri = uri; Exception = e; }
-        public Uri Uri { get; }
-        public Exception Exception { get; }
-        public bool Handled { get; set; }
-    }
+    public class NavigationFailedEventArgs : EventArgs { }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
     public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
@@ -59,13 +48,6 @@ namespace System.Windows.Navigation
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
         public bool CanGoBack { get { return frame.CanGoBack; } }
-        public bool CanGoForward { get { return false; } }
         public JournalEntry RemoveBackEntry() { return frame.RemoveBackEntry(); }
-        public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
-        public Uri Source { get { return frame.Source; } }
-        public Uri CurrentSource { get { return frame.CurrentSource; } }
-        public void StopLoading() { }
-        public event NavigatedEventHandler Navigated { add { frame.Navigated += value; } remove { frame.Navigated -= value; } }
-        public event NavigatingCancelEventHandler Navigating { add { frame.Navigating += value; } remove { frame.Navigating -= value; } }
     }
 }

@@ -13,29 +13,20 @@ namespace System.Windows.Threading
         readonly Queue<Action> queue = new Queue<Action>();
         readonly List<DispatcherTimer> timers = new List<DispatcherTimer>();
         readonly AutoResetEvent signal = new AutoResetEvent(false);
-        Thread owner;
 
         /// <summary>The thread that pumps this dispatcher from now on; work and timers left from before are dropped.</summary>
         public void Attach()
         {
-            owner = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(this));
             lock (queue) queue.Clear();
             lock (timers) timers.Clear();
         }
-
-        public bool CheckAccess() { return owner == null || owner == Thread.CurrentThread; }
 
         public DispatcherOperation BeginInvoke(Action a)
         {
             lock (queue) queue.Enqueue(a);
             signal.Set();
             return new DispatcherOperation();
-        }
-
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
         }
 
         /// <summary>The phone's clock moves on: timers fall due as if the time had passed.</summary>

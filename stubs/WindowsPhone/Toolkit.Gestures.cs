@@ -6,12 +6,7 @@ using System.Windows;
 
 namespace Microsoft.Phone.Controls
 {
-    public class GestureEventArgs : EventArgs
-    {
-        public object OriginalSource { get; set; }
-        public bool Handled { get; set; }
-        public Point GetPosition(UIElement relativeTo) { return new Point(); }
-    }
+    public class GestureEventArgs : EventArgs { }
 
     public class DragStartedGestureEventArgs : GestureEventArgs { }
 
@@ -57,23 +52,23 @@ namespace Microsoft.Phone.Controls
         internal void Attach(UIElement on)
         {
             element = on;
-            if (on != null) on.Tap += (s, e) => tap?.Invoke(on, new GestureEventArgs { OriginalSource = e.OriginalSource });
+            if (on != null) on.Tap += (s, e) => tap?.Invoke(on, new GestureEventArgs());
         }
 
         /// <summary>A finger moves over the element by (dx, dy) and lifts.</summary>
         public void RaiseDrag(UIElement element, double dx, double dy)
         {
-            DragStarted?.Invoke(element, new DragStartedGestureEventArgs { OriginalSource = element });
-            DragDelta?.Invoke(element, new DragDeltaGestureEventArgs { OriginalSource = element, HorizontalChange = dx, VerticalChange = dy });
-            DragCompleted?.Invoke(element, new DragCompletedGestureEventArgs { OriginalSource = element, HorizontalChange = dx, VerticalChange = dy });
+            DragStarted?.Invoke(element, new DragStartedGestureEventArgs());
+            DragDelta?.Invoke(element, new DragDeltaGestureEventArgs { HorizontalChange = dx, VerticalChange = dy });
+            DragCompleted?.Invoke(element, new DragCompletedGestureEventArgs { HorizontalChange = dx, VerticalChange = dy });
         }
 
         /// <summary>Two fingers move apart (ratio above 1) or together, and lift.</summary>
         public void RaisePinch(UIElement element, double ratio)
         {
-            PinchStarted?.Invoke(element, new PinchStartedGestureEventArgs { OriginalSource = element });
-            PinchDelta?.Invoke(element, new PinchGestureEventArgs { OriginalSource = element, DistanceRatio = ratio });
-            PinchCompleted?.Invoke(element, new PinchGestureEventArgs { OriginalSource = element, DistanceRatio = ratio });
+            PinchStarted?.Invoke(element, new PinchStartedGestureEventArgs());
+            PinchDelta?.Invoke(element, new PinchGestureEventArgs { DistanceRatio = ratio });
+            PinchCompleted?.Invoke(element, new PinchGestureEventArgs { DistanceRatio = ratio });
         }
     }
 

@@ -11,8 +11,6 @@ namespace Microsoft.Phone.Controls
     public class ListPicker : Selector
     {
         public object Header { get; set; }
-        public DataTemplate FullModeItemTemplate { get; set; }
-        public string FullModeHeader { get; set; }
 
         internal override void OnItemsRealized()
         {
@@ -24,19 +22,13 @@ namespace Microsoft.Phone.Controls
     /// <summary>An item written in the picker's XAML.</summary>
     public class ListPickerItem : ContentControl { }
 
-    public class DateTimeValueChangedEventArgs : EventArgs
-    {
-        public DateTimeValueChangedEventArgs(DateTime? oldDateTime, DateTime? newDateTime) { OldDateTime = oldDateTime; NewDateTime = newDateTime; }
-        public DateTime? OldDateTime { get; private set; }
-        public DateTime? NewDateTime { get; private set; }
-    }
+    public class DateTimeValueChangedEventArgs : EventArgs { }
 
     /// <summary>The toolkit's date picker: Value starts at today; a change raises ValueChanged.</summary>
     public class DatePicker : Control
     {
         DateTime? value = DateTime.Now.Date;
         public object Header { get; set; }
-        public string ValueStringFormat { get; set; } = "{0:d}";
         public event EventHandler<DateTimeValueChangedEventArgs> ValueChanged;
 
         public DateTime? Value
@@ -45,12 +37,11 @@ namespace Microsoft.Phone.Controls
             set
             {
                 if (this.value == value) return;
-                var old = this.value;
                 this.value = value;
-                ValueChanged?.Invoke(this, new DateTimeValueChangedEventArgs(old, value));
+                ValueChanged?.Invoke(this, new DateTimeValueChangedEventArgs());
             }
         }
 
-        public string ValueString { get { return value == null ? "" : string.Format(ValueStringFormat, value); } }
+        public string ValueString { get { return value == null ? "" : string.Format("{0:d}", value); } }
     }
 }

@@ -111,13 +111,6 @@ namespace System.Windows.Xaml
             Apply(doc.Root, dictionary, new Context { Root = dictionary });
         }
 
-        /// <summary>Builds an element tree from XAML text (for the dictionaries and templates the app makes in code).</summary>
-        public static object Parse(string xaml)
-        {
-            var doc = XDocument.Parse(xaml);
-            return Build(doc.Root, new Context());
-        }
-
         static object Build(XElement e, Context ctx)
         {
             var type = ResolveType(e.Name);
