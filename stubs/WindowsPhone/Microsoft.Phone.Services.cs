@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Net;
 using System.Text.Json;
 
@@ -13,12 +14,9 @@ namespace Microsoft.Phone.Info
     {
         public static string DeviceManufacturer { get { return "StandIn"; } }
         public static string DeviceName { get { return "StandInPhone"; } }
-        public static string DeviceFirmwareVersion { get { return "1.0"; } }
-        public static string DeviceHardwareVersion { get { return "1.0"; } }
         public static long DeviceTotalMemory { get { return 512L << 20; } }
         public static long ApplicationCurrentMemoryUsage { get { return 40L << 20; } }
         public static long ApplicationPeakMemoryUsage { get { return 50L << 20; } }
-        public static long ApplicationMemoryUsageLimit { get { return 90L << 20; } }
     }
 
     public static class DeviceExtendedProperties
@@ -39,12 +37,6 @@ namespace Microsoft.Phone.Info
             }
             return propertyValue != null;
         }
-
-        public static object GetValue(string propertyName)
-        {
-            TryGetValue(propertyName, out var v);
-            return v;
-        }
     }
 }
 
@@ -53,43 +45,56 @@ namespace Microsoft.Phone.Notification
     public class HttpNotification
     {
         public Stream Body { get; set; }
-        public IDictionary<string, string> Headers { get; } = new Dictionary<string, string>();
     }
 
     public class HttpNotificationEventArgs : EventArgs { public HttpNotification Notification { get; set; } }
     public class NotificationChannelUriEventArgs : EventArgs { public Uri ChannelUri { get; set; } }
-    public class NotificationChannelErrorEventArgs : EventArgs { public string Message { get; set; } public int ErrorCode { get; set; } }
-    public class NotificationEventArgs : EventArgs { public IDictionary<string, string> Collection { get; } = new Dictionary<string, string>(); }
 
-    /// <summary>A push channel that never gets a URI: no push service is reached from here.</summary>
+    /// <summary>A push channel: opened, it gets an address on this machine (no push service is reached from here), and
+    /// the host's push command hands it raw notifications, as the push service would.</summary>
     public class HttpNotificationChannel
     {
         static readonly Dictionary<string, HttpNotificationChannel> channels = new Dictionary<string, HttpNotificationChannel>();
 
         public HttpNotificationChannel(string channelName) { ChannelName = channelName; }
-        public HttpNotificationChannel(string channelName, string serviceName) { ChannelName = channelName; }
 
         public string ChannelName { get; }
-        public Uri ChannelUri { get { return null; } }
+        public Uri ChannelUri { get; private set; }
         public bool IsShellTileBound { get; private set; }
         public bool IsShellToastBound { get; private set; }
 
         public event EventHandler<NotificationChannelUriEventArgs> ChannelUriUpdated;
-        public event EventHandler<NotificationChannelErrorEventArgs> ErrorOccurred;
         public event EventHandler<HttpNotificationEventArgs> HttpNotificationReceived;
-        public event EventHandler<NotificationEventArgs> ShellToastNotificationReceived;
 
         public static HttpNotificationChannel Find(string channelName)
         {
             lock (channels) return channels.TryGetValue(channelName, out var c) ? c : null;
         }
 
-        public void Open() { lock (channels) channels[ChannelName] = this; }
+        /// <summary>The channel open now (the app opens one), or null: for the host's push command.</summary>
+        public static HttpNotificationChannel Opened { get { lock (channels) return channels.Values.FirstOrDefault(); } }
+
+        /// <summary>A phone where the app was never run: no channel.</summary>
+        public static void Reset() { lock (channels) channels.Clear(); }
+
+        public void Open()
+        {
+            lock (channels) channels[ChannelName] = this;
+            ChannelUri = new Uri("http://localhost/push/" + Uri.EscapeDataString(ChannelName));
+            ChannelUriUpdated?.Invoke(this, new NotificationChannelUriEventArgs { ChannelUri = ChannelUri });
+        }
+
         public void Close() { lock (channels) channels.Remove(ChannelName); }
+
+        /// <summary>The push service's part: the text reaches the app as a raw notification.</summary>
+        public void RaiseRawNotification(string text)
+        {
+            var body = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
+            HttpNotificationReceived?.Invoke(this, new HttpNotificationEventArgs { Notification = new HttpNotification { Body = body } });
+        }
+
         public void BindToShellTile() { IsShellTileBound = true; }
-        public void BindToShellTile(System.Collections.ObjectModel.Collection<Uri> baseUri) { IsShellTileBound = true; }
         public void BindToShellToast() { IsShellToastBound = true; }
-        public void UnbindToShellTile() { IsShellTileBound = false; }
         public void UnbindToShellToast() { IsShellToastBound = false; }
     }
 }
@@ -101,7 +106,6 @@ namespace System.Net
     {
         public static string UrlEncode(string url) { return WebUtility.UrlEncode(url); }
         public static string UrlDecode(string url) { return WebUtility.UrlDecode(url); }
-        public static string HtmlEncode(string html) { return WebUtility.HtmlEncode(html); }
         public static string HtmlDecode(string html) { return WebUtility.HtmlDecode(html); }
     }
 }
@@ -145,17 +149,6 @@ namespace System.IO.IsolatedStorage
         public object this[string key] { get { return values[key]; } set { values[key] = value; } }
         public void Add(string key, object value) { values.Add(key, value); }
         public bool Contains(string key) { return values.ContainsKey(key); }
-        public bool Remove(string key) { return values.Remove(key); }
-        public void Clear() { values.Clear(); }
-        public int Count { get { return values.Count; } }
-        public ICollection<string> Keys { get { return values.Keys; } }
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            if (values.TryGetValue(key, out var v) && v is T t) { value = t; return true; }
-            value = default(T);
-            return false;
-        }
 
         public void Save()
         {
