@@ -130,6 +130,7 @@ namespace syvinor.Tests
             Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));
             lock (PhoneSession.Server.State)
                 PhoneSession.Server.State.Messages.Add(new BelrenorServer.Message { Id = "poll" + me.Id, FromId = "2", ToId = me.Id, Body = "hello" });
+            Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // no request under way, whose 30 s timeout the minute would end
             System.Windows.Deployment.Current.Dispatcher.Elapse(TimeSpan.FromSeconds(60));
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("TextBlock MessageNum Text=\"1\"")));
 
@@ -143,6 +144,7 @@ namespace syvinor.Tests
             var phone = LogIn(NewUser());
             phone.Run("appbar 1");
             phone.WaitFor("Navigated: /Camera/CameraDefault.xaml?id=1");
+            Assert.True(phone.Host.WaitFor(() => !((System.Windows.Controls.Primitives.Popup)phone.Host.Find("ProgressPopupCamera")).IsOpen));   // back is refused while the camera opens
             phone.Run("back");
             phone.Run("menu 0");
             phone.WaitFor("Tile: /Camera/CameraDefault.xaml?id=0");
