@@ -37,6 +37,11 @@ namespace syvinor.Tests
             return phone;
         }
 
+        static int Exit(PhoneSession phone)
+        {
+            return phone.Host.Page.ApplicationBar.MenuItems.Cast<Microsoft.Phone.Shell.IApplicationBarMenuItem>().ToList().FindIndex(m => m.Text == "Exit");
+        }
+
         static ItemsControl Feed(PhoneSession phone) { return (ItemsControl)phone.Host.Find("fellowEventstlist"); }
 
         [Fact]
@@ -139,9 +144,10 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void The_app_bar_and_menu_lead_to_their_pages_and_log_out_clears_the_saved_log_in()
+        public void The_app_bar_and_menu_lead_to_their_pages_and_log_out_clears_the_saved_log_in_and_the_push_token()
         {
-            var phone = LogIn(NewUser());
+            var me = NewUser();
+            var phone = LogIn(me);
             phone.Run("appbar 1");
             phone.WaitFor("Navigated: /Camera/CameraDefault.xaml?id=1");
             Assert.True(phone.Host.WaitFor(() => !((System.Windows.Controls.Primitives.Popup)phone.Host.Find("ProgressPopupCamera")).IsOpen));   // back is refused while the camera opens
@@ -151,10 +157,14 @@ namespace syvinor.Tests
             phone.Run("menu 1");
             phone.WaitFor("Navigated: /HomePage/SearchPage.xaml");
             phone.Run("back");
-            var menu = phone.Host.Page.ApplicationBar.MenuItems.Cast<Microsoft.Phone.Shell.IApplicationBarMenuItem>().ToList();
-            phone.Run("menu " + menu.FindIndex(m => m.Text == "Exit"));
+            phone.Run("menu " + Exit(phone));
             phone.WaitFor("Navigated: /MainPage.xaml?index=");
             Assert.Null(IsolatedStorageHelper.GetObject<LoginJosn>("LoginInfo"));
+            phone.Run("tap tudingbigbtn", "type txtUserName " + me.Email, "type txtPassword " + me.Password, "appbar 0");   // the first log-in opened the push channel
+            Assert.True(phone.Host.WaitFor(() => me.PushToken != null && phone.Host.Page is HomePage.Homepage));
+            Assert.StartsWith("http://localhost/push/", me.PushToken);
+            phone.Run("menu " + Exit(phone));   // the tile pinned before takes "Pin to Start" off the menu
+            Assert.True(phone.Host.WaitFor(() => me.PushToken == null));
         }
 
         [Fact]
