@@ -13,7 +13,7 @@ namespace Microsoft.Xna.Framework.Audio
     public sealed class Microphone
     {
         static readonly Microphone def = new Microphone();
-        Timer timer;
+        System.Windows.Threading.DispatcherTimer timer;
         int pending;
 
         public static Microphone Default { get { return def; } }
@@ -23,22 +23,24 @@ namespace Microsoft.Xna.Framework.Audio
 
         public int GetSampleSizeInBytes(TimeSpan duration) { return (int)(duration.TotalSeconds * SampleRate) * 2; }
 
-        /// <summary>Starts delivering silent buffers, one a second, through the dispatcher.</summary>
+        /// <summary>Starts delivering silent buffers, one a second of the phone's clock, through the dispatcher.</summary>
         public void Start()
         {
             State = MicrophoneState.Started;
             var period = TimeSpan.FromSeconds(1);
-            timer = new Timer(_ =>
+            timer = new System.Windows.Threading.DispatcherTimer { Interval = period };
+            timer.Tick += (s, e) =>
             {
                 Interlocked.Add(ref pending, GetSampleSizeInBytes(period));
-                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => BufferReady?.Invoke(this, EventArgs.Empty));
-            }, null, period, period);
+                BufferReady?.Invoke(this, EventArgs.Empty);
+            };
+            timer.Start();
         }
 
         public void Stop()
         {
             State = MicrophoneState.Stopped;
-            timer?.Dispose();
+            timer?.Stop();
             timer = null;
         }
 
