@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 
 namespace Microsoft.Xna.Framework.Audio
 {
@@ -31,7 +30,7 @@ namespace Microsoft.Xna.Framework.Audio
             timer = new System.Windows.Threading.DispatcherTimer { Interval = period };
             timer.Tick += (s, e) =>
             {
-                Interlocked.Add(ref pending, GetSampleSizeInBytes(period));
+                pending += GetSampleSizeInBytes(period);
                 BufferReady?.Invoke(this, EventArgs.Empty);
             };
             timer.Start();
@@ -49,13 +48,13 @@ namespace Microsoft.Xna.Framework.Audio
         {
             def.Stop();
             def.BufferReady = null;
-            Interlocked.Exchange(ref def.pending, 0);
+            def.pending = 0;
         }
 
         public int GetData(byte[] buffer, int offset, int count)
         {
-            int n = Math.Min(count, Interlocked.CompareExchange(ref pending, 0, 0));
-            Interlocked.Add(ref pending, -n);
+            int n = Math.Min(count, pending);
+            pending -= n;
             Array.Clear(buffer, offset, n);
             return n;
         }
