@@ -33,6 +33,7 @@ namespace PhoneHost
             Popup.OpenPopups.Clear();
             IsolatedStorageSettings.Reset();
             Microsoft.Xna.Framework.Audio.Microphone.Reset();
+            Microsoft.Xna.Framework.Media.MediaPlayer.Reset();
             App = new syvinor.App();
             PhoneApplicationService.Current.RaiseLaunching();
             Frame.Navigate(new Uri("/" + StartPage(), UriKind.Relative));

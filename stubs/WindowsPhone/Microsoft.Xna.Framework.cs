@@ -116,6 +116,14 @@ namespace Microsoft.Xna.Framework.Media
             System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => { if (starting == song) { starting = null; SetState(MediaState.Playing); } });
         }
         public static void Stop() { starting = null; SetState(MediaState.Stopped); }
+
+        /// <summary>For the host: an app that starts anew finds the player stopped, with no one listening.</summary>
+        public static void Reset()
+        {
+            MediaStateChanged = null;
+            Current = starting = null;
+            state = MediaState.Stopped;
+        }
     }
 
     public sealed class Picture { }
