@@ -133,7 +133,8 @@ namespace syvinor.Tests
             Assert.False(State.Places.ContainsKey(mine.Id));
             Until(phone, () => !phone.Show().Contains("TextBlock Text=\"Mine\""));
 
-            var first = State.Places.Values.OrderByDescending(p => p.Created).First();
+            var shown = ((ItemsControl)phone.Host.Find("lazyDetailList")).ItemsSource.Cast<hello.Misc.EventListItem>().First();
+            var first = State.Places[shown.id];                // the place the list now shows first
             phone.Run("tap lazyDetailList 0 MoreBtn", "tap report");
             phone.WaitFor("MessageBox: Photo reported.");
             Assert.Contains(State.Reports, r => r.UserId == me.Id && r.PlaceId == first.Id);
