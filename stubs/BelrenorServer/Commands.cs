@@ -344,7 +344,7 @@ namespace BelrenorServer
                 ["id"] = c.Id, ["user_id"] = c.UserId, ["display_name"] = u?.DisplayName ?? "",
                 ["thumbnail_url"] = u?.HeadPicture ?? ServerState.PictureUrl(ServerState.DefaultHead),
                 ["creation_datetime"] = c.Created.ToString(ServerState.DateFormat), ["comment"] = c.Text,
-                ["is_tortabex_vip"] = "false", ["is_super_star"] = "false", ["is_organization"] = "false",
+                ["is_tortabex_vip"] = Star(u, "vip"), ["is_super_star"] = Star(u, "super_star"), ["is_organization"] = Star(u, "organization"),
                 ["audio"] = "", ["audio_length"] = "0",
             };
         }

@@ -118,7 +118,7 @@ namespace syvinor.Tests
         public void Commenting_and_replying_to_a_comment_while_an_empty_comment_sends_nothing()
         {
             var (phone, me) = LogIn163();
-            var other = Someone();
+            var other = State.Users["1"];                         // Demo, a super star
             var p = NewPlace(me, 1, other);
             Open(phone, p);
 
@@ -134,6 +134,9 @@ namespace syvinor.Tests
             Assert.True(phone.Host.WaitFor(() => phone.Host.Page is syvinor.PlaceDetail.PlaceDetailDefault));
             phone.Run("appbar 0", "select PlaceDetailPrivot 1");
             WaitShows(phone, "items=2");
+            var marks = ((System.Windows.Controls.ItemsControl)phone.Host.Find("commentList")).ItemsSource.Cast<hello.Misc.PlaceDetailCommentItem>()
+                .Select(c => (c.Star_yellow, c.Star_blue, c.Star_red));
+            Assert.Equal(new[] { (Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed), (Visibility.Visible, Visibility.Collapsed, Visibility.Collapsed) }, marks);
             phone.Run("tap commentList 1 btnReplyContacts");
             phone.WaitFor("Navigated: /Message/ReplyComment.xaml?id=" + p.Id + "&reply_uid=" + other.Id + "&old_comment=c1");
             phone.Run("type textBox1 Thanks!", "appbar 0");
