@@ -147,6 +147,7 @@ namespace syvinor.Tests
             Shows(phone, "TextBlock tbAudioLen Text=\"Recording 1\"\"");
             phone.Run("wait 0.5", "tap Done");
             Shows(phone, "AppBar [0] Recorded 1\"");
+            Assert.True(phone.Host.WaitFor(() => Stored("tmpAudio.wav")));
 
             phone.Run("appbar 0", "answer ok", "tap shanchuAudioBtn");
             phone.WaitFor("MessageBox: Delete this recording?");
