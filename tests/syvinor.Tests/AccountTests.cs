@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows;
 using Microsoft.Phone.Controls;
 using Xunit;
@@ -29,7 +30,7 @@ namespace syvinor.Tests
         }
 
         [Fact]
-        public void Logging_in_saves_the_log_in_and_a_wrong_password_shows_the_servers_message()
+        public void Logging_in_saves_the_log_in_a_wrong_password_shows_the_servers_message_and_no_server_a_network_error()
         {
             var phone = PhoneSession.LoggedIn(password: "nope999");
             phone.WaitFor("MessageBox: Wrong password");
@@ -41,6 +42,16 @@ namespace syvinor.Tests
             Assert.Equal("1", saved.data.USER_ID);
             Assert.Equal("demo123", EncryptHelper.DecryptTripleDES(saved.data.userpassword2));
             Assert.Equal("1", PhoneSession.Server.State.Sessions[saved.data.sid]);
+
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");          // nothing listens there
+            try
+            {
+                phone = PhoneSession.LoggedIn();
+                phone.WaitFor("MessageBox: Network error.");
+                Assert.True(phone.Host.WaitFor(() => phone.Host.Find("loginProgressBar").Visibility == Visibility.Collapsed));
+            }
+            finally { WebRequest.DefaultWebProxy = proxy; }
         }
 
         [Fact]

@@ -110,7 +110,7 @@ namespace syvinor.Network
                     if (!NetworkInterface.GetIsNetworkAvailable())
                     {
                         MessageBox.Show(AppResource.NoNetworkTips);
-                        if (pkgs[0].back.ProgressCallBackFail(null, 2))
+                        if (pkgs.Count > 0 && pkgs[0].back.ProgressCallBackFail(null, 2))
                             return;
                     }
                     if (pkgs.Count > 0)
@@ -205,6 +205,8 @@ namespace syvinor.Network
             Deployment.Current.Dispatcher.BeginInvoke(delegate()
             {
                 timer.Stop();
+                josnDataId = null;
+                isResponse = false;
                 try
                 {
                     HttpWebRequest req = (HttpWebRequest)asyncResult.AsyncState;
@@ -230,6 +232,7 @@ namespace syvinor.Network
                             break;
                         msBody.Add((byte)temp); 
                     }
+                    resp.Close();
                     MemoryStream ms = new MemoryStream(msBody.ToArray());
 
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(JosnCallBackData));                 //使用一个Json解析的处理
@@ -288,6 +291,8 @@ namespace syvinor.Network
                         { }
                         
                     }   
+                    else if (asyncResult.AsyncState == webRequest)
+                        timer_Tick(null, null);
                     if (ex is SerializationException && Debugger.IsAttached)
                     {
                         MessageBox.Show(ex.StackTrace);
@@ -1678,7 +1683,7 @@ namespace syvinor.Network
             pkg.requestStr += requestHead;
             pkg.requestStr += "\"sid\":\"" + app.login.data.sid + "\"";
             pkg.requestStr += ",\"data\":{\"uid\":\"" + app.login.data.USER_ID + "\"";
-            pkg.requestStr += ",\"from_date\":\"" + ((DateTime.Now.Ticks - 621355968000000000) / 10000000).ToString() + "\"";
+            pkg.requestStr += ",\"from_date\":\"" + ((DateTime.UtcNow.Ticks - 621355968000000000) / 10000000).ToString() + "\"";
             pkg.requestStr += "}}";
 
             pkg.back = back;
@@ -2023,7 +2028,7 @@ namespace syvinor.Network
             pkg.requestStr += "\"sid\":\"" + app.login.data.sid + "\"";
             pkg.requestStr += ",\"data\":{\"uid\":\"" + app.login.data.USER_ID + "\"";
             pkg.requestStr += ",\"action_chain\":\"" + action_chain + "\"";
-            pkg.requestStr += ",\"from_date\":\"" + ((DateTime.Now.Ticks - 621355968000000000) / 10000000).ToString() + "\"";
+            pkg.requestStr += ",\"from_date\":\"" + ((DateTime.UtcNow.Ticks - 621355968000000000) / 10000000).ToString() + "\"";
             pkg.requestStr += "}}";
 
             pkg.back = back;
