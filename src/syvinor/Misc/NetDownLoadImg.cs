@@ -156,7 +156,7 @@ namespace syvinor.Misc
             netPkg.back = back;
             netPkg.imgUri = uri;
 
-             if(index == -1 && index < pkgs.Count)
+             if(index == -1 || index > pkgs.Count)
             {
                 do
                 {
@@ -435,9 +435,18 @@ namespace syvinor.Misc
 
                     IsolatedStorageFileStream fsippm = isolatedFile.CreateFile(localname);
 
-                    WriteableBitmap wb = new WriteableBitmap(bmp);
+                    try
+                    {
+                        WriteableBitmap wb = new WriteableBitmap(bmp);
 
-                    wb.SaveJpeg(fsippm, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                        wb.SaveJpeg(fsippm, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                    }
+                    catch
+                    {
+                        fsippm.Close();
+                        isolatedFile.DeleteFile(localname);
+                        throw;
+                    }
                     fsippm.Close();
                     imageNum++;
                     
@@ -486,7 +495,7 @@ namespace syvinor.Misc
 
                             if (fromName != ((App)Application.Current).login.data.DISPLAY_NAME)
                             {
-                                IsolatedStorageFileStream targetFile = appStorage.CreateFile(newaddName); 
+                                using IsolatedStorageFileStream targetFile = appStorage.CreateFile(newaddName);
                                 BitmapImage bmp = new BitmapImage();  
                                 bmp.SetSource(_File);
                                 Image img = new Image();
@@ -509,7 +518,7 @@ namespace syvinor.Misc
                                 textBlock.Margin = new Thickness(40,7,0,0);
 
                                 StackPanel detail = new StackPanel();
-                                detail.Margin = new Thickness(0, img.Width - 35, 0, 0);
+                                detail.Margin = new Thickness(0, img.Height - 35, 0, 0);
                                 detail.Height = 30;
                                 detail.Orientation = Orientation.Horizontal;
                                 detail.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
@@ -629,8 +638,11 @@ namespace syvinor.Misc
                     }
                     if (nowReqId < minReqId)
                     {
+                        args.Result.Close();
                         return;
                     }
+                    if (!pkgs.Exists(p => p.requestId == requestId))
+                        args.Result.Close();
 
                     for (int i = 0; i < pkgs.Count; i++)
                     {
@@ -676,7 +688,7 @@ namespace syvinor.Misc
                         
                         if (pkgs.Count > 0)
                         {
-                            pkgs.RemoveAt(0);
+                            pkgs.RemoveAll(p => p.requestId == (string)args.UserState);
                             if (pkgs.Count > 0)
                             {
                                 RestartRequest();
