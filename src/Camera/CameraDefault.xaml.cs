@@ -2511,6 +2511,7 @@ namespace syvinor.Camera
                 if (cam.CameraType == CameraType.FrontFacing)
                 {
                     ShowProgressPopupCamera(CamareTipsStation.CamareModePrimary);
+                    CloseCamera();
                     cam = new PhotoCamera(CameraType.Primary);
                     RotateTransform rotate = new RotateTransform() { CenterX = 0.5, CenterY = 0.5, Angle = 90 };
                     viewfinderBrush.RelativeTransform = rotate;
@@ -2520,6 +2521,7 @@ namespace syvinor.Camera
                 else
                 {
                     ShowProgressPopupCamera(CamareTipsStation.CamareModeFace);
+                    CloseCamera();
                     cam = new PhotoCamera(CameraType.FrontFacing);
                     RotateTransform rotate = new RotateTransform() { CenterX = 0.5, CenterY = 0.5, Angle = 270 };
                     viewfinderBrush.RelativeTransform = rotate;
@@ -2777,6 +2779,7 @@ namespace syvinor.Camera
         private void shitingAudioBtn_Click(object sender, RoutedEventArgs e)
         {
             shitingTimer.Interval = TimeSpan.FromSeconds(1);
+            shitingTimer.Tick -= new EventHandler(shitingTimer_Tick);
             shitingTimer.Tick += new EventHandler(shitingTimer_Tick);
             if (recordPlaying && recordedSound.State == SoundState.Playing)
             {
@@ -3544,7 +3547,7 @@ namespace syvinor.Camera
                                                     iss.CreateDirectory(path);
                                                 }
                                                 path = System.IO.Path.Combine(path, fileName.Substring(fileName.LastIndexOf("/") + 1, fileName.Length - fileName.LastIndexOf("/") - 1));
-                                                using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(path, FileMode.OpenOrCreate, iss))
+                                                using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(path, FileMode.Create, iss))
                                                 {
                                                     while ((len = zis.Read(dataBuff, 0, dataBuff.Length)) > 0)
                                                     {
@@ -3585,10 +3588,13 @@ namespace syvinor.Camera
                     MessageBox.Show(AppResource.DataError);
                 }
 
-                btndown = btn;
-                download.Interval = TimeSpan.FromMilliseconds(300);
-                download.Tick += new EventHandler(download_Tick);
-                download.Start();
+                if (btn != null)
+                {
+                    btndown = btn;
+                    download.Interval = TimeSpan.FromMilliseconds(300);
+                    download.Tick += new EventHandler(download_Tick);
+                    download.Start();
+                }
             });
         }
         private void download_Tick(object sender, EventArgs e)

@@ -34,6 +34,7 @@ namespace PhoneHost
             IsolatedStorageSettings.Reset();
             Microsoft.Xna.Framework.Audio.Microphone.Reset();
             Microsoft.Xna.Framework.Media.MediaPlayer.Reset();
+            Microsoft.Devices.Camera.Reset();
             App = new syvinor.App();
             PhoneApplicationService.Current.RaiseLaunching();
             Frame.Navigate(new Uri("/" + StartPage(), UriKind.Relative));

@@ -52,8 +52,21 @@ namespace Microsoft.Devices
         public IEnumerable<Size> AvailableResolutions { get { return new[] { new Size(640, 480) }; } }
         public event EventHandler<CameraOperationCompletedEventArgs> Initialized;
         public static bool IsCameraTypeSupported(CameraType type) { return true; }
-        internal void RaiseInitialized() { Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(true)); }
-        public void Dispose() { }
+
+        /// <summary>The camera that has the device: a camera started while another one not yet disposed has it fails to
+        /// start (Initialized reports no success), as on the phone.</summary>
+        static Camera held;
+
+        internal void RaiseInitialized()
+        {
+            var holder = System.Threading.Interlocked.CompareExchange(ref held, this, null);
+            Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(holder == null || holder == this));
+        }
+
+        public void Dispose() { System.Threading.Interlocked.CompareExchange(ref held, null, this); }
+
+        /// <summary>For the host: an app that starts anew finds the device free.</summary>
+        public static void Reset() { held = null; }
     }
 
     /// <summary>A camera whose capture is PHONE_PICTURE; events arrive on pool threads, as the phone's do. It starts

@@ -75,8 +75,10 @@ namespace syvinor.Tests
             var brush = (VideoBrush)phone.Host.Page.FindName("viewfinderBrush");
             var opening = (Popup)phone.Host.Find("ProgressPopupCamera");
             Assert.True(phone.Host.WaitFor(() => brush.Source is PhotoCamera && !opening.IsOpen));
-            phone.Run("tap AFButton");                     // the front camera opens as the back one did
+            phone.Run("tap AFButton");                     // the front camera opens as the back one did, and so does the back one again
             Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == CameraType.FrontFacing && !opening.IsOpen));
+            phone.Run("tap AFButton");
+            Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == CameraType.Primary && !opening.IsOpen));
             phone.Run("tap ShutterButton");
             Shows(phone, "Image image1 Picture=480x480");
             Assert.Equal(Visibility.Collapsed, phone.Host.Find("ChooseImage").Visibility);
