@@ -71,7 +71,7 @@ namespace syvinor.Camera
                     {
                         result=1;
                     }
-                    else
+                    else if (this.key.CompareTo(checkfilter.key) < 0)
                     {
                         result=-1;
                     }

@@ -195,9 +195,9 @@ namespace ImageData.ImageFilter
 
             if (rr > 0.5)
             {
-                rr = Math.Sqrt(rr) * (2.0 * rr - 1.0) + 2.0 * rr * (1.0 - rr);
                 gg = Math.Sqrt(gg) * (2.0 * rr - 1.0) + 2.0 * gg * (1.0 - rr);
                 bb = Math.Sqrt(bb) * (2.0 * rr - 1.0) + 2.0 * bb * (1.0 - rr);
+                rr = Math.Sqrt(rr) * (2.0 * rr - 1.0) + 2.0 * rr * (1.0 - rr);
             }
 
             r = ((int)(rr * 255)) & 0xff;
@@ -235,6 +235,7 @@ namespace ImageData.ImageFilter
             H = H + hf;
             for (; H < 0; H = H + 360)
                 ;
+            H = H % 360;
             S = S + sf;
             if (S < 0)
             {
@@ -253,7 +254,8 @@ namespace ImageData.ImageFilter
             {
                 V = 1f;
             }
-            return newpx | (rgb & 0xffffff);
+            HsvToRgb(out r0, out g0, out b0, H, S, V);
+            return newpx | (r0 << 16) | (g0 << 8) | b0;
         }
         private static void rgb_to_hsv(int r, int g, int b, out float h, out float s, out float v)
         {
@@ -433,7 +435,7 @@ namespace ImageData.ImageFilter
             if (x < a)
                 return 1;
             if (x >= b)
-                return 1;
+                return 0;
             x = (x - a) / (b - a);
             return 1 - x * x * (3 - 2 * x);
         }
@@ -448,8 +450,8 @@ namespace ImageData.ImageFilter
             float outerRadius = radius * range;
             float innerRadius = radius - outerRadius;
             int index = 0;
-            float cx = width / 2;
-            float cy = height / 2;
+            float cx = w / 2f;
+            float cy = h / 2f;
             for (int i = 0; i < h; i++)
             {
                 for (int j = 0; j < w; j++)
