@@ -52,10 +52,14 @@ namespace syvinor.Settings
 
         private void appBarButton_Click(object sender, EventArgs e)
         {
+            if (country.SelectedItem == null || province.SelectedItem == null || city.SelectedItem == null)
+            {
+                return;
+            }
             string urlstr = "/Settings/SettingPage.xaml?index=";
-            urlstr = urlstr + "&country=" + country.SelectedItem.ToString();
-            urlstr = urlstr + "&province=" + province.SelectedItem.ToString();
-            urlstr = urlstr + "&city=" + city.SelectedItem.ToString();
+            urlstr = urlstr + "&country=" + Uri.EscapeDataString(country.SelectedItem.ToString());
+            urlstr = urlstr + "&province=" + Uri.EscapeDataString(province.SelectedItem.ToString());
+            urlstr = urlstr + "&city=" + Uri.EscapeDataString(city.SelectedItem.ToString());
             NavigationService.Navigate(new Uri(urlstr, UriKind.Relative));
         }
 

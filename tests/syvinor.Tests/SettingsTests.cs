@@ -53,13 +53,14 @@ namespace syvinor.Tests
                       "type txtPhone 13800138000", "type txtIntroduce Tea & cakes", "type txtNiCheng " + u.DisplayName + "_x", "appbar 0");
             phone.WaitFor("MessageBox: Profile saved.");
 
-            phone.Run("tap txtaddress");
+            lock (PhoneSession.Server.State) phone.Run("tap txtaddress", "appbar 0");      // before the lists come: nothing to send yet
+            Assert.DoesNotContain(phone.Lines(), l => l.StartsWith("Unhandled"));
             phone.WaitFor("Navigated: /Settings/SelectAddress.xaml");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("ListPicker city SelectedIndex=0 items=1")));
             phone.Run("select country 1");
             Assert.True(phone.Host.WaitFor(() => phone.Show().Contains("San Francisco")));
             phone.Run("appbar 0");
-            phone.WaitFor("Navigated: /Settings/SettingPage.xaml?index=&country=United States&province=California&city=San Francisco");
+            phone.WaitFor("Navigated: /Settings/SettingPage.xaml?index=&country=United%20States&province=California&city=San%20Francisco");
             Assert.True(phone.Host.WaitFor(() => ((TextBox)phone.Host.Find("txtNiCheng")).Text == u.DisplayName));
             phone.Run("select HomePivot 1", "appbar 0");
             Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "MessageBox: Profile saved.") == 2));
