@@ -1387,7 +1387,7 @@ namespace syvinor.Ground
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
             openPage += jz.target_id;//编号
             openPage += "&reply_uid=" + jz.target_commentlist[0].user_id;
-            openPage += "&old_comment=" + jz.target_commentlist[0].comment;
+            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[0].comment);
 
             replyComment.Tag = openPage;//发表回复
             visitHome.Tag = jz.target_commentlist[0].user_id;//用户编号
@@ -1424,7 +1424,7 @@ namespace syvinor.Ground
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
             openPage += jz.target_id;//编号
             openPage += "&reply_uid=" + jz.target_commentlist[1].user_id;
-            openPage += "&old_comment=" + jz.target_commentlist[1].comment;
+            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[1].comment);
 
             replyComment.Tag = openPage;//发表回复
             visitHome.Tag = jz.target_commentlist[1].user_id;//用户编号
@@ -1461,7 +1461,7 @@ namespace syvinor.Ground
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
             openPage += jz.target_id;//编号
             openPage += "&reply_uid=" + jz.target_commentlist[2].user_id;
-            openPage += "&old_comment=" + jz.target_commentlist[2].comment;
+            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[2].comment);
 
             replyComment.Tag = openPage;//发表回复
             visitHome.Tag = jz.target_commentlist[2].user_id;//用户编号

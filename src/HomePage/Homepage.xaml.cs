@@ -2357,7 +2357,7 @@ namespace syvinor.HomePage
             string strGotoPage = "/Message/ReplyComment.xaml?id=";
             strGotoPage += item.target_id;
             strGotoPage = strGotoPage + "&reply_uid=" + item.target_commentlist[0].user_id;
-            strGotoPage = strGotoPage + "&old_comment=" + item.target_commentlist[0].comment;
+            strGotoPage = strGotoPage + "&old_comment=" + Uri.EscapeDataString(item.target_commentlist[0].comment);
             replyComment.Tag = strGotoPage;
             visitHome.Tag = item.target_commentlist[0].user_id;
             ppReplyComment.IsOpen = true;
@@ -2392,7 +2392,7 @@ namespace syvinor.HomePage
             string strGotoPage = "/Message/ReplyComment.xaml?id=";
             strGotoPage += item.target_id;
             strGotoPage = strGotoPage + "&reply_uid=" + item.target_commentlist[1].user_id;
-            strGotoPage = strGotoPage + "&old_comment=" + item.target_commentlist[1].comment;
+            strGotoPage = strGotoPage + "&old_comment=" + Uri.EscapeDataString(item.target_commentlist[1].comment);
             replyComment.Tag = strGotoPage;
             visitHome.Tag = item.target_commentlist[1].user_id;
             ppReplyComment.IsOpen = true;
@@ -2427,7 +2427,7 @@ namespace syvinor.HomePage
             string strGotoPage = "/Message/ReplyComment.xaml?id=";
             strGotoPage += item.target_id;
             strGotoPage = strGotoPage + "&reply_uid=" + item.target_commentlist[2].user_id;
-            strGotoPage = strGotoPage + "&old_comment=" + item.target_commentlist[2].comment;
+            strGotoPage = strGotoPage + "&old_comment=" + Uri.EscapeDataString(item.target_commentlist[2].comment);
             replyComment.Tag = strGotoPage;
             visitHome.Tag = item.target_commentlist[2].user_id;
             ppReplyComment.IsOpen = true;

@@ -368,7 +368,7 @@ namespace syvinor.Message
                 {            //被评论或回复回去评论
                     item.Navigation = "/Message/ReplyComment.xaml?id=" + message2.data.data[j].target_id
                         + "&reply_uid=" + message2.data.data[j].from_userid 
-                        + "&old_comment=" + message2.data.data[j].body;
+                        + "&old_comment=" + Uri.EscapeDataString(message2.data.data[j].body);
                     item.PictrueImg = app.placefilled100;
                     item.PictureDiscr = message2.data.data[j].target_name;
                     if (!string.IsNullOrEmpty(item.PictureDiscr))

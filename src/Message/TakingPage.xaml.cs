@@ -81,6 +81,11 @@ namespace syvinor.Message
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             bar.IsIndeterminate = true;
+            if (!timer.IsEnabled)
+            {
+                timer.Tick += new EventHandler(timer_Tick);
+                timer.Start();
+            }
             base.OnNavigatedTo(e);
         }
         public void BulidApplicationBar()

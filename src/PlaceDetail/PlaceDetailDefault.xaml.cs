@@ -662,7 +662,7 @@ namespace syvinor.PlaceDetail
                         var commentData = placeDetail.data.comments.commentarray[listIndex];
                         input += placeDetail.data.placedata.id;
                         input += "&reply_uid=" + commentData.user_id;
-                        input += "&old_comment=" + commentData.comment;
+                        input += "&old_comment=" + Uri.EscapeDataString(commentData.comment);
                         break;
                     default:
                         return;
@@ -916,7 +916,7 @@ namespace syvinor.PlaceDetail
             var commentData = placeDetail.data.comments.commentarray[index];
             input += placeDetail.data.placedata.id;
             input += "&reply_uid=" + commentData.user_id;
-            input += "&old_comment=" + commentData.comment;
+            input += "&old_comment=" + Uri.EscapeDataString(commentData.comment);
             var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
             rootFrame.Navigate(new Uri(input, UriKind.Relative));
         }

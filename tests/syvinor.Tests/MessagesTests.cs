@@ -63,7 +63,7 @@ namespace syvinor.Tests
             {
                 for (int i = 0; i < 10; i++) mine.Comments.Add(new Comment { Id = State.NewId("comment"), UserId = fan.Id, Text = "nice " + i, Created = now.AddMinutes(i - 30) });
                 mine.Comments.Add(new Comment { Id = State.NewId("comment"), UserId = me.Id, Text = "my own", Created = now.AddMinutes(-1) });
-                his.Comments.Add(new Comment { Id = State.NewId("comment"), UserId = fan.Id, ReplyUserId = me.Id, Text = "thanks Olga", Created = now.AddMinutes(-4) });
+                his.Comments.Add(new Comment { Id = State.NewId("comment"), UserId = fan.Id, ReplyUserId = me.Id, Text = "thanks Olga & co #1", Created = now.AddMinutes(-4) });
                 mine.Praises.Add(fan.Id);
                 mine.PraisedAt[fan.Id] = now.AddMinutes(-3);
                 mine.ForwardedBy.Add((fan.Id, now.AddMinutes(-2)));      // the forward command is the place page's
@@ -85,7 +85,10 @@ namespace syvinor.Tests
             Assert.Equal("Fred liked your photo", Items<MessageItem>(phone, "lstPictures2", 10)[0].TextOne);
             Assert.Contains("f" + mine.Id + "_0", me.DeletedReminders);
 
-            Opens(phone, "tap lstPictures2 1 btnReply_Click", "/Message/ReplyComment.xaml?id=" + his.Id + "&reply_uid=" + fan.Id + "&old_comment=thanks Olga");
+            phone.Run("tap lstPictures2 1 btnReply_Click");
+            phone.WaitFor("Navigated: /Message/ReplyComment.xaml?id=" + his.Id + "&reply_uid=" + fan.Id + "&old_comment=");
+            Assert.Equal("thanks Olga & co #1", phone.Host.Page.NavigationContext.QueryString["old_comment"]);
+            phone.Run("back");
             Opens(phone, "tap lstPictures2 0 btnShare_Click", "/PlaceDetail/PlaceDetailDefault.xaml?id=" + mine.Id);
             Opens(phone, "tap lstPictures2 0 HeadImageBtn_Click1", "/Person/OtherPersonPage.xaml?id=" + fan.Id);
         }
@@ -134,6 +137,7 @@ namespace syvinor.Tests
             phone.WaitFor("MessageBox: Message sent.");
             lock (State) Assert.Equal(new string('x', 280), State.Messages.Last(m => m.FromId == me.Id).Body);
 
+            phone.Run("go /Settings/Privacy_Statement.xaml", "back", "wait 1");     // away and back: the polling goes on
             Write(pal, me, "are you there?");
             var polled = Items<ConversationItem>(phone, "list", 10, 25);
             Assert.Equal("are you there?", polled.Last().content);
