@@ -206,8 +206,8 @@ namespace syvinor.Camera
             {
                 userLocationSetting = new syvinor.Misc.ClassDataModel.UserLocationSetting();
                 userLocationSetting.isGetLocation = true;
-                userLocationSetting.uploadPhotoShare = app.login.data.connect_list;
-                userLocationSetting.forwardPhotoShare = app.login.data.connect_list;
+                userLocationSetting.uploadPhotoShare = app.login.data.connect_list.Select(c => new Login1JosnConnestList { en = c.en, is_connected = c.is_connected }).ToArray();
+                userLocationSetting.forwardPhotoShare = app.login.data.connect_list.Select(c => new Login1JosnConnestList { en = c.en, is_connected = c.is_connected }).ToArray();
             }
 
             isDelting = false;

@@ -49,8 +49,8 @@ namespace syvinor.Message
             {  
                 userLocationSetting= new UserLocationSetting();
                 userLocationSetting.isGetLocation = true;
-                userLocationSetting.uploadPhotoShare=app.login.data.connect_list;
-                userLocationSetting.forwardPhotoShare = app.login.data.connect_list;
+                userLocationSetting.uploadPhotoShare = app.login.data.connect_list.Select(c => new Login1JosnConnestList { en = c.en, is_connected = c.is_connected }).ToArray();
+                userLocationSetting.forwardPhotoShare = app.login.data.connect_list.Select(c => new Login1JosnConnestList { en = c.en, is_connected = c.is_connected }).ToArray();
             }
             IsolatedStorageHelper.SaveObject<UserLocationSetting>("UserLocationSetting", userLocationSetting);
             InitializeToggleSwitch(false);
@@ -145,7 +145,7 @@ namespace syvinor.Message
         private void InitializeToggleSwitch(bool isBack)//判断是否联网，转发时默认是那一个
         {
             int count = app.login.data.connect_list.Count();
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < Math.Min(count, userLocationSetting.forwardPhotoShare.Count()); i++)
             {
                 Login1JosnConnestList setTempModel = userLocationSetting.forwardPhotoShare[i];
                 Login1JosnConnestList appTempModel = app.login.data.connect_list[i];
