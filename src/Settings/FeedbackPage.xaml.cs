@@ -67,9 +67,9 @@ namespace syvinor.Settings
             {
                 DataContractJsonSerializer sertemp = new DataContractJsonSerializer(typeof(backJson));
                 backJson tempubtmodel = sertemp.ReadObject(str) as backJson;
+                this.bar.Visibility = System.Windows.Visibility.Collapsed;
                 if (tempubtmodel.data.back == "SUCCESS")
                 {
-                    this.bar.Visibility = System.Windows.Visibility.Collapsed;
                     if (NavigationService.CanGoBack)
                     {
                         NavigationService.GoBack();
@@ -81,6 +81,7 @@ namespace syvinor.Settings
 
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
+            this.bar.Visibility = System.Windows.Visibility.Collapsed;
             return false;
         }
 

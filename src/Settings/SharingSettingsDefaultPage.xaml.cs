@@ -97,15 +97,19 @@ namespace syvinor.Settings
                         InitializeToggleSwitch();
                         MessageBox.Show(AppResource.CannelConnectSnsSuccess);
                     }
+                    else
+                    {
+                        InitializeToggleSwitch();
+                        MessageBox.Show(AppResource.DataError);
+                    }
                 }
                 this.bar.Visibility = Visibility.Collapsed;
             });
         }
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
-
-            
-
+            InitializeToggleSwitch();
+            this.bar.Visibility = Visibility.Collapsed;
             return false;
         }
         /// <summary>

@@ -164,7 +164,11 @@ namespace syvinor.Settings
                 uploadImageRequestId = uploadImg.UploadHeadImage();
             }
             catch(Exception ex)
-            {}
+            {
+                bar.Visibility = System.Windows.Visibility.Collapsed;//隐藏进度条
+                MessageBox.Show(AppResource.DataError);
+                return;
+            }
             IsHitTestVisible = false;
         }
 
