@@ -301,6 +301,7 @@ namespace syvinor.PlaceDetail
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
             bool flag = true;
+            bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
             if (str != null)
             {
@@ -629,6 +630,10 @@ namespace syvinor.PlaceDetail
                 {
                     case 1:
                         listIndex = commentList.SelectedIndex;
+                        if (listIndex < 0)
+                        {
+                            return;
+                        }
                         input += placeDetail.data.comments.commentarray[listIndex].user_id;
                         break;
                     default:
@@ -659,6 +664,10 @@ namespace syvinor.PlaceDetail
                 {
                     case 1:
                         listIndex = commentList.SelectedIndex;
+                        if (listIndex < 0)
+                        {
+                            return;
+                        }
                         var commentData = placeDetail.data.comments.commentarray[listIndex];
                         input += placeDetail.data.placedata.id;
                         input += "&reply_uid=" + commentData.user_id;
@@ -729,7 +738,9 @@ namespace syvinor.PlaceDetail
                 ++numberTemp;
                 placeDetail.data.placedata.good_count = numberTemp.ToString();
                 placeDetail.data.placedata.comment_good = "true";
-                Praise.Text = AppResource.Praise + "(" + placeDetail.data.placedata.good_count + ")";
+                Praise.Text = placeDetail.data.placedata.good_count + " " + AppResource.Praise;
+                Yizan.Visibility = Visibility.Visible;
+                Weizan.Visibility = Visibility.Collapsed;
             }
             else
             {
@@ -820,7 +831,7 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            SavePhotoEnum re = NetDownLoadImg.SavePhotoToPhone(placeDetail.data.placedata.picarray[0].thumbnail_url, placeDetail.data.placedata.display_name);
+            SavePhotoEnum re = placeDetail.data.placedata.picarray.Count() > 0 ? NetDownLoadImg.SavePhotoToPhone(placeDetail.data.placedata.picarray[0].thumbnail_url, placeDetail.data.placedata.display_name) : SavePhotoEnum.SaveFailNotExists;
             switch (re)
             {
                 case SavePhotoEnum.SaveSuccess:
@@ -1062,7 +1073,7 @@ namespace syvinor.PlaceDetail
             PlayMedia.PlayMediaAudio("image",sender);
             if (PlayMedia.isPrevious == false)
             {
-                app.netWork.V2_Place_Play(app.login.data.USER_ID, placeDetail.data.placedata.picarray[0].picid, this);
+                app.netWork.V2_Place_Play(app.login.data.USER_ID, pictureId, this);
             }
             if (placeDetail.data.placedata.is_play == "false")
             {

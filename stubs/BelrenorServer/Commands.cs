@@ -304,7 +304,8 @@ namespace BelrenorServer
             };
         }
 
-        /// <summary>A place as PlaceDetailJosnDataPlaceData; comment_good/is_play are the viewer's (null: not logged in).</summary>
+        /// <summary>A place as PlaceDetailJosnDataPlaceData; comment_good/is_play are the viewer's (null: not logged in); a place with
+        /// no picture has an empty picarray.</summary>
         public JsonObject PlaceJson(Place p, User viewer)
         {
             state.Users.TryGetValue(p.UserId ?? "", out User owner);
@@ -327,7 +328,7 @@ namespace BelrenorServer
                 ["is_play"] = viewer != null && p.PlayedBy.Contains(viewer.Id) ? "true" : "false",
                 ["tags"] = string.Join(";", p.Tags), ["target_tag_new"] = tags, ["target_effect_type_name"] = "",
                 ["play_count"] = p.PlayCount.ToString(), ["audio"] = p.Audio, ["audio_length"] = p.AudioLength.ToString(),
-                ["picarray"] = new JsonArray(new JsonObject
+                ["picarray"] = string.IsNullOrEmpty(p.Picture) ? new JsonArray() : new JsonArray(new JsonObject
                 {
                     ["picid"] = p.Id, ["thumbnail_url"] = p.Picture, ["picurl"] = p.Picture, ["delurl"] = p.Picture,
                     ["tags"] = string.Join(";", p.Tags), ["rating"] = "0",

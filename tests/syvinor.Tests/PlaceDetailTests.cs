@@ -84,7 +84,7 @@ namespace syvinor.Tests
             var (phone, me) = LogIn163();
             var (p, q) = (NewPlace(Someone()), NewPlace(Someone()));
             lock (State) foreach (var x in new[] { p, q }) { x.Audio = State.AddPicture(Unique("tone") + ".wav", "audio/wav", State.Pictures["place_3.wav"].Bytes); x.AudioLength = 2; }
-            p.PlayCount = 7;
+            (p.PlayCount, q.Picture) = (7, null);                 // q is a voice note with no picture
             Open(phone, p);
 
             phone.Run("tap PraiseBtn");
@@ -112,6 +112,7 @@ namespace syvinor.Tests
             PhoneSession.Server.Log = null;
             Assert.Equal(8, p.PlayCount);
             Assert.Contains("TextBlock playCount Text=\"8x\"", phone.Show());
+            lock (State) q.Picture = p.Picture;                   // other tests' lists show it
         }
 
         [Fact]
@@ -250,6 +251,13 @@ namespace syvinor.Tests
 
             phone.Run("back", "tap HeadImg");
             phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=" + author.Id);
+
+            string picture = p.Picture;
+            lock (State) p.Picture = null;                        // a place with no picture has none to save
+            Open(phone, p);
+            phone.Run("tap SavePhotoBtn");
+            phone.WaitFor("MessageBox: Failed to save the photo.");
+            lock (State) p.Picture = picture;                     // other tests' lists show it
         }
     }
 }
