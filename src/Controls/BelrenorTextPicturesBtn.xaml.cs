@@ -84,6 +84,10 @@ namespace syvinor.Controls
 
                     break;
                 default:
+                    loadingGrid.Visibility = Visibility.Collapsed;
+                    loadingGrid1.Visibility = Visibility.Collapsed;
+                    loadingGrid2.Visibility = Visibility.Collapsed;
+                    loadingGrid4.Visibility = Visibility.Collapsed;
                     BtnImageArray1.Visibility = Visibility.Visible;
                     BtnImageArray2.Visibility = Visibility.Visible;
                     BtnImageArray3.Visibility = Visibility.Visible;
