@@ -256,7 +256,7 @@ namespace syvinor.HomePage
                         PopularListItem listItem = new PopularListItem();
                         PopularListJosnDataData thisListItem = thisdata.data[i];
                         listItem.Image = app.placefilled100;
-                        if (thisListItem.thumbnail_url.Length > 0)
+                        if (!string.IsNullOrEmpty(thisListItem.thumbnail_url))
                         {
                             listItem.ImageId = app.netImg.AddRequest(thisListItem.thumbnail_url, this);
                         }

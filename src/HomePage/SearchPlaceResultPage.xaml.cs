@@ -162,7 +162,7 @@ namespace syvinor.HomePage
                         PopularListItem listitem = new PopularListItem();
                         SearchPlaceListJosnDataData p = content.data[i];
                         listitem.Image = app.placefilled100;
-                        if (p.thumbnail_url.Length > 0)
+                        if (!string.IsNullOrEmpty(p.thumbnail_url))
                         {
                             listitem.ImageId = app.netImg.AddRequest(p.thumbnail_url, this);
                         }
@@ -223,7 +223,7 @@ namespace syvinor.HomePage
         }
         private void ApplicationBarIconNext_Click(object sender, EventArgs e)
         {
-            if (this.bar.Visibility == Visibility.Visible)
+            if (this.bar.Visibility == Visibility.Visible || placeListJosn == null)
             {
                 return;
             }

@@ -116,6 +116,7 @@ namespace syvinor.Person
 
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
+            bar.Visibility = Visibility.Collapsed;
             return false;
         }
 

@@ -146,6 +146,7 @@ namespace syvinor.Person
 
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
+            bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
             return false;
         }

@@ -70,6 +70,7 @@ namespace syvinor.Person
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
                     followJosn = (FansListJosn)ser.ReadObject(str);
+                    moreoffset = 0;
                     InitializeFansList(true);
                     bar.Visibility = Visibility.Collapsed;
                 }
@@ -105,6 +106,7 @@ namespace syvinor.Person
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
                     FansListJosn temp = (FansListJosn)ser.ReadObject(str);
+                    this.followJosn.data.havenextpage = temp.data.havenextpage;
 
                     int count = temp.data.array.Count() + this.followJosn.data.array.Count();
                     FansListJosnDataData[] tempIntArr = new FansListJosnDataData[count];
@@ -125,6 +127,7 @@ namespace syvinor.Person
 
         public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData str, int id)
         {
+            bar.Visibility = Visibility.Collapsed;
             return false;
         }
 
@@ -289,7 +292,7 @@ namespace syvinor.Person
                 return;
             }
             int countNow = followJosn.data.array.Count();
-            if (moreoffset >= countNow && followJosn.data.havenextpage.CompareTo("true") == 0)
+            if (moreoffset >= countNow || followJosn.data.havenextpage.CompareTo("true") != 0)
             {
                 return;
             }

@@ -155,7 +155,7 @@ namespace syvinor.Person
         private void ApplicationBarIconNext_Click(object sender, EventArgs e)
         {
             int total = int.Parse(placeListJosn.data.total);
-            if (placeListJosn.data.havenextpage == "true")
+            if (placeListJosn.data.havenextpage == "true" && offset + 20 >= placeListJosn.data.array.Count())
             {
                 offset += 20;
                 app.netWork.GetPlaceList(personId,20, offset, this);

@@ -187,19 +187,19 @@ namespace syvinor.Tests
         [Fact]
         public void A_users_places_come_twenty_a_page_back_and_forth_and_one_opens()
         {
-            var pat = NewUser("Pat", places: 25);
+            var pat = NewUser("Pat", places: 45);
             var phone = LoggedIn();
             Open(phone, "/Person/PlaceListPage.xaml?id=" + pat.Id, () => Items(phone, "placelist") == 20);
-            phone.Run("appbar 1");
+            phone.Run("appbar 1", "wait 1", "appbar 0", "appbar 1", "wait 1", "appbar 1");     // the second page again, as it was loaded
             Assert.True(phone.Host.WaitFor(() => Items(phone, "placelist") == 5));
             phone.Run("appbar 1");
             phone.WaitFor("MessageBox: This is the last page.");
             phone.Run("appbar 0");
             Assert.Equal(20, Items(phone, "placelist"));
-            phone.Run("appbar 0");
-            phone.WaitFor("MessageBox: This is the first page.");
             phone.Run("select placelist 3");
-            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + State.PlacesOf(pat)[3].Id);
+            phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + State.PlacesOf(pat)[23].Id);
+            phone.Run("back", "wait 1", "appbar 0", "appbar 0");
+            phone.WaitFor("MessageBox: This is the first page.");
         }
 
         [Fact]

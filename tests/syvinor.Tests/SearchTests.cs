@@ -78,6 +78,11 @@ namespace syvinor.Tests
             var newest = AddPlace("new " + key, new DateTime(2000, 1, 2));
             phone.Run("appbar 1", "wait 1", "select polularlist 0");
             phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
+
+            phone.Run("go /HomePage/SearchPlaceResultPage.xaml", "appbar 1");     // no key: the search is refused
+            phone.WaitFor("MessageBox: Please enter what to search for");
+            phone.Run("appbar 2", "wait 1");
+            Assert.DoesNotContain(phone.Lines(), l => l.StartsWith("Unhandled:"));
         }
 
         [Fact]
@@ -109,6 +114,11 @@ namespace syvinor.Tests
             phone.Run("type searchBox " + Unique("nobody"), "tap searchBox");
             phone.WaitFor("MessageBox: No users found.");
             Assert.True(phone.Host.WaitFor(() => phone.Lines().Count(l => l == "Navigated: /HomePage/SearchPage.xaml") == 2));
+
+            phone.Run("go /Person/FindPeopleInnerPage.xaml", "appbar 0");          // no key: the refresh is refused
+            phone.WaitFor("MessageBox: Please enter what to search for");
+            phone.Run("type searchBox " + key, "tap searchBox");
+            WaitForScreen(phone, "listUser SelectedIndex=-1 items=10");
         }
 
         [Fact]
@@ -118,6 +128,7 @@ namespace syvinor.Tests
             WaitForScreen(phone, "ListBox polularlist SelectedIndex=-1 items=" + Math.Min(24, State.Places.Count));
 
             var newest = AddPlace(Unique("fresh"), DateTime.Now.AddDays(1));
+            newest.Picture = null;                          // the reply gives it no thumbnail
             try
             {
                 phone.Run("appbar 0", "wait 1", "select polularlist 0");
