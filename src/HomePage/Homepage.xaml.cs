@@ -1944,6 +1944,7 @@ namespace syvinor.HomePage
             }
             catch (Exception)
             {
+                MessageBox.Show(AppResource.OpenPictureFail);
             }
         }
 
@@ -2913,7 +2914,10 @@ namespace syvinor.HomePage
                 item.play_count = num.ToString();
                 fellowEventListItems[index].Play_Count = item.play_count + AppResource.PlayTimes;
                 item.is_play = "true";
-                app.netWork.V2_Place_Play(app.login.data.USER_ID, item.target_id, this);
+                if (PlayMedia.isPrevious)
+                {
+                    app.netWork.V2_Place_Play(app.login.data.USER_ID, item.target_id, this);
+                }
             }
         }
         private void playbtn_Click1(object sender, RoutedEventArgs e)

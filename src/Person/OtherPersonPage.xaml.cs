@@ -701,6 +701,8 @@ namespace syvinor.Person
                 if (isRefresh)
                 {
                     wrapPanel.Children.Clear();
+                    pkgs.Clear();
+                    idPkgs.Clear();
                 }
                 int tempCount = calendarListJosn.data.data.Count();
                 if (tempCount > 0)
