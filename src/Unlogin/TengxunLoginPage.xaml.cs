@@ -21,12 +21,12 @@ namespace syvinor.Unlogin
         /// 腾讯系绑定登录
         /// </summary>
         public string ntype = "qq2";//用户登录类型
-        private string qqHttpLogin = @"http://www.webview-portal.example/belrenor/webview/qq2/index.php?en=qq2&uid=&action=authlogin&platform=";
-        private string qqzoneHttpLogin = @"http://www.webview-portal.example/belrenor/webview/qqzone/index.php?en=qqzone&uid=&action=authlogin&platform=";
+        private string qqHttpLogin = @"https://www.webview-portal.example/belrenor/webview/qq2/index.php?en=qq2&uid=&action=authlogin&platform=";
+        private string qqzoneHttpLogin = @"https://www.webview-portal.example/belrenor/webview/qqzone/index.php?en=qqzone&uid=&action=authlogin&platform=";
         private string facebookHttpLogin = @"http://www.webview-portal.example/belrenor/webview/facebook3/index.php?action=authlogin";
-        private string twitterHttpLogin = @"http://www.webview-portal.example/belrenor/webview/twitter/index.php?en=twitter&uid=&action=authlogin&platform=";
-        private string sinaHttpLogin = @"http://www.webview-portal.example/belrenor/webview/sina/index.php?en=sina&uid=&action=authlogin&platform=WP";
-        private string renrenHttpLogin = @"http://www.webview-portal.example/belrenor/webview/renren2/index.php?en=renren2&uid=&action=authlogin&platform=";
+        private string twitterHttpLogin = @"https://www.webview-portal.example/belrenor/webview/twitter/index.php?en=twitter&uid=&action=authlogin&platform=";
+        private string sinaHttpLogin = @"https://www.webview-portal.example/belrenor/webview/sina/index.php?en=sina&uid=&action=authlogin&platform=WP";
+        private string renrenHttpLogin = @"https://www.webview-portal.example/belrenor/webview/renren2/index.php?en=renren2&uid=&action=authlogin&platform=";
 
         private string qqHttpContent = "";
         private string qqzoneHttpContent = "";
@@ -62,14 +62,14 @@ namespace syvinor.Unlogin
             if (app.login!=null&&app.login.data!=null) {
                 user_id= app.login.data.USER_ID;
             }
-            qqHttpContent = "http://www.webview-portal.example/belrenor/webview/qq2/index.php?en=qq2&uid=" + user_id + "&action=&platform=";
-            qqzoneHttpContent = "http://www.webview-portal.example/belrenor/webview/qqzone/index.php?en=qqzone&uid=" + user_id + "&action=&platform=";
+            qqHttpContent = "https://www.webview-portal.example/belrenor/webview/qq2/index.php?en=qq2&uid=" + user_id + "&action=&platform=";
+            qqzoneHttpContent = "https://www.webview-portal.example/belrenor/webview/qqzone/index.php?en=qqzone&uid=" + user_id + "&action=&platform=";
             facebookHttpContent = "http://www.webview-portal.example/belrenor/webview/facebook3/index.php?en=facebook&uid=" + user_id + "&action=setsns";
-            twitterHttpContent = "http://www.webview-portal.example/belrenor/webview/twitter/index.php?en=twitter&uid=" + user_id + "&action=&platform=";
-            sinaHttpContent = "http://www.webview-portal.example/belrenor/webview/sina/index.php?en=sina&uid=" + user_id + "&action=&platform=WP";
-            doubanHttpContent = "http://www.webview-portal.example/belrenor/webview/douban/index.php?en=douban&uid=" + user_id + "&action=&platform=WP";
-            kaixinHttpContent = "http://www.webview-portal.example/belrenor/webview/kaixin/index.php?en=kaixin2&uid=" + user_id + "&action=setsns&platform=WP";
-            renrenHttpContent = "http://www.webview-portal.example/belrenor/webview/renren2/index.php?en=renren2&uid=" + user_id + "&action=&platform=";
+            twitterHttpContent = "https://www.webview-portal.example/belrenor/webview/twitter/index.php?en=twitter&uid=" + user_id + "&action=&platform=";
+            sinaHttpContent = "https://www.webview-portal.example/belrenor/webview/sina/index.php?en=sina&uid=" + user_id + "&action=&platform=WP";
+            doubanHttpContent = "https://www.webview-portal.example/belrenor/webview/douban/index.php?en=douban&uid=" + user_id + "&action=&platform=WP";
+            kaixinHttpContent = "https://www.webview-portal.example/belrenor/webview/kaixin/index.php?en=kaixin2&uid=" + user_id + "&action=setsns&platform=WP";
+            renrenHttpContent = "https://www.webview-portal.example/belrenor/webview/renren2/index.php?en=renren2&uid=" + user_id + "&action=&platform=";
 
             this.InitializeComponent();
             //创建忙碌条
@@ -234,7 +234,6 @@ namespace syvinor.Unlogin
         {
             bar.Visibility = Visibility.Collapsed;
             bar.IsIndeterminate = false;
-            webBrowser1 = new Microsoft.Phone.Controls.WebBrowser();
             bar.UpdateLayout();
             base.OnNavigatedFrom(e);
         }

@@ -76,9 +76,13 @@ namespace syvinor.Tests
             phone = new PhoneSession();
             phone.Run("tap sinabigbtn");
             phone.WaitFor("Navigated: /Unlogin/TengxunLoginPage.xaml?index=sinalogin");
-            phone.WaitFor("Browser: http://www.webview-portal.example/belrenor/webview/sina/");
+            phone.WaitFor("Browser: https://www.webview-portal.example/belrenor/webview/sina/");
             var browser = (WebBrowser)phone.Host.Find("webBrowser1");
-            browser.Navigate(new Uri("http://www.webview-portal.example/belrenor/webview/sina/done.php?username=weibo_fan&password=tok123"));
+            browser.Navigate(new Uri("https://www.webview-portal.example/belrenor/webview/sina/form.php?step=1"));
+            phone.Run("go /Settings/Privacy_Statement.xaml", "back");      // away and back: the page's own browser opens the log-in page again
+            browser = (WebBrowser)phone.Host.Find("webBrowser1");
+            Assert.StartsWith("https://www.webview-portal.example/belrenor/webview/sina/index.php", browser.Source.ToString());
+            browser.Navigate(new Uri("https://www.webview-portal.example/belrenor/webview/sina/done.php?username=weibo_fan&password=tok123"));
             phone.WaitFor(Home);
             Assert.NotNull(PhoneSession.Server.State.FindThirdParty("sina2", "weibo_fan"));
 
