@@ -27,6 +27,7 @@ namespace syvinor.Ground
         private int requestId = 0;
         private Dictionary<int, ResJsonInfo<ResStarDataInfo>> dictResInfo = new Dictionary<int, ResJsonInfo<ResStarDataInfo>>();
         private int pageIndex = 1;
+        private int requestPageIndex = 1;//请求的页
         private int distance = 5;
 
 
@@ -178,6 +179,7 @@ namespace syvinor.Ground
 
         private void GetPageInfo()
         {
+            requestPageIndex = pageIndex;
             requestId = app.netWork.GetNearByUser("false", app.lat, app.lon, distance, 20, 20 * (pageIndex - 1), this);
         }
 
@@ -218,7 +220,7 @@ namespace syvinor.Ground
 
                 ResJsonInfo<ResStarDataInfo> info = (ResJsonInfo<ResStarDataInfo>)json.ReadObject(str);
 
-                dictResInfo[pageIndex] = info;
+                dictResInfo[requestPageIndex] = info;
 
                 InitializeList();
                 bar.Visibility = Visibility.Collapsed;

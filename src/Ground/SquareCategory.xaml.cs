@@ -1092,6 +1092,7 @@ namespace syvinor.Ground
                     InitializeDetailList(detailList.data);
                 }
                 this.photoList.Clear();
+                this.wrapPanel.Children.Clear();
             }
             ProgressPopupOther.IsOpen = false;
             ProgressPopupSelf.IsOpen = false;//隐藏我的和他的弹出框

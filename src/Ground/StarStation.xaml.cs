@@ -572,8 +572,11 @@ namespace syvinor.Ground
 
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
-            if (addFollowId == id)
+            if (addFollowId == id && dictFollowInfo.ContainsKey(id))
+            {
+                dictFollowInfo[id].IsEnabled = true;
                 dictFollowInfo.Remove(id);
+            }
 
             bar.Visibility = Visibility.Collapsed;
             return false;

@@ -158,6 +158,8 @@ namespace syvinor.Tests
                 phone.Run("tap BtnPictureMore");
                 Until(phone, () => wall.Children.Count == 20 * page);
             }
+            phone.Run("appbar 1", "appbar 1");   // to the list and back: each photo once on the wall
+            Assert.Equal(120, wall.Children.Count);
             phone.Run("tap BtnPictureMore");   // a seventh page: the first 20 leave the wall
             Until(phone, () => phone.Host.Find("BtnPictureUpMore").Visibility == Visibility.Visible);
             Assert.NotEqual("3", ((Image)wall.Children[0]).Tag);
@@ -181,6 +183,11 @@ namespace syvinor.Tests
             phone.Run("go /Ground/StarStation.xaml?Type=star");
             Until(phone, () => Items(phone, "lazyStarStation") == 10);
             Assert.Contains("TextBlock Text=\"Demo\"", phone.Show());
+            string sid;
+            lock (State) { sid = State.Sessions.First(s => s.Value == me.Id).Key; State.Sessions.Remove(sid); }
+            phone.Run("tap lazyStarStation 0 btnAddAttention");     // refused: the follow can be tried again
+            phone.WaitFor("MessageBox: Your session has expired, please log in again");
+            lock (State) State.Sessions[sid] = me.Id;
             phone.Run("tap lazyStarStation 0 btnAddAttention");
             Until(phone, () => !Shown(phone, "lazyStarStation", 0, "btnAddAttention"));
             Assert.Contains((me.Id, "1"), State.Follows);
@@ -229,6 +236,23 @@ namespace syvinor.Tests
                 Until(phone, () => phone.Show().Contains("TextBlock Text=\"Crowd 0\""));
                 phone.Run("appbar 1", "wait 1", "select lstPhotoWall 1");
                 phone.WaitFor("Navigated: /Person/OtherPersonPage.xaml?id=" + State.FindByEmail("crowd1@example.org").Id + "&index=0");
+
+                Environment.SetEnvironmentVariable("PHONE_LOCATION", "10.0000,10.0000");   // 41 hikers: three groups
+                lock (State)
+                    for (int i = 0; i < 41; i++)
+                        State.AddPlace(new Place { UserId = NewUser("Hiker" + i).Id, Title = "Hill", Picture = State.Places["3"].Picture, Lat = (10 + i * 0.001).ToString(System.Globalization.CultureInfo.InvariantCulture), Lon = "10" });
+                phone = LoggedIn(NewUser("Walker").Email, "pw1234");
+                phone.Run("go /Ground/NearByUser.xaml");
+                Until(phone, () => Items(phone, "lstPhotoWall") == 20);
+                phone.Run("appbar 2");
+                Until(phone, () => phone.Show().Contains("TextBlock Text=\"Hiker20\""));
+                lock (State) phone.Run("appbar 2", "appbar 0");       // back to the second group while the third is on its way
+                var list = (ItemsControl)phone.Host.Find("lstPhotoWall");
+                var shown = list.ItemsSource.Cast<object>().First();
+                Until(phone, () => list.ItemsSource.Cast<object>().First() != shown);
+                Assert.Contains("TextBlock Text=\"Hiker20\"", phone.Show());
+                phone.Run("appbar 2");
+                Until(phone, () => Items(phone, "lstPhotoWall") == 1 && phone.Show().Contains("TextBlock Text=\"Hiker40\""));
             }
             finally { Environment.SetEnvironmentVariable("PHONE_LOCATION", null); }
         }
