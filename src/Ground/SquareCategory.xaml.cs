@@ -427,7 +427,7 @@ namespace syvinor.Ground
                         if (itemData.target_creator_thumbnail_url.Length > 0)
                         {
                             double map_lat, map_lon;
-                            if (!double.TryParse(itemData.target_lat, out map_lat) && !double.TryParse(itemData.target_lon, out map_lon))
+                            if (!double.TryParse(itemData.target_lat, out map_lat) || !double.TryParse(itemData.target_lon, out map_lon))
                             {
                                 item.PicturePlace = null;
                             }
@@ -1690,11 +1690,20 @@ namespace syvinor.Ground
                     }
                     //如果文件不在独立存储中则创建文件
                     System.IO.IsolatedStorage.IsolatedStorageFileStream fileStream = store.CreateFile(uri);
-                    //实例化WriteableBitmap对象，第一个参数Image对象，第二个参数转换格式
-                    WriteableBitmap wb = new WriteableBitmap(img, null);
-                    //将图片元素保存格式使用jpeg格式保存
-                    wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 100);
-                    fileStream.Close();
+                    try
+                    {
+                        //实例化WriteableBitmap对象，第一个参数Image对象，第二个参数转换格式
+                        WriteableBitmap wb = new WriteableBitmap(img, null);
+                        //将图片元素保存格式使用jpeg格式保存
+                        wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                        fileStream.Close();
+                    }
+                    catch (System.Exception)
+                    {
+                        //不留下写了一半的文件
+                        fileStream.Close();
+                        store.DeleteFile(uri);
+                    }
                 }
             }
             catch (System.Exception)

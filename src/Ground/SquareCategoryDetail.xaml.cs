@@ -85,7 +85,11 @@ namespace syvinor.Ground
 
                 }
             }
-            catch { }
+            catch
+            {
+                bar.Visibility = Visibility.Collapsed;
+                MessageBox.Show(AppResource.DataError);
+            }
         }
 
 
@@ -261,6 +265,7 @@ namespace syvinor.Ground
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
             bar.Visibility = Visibility.Collapsed;
+            BtnPictureMore.Content = AppResource.LoadMore;
             return true;
         }
 

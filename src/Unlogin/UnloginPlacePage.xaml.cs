@@ -69,7 +69,8 @@ namespace syvinor.Unlogin
             }
             catch (Exception)
             {
-                
+                bar.Visibility = Visibility.Collapsed;
+                MessageBox.Show(AppResource.DataError);
             }
             
             base.OnNavigatedTo(e);
@@ -218,7 +219,7 @@ namespace syvinor.Unlogin
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            bar.Visibility = Visibility.Collapsed;
+            bar.Visibility = Visibility.Visible;
             getPictrueDetailId = app.netWork.GetPlaceDetailUnlogin(pictureId, 30, 0, this);
         }
 
