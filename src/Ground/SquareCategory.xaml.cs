@@ -968,6 +968,7 @@ namespace syvinor.Ground
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
             bar.Visibility = System.Windows.Visibility.Collapsed;
+            this.BtnPictureMore.Content = AppResource.LoadMore;
             return false;
         }
 
