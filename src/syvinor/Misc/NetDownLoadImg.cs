@@ -636,13 +636,12 @@ namespace syvinor.Misc
                             minReqId = mintemp;
                         }
                     }
-                    if (nowReqId < minReqId)
-                    {
-                        args.Result.Close();
-                        return;
-                    }
                     if (!pkgs.Exists(p => p.requestId == requestId))
                         args.Result.Close();
+                    if (nowReqId < minReqId)
+                    {
+                        return;
+                    }
 
                     for (int i = 0; i < pkgs.Count; i++)
                     {
