@@ -29,21 +29,21 @@ namespace syvinor.Message
         private string isOpenContextMenu = "false";
         private ProgressBar bar;
 
-        private MessageJosn message2 = null;//感兴趣的人的josn信息
-        private int followMessageOffset2 = 0;
+        private MessageJosn reminds = null;//感兴趣的人的josn信息
+        private int remindsOffset = 0;
         private int delWarnRequestId = 0;                           //放弃提醒请求
-        private int addfollowMessage2 = 0;
+        private int moreRemindsRequestId = 0;
         private String message_type = "0";
         private String folder_type = "4";
-        private int message2Request = 0;
-        private ObservableCollection<MessageItem> messageItems2 = new ObservableCollection<MessageItem>();
+        private int remindsRequestId = 0;
+        private ObservableCollection<MessageItem> remindItems = new ObservableCollection<MessageItem>();
 
         //关注的人发布的josn信息
-        private ContactsJosn message1 = null;
-        private int followMessageOffset1 = 0;
-        private int addfollowMessage1 = 0;
-        private int message1Request = 0;
-        private ObservableCollection<MessageItem> messageItems1 = new ObservableCollection<MessageItem>();
+        private ContactsJosn contacts = null;
+        private int contactsOffset = 0;
+        private int moreContactsRequestId = 0;
+        private int contactsRequestId = 0;
+        private ObservableCollection<MessageItem> contactItems = new ObservableCollection<MessageItem>();
 
         public MessageDefault()
         {
@@ -85,7 +85,7 @@ namespace syvinor.Message
                 if (HomePanorama.SelectedIndex == 1)
                 {
                     bar.Visibility = Visibility.Visible;
-                    message1Request = app.netWork.GetMessageContacts(10, 0, this);
+                    contactsRequestId = app.netWork.GetMessageContacts(ConstData.MESSAGELISTNUM, 0, this);
                 }
                 return;
             }
@@ -121,8 +121,7 @@ namespace syvinor.Message
 
         public void BulidApplicationBar()
         {
-            ApplicationBarIconButton refreshThemeButton = this.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
-            refreshThemeButton.Text = AppResource.Refresh;
+            (this.ApplicationBar.Buttons[0] as ApplicationBarIconButton).Text = AppResource.Refresh;
         }
 
         // 执行请求的回调
@@ -132,59 +131,59 @@ namespace syvinor.Message
             {
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
-            if (id == message2Request)
+            if (id == remindsRequestId)
             {
-                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(MessageJosn));
-                message2 = (MessageJosn)dataStructJs.ReadObject(str);
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MessageJosn));
+                reminds = (MessageJosn)serializer.ReadObject(str);
                 InitializeMessages(true);
                 bar.Visibility = Visibility.Collapsed;
             }
-            else if (id == message1Request)
+            else if (id == contactsRequestId)
             {
-                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(ContactsJosn));
-                message1 = (ContactsJosn)dataStructJs.ReadObject(str);
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ContactsJosn));
+                contacts = (ContactsJosn)serializer.ReadObject(str);
                 InitializeContacts(true);
                 bar.Visibility = Visibility.Collapsed;
             }
-            else if (id == addfollowMessage1)
+            else if (id == moreContactsRequestId)
             {
-                DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(ContactsJosn));
-                ContactsJosn temp = (ContactsJosn)dataStructJs.ReadObject(str);
-                followMessageOffset1 = message1.data.data.Count();
-                message1.data.havenextpage = temp.data.havenextpage;
-                int total_count = message1.data.data.Count() + temp.data.data.Count();
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ContactsJosn));
+                ContactsJosn nextPage = (ContactsJosn)serializer.ReadObject(str);
+                contactsOffset = contacts.data.data.Count();
+                contacts.data.havenextpage = nextPage.data.havenextpage;
+                int total_count = contacts.data.data.Count() + nextPage.data.data.Count();
                 ContactsJosnDataData[] newdata = new ContactsJosnDataData[total_count];
-                message1.data.data.CopyTo(newdata, 0);
-                for (int i = message1.data.data.Count(); i < newdata.Count(); i++)
+                contacts.data.data.CopyTo(newdata, 0);
+                for (int i = contacts.data.data.Count(); i < newdata.Count(); i++)
                 {
-                    newdata[i] = temp.data.data[i - message1.data.data.Count()];
+                    newdata[i] = nextPage.data.data[i - contacts.data.data.Count()];
                 }
-                message1.data.data = newdata;
+                contacts.data.data = newdata;
                 InitializeContacts(false);
                 bar.Visibility = Visibility.Collapsed;
             }
-            else if (id == addfollowMessage2)
+            else if (id == moreRemindsRequestId)
             {
-                 DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(MessageJosn));
-                 MessageJosn temp = (MessageJosn)dataStructJs.ReadObject(str);
-                 followMessageOffset2 = message2.data.data.Count();
-                 message2.data.havenextpage = temp.data.havenextpage;
-                 message2.data.since_id = temp.data.since_id;
-                 int total_count = message2.data.data.Count() + temp.data.data.Count();
+                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MessageJosn));
+                 MessageJosn nextPage = (MessageJosn)serializer.ReadObject(str);
+                 remindsOffset = reminds.data.data.Count();
+                 reminds.data.havenextpage = nextPage.data.havenextpage;
+                 reminds.data.since_id = nextPage.data.since_id;
+                 int total_count = reminds.data.data.Count() + nextPage.data.data.Count();
                  MessageJosnDataData[] newdata = new MessageJosnDataData[total_count];
-                 message2.data.data.CopyTo(newdata, 0);
-                 for (int i = message2.data.data.Count();i < newdata.Count();i++)
+                 reminds.data.data.CopyTo(newdata, 0);
+                 for (int i = reminds.data.data.Count();i < newdata.Count();i++)
                  {
-                     newdata[i] = temp.data.data[i - message2.data.data.Count()];
+                     newdata[i] = nextPage.data.data[i - reminds.data.data.Count()];
                  }
-                 message2.data.data = newdata;
+                 reminds.data.data = newdata;
                  InitializeMessages(false);
                  bar.Visibility = Visibility.Collapsed;
             }
             else if(delWarnRequestId == id)
             {
-               DataContractJsonSerializer dataStructJs = new DataContractJsonSerializer(typeof(DeleteWarnJson));
-               DeleteWarnJson data = (DeleteWarnJson)dataStructJs.ReadObject(str);
+               DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(DeleteWarnJson));
+               DeleteWarnJson data = (DeleteWarnJson)serializer.ReadObject(str);
                if (data.data.data == "success")
                {
                    MessageBox.Show(AppResource.DeletePicSuccess);
@@ -195,7 +194,7 @@ namespace syvinor.Message
                message_type = "1";
                folder_type = "1";
                ApplicationBar.IsVisible = true;
-               message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+               remindsRequestId = app.netWork.GetMessageList(message_type, folder_type, ConstData.MESSAGELISTNUM, 0, "0", this);
             }
             }
             catch (Exception ex)
@@ -212,7 +211,7 @@ namespace syvinor.Message
         {
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
-            if (id != 2)                                //2代表用户登录没注册时的，异步回调，此时没有弹框提示
+            if (id != ConstData.noNetError)                                //2代表用户登录没注册时的，异步回调，此时没有弹框提示
             {
                 if (str != null && str.msg != null)
                 {
@@ -225,36 +224,35 @@ namespace syvinor.Message
         }
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int ImageId = int.Parse(id);
-            for (int i = 0; i < messageItems1.Count; i++)
+            int imageId = int.Parse(id);
+            for (int i = 0; i < contactItems.Count; i++)
             {
-                if (ImageId == messageItems1[i].ImageId)
+                if (imageId == contactItems[i].ImageId)
                 {
-                    messageItems1[i].Image = bmp;
+                    contactItems[i].Image = bmp;
                     return;
                 }
             }
-            for (int i = 0; i < messageItems2.Count; i++)
+            for (int i = 0; i < remindItems.Count; i++)
             {
-                if (ImageId == messageItems2[i].ImageId)
+                if (imageId == remindItems[i].ImageId)
                 {
-                    messageItems2[i].Image = bmp;
+                    remindItems[i].Image = bmp;
                     return;
                 }
             }
-            for(int i = 0;i < messageItems2.Count;i++)
+            for(int i = 0;i < remindItems.Count;i++)
             {
-                if (ImageId == messageItems2[i].PictrueImgId)
+                if (imageId == remindItems[i].PictrueImgId)
                 {
-                    messageItems2[i].PictrueImg = bmp;
+                    remindItems[i].PictrueImg = bmp;
                     return;
                 }
             }
         }
         private void Panorama_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int i = HomePanorama.SelectedIndex;
-            switch (i)
+            switch (HomePanorama.SelectedIndex)
             {
                 case 0: //感兴趣的人
                     message_type = "1";
@@ -262,19 +260,19 @@ namespace syvinor.Message
                     bool is_has_remind = false;
                     if (!string.IsNullOrEmpty(app.message_1))
                     {
-                        int count1 = int.Parse(app.message_1);
-                        if (count1 > 0)
+                        int remindCount = int.Parse(app.message_1);
+                        if (remindCount > 0)
                         {
                             is_has_remind = true;
                         }
                     }
-                    if (messageItems2.Count() <= 0 || is_has_remind)
+                    if (remindItems.Count() <= 0 || is_has_remind)
                     {
                         app.UpdataTile();
                         app.message_1 = "0";
                         TitleControl.SetRemindNum(app.message_1);
                         bar.Visibility = Visibility.Visible;
-                        message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+                        remindsRequestId = app.netWork.GetMessageList(message_type, folder_type, ConstData.MESSAGELISTNUM, 0, "0", this);
                     }
                     break;
                 case 1: //关注的人
@@ -283,19 +281,19 @@ namespace syvinor.Message
                     bool is_has_message = false;
                     if (!string.IsNullOrEmpty(app.message_0))
                     {
-                        int count0 = int.Parse(app.message_0);
-                        if (count0 > 0)
+                        int messageCount = int.Parse(app.message_0);
+                        if (messageCount > 0)
                         {
                             is_has_message = true;
                         }
                     }
-                    if (messageItems1.Count() <= 0 || is_has_message)
+                    if (contactItems.Count() <= 0 || is_has_message)
                     {
                         app.UpdataTile();
                         app.message_0 = "0";
                         TitleControl.SetMessageNum(app.message_0);
                         bar.Visibility = Visibility.Visible;
-                        message1Request = app.netWork.GetMessageContacts(10, 0, this);
+                        contactsRequestId = app.netWork.GetMessageContacts(ConstData.MESSAGELISTNUM, 0, this);
                     }
                     break;
                 default:
@@ -318,22 +316,22 @@ namespace syvinor.Message
                 folder_type = "1";
                 app.message_1 = "0";
                 bar.Visibility = Visibility.Visible;
-                message2Request = app.netWork.GetMessageList(message_type, folder_type, 10, 0, "0", this);
+                remindsRequestId = app.netWork.GetMessageList(message_type, folder_type, ConstData.MESSAGELISTNUM, 0, "0", this);
             }
             else
             {
                app.message_0 = "0";
                bar.Visibility = Visibility.Visible;
-               message1Request = app.netWork.GetMessageContacts(10, 0, this);
+               contactsRequestId = app.netWork.GetMessageContacts(ConstData.MESSAGELISTNUM, 0, this);
             }
         }
          private void InitializeMessages(bool refresh)
         {
-            if (message2 == null || message2.data == null || message2.data.data == null)
+            if (reminds == null || reminds.data == null || reminds.data.data == null)
             {
                 return;
             }
-            int count = message2.data.data.Count();
+            int count = reminds.data.data.Count();
             if (count > 0)
             {
                 lstPictures2.Visibility = System.Windows.Visibility.Visible;
@@ -346,90 +344,90 @@ namespace syvinor.Message
             }
             if (refresh)
             {
-                messageItems2.Clear();
-                followMessageOffset2 = 0;
+                remindItems.Clear();
+                remindsOffset = 0;
             }
-            for (int j = followMessageOffset2; j < count; j++)
+            for (int j = remindsOffset; j < count; j++)
             {
                 MessageItem item = new MessageItem();
-                item.TextOne = message2.data.data[j].subject;
-                item.TextTwo = message2.data.data[j].received_date;
-                item.UserId = message2.data.data[j].from_userid;
-                item.PictureId = message2.data.data[j].target_id;
-                item.Tag = message2.data.data[j].id;
+                item.TextOne = reminds.data.data[j].subject;
+                item.TextTwo = reminds.data.data[j].received_date;
+                item.UserId = reminds.data.data[j].from_userid;
+                item.PictureId = reminds.data.data[j].target_id;
+                item.Tag = reminds.data.data[j].id;
                 item.PictureDiscrThickness = new Thickness(0, 0, 0, 5);
-                if (message2.data.data[j].target_type == "addfollow" || message2.data.data[j].target_type == "")              //关注操作    回个关注
+                if (reminds.data.data[j].target_type == "addfollow" || reminds.data.data[j].target_type == "")              //关注操作    回个关注
                 {
-                    item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                    item.Navigation = "/Message/ReplyMessage.xaml?id="+reminds.data.data[j].from_userid;
                     item.btnShareVisibility = Visibility.Collapsed;
                     item.btnReplyVisibility = Visibility.Collapsed;
                 }
-                else if (message2.data.data[j].target_type == "addcomment" || message2.data.data[j].target_type == "replycomment" || message2.data.data[j].target_type == "addat") 
+                else if (reminds.data.data[j].target_type == "addcomment" || reminds.data.data[j].target_type == "replycomment" || reminds.data.data[j].target_type == "addat") 
                 {            //被评论或回复回去评论
-                    item.Navigation = "/Message/ReplyComment.xaml?id=" + message2.data.data[j].target_id
-                        + "&reply_uid=" + message2.data.data[j].from_userid 
-                        + "&old_comment=" + Uri.EscapeDataString(message2.data.data[j].body);
+                    item.Navigation = "/Message/ReplyComment.xaml?id=" + reminds.data.data[j].target_id
+                        + "&reply_uid=" + reminds.data.data[j].from_userid 
+                        + "&old_comment=" + Uri.EscapeDataString(reminds.data.data[j].body);
                     item.PictrueImg = app.placefilled100;
-                    item.PictureDiscr = message2.data.data[j].target_name;
+                    item.PictureDiscr = reminds.data.data[j].target_name;
                     if (!string.IsNullOrEmpty(item.PictureDiscr))
                     {
                         item.PictureDiscrThickness = new Thickness(0, 15, 0, 5);
                     }
-                    if (!string.IsNullOrEmpty(message2.data.data[j].thumbnail_url))
+                    if (!string.IsNullOrEmpty(reminds.data.data[j].thumbnail_url))
                     {
-                        item.PictrueImgId = app.netImg.AddRequest(message2.data.data[j].thumbnail_url, this);
+                        item.PictrueImgId = app.netImg.AddRequest(reminds.data.data[j].thumbnail_url, this);
                     }
                     item.btnReplyVisibility = Visibility.Visible;
-                    if (message2.data.data[j].target_type == "addat")
+                    if (reminds.data.data[j].target_type == "addat")
                     {
                         item.btnReplyVisibility = Visibility.Collapsed;
                     }
                 }
-                else if(message2.data.data[j].target_type == "addgood" || message2.data.data[j].target_type == "addforward" || message2.data.data[j].target_type == "infocus")
+                else if(reminds.data.data[j].target_type == "addgood" || reminds.data.data[j].target_type == "addforward" || reminds.data.data[j].target_type == "infocus")
                 {              //赞、转发图片 回个关注
-                     item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                     item.Navigation = "/Message/ReplyMessage.xaml?id="+reminds.data.data[j].from_userid;
                      item.PictrueImg = app.placefilled100;
-                     item.PictureDiscr = message2.data.data[j].target_name;
-                     if (message2.data.data[j].target_type == "infocus")
+                     item.PictureDiscr = reminds.data.data[j].target_name;
+                     if (reminds.data.data[j].target_type == "infocus")
                      {
                          item.PictureDiscr = string.Empty;
                          item.PictureDiscrThickness = new Thickness(0);
                      }
-                     if (!string.IsNullOrEmpty(message2.data.data[j].thumbnail_url))
+                     if (!string.IsNullOrEmpty(reminds.data.data[j].thumbnail_url))
                      {
-                         item.PictrueImgId = app.netImg.AddRequest(message2.data.data[j].thumbnail_url, this);
+                         item.PictrueImgId = app.netImg.AddRequest(reminds.data.data[j].thumbnail_url, this);
                      }
                     item.btnReplyVisibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    item.Navigation = "/Message/ReplyMessage.xaml?id="+message2.data.data[j].from_userid;
+                    item.Navigation = "/Message/ReplyMessage.xaml?id="+reminds.data.data[j].from_userid;
                     item.btnShareVisibility = Visibility.Collapsed;
                     item.btnReplyVisibility = Visibility.Collapsed;
                 }
-                item.TextThree = message2.data.data[j].body;
-                if (string.IsNullOrEmpty(message2.data.data[j].audio))
+                item.TextThree = reminds.data.data[j].body;
+                if (string.IsNullOrEmpty(reminds.data.data[j].audio))
                 {
                     item.commentAudioVis = Visibility.Collapsed;
                 }
                 else
                 {
                     item.commentAudioVis = Visibility.Visible;
-                    item.commentAudio = message2.data.data[j].audio;
-                    item.commentAudio_Length = message2.data.data[j].audio_length + "\"";
-                    if (StringHelper.GetStringLen(message2.data.data[j].body) > 20)
+                    item.commentAudio = reminds.data.data[j].audio;
+                    item.commentAudio_Length = reminds.data.data[j].audio_length + "\"";
+                    if (StringHelper.GetStringLen(reminds.data.data[j].body) > 20)
                     {
-                        item.TextThree = StringHelper.GetSubString(message2.data.data[j].body,  20) + "... ";
+                        item.TextThree = StringHelper.GetSubString(reminds.data.data[j].body,  20) + "... ";
                     }
                 }
                 item.Image = app.headPictrue;
-                if (!string.IsNullOrEmpty(message2.data.data[j].from_account_image))
+                if (!string.IsNullOrEmpty(reminds.data.data[j].from_account_image))
                 {
-                    item.ImageId = app.netImg.AddRequest(message2.data.data[j].from_account_image, this);
+                    item.ImageId = app.netImg.AddRequest(reminds.data.data[j].from_account_image, this);
                 }
-                messageItems2.Add(item);
+                remindItems.Add(item);
             }
-            lstPictures2.ItemsSource = messageItems2;
+            lstPictures2.ItemsSource = remindItems;
             if (refresh)
             {
                 Dispatcher.BeginInvoke(() =>
@@ -450,8 +448,8 @@ namespace syvinor.Message
                  MessageBoxResult result = MessageBox.Show(AppResource.DoYouSureDeleteWarn,string.Empty, MessageBoxButton.OKCancel);
                  if (result == MessageBoxResult.OK)               //点击ok,删除图片
                  {
-                     String picture_id = ((MenuItem)sender).Tag.ToString();
-                     delWarnRequestId = app.netWork.MessageDeleteRequest(picture_id, this);
+                     String messageId = ((MenuItem)sender).Tag.ToString();
+                     delWarnRequestId = app.netWork.MessageDeleteRequest(messageId, this);
                  }
              }
          }
@@ -468,17 +466,17 @@ namespace syvinor.Message
          }
          private void GetMoreRemind()
          {
-             if (message2 == null)
+             if (reminds == null)
              {
                  return;
              }
-             int count = message2.data.data.Count();
-             if (followMessageOffset2 >= count || message2.data.havenextpage.CompareTo("false") == 0)
+             int count = reminds.data.data.Count();
+             if (remindsOffset >= count || reminds.data.havenextpage.CompareTo("false") == 0)
                  return;
 
              bar.Visibility = Visibility.Visible;
              SetAddMoreVisible(true);
-             addfollowMessage2 = app.netWork.GetMessageList(message_type, folder_type, 10, count, message2.data.since_id, this);
+             moreRemindsRequestId = app.netWork.GetMessageList(message_type, folder_type, ConstData.MESSAGELISTNUM, count, reminds.data.since_id, this);
          }
          private void lstPictures2_ScrollingStateChanged(object sender, ScrollingStateChangedEventArgs e)
          {
@@ -490,20 +488,20 @@ namespace syvinor.Message
                              List<System.Windows.Controls.Primitives.ScrollBar> bars = ConstData.GetVisualChildCollection<System.Windows.Controls.Primitives.ScrollBar>(box);
                              foreach (var sb in bars)
                              {
-                                 object localObj1 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
-                                 object localObj2 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
-                                 if (localObj1 != null && localObj2 != null)
+                                 object valueObject = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
+                                 object maximumObject = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
+                                 if (valueObject != null && maximumObject != null)
                                  {
-                                     double local1 = (double)localObj1;//代表当前所在位置
-                                     double local2 = (double)localObj2;//代表最大距离
-                                     if (local1 != 0)
+                                     double position = (double)valueObject;//代表当前所在位置
+                                     double maximum = (double)maximumObject;//代表最大距离
+                                     if (position != 0)
                                      {
-                                         double dis = local1 - local2;
-                                         if (dis >= -1)
+                                         double distance = position - maximum;
+                                         if (distance >= -1)
                                          {
                                              GetMoreRemind();
                                          }
-                                         else if (local1 * 1.5 > local2)
+                                         else if (position * 1.5 > maximum)
                                          {
                                              GetMoreRemind();
                                          }
@@ -535,11 +533,11 @@ namespace syvinor.Message
         {
             try
             {
-                if (message1 == null || message1.data == null || message1.data.data == null)
+                if (contacts == null || contacts.data == null || contacts.data.data == null)
                 {
                     return;
                 }
-                int count = message1.data.data.Count();
+                int count = contacts.data.data.Count();
                 if (count > 0)
                 {
                     lstPictures1.Visibility = System.Windows.Visibility.Visible;
@@ -552,13 +550,13 @@ namespace syvinor.Message
                 }
                 if (isRefresh)
                 {
-                    messageItems1.Clear();
-                    followMessageOffset1 = 0;
+                    contactItems.Clear();
+                    contactsOffset = 0;
                 }
-                for (int j = followMessageOffset1; j < count; j++)
+                for (int j = contactsOffset; j < count; j++)
                 {
                     MessageItem item = new MessageItem();
-                    ContactsJosnDataData data = message1.data.data[j];
+                    ContactsJosnDataData data = contacts.data.data[j];
                     item.TextOne = data.display_name;
                     item.TextTwo = data.last_contact_time;
                     item.TextThree = data.content;
@@ -568,9 +566,9 @@ namespace syvinor.Message
                     {
                         item.ImageId = app.netImg.AddRequest(data.thumbnail_url, this);    //回调函数赋值
                     }
-                    messageItems1.Add(item);
+                    contactItems.Add(item);
                 }
-                lstPictures1.ItemsSource = messageItems1;
+                lstPictures1.ItemsSource = contactItems;
                 if (isRefresh)
                 {
                     Dispatcher.BeginInvoke(() =>
@@ -596,17 +594,17 @@ namespace syvinor.Message
 
         private void GetMoreMessage()
         {
-            if (message1 == null)
+            if (contacts == null)
             {
                 return;
             }
-            int count = message1.data.data.Count();
-            if (followMessageOffset1 >= count || message1.data.havenextpage.CompareTo("false") == 0)
+            int count = contacts.data.data.Count();
+            if (contactsOffset >= count || contacts.data.havenextpage.CompareTo("false") == 0)
                 return;
 
             bar.Visibility = Visibility.Visible;
             SetAddMoreVisible(true);
-            addfollowMessage1 = app.netWork.GetMessageContacts(10, count, this);
+            moreContactsRequestId = app.netWork.GetMessageContacts(ConstData.MESSAGELISTNUM, count, this);
         }
         private void lstPictures1_ScrollingStateChanged(object sender, ScrollingStateChangedEventArgs e)
         {
@@ -618,16 +616,16 @@ namespace syvinor.Message
                     List<System.Windows.Controls.Primitives.ScrollBar> bars = ConstData.GetVisualChildCollection<System.Windows.Controls.Primitives.ScrollBar>(box);
                     foreach (var sb in bars)
                     {
-                        object localObj1 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
-                        object localObj2 = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
-                        if (localObj1 != null && localObj2 != null)
+                        object valueObject = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.ValueProperty);
+                        object maximumObject = sb.GetValue(System.Windows.Controls.Primitives.ScrollBar.MaximumProperty);
+                        if (valueObject != null && maximumObject != null)
                         {
-                            double local1 = (double)localObj1;//代表当前所在位置
-                            double local2 = (double)localObj2;//代表最大距离
-                            if (local1 != 0)
+                            double position = (double)valueObject;//代表当前所在位置
+                            double maximum = (double)maximumObject;//代表最大距离
+                            if (position != 0)
                             {
-                                double dis = local1 - local2;
-                                if (dis >= -1)
+                                double distance = position - maximum;
+                                if (distance >= -1)
                                 {
                                     GetMoreMessage();
                                 }
@@ -652,8 +650,8 @@ namespace syvinor.Message
              Run run = (Run)link.Inlines[0];
              if (run.Text.IndexOf('@') == 0)
              {
-                 string theUid = run.Text.Substring(1, run.Text.Length - 1);
-                 String target_url = "/Person/OtherPersonPage.xaml?username=" + theUid;
+                 string userName = run.Text.Substring(1, run.Text.Length - 1);
+                 String target_url = "/Person/OtherPersonPage.xaml?username=" + userName;
                  this.NavigationService.Navigate(new Uri(target_url, UriKind.Relative));
                  bar.Visibility = Visibility.Collapsed;
              }
