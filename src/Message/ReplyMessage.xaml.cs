@@ -16,7 +16,7 @@ namespace syvinor.Message
     public partial class ReplyMessage : PhoneApplicationPage,INetCallBack
     {
         App app = Application.Current as App;
-        string pictureId;
+        string userId;
         ProgressBar bar;
         public ReplyMessage()
         {
@@ -62,7 +62,7 @@ namespace syvinor.Message
             textBox1.Focus();
             if (NavigationContext.QueryString.Count > 0)
             {
-                pictureId = NavigationContext.QueryString["id"].ToString();
+                userId = NavigationContext.QueryString["id"].ToString();
             }
            
         }
@@ -101,10 +101,9 @@ namespace syvinor.Message
             if (bar.Visibility == Visibility.Collapsed)
             {
                 bar.Visibility = Visibility.Visible;
-                string str = textBox1.Text.Trim();
-                string tmp = ConstData.GetEncodeString(str);
-                if (tmp.Length > 0)
-                    app.netWork.MessageWriteRequest(tmp, pictureId, this);
+                string message = ConstData.GetEncodeString(textBox1.Text.Trim());
+                if (message.Length > 0)
+                    app.netWork.MessageWriteRequest(message, userId, this);
                 else
                 {
                     bar.Visibility = Visibility.Collapsed;
