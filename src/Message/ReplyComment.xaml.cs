@@ -58,8 +58,7 @@ namespace syvinor.Message
             bar.IsIndeterminate = true;
             if (isBack && !String.IsNullOrEmpty(app.atFriend))
             {
-                String name = "@" + app.atFriend+" ";
-                textBox1.Text += name;
+                textBox1.Text += "@" + app.atFriend+" ";
             }
             isBack = true;
             app.atFriend = null;
@@ -142,9 +141,9 @@ namespace syvinor.Message
         #endregion
         private void ApplicationBarIconSend_Click(object sender, EventArgs e)
         {
-            string am = ConstData.GetEncodeString(textBox1.Text);
+            string comment = ConstData.GetEncodeString(textBox1.Text);
 
-            if (String.IsNullOrEmpty(am))
+            if (String.IsNullOrEmpty(comment))
             {
                 MessageBox.Show(AppResource.CommentCantBeNull);
                 return;
@@ -155,11 +154,11 @@ namespace syvinor.Message
                 bar.Visibility = Visibility.Visible;
                 if (reply_uid == "0" && old_comment == "0")
                 {
-                    app.netWork.AddCommentRequest(pictureId, am, 10, 0, this);
+                    app.netWork.AddCommentRequest(pictureId, comment, ConstData.ADD_COMMENT_NUM, 0, this);
                 }
                 else
                 {
-                    app.netWork.ReplyCommentRequest(pictureId, am, old_comment, reply_uid, "false", "true", 5, 0, this);
+                    app.netWork.ReplyCommentRequest(pictureId, comment, old_comment, reply_uid, "false", "true", 5, 0, this);
                 }
             }
             else
