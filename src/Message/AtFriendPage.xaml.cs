@@ -11,6 +11,7 @@ using syvinor.Controls;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using hello.Misc;
+using syvinor.Misc;
 
 namespace syvinor.Message
 {
@@ -63,8 +64,8 @@ namespace syvinor.Message
                 bar.Visibility = Visibility.Collapsed;
                 if (searchRequestId == id)
                 {
-                    DataContractJsonSerializer j = new DataContractJsonSerializer(typeof(SearchMyFollowJosn));
-                    searchMyFellowJosn = j.ReadObject(str) as SearchMyFollowJosn;
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SearchMyFollowJosn));
+                    searchMyFellowJosn = serializer.ReadObject(str) as SearchMyFollowJosn;
                     InitSearchList();
                     return;
                 }
@@ -160,7 +161,7 @@ namespace syvinor.Message
             base.Dispatcher.BeginInvoke(delegate
             {
                 bar.Visibility = Visibility.Collapsed;
-                if (id == 2)
+                if (id == ConstData.noNetError)
                 {
                     return;
                 }
@@ -219,10 +220,10 @@ namespace syvinor.Message
                 }
                 app.login.data.nearAtfriend.Insert(0, item);
                 friendCount = app.login.data.nearAtfriend.Count();
-                int needremove = friendCount - 30;
+                int needremove = friendCount - ConstData.NEARLYATFRIENDNUM;
                 if (needremove > 0)
                 {
-                    app.login.data.nearAtfriend.RemoveRange(30, needremove);
+                    app.login.data.nearAtfriend.RemoveRange(ConstData.NEARLYATFRIENDNUM, needremove);
                 }
                 app.atFriend = item.username;
                 if (NavigationService.CanGoBack)
