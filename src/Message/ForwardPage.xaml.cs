@@ -212,23 +212,23 @@ namespace syvinor.Message
         }
         private void Sina_Unchecked(object sender, RoutedEventArgs e)
         {
-            ToggleSwitch checkBox = sender as ToggleSwitch;
-            if (checkBox == null)
+            ToggleSwitch toggleSwitch = sender as ToggleSwitch;
+            if (toggleSwitch == null)
             {
                 return;
             }
-            checkBox.Content = AppResource.CloseShare;
+            toggleSwitch.Content = AppResource.CloseShare;
 
             int count = userLocationSetting.forwardPhotoShare.Count();
 
             for (int i = 0; i < count;i++ )
             {
-                string tmp = checkBox.Name;
-                if (tmp == "l163")
+                string en = toggleSwitch.Name;
+                if (en == "l163")
                 {
-                    tmp = "163";
+                    en = "163";
                 }
-                if (tmp == userLocationSetting.forwardPhotoShare[i].en)
+                if (en == userLocationSetting.forwardPhotoShare[i].en)
                 {
                     userLocationSetting.forwardPhotoShare[i].is_connected = ("0");
                 }
@@ -310,12 +310,12 @@ namespace syvinor.Message
 
                 for (int i = 0; i < userLocationSetting.forwardPhotoShare.Count(); i++)
                 {
-                    string tmp = name;
+                    string en = name;
                     if (name == "l163")
                     {
-                        tmp = "163";
+                        en = "163";
                     }
-                    if (tmp == userLocationSetting.forwardPhotoShare[i].en)
+                    if (en == userLocationSetting.forwardPhotoShare[i].en)
                     {
                         userLocationSetting.forwardPhotoShare[i].is_connected = ("1");
                     }
