@@ -32,7 +32,7 @@ namespace syvinor.Message
         private ProgressBar bar;
        
 
-        private int followContactOffset;
+        private int conversationOffset;
         private int addConverRequestId;
 
         private int sendMessageRequestId;
@@ -65,7 +65,7 @@ namespace syvinor.Message
         {
             if (this.personId.Length > 0)
             {
-                converRequestId = app.netWork.GetMessageConversation(personId, 10, 0, this);
+                converRequestId = app.netWork.GetMessageConversation(personId, ConstData.TALKINGLISTNUM, 0, this);
             }
 
         }
@@ -101,7 +101,7 @@ namespace syvinor.Message
                 personId = NavigationContext.QueryString["id"].ToString();
                 if (personId.Length > 0)
                 {
-                    converRequestId = app.netWork.GetMessageConversation(personId, 10, 0, this);
+                    converRequestId = app.netWork.GetMessageConversation(personId, ConstData.TALKINGLISTNUM, 0, this);
                     bar.Visibility = Visibility.Visible;
                 }
             }
@@ -117,15 +117,15 @@ namespace syvinor.Message
                 if (converRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ConversationJosn));
-                    ConversationJosn josns = (ConversationJosn)serializer.ReadObject(str);
+                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(str);
                     if (converJosn == null)
                     {
-                        converJosn = josns;
+                        converJosn = conversation;
                         InitializeConversation(true);
                     }
-                    if (josns.data.data.Count() > 0 && (converJosn.data.data.Count() <= 0 || josns.data.data[0].body != converJosn.data.data[0].body) && josns.data.data[0].from_userid != app.login.data.USER_ID)
+                    if (conversation.data.data.Count() > 0 && (converJosn.data.data.Count() <= 0 || conversation.data.data[0].body != converJosn.data.data[0].body) && conversation.data.data[0].from_userid != app.login.data.USER_ID)
                     {
-                        converJosn = josns;
+                        converJosn = conversation;
                         InitializeConversation(true);
 
                     }
@@ -135,31 +135,31 @@ namespace syvinor.Message
                 else if(addConverRequestId==id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ConversationJosn));
-                    ConversationJosn josns = (ConversationJosn)serializer.ReadObject(str);
+                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(str);
 
-                    if (josns.data.data.Count() <= 0)
+                    if (conversation.data.data.Count() <= 0)
                     {
-                        if (josns.data.havenextpage == "true")
+                        if (conversation.data.havenextpage == "true")
                         {
                             BtnMore.Visibility = System.Windows.Visibility.Visible;
                         }
                         else
                         {
-                            this.converJosn.data.havenextpage = josns.data.havenextpage;
+                            this.converJosn.data.havenextpage = conversation.data.havenextpage;
                             BtnMore.Visibility = System.Windows.Visibility.Collapsed;
                         }
                         return;
                     }
-                    this.converJosn.data.havenextpage = josns.data.havenextpage;
-                     followContactOffset = this.converJosn.data.data.Count();
-                     int offset = this.converJosn.data.data.Count() + josns.data.data.Count();
-                    ConversationJosnDataData[] dd = new ConversationJosnDataData[offset];
-                    this.converJosn.data.data.CopyTo(dd, 0);
-                    for (int i = this.converJosn.data.data.Count<ConversationJosnDataData>(); i < offset; i++)
+                    this.converJosn.data.havenextpage = conversation.data.havenextpage;
+                     conversationOffset = this.converJosn.data.data.Count();
+                     int total = this.converJosn.data.data.Count() + conversation.data.data.Count();
+                    ConversationJosnDataData[] allData = new ConversationJosnDataData[total];
+                    this.converJosn.data.data.CopyTo(allData, 0);
+                    for (int i = this.converJosn.data.data.Count<ConversationJosnDataData>(); i < total; i++)
                     {
-                        dd[i] = josns.data.data[i - this.converJosn.data.data.Count()];
+                        allData[i] = conversation.data.data[i - this.converJosn.data.data.Count()];
                     }
-                    this.converJosn.data.data = dd;
+                    this.converJosn.data.data = allData;
                     InitializeConversation(false);
                 }
                 else if (sendMessageRequestId == id)
@@ -183,13 +183,12 @@ namespace syvinor.Message
                     {
                         hour = "0"+hour;
                     }
-                    string mintue=dt.Minute.ToString();
+                    string minute=dt.Minute.ToString();
                     if (dt.Minute < small)
                     {
-                        mintue = "0" + mintue;
+                        minute = "0" + minute;
                     }
-                    string time = string.Format("{0}-{1} {2}:{3}", month, day, hour, mintue);
-                    item.msgTime = time;
+                    item.msgTime = string.Format("{0}-{1} {2}:{3}", month, day, hour, minute);
                     
                     item.showleft = System.Windows.Visibility.Collapsed;
                     item.showright = System.Windows.Visibility.Visible;
@@ -238,14 +237,14 @@ namespace syvinor.Message
             if (isRefresh)
             {
                 this.conversationItems.Clear();
-                this.followContactOffset = 0;
+                this.conversationOffset = 0;
             }
             if(converJosnCount<=0)
             {
                 NomsgTips.Visibility = Visibility.Visible;
                 NomsgTips.Text = AppResource.NoMessages;
             }
-            for (int i = followContactOffset; i < converJosnCount; i++)
+            for (int i = conversationOffset; i < converJosnCount; i++)
             {
                 ConversationJosnDataData data = converJosn.data.data[i];
                 ConversationItem item = new ConversationItem();
@@ -291,10 +290,10 @@ namespace syvinor.Message
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int iid = Int32.Parse(id);
+            int headId = Int32.Parse(id);
             for (int i = 0; i < conversationItems.Count; ++i)
             {
-                if (iid == conversationItems[i].HeadId)
+                if (headId == conversationItems[i].HeadId)
                 {
                     conversationItems[i].Head = bmp;
                     break;
@@ -338,20 +337,20 @@ namespace syvinor.Message
             {
                 return;
             }
-            int ItemCount = converJosn.data.data.Count();
-            if (followContactOffset >= ItemCount && converJosn.data.havenextpage.CompareTo("true") == 0)
+            int itemCount = converJosn.data.data.Count();
+            if (conversationOffset >= itemCount && converJosn.data.havenextpage.CompareTo("true") == 0)
             {
                 return;
             }
             this.bar.Visibility = Visibility.Visible;
-            addConverRequestId=app.netWork.GetMessageConversation(personId, 10, ItemCount, this);
+            addConverRequestId=app.netWork.GetMessageConversation(personId, ConstData.TALKINGLISTNUM, itemCount, this);
         }
 
         private void ApplicationBarIconRefresh_Click(object sender, EventArgs e)
         {
             if (this.personId.Length > 0)
             {
-                converRequestId = app.netWork.GetMessageConversation(personId, 10, 0, this);
+                converRequestId = app.netWork.GetMessageConversation(personId, ConstData.TALKINGLISTNUM, 0, this);
                 this.bar.Visibility = Visibility.Visible;
             }
         }
