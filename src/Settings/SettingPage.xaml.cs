@@ -50,7 +50,7 @@ namespace syvinor.Settings
             this.LayoutRoot.Children.Add(bar);
             bar.Visibility = Visibility.Collapsed;
 
-            this.BackKeyPress += new EventHandler<CancelEventArgs>(Homepage_BackKeyPress);
+            this.BackKeyPress += new EventHandler<CancelEventArgs>(SettingPage_BackKeyPress);
 
             GetSettingRequestId = app.netWork.GetSettings(this);
 
@@ -72,32 +72,32 @@ namespace syvinor.Settings
         {
             //Push enable option include close, only tile, all push "PushOption"
             pushItems.Clear();
-            MeListItem pushItem = new MeListItem();
-            pushItem.TextName = AppResource.PushOptionsclosePush;
-            pushItems.Add(pushItem);
+            MeListItem closePushItem = new MeListItem();
+            closePushItem.TextName = AppResource.PushOptionsclosePush;
+            pushItems.Add(closePushItem);
 
-            MeListItem pushItem1 = new MeListItem();
-            pushItem1.TextName = AppResource.PushOptionsOnlyTile;
-            pushItems.Add(pushItem1);
+            MeListItem onlyTilePushItem = new MeListItem();
+            onlyTilePushItem.TextName = AppResource.PushOptionsOnlyTile;
+            pushItems.Add(onlyTilePushItem);
 
-            MeListItem pushItem2 = new MeListItem();
-            pushItem2.TextName = AppResource.PushOptionsOpenAllPush;
-            pushItems.Add(pushItem2);
+            MeListItem allPushItem = new MeListItem();
+            allPushItem.TextName = AppResource.PushOptionsOpenAllPush;
+            pushItems.Add(allPushItem);
 
             PushServer.ItemsSource = pushItems;
 
             languageItems.Clear();
-            MeListItem languageItem0 = new MeListItem();
-            languageItem0.TextName = AppResource.DefaultChoose;
-            languageItems.Add(languageItem0);
+            MeListItem defaultLanguageItem = new MeListItem();
+            defaultLanguageItem.TextName = AppResource.DefaultChoose;
+            languageItems.Add(defaultLanguageItem);
 
-            MeListItem languageItem1 = new MeListItem();
-            languageItem1.TextName = AppResource.SimplChinese;
-            languageItems.Add(languageItem1);
+            MeListItem chineseItem = new MeListItem();
+            chineseItem.TextName = AppResource.SimplChinese;
+            languageItems.Add(chineseItem);
 
-            MeListItem languageItem2 = new MeListItem();
-            languageItem2.TextName = AppResource.UnitedStates;
-            languageItems.Add(languageItem2);
+            MeListItem englishItem = new MeListItem();
+            englishItem.TextName = AppResource.UnitedStates;
+            languageItems.Add(englishItem);
         }
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
@@ -148,11 +148,11 @@ namespace syvinor.Settings
                 {
                     try
                     {
-                        string iNdex = this.NavigationContext.QueryString["index"].ToString();
-                        if (!string.IsNullOrEmpty(iNdex))
+                        string index = this.NavigationContext.QueryString["index"].ToString();
+                        if (!string.IsNullOrEmpty(index))
                         {
-                            indexTo = iNdex;
-                            this.HomePivot.SelectedIndex = int.Parse(iNdex);
+                            indexTo = index;
+                            this.HomePivot.SelectedIndex = int.Parse(index);
                         }
                     }
                     catch (Exception)
@@ -177,8 +177,7 @@ namespace syvinor.Settings
         /// <param name="e"></param>
         private void HomePivot_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int index = this.HomePivot.SelectedIndex;
-            switch (index)
+            switch (this.HomePivot.SelectedIndex)
             {
                 case 0:
                     this.ApplicationBar = (ApplicationBar)Resources["AppBar3"];
@@ -224,8 +223,8 @@ namespace syvinor.Settings
             {
                 if (GetSettingRequestId == id)
                 {
-                    DataContractJsonSerializer dataOp = new DataContractJsonSerializer(typeof(GetSettingJson));
-                    setting = (GetSettingJson)dataOp.ReadObject(str);
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(GetSettingJson));
+                    setting = (GetSettingJson)serializer.ReadObject(str);
                     if (this.NavigationContext.QueryString.ContainsKey("country"))   //SelectAddress选择的地址
                     {
                         setting.data.country = this.NavigationContext.QueryString["country"];
@@ -233,8 +232,7 @@ namespace syvinor.Settings
                         setting.data.city = this.NavigationContext.QueryString["city"];
                     }
 
-                    String THUMBNAILURL = app.login.data.THUMBNAIL_URL;
-                    photo.Source = new BitmapImage(new Uri(THUMBNAILURL, UriKind.RelativeOrAbsolute));
+                    photo.Source = new BitmapImage(new Uri(app.login.data.THUMBNAIL_URL, UriKind.RelativeOrAbsolute));
                     
                     txbUserName.Text = app.login.data.username;
                     txtNiCheng.Text = setting.data.name;
@@ -326,16 +324,16 @@ namespace syvinor.Settings
         private void appbar_btnEnter_Click(object sender, EventArgs e)
         {
             string img = this.photo.Source.ToString();
-            string niCheng = txtNiCheng.Text;
+            string nickName = txtNiCheng.Text;
             Regex regex = new Regex("(?i)^(?=.{1,20}$)[一-龥0-9a-z_-]+$");
-            if (!regex.IsMatch(niCheng))
+            if (!regex.IsMatch(nickName))
             {
                 MessageBox.Show(AppResource.NiChengRegex);
                 return;
             }
-            if (!string.IsNullOrEmpty(niCheng))
+            if (!string.IsNullOrEmpty(nickName))
             {
-                niCheng = txtNiCheng.Text.Trim();
+                nickName = txtNiCheng.Text.Trim();
             }
 
             string sex = string.Empty;
@@ -396,7 +394,7 @@ namespace syvinor.Settings
             }
             this.bar.Visibility = Visibility.Visible;
             this.Focus();
-            SetInfoRequestId = app.netWork.SaveUserSettings(setting.data.country, setting.data.province, setting.data.city, niCheng, sex, birth, marry, phoneNumer, sig, this);
+            SetInfoRequestId = app.netWork.SaveUserSettings(setting.data.country, setting.data.province, setting.data.city, nickName, sex, birth, marry, phoneNumer, sig, this);
         }
 
         private void appbar_btnEnterPwd_Click(object sender, EventArgs e)
@@ -468,11 +466,11 @@ namespace syvinor.Settings
         private void appbar_btnEnterOther_Click(object sender, EventArgs e)
         {
             this.bar.Visibility = Visibility.Visible;
-            string allLocation = "PUBLIC";
+            string locationPermission = "PUBLIC";
 
-            string hongbao = "1";
-            string chatAllow = "TRUE";
-            SetOtherRequestId = app.netWork.SaveOtherSettings(chatAllow, allLocation, hongbao, hongbao, this);
+            string messagePermission = "1";
+            string searchable = "TRUE";
+            SetOtherRequestId = app.netWork.SaveOtherSettings(searchable, locationPermission, messagePermission, messagePermission, this);
         }
 
         private void DatePicker_ValueChanged(object sender, DateTimeValueChangedEventArgs e)
@@ -490,7 +488,7 @@ namespace syvinor.Settings
 
         }
 
-        private void Homepage_BackKeyPress(object sender, CancelEventArgs e)
+        private void SettingPage_BackKeyPress(object sender, CancelEventArgs e)
         {
             if (!this.BodyPanel.IsHitTestVisible)
             {
@@ -589,8 +587,7 @@ namespace syvinor.Settings
            ListPicker picker = sender as ListPicker;
            if (picker != null)
            {
-               int index = picker.SelectedIndex;
-               switch (index)
+               switch (picker.SelectedIndex)
                {
                    case 0://关闭推送
                        app.ClosePushNotification();
@@ -618,8 +615,7 @@ namespace syvinor.Settings
                 ListPicker picker = sender as ListPicker;
                 if (picker != null)
                 {
-                    int index = picker.SelectedIndex;
-                    switch (index)
+                    switch (picker.SelectedIndex)
                     {
                         case 0:
                             AppSettingHelper.AddOrUpdateValue("language", "");
@@ -677,8 +673,7 @@ namespace syvinor.Settings
                MessageBoxResult result = MessageBox.Show(AppResource.MakeSureClearImgCache, AppResource.TiShi, MessageBoxButton.OKCancel);
                if (MessageBoxResult.OK == result)
                {
-                   NetDownLoadImg img = new NetDownLoadImg();
-                   img.DeleteAllTmpimg();
+                   new NetDownLoadImg().DeleteAllTmpimg();
                    MessageBox.Show(AppResource.DeleteImgCacheOver);
                }
 
