@@ -17,11 +17,11 @@ namespace syvinor.Settings
 {
     public partial class StarSquarePage : PhoneApplicationPage,INetCallBack,INetImgCallback
     {
-        ObservableCollection<hello.Misc.StarItem> messageItems1 = new ObservableCollection<hello.Misc.StarItem>();
-        ObservableCollection<hello.Misc.StarItem> messageItems2 = new ObservableCollection<hello.Misc.StarItem>();
-        ObservableCollection<hello.Misc.StarItem> messageItems3 = new ObservableCollection<hello.Misc.StarItem>();
+        ObservableCollection<hello.Misc.StarItem> newestItems = new ObservableCollection<hello.Misc.StarItem>();
+        ObservableCollection<hello.Misc.StarItem> popularItems = new ObservableCollection<hello.Misc.StarItem>();
+        ObservableCollection<hello.Misc.StarItem> activestItems = new ObservableCollection<hello.Misc.StarItem>();
         App app = Application.Current as App;
-        int message1Request=0;
+        int newestRequest=0;
         int popularRequest=0;
         int activestRequest=0;
         int addNewestRequest = 0;
@@ -40,13 +40,13 @@ namespace syvinor.Settings
 
             bar = new ProgressBar { IsIndeterminate = true, Style = style };
             LayoutRoot.Children.Add(bar);
-            message1Request = app.netWork.GetStarNewset(20, 0, this);
+            newestRequest = app.netWork.GetStarNewset(ConstData.STAR_LIST_NUM, 0, this);
         }
 
         public void ProgressCallBack(System.IO.Stream str,int id)
         {
             this.Dispatcher.BeginInvoke(delegate {
-                if (id == message1Request)
+                if (id == newestRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
                     starNewestJosn = jsonSerializer.ReadObject(str) as StarJosn;
@@ -151,30 +151,30 @@ namespace syvinor.Settings
             if (refresh == true)
             {
                 newestOffset = 0;
-                this.messageItems1.Clear();
+                this.newestItems.Clear();
             }
             int allnum = starNewestJosn.data.data.Count();
             for (int i = newestOffset; i < allnum; i++)
             {
-                StarJosnDataData message = starNewestJosn.data.data[i];
-                var messageItem = new hello.Misc.StarItem();
-                messageItem.TextOne = AppResource.PictureNum + message.place_count;
-                messageItem.TextTwo = AppResource.FansNum + message.fans_count;
-                messageItem.TextThree = message.display_name + " " + message.gender + " " + message.age;
-                if (message.isfollow == "true")
+                StarJosnDataData star = starNewestJosn.data.data[i];
+                var starItem = new hello.Misc.StarItem();
+                starItem.TextOne = AppResource.PictureNum + star.place_count;
+                starItem.TextTwo = AppResource.FansNum + star.fans_count;
+                starItem.TextThree = star.display_name + " " + star.gender + " " + star.age;
+                if (star.isfollow == "true")
                 {
-                    messageItem.showAdd = System.Windows.Visibility.Collapsed;
-                    messageItem.showFellowed = System.Windows.Visibility.Visible;
+                    starItem.showAdd = System.Windows.Visibility.Collapsed;
+                    starItem.showFellowed = System.Windows.Visibility.Visible;
                 }
                 else
                 {
-                    messageItem.showFellowed = System.Windows.Visibility.Collapsed;
-                    messageItem.showAdd = System.Windows.Visibility.Visible;
+                    starItem.showFellowed = System.Windows.Visibility.Collapsed;
+                    starItem.showAdd = System.Windows.Visibility.Visible;
                 }
-                messageItem.ImageId = app.netImg.AddRequest(message.thumbnail_url, this);
-                this.messageItems1.Add(messageItem);
+                starItem.ImageId = app.netImg.AddRequest(star.thumbnail_url, this);
+                this.newestItems.Add(starItem);
             }
-            Newestlist.ItemsSource = this.messageItems1;
+            Newestlist.ItemsSource = this.newestItems;
         }
         private void InitializeStarPopular()
         {
@@ -183,30 +183,30 @@ namespace syvinor.Settings
             if (refresh == true)
             {
                 popularOffset = 0;
-                this.messageItems2.Clear();
+                this.popularItems.Clear();
             }
             int allnum = starPopularJosn.data.data.Count();
             for (int i = popularOffset; i < allnum; i++)
             {
-                StarJosnDataData message = starPopularJosn.data.data[i];
-                var messageItem = new hello.Misc.StarItem();
-                messageItem.TextOne = AppResource.PictureNum + message.place_count;
-                messageItem.TextTwo = AppResource.FansNum + message.fans_count;
-                messageItem.TextThree = message.display_name + " " + message.gender + " " + message.age;
-                if (message.isfollow == "true")
+                StarJosnDataData star = starPopularJosn.data.data[i];
+                var starItem = new hello.Misc.StarItem();
+                starItem.TextOne = AppResource.PictureNum + star.place_count;
+                starItem.TextTwo = AppResource.FansNum + star.fans_count;
+                starItem.TextThree = star.display_name + " " + star.gender + " " + star.age;
+                if (star.isfollow == "true")
                 {
-                    messageItem.showAdd = System.Windows.Visibility.Collapsed;
-                    messageItem.showFellowed = System.Windows.Visibility.Visible;
+                    starItem.showAdd = System.Windows.Visibility.Collapsed;
+                    starItem.showFellowed = System.Windows.Visibility.Visible;
                 }
                 else
                 {
-                    messageItem.showFellowed = System.Windows.Visibility.Collapsed;
-                    messageItem.showAdd = System.Windows.Visibility.Visible;
+                    starItem.showFellowed = System.Windows.Visibility.Collapsed;
+                    starItem.showAdd = System.Windows.Visibility.Visible;
                 }
-                messageItem.ImageId = app.netImg.AddRequest(message.thumbnail_url, this);
-                this.messageItems2.Add(messageItem);
+                starItem.ImageId = app.netImg.AddRequest(star.thumbnail_url, this);
+                this.popularItems.Add(starItem);
             }
-            Popularlist.ItemsSource = this.messageItems2;
+            Popularlist.ItemsSource = this.popularItems;
         }
         private void InitializeStarActivest()
         {
@@ -215,57 +215,57 @@ namespace syvinor.Settings
             if (refresh == true)
             {
                 activestOffset = 0;
-                this.messageItems3.Clear();
+                this.activestItems.Clear();
             }
             int allnum = starActivestJosn.data.data.Count();
             for (int i = activestOffset; i < allnum; i++)
             {
-                StarJosnDataData message = starActivestJosn.data.data[i];
-                var messageItem = new hello.Misc.StarItem();
-                messageItem.TextOne = AppResource.PictureNum + message.place_count;
-                messageItem.TextTwo = AppResource.FansNum + message.fans_count;
-                messageItem.TextThree = message.display_name + " " + message.gender + " " + message.age;
-                if (message.isfollow == "true")
+                StarJosnDataData star = starActivestJosn.data.data[i];
+                var starItem = new hello.Misc.StarItem();
+                starItem.TextOne = AppResource.PictureNum + star.place_count;
+                starItem.TextTwo = AppResource.FansNum + star.fans_count;
+                starItem.TextThree = star.display_name + " " + star.gender + " " + star.age;
+                if (star.isfollow == "true")
                 {
-                    messageItem.showAdd = System.Windows.Visibility.Collapsed;
-                    messageItem.showFellowed = System.Windows.Visibility.Visible;
+                    starItem.showAdd = System.Windows.Visibility.Collapsed;
+                    starItem.showFellowed = System.Windows.Visibility.Visible;
                 }
                 else
                 {
-                    messageItem.showFellowed = System.Windows.Visibility.Collapsed;
-                    messageItem.showAdd = System.Windows.Visibility.Visible;
+                    starItem.showFellowed = System.Windows.Visibility.Collapsed;
+                    starItem.showAdd = System.Windows.Visibility.Visible;
                 }
-                messageItem.ImageId = app.netImg.AddRequest(message.thumbnail_url, this);
-                this.messageItems3.Add(messageItem);
+                starItem.ImageId = app.netImg.AddRequest(star.thumbnail_url, this);
+                this.activestItems.Add(starItem);
             }
-            Activestlist.ItemsSource = this.messageItems3;
+            Activestlist.ItemsSource = this.activestItems;
         }
 
         public void ProgressImgCallback(System.Windows.Media.Imaging.BitmapImage bmp, string id)
         {
-            int request = int.Parse(id);
+            int imageId = int.Parse(id);
 
-            for (int i = 0; i < this.messageItems1.Count; i++)
+            for (int i = 0; i < this.newestItems.Count; i++)
             {
-                if (request == this.messageItems1[i].ImageId)
+                if (imageId == this.newestItems[i].ImageId)
                 {
-                    this.messageItems1[i].Image = bmp;
+                    this.newestItems[i].Image = bmp;
                     return;
                 }
             }
-            for (int i = 0; i < this.messageItems2.Count; i++)
+            for (int i = 0; i < this.popularItems.Count; i++)
             {
-                if (request == this.messageItems2[i].ImageId)
+                if (imageId == this.popularItems[i].ImageId)
                 {
-                    this.messageItems2[i].Image = bmp;
+                    this.popularItems[i].Image = bmp;
                     return;
                 }
             }
-            for (int i = 0; i < this.messageItems3.Count; i++)
+            for (int i = 0; i < this.activestItems.Count; i++)
             {
-                if (request == this.messageItems3[i].ImageId)
+                if (imageId == this.activestItems[i].ImageId)
                 {
-                    this.messageItems3[i].Image = bmp;
+                    this.activestItems[i].Image = bmp;
                     return;
                 }
             }
@@ -277,8 +277,8 @@ namespace syvinor.Settings
 
         private void Fellow1_Click(object sender, RoutedEventArgs e)
         {
-            Button b1 = sender as Button;
-            DependencyObject item1 = VisualTreeHelper.GetParent(b1);
+            Button followButton = sender as Button;
+            DependencyObject item1 = VisualTreeHelper.GetParent(followButton);
             DependencyObject item2 = VisualTreeHelper.GetParent(item1);
             DependencyObject item3 = VisualTreeHelper.GetParent(item2);
             DependencyObject item4 = VisualTreeHelper.GetParent(item3);
@@ -288,39 +288,35 @@ namespace syvinor.Settings
             DependencyObject listboxitem = VisualTreeHelper.GetParent(item7);
             ListBoxItem item = VisualTreeHelper.GetParent(item4) as ListBoxItem;
             int index = this.Newestlist.ItemContainerGenerator.IndexFromContainer(item);
-            int starType = this.StarPanorama.SelectedIndex;
-            switch (starType)
+            switch (this.StarPanorama.SelectedIndex)
             {
                 case 0:
                     if (this.Newestlist == null || index < 0 || index >= starNewestJosn.data.data.Count())
                         return;
-                    string userid = starNewestJosn.data.data[index].user_id;
-                    addFellowRequest = app.netWork.AddFellow(userid, this);
-                    messageItems1[index].showAdd = System.Windows.Visibility.Collapsed;
-                    messageItems1[index].showFellowed = System.Windows.Visibility.Visible;
-                    Newestlist.ItemsSource = messageItems1;
+                    addFellowRequest = app.netWork.AddFellow(starNewestJosn.data.data[index].user_id, this);
+                    newestItems[index].showAdd = System.Windows.Visibility.Collapsed;
+                    newestItems[index].showFellowed = System.Windows.Visibility.Visible;
+                    Newestlist.ItemsSource = newestItems;
                     break;
                 case 1:
                     if (this.Popularlist != null)
                         index = this.Popularlist.ItemContainerGenerator.IndexFromContainer(item);
                     if (this.Popularlist == null || index < 0 || index >= starPopularJosn.data.data.Count())
                         return;
-                    string userid1 = starPopularJosn.data.data[index].user_id;
-                    addFellowRequest = app.netWork.AddFellow(userid1, this);
-                    messageItems2[index].showAdd = System.Windows.Visibility.Collapsed;
-                    messageItems2[index].showFellowed = System.Windows.Visibility.Visible;
-                    Popularlist.ItemsSource = messageItems2;
+                    addFellowRequest = app.netWork.AddFellow(starPopularJosn.data.data[index].user_id, this);
+                    popularItems[index].showAdd = System.Windows.Visibility.Collapsed;
+                    popularItems[index].showFellowed = System.Windows.Visibility.Visible;
+                    Popularlist.ItemsSource = popularItems;
                     break;
                 case 2:
                     if (this.Activestlist != null)
                         index = this.Activestlist.ItemContainerGenerator.IndexFromContainer(item);
                     if (this.Activestlist == null || index < 0 || index >= starActivestJosn.data.data.Count())
                         return;
-                    string userid2 = starActivestJosn.data.data[index].user_id;
-                    addFellowRequest =  app.netWork.AddFellow(userid2, this);
-                    messageItems3[index].showAdd = System.Windows.Visibility.Collapsed;
-                    messageItems3[index].showFellowed = System.Windows.Visibility.Visible;
-                    Activestlist.ItemsSource = messageItems3;
+                    addFellowRequest =  app.netWork.AddFellow(starActivestJosn.data.data[index].user_id, this);
+                    activestItems[index].showAdd = System.Windows.Visibility.Collapsed;
+                    activestItems[index].showFellowed = System.Windows.Visibility.Visible;
+                    Activestlist.ItemsSource = activestItems;
                     break;
             }
         }
@@ -346,7 +342,7 @@ namespace syvinor.Settings
                 return;
             }
             newestOffset = this.starNewestJosn.data.data.Count();
-            addNewestRequest = app.netWork.GetStarNewset(20, this.newestOffset, this);
+            addNewestRequest = app.netWork.GetStarNewset(ConstData.STAR_LIST_NUM, this.newestOffset, this);
             this.refreshPanel.IsRefreshing = false;
         }
         private void refreshPopularRequested(object sender, EventArgs e)
@@ -371,7 +367,7 @@ namespace syvinor.Settings
                 return;
             }
             popularOffset = this.starPopularJosn.data.data.Count();
-            addPopularRequest = app.netWork.GetStarPopular(20, this.popularOffset, this);
+            addPopularRequest = app.netWork.GetStarPopular(ConstData.STAR_LIST_NUM, this.popularOffset, this);
             this.refreshPanel.IsRefreshing = false;
         }
         private void refreshActivestRequested(object sender, EventArgs e)
@@ -396,7 +392,7 @@ namespace syvinor.Settings
                 return;
             }
             activestOffset =this.starActivestJosn.data.data.Count();
-            addActivestRequest = app.netWork.GetStarLive(20, activestOffset, this);
+            addActivestRequest = app.netWork.GetStarLive(ConstData.STAR_LIST_NUM, activestOffset, this);
             this.refreshPanel.IsRefreshing = false;
         }
         ProgressBar bar ;
@@ -405,20 +401,20 @@ namespace syvinor.Settings
         {
             refresh = true;
             bar.Visibility = System.Windows.Visibility.Visible;
-            message1Request = app.netWork.GetStarNewset(20, 0, this);
+            newestRequest = app.netWork.GetStarNewset(ConstData.STAR_LIST_NUM, 0, this);
         }
 
         void RefreshPopularList()
         {
             refresh = true;
             bar.Visibility = System.Windows.Visibility.Visible;
-            popularRequest = app.netWork.GetStarPopular(20, 0, this);
+            popularRequest = app.netWork.GetStarPopular(ConstData.STAR_LIST_NUM, 0, this);
         }
         void RefreshActivestList()
         {
             refresh = true;
             bar.Visibility = System.Windows.Visibility.Visible;
-            activestRequest = app.netWork.GetStarLive(20, 0, this);
+            activestRequest = app.netWork.GetStarLive(ConstData.STAR_LIST_NUM, 0, this);
         }
 
         private void NewestList_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -427,13 +423,13 @@ namespace syvinor.Settings
             {
                 return;
             }
-            if (messageItems1.Count() == 0 || Newestlist.SelectedIndex < 0)
+            if (newestItems.Count() == 0 || Newestlist.SelectedIndex < 0)
                 return;
             int index = Newestlist.SelectedIndex;
             Newestlist.SelectedIndex = -1;
-            StarJosnDataData Star = starNewestJosn.data.data[index];
+            StarJosnDataData star = starNewestJosn.data.data[index];
             string url = "/Person/OtherPersonPage.xaml?id=";
-            url += Star.user_id;
+            url += star.user_id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
             frame.Navigate(new Uri(url, UriKind.Relative));
         }
@@ -444,14 +440,14 @@ namespace syvinor.Settings
             {
                 return;
             }
-            if (messageItems2.Count() == 0 || Popularlist.SelectedIndex < 0)
+            if (popularItems.Count() == 0 || Popularlist.SelectedIndex < 0)
                 return;
             int index = Popularlist.SelectedIndex;
             Popularlist.SelectedIndex = -1;
             
-            StarJosnDataData Star = starPopularJosn.data.data[index];
+            StarJosnDataData star = starPopularJosn.data.data[index];
             string url = "/Person/OtherPersonPage.xaml?id=";
-            url += Star.user_id;
+            url += star.user_id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
             frame.Navigate(new Uri(url, UriKind.Relative));
         }
@@ -462,41 +458,40 @@ namespace syvinor.Settings
             {
                 return;
             }
-            if (messageItems3.Count() == 0 || Activestlist.SelectedIndex < 0)
+            if (activestItems.Count() == 0 || Activestlist.SelectedIndex < 0)
                 return;
             int index = Activestlist.SelectedIndex;
             Activestlist.SelectedIndex = -1;
-            StarJosnDataData Star = starActivestJosn.data.data[index];
+            StarJosnDataData star = starActivestJosn.data.data[index];
             string url = "/Person/OtherPersonPage.xaml?id=";
-            url += Star.user_id;
+            url += star.user_id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
             frame.Navigate(new Uri(url, UriKind.Relative));
         }
 
         private void Panorama_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int index = this.StarPanorama.SelectedIndex;
-            switch (index)
+            switch (this.StarPanorama.SelectedIndex)
             {
                 case 0:
                     if (this.starNewestJosn == null)
                     {
                         bar.Visibility = System.Windows.Visibility.Visible;
-                        message1Request = app.netWork.GetStarNewset(20, 0, this);
+                        newestRequest = app.netWork.GetStarNewset(ConstData.STAR_LIST_NUM, 0, this);
                     }
                     break;
                 case 1:
                     if (this.starPopularJosn == null)
                     {
                         bar.Visibility = System.Windows.Visibility.Visible;
-                        popularRequest = app.netWork.GetStarPopular(20, 0, this);
+                        popularRequest = app.netWork.GetStarPopular(ConstData.STAR_LIST_NUM, 0, this);
                     }
                     break;
                 case 2:
                     if (this.starActivestJosn == null)
                     {
                         bar.Visibility = System.Windows.Visibility.Visible;
-                        activestRequest = app.netWork.GetStarLive(20, 0, this);
+                        activestRequest = app.netWork.GetStarLive(ConstData.STAR_LIST_NUM, 0, this);
                     }
                     break;
             }
