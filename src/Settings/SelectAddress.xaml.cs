@@ -18,9 +18,9 @@ namespace syvinor.Settings
         private int CountryRequestId;
         private int ProvinceRequestId;
         private int CityRequestId;
-        private CountryJson ccountry;
-        private ProvinceJson pprovince;
-        private CityJson ccity;
+        private CountryJson countryJson;
+        private ProvinceJson provinceJson;
+        private CityJson cityJson;
         public SelectAddress()
         {
             InitializeComponent();
@@ -44,10 +44,10 @@ namespace syvinor.Settings
         /// </summary>
         public void BulidApplicationBar()
         {
-            ApplicationBarIconButton appBarButton1 = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
-            appBarButton1.Text = AppResource.Sure;
-            appBarButton1.Click += new EventHandler(appBarButton_Click);
-            ApplicationBar.Buttons.Add(appBarButton1);
+            ApplicationBarIconButton sureButton = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
+            sureButton.Text = AppResource.Sure;
+            sureButton.Click += new EventHandler(appBarButton_Click);
+            ApplicationBar.Buttons.Add(sureButton);
         }
 
         private void appBarButton_Click(object sender, EventArgs e)
@@ -69,52 +69,52 @@ namespace syvinor.Settings
                {
                    if (CountryRequestId == id)
                    {
-                       DataContractJsonSerializer sertemp = new DataContractJsonSerializer(typeof(CountryJson));
-                       ccountry = sertemp.ReadObject(str) as CountryJson;
-                       CountryJsonDataData[] countryarry = ccountry.data.data;
-                       if (countryarry.Count() > 0)
+                       DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CountryJson));
+                       countryJson = serializer.ReadObject(str) as CountryJson;
+                       CountryJsonDataData[] countries = countryJson.data.data;
+                       if (countries.Count() > 0)
                        {
                            if (country.Items.Count() > 0)
                            {
                                country.Items.Clear();
                            }
-                           for (int i = 0; i < countryarry.Count(); i++)
+                           for (int i = 0; i < countries.Count(); i++)
                            {
-                               country.Items.Add(countryarry[i].country);
+                               country.Items.Add(countries[i].country);
                            }
                        }
                    }
                    if (ProvinceRequestId == id)
                    {
-                       DataContractJsonSerializer sertemp = new DataContractJsonSerializer(typeof(ProvinceJson));
-                       pprovince = sertemp.ReadObject(str) as ProvinceJson;
-                       ProvinceJsonDataData[] countryarry = pprovince.data.data;
-                       if (countryarry.Count() > 0)
+                       DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ProvinceJson));
+                       provinceJson = serializer.ReadObject(str) as ProvinceJson;
+                       ProvinceJsonDataData[] provinces = provinceJson.data.data;
+                       if (provinces.Count() > 0)
                        {
                            if (province.Items.Count() > 0)
                            {
                                province.Items.Clear();
                            }
-                           for (int i = 0; i < countryarry.Count(); i++)
+                           for (int i = 0; i < provinces.Count(); i++)
                            {
-                               province.Items.Add(countryarry[i].province);
+                               province.Items.Add(provinces[i].province);
                            }
                        }
                    }
                    if (CityRequestId == id)
                    {
-                       DataContractJsonSerializer sertemp = new DataContractJsonSerializer(typeof(CityJson));
-                       ccity = sertemp.ReadObject(str) as CityJson;
-                       CityJsonDataData[] countryarry = ccity.data.data;
-                       if (countryarry.Count() > 0)
+                       DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CityJson));
+                       cityJson = serializer.ReadObject(str) as CityJson;
+                       CityJsonDataData[] cities = cityJson.data.data;
+                       if (cities.Count() > 0)
                        {
                            if (city.Items.Count() > 0)
                            {
                                city.Items.Clear();
                            }
-                           for (int i = 0; i < countryarry.Count(); i++)
+                           for (int i = 0; i < cities.Count(); i++)
                            {
-                               city.Items.Add(countryarry[i].city);
+                               city.Items.Add(cities[i].city);
                            }
                        }
                    }
