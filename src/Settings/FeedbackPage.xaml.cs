@@ -43,8 +43,7 @@ namespace syvinor.Settings
         {
             app.Action_Chain += "FeedbackPage;";
             bar.IsIndeterminate = true;
-            string _osText = System.Environment.OSVersion.ToString();
-            this.textBox1.Text = AppResource.FeedBackContent1 + _osText + AppResource.FeedBackContent2 + " ";
+            this.textBox1.Text = AppResource.FeedBackContent1 + System.Environment.OSVersion.ToString() + AppResource.FeedBackContent2 + " ";
             this.textBox1.Focus();
             this.textBox1.SelectionLength = 0;
             this.textBox1.SelectionStart = Int32.MaxValue;
@@ -55,20 +54,20 @@ namespace syvinor.Settings
         /// </summary>
         public void BulidApplicationBar()
         {
-            ApplicationBarIconButton appBarButton1 = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
-            appBarButton1.Text = AppResource.Send;
-            appBarButton1.Click +=new EventHandler(appBarButton_Click);
-            ApplicationBar.Buttons.Add(appBarButton1);
+            ApplicationBarIconButton sendButton = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
+            sendButton.Text = AppResource.Send;
+            sendButton.Click +=new EventHandler(appBarButton_Click);
+            ApplicationBar.Buttons.Add(sendButton);
         }
 
         public void ProgressCallBack(Stream str, int id)
         {
             Dispatcher.BeginInvoke(() =>
             {
-                DataContractJsonSerializer sertemp = new DataContractJsonSerializer(typeof(backJson));
-                backJson tempubtmodel = sertemp.ReadObject(str) as backJson;
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(backJson));
+                backJson feedbackResult = serializer.ReadObject(str) as backJson;
                 this.bar.Visibility = System.Windows.Visibility.Collapsed;
-                if (tempubtmodel.data.back == "SUCCESS")
+                if (feedbackResult.data.back == "SUCCESS")
                 {
                     if (NavigationService.CanGoBack)
                     {
