@@ -137,17 +137,17 @@ namespace syvinor.Settings
             }
         }
         #region CallBack
-        private int uncheckRequestId;
+        private int connectRequestId;
         private SetConnectJosn josn;
         public void ProgressCallBack(Stream str, int id)
         {
             try
             {
                 this.bar.Visibility = Visibility.Collapsed;
-                if (uncheckRequestId == id)
+                if (connectRequestId == id)
                 {
-                    DataContractJsonSerializer dcjs = new DataContractJsonSerializer(typeof(SetConnectJosn));
-                    josn = (SetConnectJosn)dcjs.ReadObject(str);
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SetConnectJosn));
+                    josn = (SetConnectJosn)serializer.ReadObject(str);
                     if (josn.data.connect == "SUCCESS")
                     {
                         UpdataConnectsns();
@@ -196,16 +196,16 @@ namespace syvinor.Settings
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
         {
           
-            string zz = textBox1.Text;
-            string mima = textBox2.Password;
-            if (String.IsNullOrEmpty(zz) || String.IsNullOrEmpty(mima))
+            string userName = textBox1.Text;
+            string password = textBox2.Password;
+            if (String.IsNullOrEmpty(userName) || String.IsNullOrEmpty(password))
             {
                 MessageBox.Show(AppResource.UserNameOrPasswordNotBeNull);
                 return;
             }
             
             this.bar.Visibility = Visibility.Visible;
-            uncheckRequestId = app.netWork.SetConnectsns(enName, zz, mima, this);
+            connectRequestId = app.netWork.SetConnectsns(enName, userName, password, this);
         }
     }
 }
