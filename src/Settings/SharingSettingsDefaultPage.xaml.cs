@@ -89,8 +89,8 @@ namespace syvinor.Settings
             {
                 if (uncheckRequestId == id)
                 {
-                    DataContractJsonSerializer dcjs = new DataContractJsonSerializer(typeof(SetConnectJosn));
-                    josn = (SetConnectJosn)dcjs.ReadObject(str);
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SetConnectJosn));
+                    josn = (SetConnectJosn)serializer.ReadObject(str);
                     if (josn.data.connect == "SUCCESS")
                     {
                         UpdataConnectsns();
@@ -163,59 +163,51 @@ namespace syvinor.Settings
                     string name = (sender as ToggleSwitch).Name;
                     if (name == "qq2")
                     {
-                        string src = "/Unlogin/TengxunLoginPage.xaml?index=1";
-                        (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                        (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=1", UriKind.Relative));
                     }
                     else
                     {
                         
                         if (name == "qqzone")
                         {
-                            string src = "/Unlogin/TengxunLoginPage.xaml?index=3";
-                            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=3", UriKind.Relative));
                         }
                         else
                         {
                            
                             if (name == "facebook")
                             {
-                                string src = "/Unlogin/TengxunLoginPage.xaml?index=6";
-                                (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=6", UriKind.Relative));
                             }
                             else
                             {
                                 if (name == "twitter")
                                 {
-                                    string src = "/Unlogin/TengxunLoginPage.xaml?index=7";
-                                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=7", UriKind.Relative));
                                 }
                                 else
                                 {
                                     if (name == "sina2")
                                     {
-                                        string src = "/Unlogin/TengxunLoginPage.xaml?index=sinaGuanLian";
-                                        (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                        (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=sinaGuanLian", UriKind.Relative));
                                     }
                                     else
                                     {
                                         if (name == "douban")
                                         {
-                                            string src = "/Unlogin/TengxunLoginPage.xaml?index=doubanGuanLian";
-                                            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=doubanGuanLian", UriKind.Relative));
                                         }
                                         else
                                         {
                                             if (name == "kaixin2")
                                             {
-                                                string src = "/Unlogin/TengxunLoginPage.xaml?index=kaixinGuanLian";
-                                                (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                                (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=kaixinGuanLian", UriKind.Relative));
                                             }
                                             else
                                             {
                                                 if (name == "renren2")
                                                 {
-                                                    string src = "/Unlogin/TengxunLoginPage.xaml?index=renrenGuanLian";
-                                                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(src, UriKind.Relative));
+                                                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=renrenGuanLian", UriKind.Relative));
                                                 }
                                                 else
                                                 {
