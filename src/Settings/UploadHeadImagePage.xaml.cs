@@ -11,6 +11,7 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using syvinor.Controls;
 using Microsoft.Phone.Tasks;
+using syvinor.Misc;
 using syvinor.Network;
 
 namespace syvinor.Settings
@@ -93,7 +94,7 @@ namespace syvinor.Settings
                         isoStore.DeleteFile("tmpChooseImg.jpg");
                     IsolatedStorageFileStream _tmpFileStream = isoStore.CreateFile("tmpChooseImg.jpg");
                     WriteableBitmap bmp = new WriteableBitmap(bitmapImage);
-                    bmp.SaveJpeg(_tmpFileStream, 200, 200, 0, 100);
+                    bmp.SaveJpeg(_tmpFileStream, ConstData.UploadHeadImageSize, ConstData.UploadHeadImageSize, 0, 100);
                     _tmpFileStream.Close();
                 }
                 Dispatcher.BeginInvoke(() =>
@@ -142,7 +143,7 @@ namespace syvinor.Settings
         {
             bar.Visibility = System.Windows.Visibility.Collapsed;//隐藏进度条
             IsHitTestVisible = true;
-            if (id != 2)
+            if (id != ConstData.noNetError)
             {
                 if (str != null && str.msg != null)
                 {
