@@ -27,12 +27,12 @@ namespace syvinor.Settings
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            string _condition = star + app.login.data.USER_ID;
+            string url = star + app.login.data.USER_ID;
             if (app.isEnglish)
             {
-                _condition = enstar + app.login.data.USER_ID;
+                url = enstar + app.login.data.USER_ID;
             }
-            webBrowser1.Navigate(new Uri(_condition, UriKind.Absolute));
+            webBrowser1.Navigate(new Uri(url, UriKind.Absolute));
             base.OnNavigatedTo(e);
         }
 
@@ -47,12 +47,12 @@ namespace syvinor.Settings
         private void ApplicationBarIconRefresh_Click(object sender, EventArgs e)
         {
             this.bar.Visibility = System.Windows.Visibility.Visible;
-            string _condition = star + app.login.data.USER_ID;
+            string url = star + app.login.data.USER_ID;
             if (app.isEnglish)
             {
-                _condition = enstar + app.login.data.USER_ID;
+                url = enstar + app.login.data.USER_ID;
             }
-            webBrowser1.Navigate(new Uri(_condition, UriKind.Absolute));
+            webBrowser1.Navigate(new Uri(url, UriKind.Absolute));
         }
     }
 }
