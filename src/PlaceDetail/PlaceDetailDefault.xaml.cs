@@ -15,7 +15,6 @@ using System.IO.IsolatedStorage;
 
 using syvinor.Network;
 using System.Runtime.Serialization.Json;
-using System.IO;
 
 using Coding4Fun.Phone.Controls;
 using syvinor.Misc;
@@ -195,8 +194,8 @@ namespace syvinor.PlaceDetail
         /// <param name="e"></param>
         public void ApplicationbarMenuItemsDelete_Click(object sender, EventArgs e)
         {
-            MessageBoxResult re = MessageBox.Show(AppResource.IsDeletePic, AppResource.TiShi, MessageBoxButton.OKCancel);
-            if (re == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(AppResource.IsDeletePic, AppResource.TiShi, MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
                 delPicRequestId = app.netWork.DelPlace(pictureId, this);
             }
@@ -260,16 +259,16 @@ namespace syvinor.PlaceDetail
                 {
 
                     DataContractJsonSerializer serial = new DataContractJsonSerializer(typeof(PlaceCommentJosn));
-                    PlaceCommentJosn temp = (PlaceCommentJosn)serial.ReadObject(str);
+                    PlaceCommentJosn commentPage = (PlaceCommentJosn)serial.ReadObject(str);
 
-                    placeDetail.data.comments.havenextpage = temp.data.havenextpage;
-                    int total = temp.data.commentarray.Count() + placeDetail.data.comments.commentarray.Count();
+                    placeDetail.data.comments.havenextpage = commentPage.data.havenextpage;
+                    int total = commentPage.data.commentarray.Count() + placeDetail.data.comments.commentarray.Count();
                     PlaceDetailJosnDataCommentsArray[] array = new PlaceDetailJosnDataCommentsArray[total];
                     placeDetail.data.comments.commentarray.CopyTo(array, 0);
                     commentOffset = placeDetail.data.comments.commentarray.Count();
                     for (int i = commentOffset; i < array.Count(); i++)
                     {
-                        array[i] = temp.data.commentarray[i - commentOffset];
+                        array[i] = commentPage.data.commentarray[i - commentOffset];
                     }
                     placeDetail.data.comments.commentarray = array;
 
@@ -300,19 +299,19 @@ namespace syvinor.PlaceDetail
 
         public bool ProgressCallBackFail(JosnCallBackData str, int id)
         {
-            bool flag = true;
+            bool handled = true;
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
             if (str != null)
             {
-                flag = true;
+                handled = true;
                 MessageBox.Show(str.msg);
                 if (NavigationService.CanGoBack)
                 {
                     NavigationService.GoBack();
                 }
             }
-            return flag;
+            return handled;
         }
 
 
@@ -360,11 +359,11 @@ namespace syvinor.PlaceDetail
             pictureTags.Text = string.Empty;
             for (int i = 0; i < placedata.target_tag_new.Count(); i++)
             {
-                string new_string = placedata.target_tag_new[i];
-                if (!string.IsNullOrEmpty(new_string))
+                string tag = placedata.target_tag_new[i];
+                if (!string.IsNullOrEmpty(tag))
                 {
-                    new_string = new_string.Trim();
-                    if (!string.IsNullOrEmpty(new_string))
+                    tag = tag.Trim();
+                    if (!string.IsNullOrEmpty(tag))
                     {
                         pictureTags.Text += "#" + placedata.target_tag_new[i] + " ";
                     }
@@ -734,9 +733,9 @@ namespace syvinor.PlaceDetail
             if (placeDetail.data.placedata.comment_good == "false")
             {
                 app.netWork.AddPraiseRequest(pictureId, this);
-                int numberTemp = int.Parse(placeDetail.data.placedata.good_count);
-                ++numberTemp;
-                placeDetail.data.placedata.good_count = numberTemp.ToString();
+                int goodCount = int.Parse(placeDetail.data.placedata.good_count);
+                ++goodCount;
+                placeDetail.data.placedata.good_count = goodCount.ToString();
                 placeDetail.data.placedata.comment_good = "true";
                 Praise.Text = placeDetail.data.placedata.good_count + " " + AppResource.Praise;
                 Yizan.Visibility = Visibility.Visible;
@@ -799,13 +798,13 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            int numberTemp;
+            int goodCount;
             if (placeDetail.data.placedata.comment_good == "false")
             {
                 app.netWork.AddPraiseRequest(pictureId, this);
-                numberTemp = int.Parse(placeDetail.data.placedata.good_count);
-                ++numberTemp;
-                placeDetail.data.placedata.good_count = numberTemp.ToString();
+                goodCount = int.Parse(placeDetail.data.placedata.good_count);
+                ++goodCount;
+                placeDetail.data.placedata.good_count = goodCount.ToString();
                 placeDetail.data.placedata.comment_good = "true";
                 Praise.Text = placeDetail.data.placedata.good_count + " " + AppResource.Praise;
                 Yizan.Visibility = Visibility.Visible;
@@ -815,9 +814,9 @@ namespace syvinor.PlaceDetail
             {
                 //取消赞
                 app.netWork.AddPraiseRequest(pictureId, this);
-                numberTemp = int.Parse(placeDetail.data.placedata.good_count);
-                --numberTemp;
-                placeDetail.data.placedata.good_count = numberTemp.ToString();
+                goodCount = int.Parse(placeDetail.data.placedata.good_count);
+                --goodCount;
+                placeDetail.data.placedata.good_count = goodCount.ToString();
                 placeDetail.data.placedata.comment_good = "false";
                 Praise.Text = placeDetail.data.placedata.good_count + " " + AppResource.Praise;
                 Weizan.Visibility = Visibility.Visible;
@@ -831,8 +830,8 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            SavePhotoEnum re = placeDetail.data.placedata.picarray.Count() > 0 ? NetDownLoadImg.SavePhotoToPhone(placeDetail.data.placedata.picarray[0].thumbnail_url, placeDetail.data.placedata.display_name) : SavePhotoEnum.SaveFailNotExists;
-            switch (re)
+            SavePhotoEnum result = placeDetail.data.placedata.picarray.Count() > 0 ? NetDownLoadImg.SavePhotoToPhone(placeDetail.data.placedata.picarray[0].thumbnail_url, placeDetail.data.placedata.display_name) : SavePhotoEnum.SaveFailNotExists;
+            switch (result)
             {
                 case SavePhotoEnum.SaveSuccess:
                     MessageBox.Show(AppResource.SavePhotoSuccess);
@@ -881,8 +880,8 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            Button bu = sender as Button;
-            var p1 = VisualTreeHelper.GetParent(bu);
+            Button button = sender as Button;
+            var p1 = VisualTreeHelper.GetParent(button);
             var p2 = VisualTreeHelper.GetParent(p1);
             var p3 = VisualTreeHelper.GetParent(p2);
             var p4 = VisualTreeHelper.GetParent(p3);
@@ -907,8 +906,8 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            Button bu = sender as Button;
-            var p1 = VisualTreeHelper.GetParent(bu);
+            Button button = sender as Button;
+            var p1 = VisualTreeHelper.GetParent(button);
             var p2 = VisualTreeHelper.GetParent(p1);
             var p3 = VisualTreeHelper.GetParent(p2);
             var p4 = VisualTreeHelper.GetParent(p3);
@@ -968,18 +967,18 @@ namespace syvinor.PlaceDetail
             if (list != null && list.IsScrolling == false)
             {
                 List<ScrollBar> scrollbars = ConstData.GetVisualChildCollection<ScrollBar>(list);
-                foreach (ScrollBar bar in scrollbars)
+                foreach (ScrollBar scrollBar in scrollbars)
                 {
-                    object val = bar.GetValue(RangeBase.ValueProperty);
-                    object max = bar.GetValue(RangeBase.MaximumProperty);
+                    object val = scrollBar.GetValue(RangeBase.ValueProperty);
+                    object max = scrollBar.GetValue(RangeBase.MaximumProperty);
                     if (val != null && max != null)
                     {
                         double currentValue = (double)val;
                         double maxValue = (double)max;
                         if (currentValue != 0)
                         {
-                            double ans = currentValue - maxValue;
-                            if (ans >= -1)
+                            double offsetFromEnd = currentValue - maxValue;
+                            if (offsetFromEnd >= -1)
                             {
                                 GetMoreComment();
                             }
@@ -1000,8 +999,8 @@ namespace syvinor.PlaceDetail
             {
                 return;
             }
-            int totalCommentPicture = placeDetail.data.comments.commentarray.Count();
-            if (commentOffset < totalCommentPicture)
+            int commentCount = placeDetail.data.comments.commentarray.Count();
+            if (commentOffset < commentCount)
             {
                 if (placeDetail.data.comments.havenextpage == "false")
                 {
@@ -1009,7 +1008,7 @@ namespace syvinor.PlaceDetail
                 }
                 bar.Visibility = Visibility.Visible;
                 SetAddMoreVisible(true);
-                getPlaceCommentId = app.netWork.GetPlaceComment(30, totalCommentPicture, pictureId, this);
+                getPlaceCommentId = app.netWork.GetPlaceComment(30, commentCount, pictureId, this);
             }
         }
 
@@ -1028,9 +1027,9 @@ namespace syvinor.PlaceDetail
             if (placeDetail.data.placedata.comment_good == "false")
             {
                 app.netWork.AddPraiseRequest(pictureId, this);
-                int numberTemp = int.Parse(placeDetail.data.placedata.good_count);
-                ++numberTemp;
-                placeDetail.data.placedata.good_count = numberTemp.ToString();
+                int goodCount = int.Parse(placeDetail.data.placedata.good_count);
+                ++goodCount;
+                placeDetail.data.placedata.good_count = goodCount.ToString();
                 placeDetail.data.placedata.comment_good = "true";
                 Praise.Text = placeDetail.data.placedata.good_count + " " + AppResource.Praise;
                 Yizan.Visibility = Visibility.Visible;
@@ -1041,8 +1040,8 @@ namespace syvinor.PlaceDetail
         private void PictureName_LinkClicked(object sender, RoutedEventArgs e)
         {
             bar.Visibility = Visibility.Visible;
-            Hyperlink hl = (Hyperlink)sender;
-            Run run = (Run)hl.Inlines[0];
+            Hyperlink hyperlink = (Hyperlink)sender;
+            Run run = (Run)hyperlink.Inlines[0];
             if (run.Text.IndexOf('@') == 0)
             {
                 //跳转到人
@@ -1077,9 +1076,9 @@ namespace syvinor.PlaceDetail
             }
             if (placeDetail.data.placedata.is_play == "false")
             {
-                int numberTemp = int.Parse(placeDetail.data.placedata.play_count);
-                ++numberTemp;
-                placeDetail.data.placedata.play_count = numberTemp.ToString();
+                int playTimes = int.Parse(placeDetail.data.placedata.play_count);
+                ++playTimes;
+                placeDetail.data.placedata.play_count = playTimes.ToString();
                 playCount.Text = placeDetail.data.placedata.play_count + AppResource.PlayTimes;
                 placeDetail.data.placedata.is_play = "true";
             }
