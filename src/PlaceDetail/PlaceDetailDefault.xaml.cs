@@ -115,7 +115,7 @@ namespace syvinor.PlaceDetail
                     {
                         if (placeDetail == null)
                         {
-                            getPictrueDetailId = app.netWork.GetPlaceDetail(pictureId, 30, 0, this);
+                            getPictrueDetailId = app.netWork.GetPlaceDetail(pictureId, ConstData.PLACEDETAIL_COMMENT_LIST_NUM, 0, this);
                         }
                     }
                     if (this.NavigationContext.QueryString.Keys.Contains("index"))
@@ -943,7 +943,7 @@ namespace syvinor.PlaceDetail
             }
             bar.Visibility = Visibility.Visible;
             int offset = placeDetail.data.comments.commentarray.Count();
-            getPlaceCommentId = app.netWork.GetPlaceComment(30, offset, pictureId, this);
+            getPlaceCommentId = app.netWork.GetPlaceComment(ConstData.PLACEDETAIL_COMMENT_LIST_NUM, offset, pictureId, this);
         }
 
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
@@ -957,7 +957,7 @@ namespace syvinor.PlaceDetail
                 }
             }
 
-            getPictrueDetailId = app.netWork.GetPlaceDetail(pictureId, 30, 0, this);
+            getPictrueDetailId = app.netWork.GetPlaceDetail(pictureId, ConstData.PLACEDETAIL_COMMENT_LIST_NUM, 0, this);
         }
 
 
@@ -1008,7 +1008,7 @@ namespace syvinor.PlaceDetail
                 }
                 bar.Visibility = Visibility.Visible;
                 SetAddMoreVisible(true);
-                getPlaceCommentId = app.netWork.GetPlaceComment(30, commentCount, pictureId, this);
+                getPlaceCommentId = app.netWork.GetPlaceComment(ConstData.PLACEDETAIL_COMMENT_LIST_NUM, commentCount, pictureId, this);
             }
         }
 
