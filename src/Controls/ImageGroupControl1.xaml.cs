@@ -44,7 +44,7 @@ namespace syvinor.Controls
         bool isLoopPlay = false;
         IAnimateEnd animateEnd;
         bool isShowAnimate = false;
-        private Random rd = new Random();
+        private Random random = new Random();
        
         string image1Url = null;
         string image2Url = null;
@@ -184,7 +184,7 @@ namespace syvinor.Controls
         }
         public void ShowAnimate()
         {
-            index = rd.Next() % 8;
+            index = random.Next() % 8;
             ShowAnimate(index);
         }
         public void ShowAnimate(int aIndex)
@@ -192,22 +192,22 @@ namespace syvinor.Controls
             StopAnimate();
             if(Image3Src==null&&!string.IsNullOrEmpty(image3Url))
             {
-                BitmapImage sf = null;
-                bool isok = app.netImg.GetPhotoByUrl(image3Url,out sf);
-                if (isok)
+                BitmapImage bitmap = null;
+                bool isLoaded = app.netImg.GetPhotoByUrl(image3Url,out bitmap);
+                if (isLoaded)
                 {
-                    Image3Src = sf;
+                    Image3Src = bitmap;
                     this.image3.Source = Image3Src;
                 }
             }
             image4.Source = this.Image1Src;
             if (Image2Src == null && !string.IsNullOrEmpty(image2Url))
             {
-                BitmapImage sf = null;
-                bool isok=app.netImg.GetPhotoByUrl(image2Url, out sf);
-                if (isok)
+                BitmapImage bitmap = null;
+                bool isLoaded=app.netImg.GetPhotoByUrl(image2Url, out bitmap);
+                if (isLoaded)
                 {
-                    Image2Src = sf;
+                    Image2Src = bitmap;
                     this.image2.Source = Image2Src;
                 }
             }
@@ -249,14 +249,14 @@ namespace syvinor.Controls
 
         public void StopAnimate()
         {
-            BitmapImage sf = null;
+            BitmapImage bitmap = null;
             if (!string.IsNullOrEmpty(image3Url))
             {
-                sf = image3.Source as BitmapImage;
-                if (sf != null)
+                bitmap = image3.Source as BitmapImage;
+                if (bitmap != null)
                 {
-                    sf.UriSource = null;
-                    sf = null;
+                    bitmap.UriSource = null;
+                    bitmap = null;
                 }
                 Image3Src = null;
                 this.image3.Source = Image3Src;
@@ -264,11 +264,11 @@ namespace syvinor.Controls
             image4.Source = null;
             if (!string.IsNullOrEmpty(image2Url))
             {
-                sf = image2.Source as BitmapImage;
-                if (sf != null)
+                bitmap = image2.Source as BitmapImage;
+                if (bitmap != null)
                 {
-                    sf.UriSource = null;
-                    sf = null;
+                    bitmap.UriSource = null;
+                    bitmap = null;
                 }
                 Image2Src = null;
                 this.image2.Source = Image2Src;

@@ -19,7 +19,7 @@ namespace syvinor.Controls
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("TextValue", typeof(String), typeof(ImageGroupControl2), null);
         private int index;
         private Boolean isLoopPlay;
-        private Random rd = new Random();
+        private Random random = new Random();
         private IAnimateEnd animateEnd;
         private Boolean isShowAnimate;
         private App app = Application.Current as App;
@@ -72,34 +72,34 @@ namespace syvinor.Controls
 
         public void ResetControl()
         {
-            BitmapImage bi;
-            bi = image1.Source as BitmapImage;
-            if (bi != null)
+            BitmapImage bitmap;
+            bitmap = image1.Source as BitmapImage;
+            if (bitmap != null)
             {
-                bi.UriSource = null;
-                bi = null;
+                bitmap.UriSource = null;
+                bitmap = null;
             }
             image1.Source = null;
-            bi = image2.Source as BitmapImage;
-            if (bi != null)
+            bitmap = image2.Source as BitmapImage;
+            if (bitmap != null)
             {
-                bi.UriSource = null;
-                bi = null;
+                bitmap.UriSource = null;
+                bitmap = null;
             }
             image2.Source = null;
-            bi = image3.Source as BitmapImage;
-            if (bi != null)
+            bitmap = image3.Source as BitmapImage;
+            if (bitmap != null)
             {
-                bi.UriSource = null;
-                bi = null;
+                bitmap.UriSource = null;
+                bitmap = null;
             }
             image3.Source = null;
 
-            bi = image4.Source as BitmapImage;
-            if (bi != null)
+            bitmap = image4.Source as BitmapImage;
+            if (bitmap != null)
             {
-                bi.UriSource = null;
-                bi = null;
+                bitmap.UriSource = null;
+                bitmap = null;
             }
             image4.Source = null;
 
@@ -160,7 +160,7 @@ namespace syvinor.Controls
         public void ShowAnimate()
         {
             //随机播放动画
-            index = rd.Next()%8;
+            index = random.Next()%8;
             ShowAnimate(index);
         }
 
@@ -171,11 +171,11 @@ namespace syvinor.Controls
             if (Image3Src == null && !String.IsNullOrEmpty(image3Url))
             {
                 //开始加载其他两张图片
-                BitmapImage bi;
-                Boolean isok = app.netImg.GetPhotoByUrl(image3Url, out bi);
-                if (isok)
+                BitmapImage bitmap;
+                Boolean isLoaded = app.netImg.GetPhotoByUrl(image3Url, out bitmap);
+                if (isLoaded)
                 {
-                    Image3Src = bi;
+                    Image3Src = bitmap;
                     image3.Source = Image3Src;
                 }
             }
@@ -185,11 +185,11 @@ namespace syvinor.Controls
             if (Image2Src == null && !String.IsNullOrEmpty(image2Url))
             {
                 //开始加载其他两张图片
-                BitmapImage bi;
-                Boolean isok = app.netImg.GetPhotoByUrl(image2Url, out bi);
-                if (isok)
+                BitmapImage bitmap;
+                Boolean isLoaded = app.netImg.GetPhotoByUrl(image2Url, out bitmap);
+                if (isLoaded)
                 {
-                    Image2Src = bi;
+                    Image2Src = bitmap;
                     image2.Source = Image2Src;
                 }
             }
@@ -231,15 +231,15 @@ namespace syvinor.Controls
 
         //停止动画
         public void StopAnimate() {
-            BitmapImage bi = null;
+            BitmapImage bitmap = null;
 
             if (!String.IsNullOrEmpty(image3Url))
             {
-                bi = image3.Source as BitmapImage;
-                if (bi != null)
+                bitmap = image3.Source as BitmapImage;
+                if (bitmap != null)
                 {
-                    bi.UriSource = null;
-                    bi = null;
+                    bitmap.UriSource = null;
+                    bitmap = null;
                 }
                 Image3Src = null;
                 image3.Source = Image3Src;
@@ -249,11 +249,11 @@ namespace syvinor.Controls
 
             if (!String.IsNullOrEmpty(image2Url))
             {
-                bi = image2.Source as BitmapImage;
-                if (bi != null)
+                bitmap = image2.Source as BitmapImage;
+                if (bitmap != null)
                 {
-                    bi.UriSource = null;
-                    bi = null;
+                    bitmap.UriSource = null;
+                    bitmap = null;
                 }
                 Image2Src = null;
                 image2.Source = Image2Src;

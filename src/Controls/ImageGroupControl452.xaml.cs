@@ -18,7 +18,7 @@ namespace syvinor.Controls
         public static readonly DependencyProperty Image3SrcProperty = DependencyProperty.Register("Image3Src", typeof(ImageSource), typeof(ImageGroupControl452), null);
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("TextValue", typeof(string), typeof(ImageGroupControl452), null);
 
-        Random rd = new Random();
+        Random random = new Random();
 
 
 		public ImageGroupControl452()
@@ -174,7 +174,7 @@ namespace syvinor.Controls
 
         public void ShowAnimate()
         {
-            index = rd.Next() % 8;
+            index = random.Next() % 8;
 
             ShowAnimate(index);
         }
@@ -185,11 +185,11 @@ namespace syvinor.Controls
             
             if (this.Image3Src == null && !string.IsNullOrEmpty(image3Url))
             {
-                BitmapImage image3;
-                bool ret = app.netImg.GetPhotoByUrl(image3Url, out image3);
-                if (ret)
+                BitmapImage bitmap;
+                bool isLoaded = app.netImg.GetPhotoByUrl(image3Url, out bitmap);
+                if (isLoaded)
                 {
-                    this.Image3Src = image3;
+                    this.Image3Src = bitmap;
                     this.image3.Source = this.Image3Src;
                 }
             }
@@ -198,11 +198,11 @@ namespace syvinor.Controls
 
             if (this.Image2Src == null && !string.IsNullOrEmpty(image2Url))
             {
-                BitmapImage image2;
-                bool ret = app.netImg.GetPhotoByUrl(image2Url, out image2);
-                if (ret)
+                BitmapImage bitmap;
+                bool isLoaded = app.netImg.GetPhotoByUrl(image2Url, out bitmap);
+                if (isLoaded)
                 {
-                    this.Image2Src = image2;
+                    this.Image2Src = bitmap;
                     this.image2.Source = this.Image2Src;
                 }
             }
