@@ -44,8 +44,7 @@ namespace syvinor.Controls
             btnNum = num;
             ResetControl();
             BtnTextNum.Text = btnNum;
-            int SetBtnNum = int.Parse(num);
-            switch (SetBtnNum)
+            switch (int.Parse(num))
             {
                 case 0:
                     loadingGrid4.Visibility = Visibility.Visible;
@@ -105,7 +104,7 @@ namespace syvinor.Controls
             BtnImageArray3.Source = null;
             BtnImageArray4.Source = null;
         }
-        public void SetBtnImg1(BitmapImage img, int index)
+        public void SetBtnImg(BitmapImage img, int index)
         {
             switch (index)
             {
