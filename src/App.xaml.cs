@@ -30,7 +30,7 @@ namespace syvinor
 
         public App()
         {
-            netWork.app = this as App;
+            netWork.app = this;
             tudingpush = new BelrenorPush();
             tudingpush.app = this;
 
@@ -107,25 +107,25 @@ namespace syvinor
 
         #region 皮肤格式
         //加载Dictionary1 - 皮肤：灰黑
-        private void LoadDictionary()
+        private void LoadPinkTheme()
         {
             //如果已加载，进行清除
             var md = this.Resources.MergedDictionaries;
             md.Clear();
-            string url2 = string.Format("/syvinor;component/Theme/AddThemeResources_pink.xaml");
-            ResourceDictionary dict2 = new ResourceDictionary() { Source = new Uri(url2, UriKind.Relative) };
-            md.Add(dict2);
+            string url = string.Format("/syvinor;component/Theme/AddThemeResources_pink.xaml");
+            ResourceDictionary dict = new ResourceDictionary() { Source = new Uri(url, UriKind.Relative) };
+            md.Add(dict);
         }
 
         //加载Dictionary2 - 皮肤：默认黑
-        private void LoadDictionary1()
+        private void LoadDefaultTheme()
         {
             //如果已加载，进行清除
             var md = this.Resources.MergedDictionaries;
             md.Clear();
-            string url2 = string.Format("/syvinor;component/Theme/AddThemeResources.xaml");
-            ResourceDictionary dict2 = new ResourceDictionary() { Source = new Uri(url2, UriKind.Relative) };
-            md.Add(dict2);
+            string url = string.Format("/syvinor;component/Theme/AddThemeResources.xaml");
+            ResourceDictionary dict = new ResourceDictionary() { Source = new Uri(url, UriKind.Relative) };
+            md.Add(dict);
         }
 
         //合并配色
@@ -137,15 +137,15 @@ namespace syvinor
         private void MergeCustomColors()
         {
             ResourceDictionary customRd = new ResourceDictionary();
-            string url2 = string.Format("/syvinor;component/Theme/ThemeResources.xaml");
-            ResourceDictionary dict2 = new ResourceDictionary() { Source = new Uri(url2, UriKind.Relative) };
-            customRd.MergedDictionaries.Add(dict2);
+            string url = string.Format("/syvinor;component/Theme/ThemeResources.xaml");
+            ResourceDictionary dict = new ResourceDictionary() { Source = new Uri(url, UriKind.Relative) };
+            customRd.MergedDictionaries.Add(dict);
 
-            ResourceDictionary r = Application.Current.Resources;
+            ResourceDictionary appResources = Application.Current.Resources;
             foreach (DictionaryEntry item in customRd.MergedDictionaries[0])
             {
                 SolidColorBrush customBrush = item.Value as SolidColorBrush;
-                SolidColorBrush defaultBrush = r[item.Key] as SolidColorBrush;
+                SolidColorBrush defaultBrush = appResources[item.Key] as SolidColorBrush;
 
                 if (defaultBrush != null && customBrush != null)
                 {
@@ -226,7 +226,7 @@ namespace syvinor
             if (PhoneApplicationService.Current.State.ContainsKey(LoginData))
             {
                 login = PhoneApplicationService.Current.State[LoginData] as LoginJosn;
-                netWork.app = this as App;
+                netWork.app = this;
             }
         }
 
@@ -363,13 +363,11 @@ namespace syvinor
             if (e.Uri.ToString().Contains("MainPage.xaml") && !isVerify && isNeedLogin)
             {
                 e.Cancel = true;
-                var uri = "/MainPage.xaml?index=";
-
-                Uri ur = new Uri(uri, UriKind.Relative);
+                Uri uri = new Uri("/MainPage.xaml?index=", UriKind.Relative);
 
                 this.RootFrame.Dispatcher.BeginInvoke(() =>
                 {
-                    this.RootFrame.Navigate(ur);
+                    this.RootFrame.Navigate(uri);
                 });
                 isNeedLogin = false;
 
@@ -377,11 +375,10 @@ namespace syvinor
             if (e.Uri.ToString().Contains("MainPage.xaml") && isVerify)
             {
                 e.Cancel = true;
-                var uri = "/HomePage/HomePage.xaml";
-                Uri ur = new Uri(uri, UriKind.Relative);
+                Uri uri = new Uri("/HomePage/HomePage.xaml", UriKind.Relative);
                 this.RootFrame.Dispatcher.BeginInvoke(() =>
                 {
-                    this.RootFrame.Navigate(ur);
+                    this.RootFrame.Navigate(uri);
                 });
                 isVerify = true;
             }
@@ -493,18 +490,17 @@ namespace syvinor
         /// <summary>
         /// 将Raw数据解析成XDocument并取出消息
         /// </summary>
-        /// <param name="e"></param>
+        /// <param name="body"></param>
         /// <param name="message_0"></param>
         /// <param name="message_1"></param>
         /// <remarks></remarks>
-        public void ParseRAWPayload(Stream e, out string message_0, out string message_1)
+        public void ParseRAWPayload(Stream body, out string message_0, out string message_1)
         {
             XDocument xmlDoc;
-            using (StreamReader reader = new StreamReader(e))
+            using (StreamReader reader = new StreamReader(body))
             {
                 // .Replace('\0', ' ') 是为解析加入的，因为XDocument.Parse会解析失败
-                string HmmExt = reader.ReadToEnd().Replace('\0', ' ');
-                xmlDoc = XDocument.Parse(HmmExt);
+                xmlDoc = XDocument.Parse(reader.ReadToEnd().Replace('\0', ' '));
             }
 
             // 获取message_0的值
@@ -638,12 +634,12 @@ namespace syvinor
         /// <param name="e"></param>
         public void Microphone_BufferReady(object sender, EventArgs e)
         {
-            byte[] _buffer = new byte[1024];
-            int size = _microphone.GetData(_buffer, 0, 1024);
+            byte[] buffer = new byte[1024];
+            int size = _microphone.GetData(buffer, 0, 1024);
             while (size > 0)
             {
-                _stream.Write(_buffer, 0, size);
-                size = _microphone.GetData(_buffer, 0, 1024);
+                _stream.Write(buffer, 0, size);
+                size = _microphone.GetData(buffer, 0, 1024);
             }
         }
 
@@ -660,11 +656,11 @@ namespace syvinor
         // 改变播放状态
         private void ChangeMediaState()
         {
-            BitmapImage b = new BitmapImage();
-            b.UriSource = new Uri("/syvinor;component/Images/media_play.png", UriKind.Relative); // 播放前的图片
+            BitmapImage playImage = new BitmapImage();
+            playImage.UriSource = new Uri("/syvinor;component/Images/media_play.png", UriKind.Relative); // 播放前的图片
             if (imgMedia != null)
             {
-                imgMedia.Source = b;
+                imgMedia.Source = playImage;
                 PlayMedia.notIsPlaying = true;
             }
 
