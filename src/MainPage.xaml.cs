@@ -99,34 +99,34 @@ namespace syvinor
         /// <summary>
         /// 请求数据成功后执行
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="stream"></param>
         /// <param name="id"></param>
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
                 if (loginRequestId == id)
                 {
-                    bool isbig = true;
+                    bool isBigImage = true;
                     PushServerEnum isToast = PushServerEnum.EOnlyTile;
                     bool isOpenLocation = true;
                     bool isSaveImage = true;
                     List<SearchMyFollowJosnDataItme> nearAtUsers = null;
                     if (app.login != null && app.login.data != null)
                     {
-                        isbig = app.login.data.isBigImage;
+                        isBigImage = app.login.data.isBigImage;
                         isToast = app.login.data.isToastOpen;
                         isOpenLocation = app.login.data.isOpenLocation;
                         isSaveImage = app.login.data.isSaveImage;
                         nearAtUsers = app.login.data.nearAtfriend;
                     }
-                    DataContractJsonSerializer serializable = new DataContractJsonSerializer(typeof(LoginJosn));
-                    app.login = serializable.ReadObject(str) as LoginJosn;
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(LoginJosn));
+                    app.login = serializer.ReadObject(stream) as LoginJosn;
                     app.login.data.username = this.userName;
                     app.login.data.userpassword = "";
                     app.login.data.userpassword2 = this.userPassword;
                     app.login.data.isToastOpen = isToast;
-                    app.login.data.isBigImage = isbig;
+                    app.login.data.isBigImage = isBigImage;
                     app.login.data.isOpenLocation = isOpenLocation;
                     app.login.data.isSaveImage = isSaveImage;
                     app.login.data.nearAtfriend = nearAtUsers;
@@ -158,19 +158,17 @@ namespace syvinor
                             app.CloseLocation();
                             app.ClosePushNotification();
                         }
-                        string url1 = "/HomePage/HomePage.xaml";
-                        this.NavigationService.Navigate(new Uri(url1, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/HomePage/HomePage.xaml", UriKind.Relative));
                     }
                     else
                     {
-                        string url = "/HomePage/HomePage.xaml";
-                        this.NavigationService.Navigate(new Uri(url, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/HomePage/HomePage.xaml", UriKind.Relative));
                     }
                 }
                 else if (registerRequestId == id)
                 {
-                    DataContractJsonSerializer serializable = new DataContractJsonSerializer(typeof(RegisterJosn));
-                    register = serializable.ReadObject(str) as RegisterJosn;
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(RegisterJosn));
+                    register = serializer.ReadObject(stream) as RegisterJosn;
                     ConfigurationTools.Toast(AppResource.RegisterSuccess);
                     this.userName = txtEmail.Text.ToString();
                     this.userPassword = EncryptHelper.EncryptTripleDES(register.data.password);
@@ -180,29 +178,29 @@ namespace syvinor
                 }
                 else if (this.ThirdLoginRequestId == id)//第三方登录刷新头像用户名
                 {
-                    bool isbig = true;
+                    bool isBigImage = true;
                     PushServerEnum isToast = PushServerEnum.EOnlyTile;
                     bool isOpenLocation = true;
                     bool isSaveImage = true;
-                    List<SearchMyFollowJosnDataItme> compareUsers = null;
+                    List<SearchMyFollowJosnDataItme> nearAtUsers = null;
                     if (app.login != null && app.login.data != null)
                     {
-                        isbig = app.login.data.isBigImage;
+                        isBigImage = app.login.data.isBigImage;
                         isToast = app.login.data.isToastOpen;
                         isOpenLocation = app.login.data.isOpenLocation;
-                        compareUsers = app.login.data.nearAtfriend;
+                        nearAtUsers = app.login.data.nearAtfriend;
                         isSaveImage = app.login.data.isSaveImage;
                     }
-                    DataContractJsonSerializer serializable = new DataContractJsonSerializer(typeof(LoginJosn));
-                    app.login = serializable.ReadObject(str) as LoginJosn;
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(LoginJosn));
+                    app.login = serializer.ReadObject(stream) as LoginJosn;
                     app.login.data.username = this.userName;
                     app.login.data.userpassword = "";
                     app.login.data.userpassword2 = this.userPassword;
                     app.login.data.isToastOpen = isToast;
-                    app.login.data.isBigImage = isbig;
+                    app.login.data.isBigImage = isBigImage;
                     app.login.data.isSaveImage = isSaveImage;
                     app.login.data.isOpenLocation = isOpenLocation;
-                    app.login.data.nearAtfriend = compareUsers;
+                    app.login.data.nearAtfriend = nearAtUsers;
                     app.login.data.sid = HttpUtility.UrlEncode(app.login.data.sid);
                     app.login.vision = "2.2.3"; 
                     if (!string.IsNullOrEmpty(app.login.data.unread_0))
@@ -231,13 +229,11 @@ namespace syvinor
                             app.CloseLocation();
                             app.ClosePushNotification();
                         }
-                        string url1 = "/HomePage/HomePage.xaml";
-                        this.NavigationService.Navigate(new Uri(url1, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/HomePage/HomePage.xaml", UriKind.Relative));
                     }
                     else
                     {
-                        string url = "/HomePage/HomePage.xaml";
-                        this.NavigationService.Navigate(new Uri(url, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/HomePage/HomePage.xaml", UriKind.Relative));
                     }
                 }
                 else if (this.FirstLoginRequestId == id)
@@ -259,14 +255,13 @@ namespace syvinor
         {
             if (!IsolatedStorageSettings.ApplicationSettings.Contains("FirstLogin"))
             {
-                object id;//DeviceUniqueId
+                object deviceUniqueId;
                 byte[] myDeviceID = null;
-                if (DeviceExtendedProperties.TryGetValue("DeviceUniqueId", out id))
+                if (DeviceExtendedProperties.TryGetValue("DeviceUniqueId", out deviceUniqueId))
                 {
-                    myDeviceID = (byte[])id;
+                    myDeviceID = (byte[])deviceUniqueId;
                 }
-                string MyDeviceIDString = Convert.ToBase64String(myDeviceID);
-                this.FirstLoginRequestId = app.netWork.V2_Device_Active(MyDeviceIDString, this);
+                this.FirstLoginRequestId = app.netWork.V2_Device_Active(Convert.ToBase64String(myDeviceID), this);
             }
         }
         private void BuildApplicationBar(string key)
@@ -275,17 +270,17 @@ namespace syvinor
             {
                 this.ApplicationBar.Buttons.Clear();
             }
-            ApplicationBarIconButton vendingBtn = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
-            vendingBtn.Text = AppResource.Sure;
+            ApplicationBarIconButton sureBtn = new ApplicationBarIconButton(new Uri("/Images/appbar_check.png", UriKind.Relative));
+            sureBtn.Text = AppResource.Sure;
             if (key == "login")
             {
-                vendingBtn.Click += new System.EventHandler(appBarButton_Click);
-                this.ApplicationBar.Buttons.Add(vendingBtn);
+                sureBtn.Click += new System.EventHandler(appBarButton_Click);
+                this.ApplicationBar.Buttons.Add(sureBtn);
             }
             if (key == "register")
             {
-                vendingBtn.Click += new System.EventHandler(appBarButtonRegister_Click);
-                this.ApplicationBar.Buttons.Add(vendingBtn);
+                sureBtn.Click += new System.EventHandler(appBarButtonRegister_Click);
+                this.ApplicationBar.Buttons.Add(sureBtn);
             }
         }
         public void appBarButton_Click(object sender, EventArgs e)
@@ -334,14 +329,14 @@ namespace syvinor
                     MessageBox.Show(AppResource.InputRightEmail);
                     return;
                 }
-                Regex regex = new Regex(@"(?i)^(?=.{1,20}$)[一-龥0-9a-z_-]+$");
-                if (!regex.IsMatch(this.txtName.Text))
+                Regex regexName = new Regex(@"(?i)^(?=.{1,20}$)[一-龥0-9a-z_-]+$");
+                if (!regexName.IsMatch(this.txtName.Text))
                 {
                     MessageBox.Show(AppResource.NiChengRegex);
                     return;
                 }
 
-                Regex regex1 = new Regex(@"[a-z0-9A-Z]{6,16}");
+                Regex regexPassword = new Regex(@"[a-z0-9A-Z]{6,16}");
                 if (string.IsNullOrEmpty(this.pwbCheckPwd1.Password))
                 {
                     MessageBox.Show(AppResource.PleaseInputPassword);
@@ -352,7 +347,7 @@ namespace syvinor
                     MessageBox.Show(AppResource.PleaseInputConfirmationPassword);
                     return;
                 }
-                if (regex1.IsMatch(this.pwbCheckPwd1.Password) && regex1.IsMatch(this.pwbCheckPwd2.Password))
+                if (regexPassword.IsMatch(this.pwbCheckPwd1.Password) && regexPassword.IsMatch(this.pwbCheckPwd2.Password))
                 {
                     if (this.pwbCheckPwd1.Password == this.pwbCheckPwd2.Password)
                     {
@@ -379,19 +374,19 @@ namespace syvinor
         /// <summary>
         /// 请求数据失败执行
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="data"></param>
         /// <param name="id"></param>
         /// <returns></returns>
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             Dispatcher.BeginInvoke(() =>
             {
                 this.ThirdloginProgressBar.Visibility = Visibility.Collapsed;
                 this.loginProgressBar.Visibility = Visibility.Collapsed;
-                if (id == 2) return;
-                if (str != null && str.msg != null)
+                if (id == ConstData.noNetError) return;
+                if (data != null && data.msg != null)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                 }
             });
             return true;
@@ -431,14 +426,10 @@ namespace syvinor
             switch (key)
             {
                 case "sina":
-                    string url3 = "/Unlogin/TengxunLoginPage.xaml?index=sinalogin";
-                    PhoneApplicationFrame cFrame3 = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame3.Navigate(new Uri(url3, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=sinalogin", UriKind.Relative));
                     break;
                 case "tengxun":
-                    string url = "/Unlogin/TengxunLoginPage.xaml?index=0";
-                    PhoneApplicationFrame cFrame = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame.Navigate(new Uri(url, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=0", UriKind.Relative));
                     break;
                 case "wangyi":
                     NormalLogin.Visibility = Visibility.Collapsed;
@@ -459,24 +450,16 @@ namespace syvinor
                     this.ThirdloginProgressBar.Visibility = Visibility.Collapsed;
                     break;
                 case "facebook":
-                    string url2 = "/Unlogin/TengxunLoginPage.xaml?index=4";
-                    PhoneApplicationFrame cFrame2 = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame2.Navigate(new Uri(url2, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=4", UriKind.Relative));
                     break;
                 case "qqzone":
-                    string url1 = "/Unlogin/TengxunLoginPage.xaml?index=2";
-                    PhoneApplicationFrame cFrame1 = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame1.Navigate(new Uri(url1, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=2", UriKind.Relative));
                     break;
                 case "twitter":
-                    string url4 = "/Unlogin/TengxunLoginPage.xaml?index=5";
-                    PhoneApplicationFrame cFrame4 = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame4.Navigate(new Uri(url4, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=5", UriKind.Relative));
                     break;
                 case "renren":
-                    string url5 = "/Unlogin/TengxunLoginPage.xaml?index=renrenLogin";
-                    PhoneApplicationFrame cFrame5 = Application.Current.RootVisual as PhoneApplicationFrame;
-                    cFrame5.Navigate(new Uri(url5, UriKind.Relative));
+                    (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Unlogin/TengxunLoginPage.xaml?index=renrenLogin", UriKind.Relative));
                     break;
                 case "tortabex":
                     belrenorLogin.Visibility = Visibility.Visible;
@@ -516,23 +499,23 @@ namespace syvinor
                 App app = App.Current as App;
                 if (app.login == null || app.login.data == null || app.login.data.connect_list == null || app.login.data.connect_list.Count() <= 0) return;
                 int count = app.login.data.connect_list.Count();
-                Login1JosnConnestList[] Arrylist = new Login1JosnConnestList[count];
+                Login1JosnConnestList[] connectList = new Login1JosnConnestList[count];
                 int i = 0;
                 for (int j = 0; j < count; j++)
                 {
-                    Login1JosnConnestList _tmp = app.login.data.connect_list[j];
-                    string sec = _tmp.en;
-                    if (sec != "163" && sec != "sina2" && sec != "qq2" && sec != "kaixin2" && sec != "renren2" && sec != "sohu" && sec != "facebook" && sec != "qqzone" && sec != "twitter" && sec != "douban")
+                    Login1JosnConnestList connect = app.login.data.connect_list[j];
+                    string snsName = connect.en;
+                    if (snsName != "163" && snsName != "sina2" && snsName != "qq2" && snsName != "kaixin2" && snsName != "renren2" && snsName != "sohu" && snsName != "facebook" && snsName != "qqzone" && snsName != "twitter" && snsName != "douban")
                     {
                         i--;
                     }
                     else if (i >= 0 && i < count)
                     {
-                        Arrylist[i] = _tmp;
+                        connectList[i] = connect;
                     }
                     i++;
                 }
-                app.login.data.connect_list = Arrylist;
+                app.login.data.connect_list = connectList;
             }
             catch (Exception ex)
             {
