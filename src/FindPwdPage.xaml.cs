@@ -61,7 +61,7 @@ namespace syvinor
             this.bar.Visibility = Visibility.Visible;
             if (!string.IsNullOrEmpty(email) && email != AppResource.TagEmail)
             {
-                getId = app.netWork.GetPassword(email,this);
+                passwordRequestId = app.netWork.GetPassword(email,this);
             }
             else
             {
@@ -72,18 +72,18 @@ namespace syvinor
         }
 
         #region INetCallBack 成员
-        int getId = 0;
-        public void ProgressCallBack(Stream str, int id)
+        int passwordRequestId = 0;
+        public void ProgressCallBack(Stream stream, int id)
         {
             this.bar.Visibility = Visibility.Collapsed;
-            if (getId == id)
+            if (passwordRequestId == id)
             {
                 MessageBox.Show(AppResource.GetPasswordSuccess);
                 if (NavigationService.CanGoBack) NavigationService.GoBack();
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             this.bar.Visibility = Visibility.Collapsed;
             return false;
