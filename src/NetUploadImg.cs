@@ -93,21 +93,21 @@ namespace syvinor
                 this.id = id;
             }
 
-            public void ProgressCallBack(Stream str, int reqId)
+            public void ProgressCallBack(Stream stream, int reqId)
             {
                 if (uploaded)
                 {
-                    back.ProgressCallBack(str, id);
+                    back.ProgressCallBack(stream, id);
                     return;
                 }
                 uploaded = true;
-                MediaImageJson media = (MediaImageJson)new DataContractJsonSerializer(typeof(MediaImageJson)).ReadObject(str);
+                MediaImageJson media = (MediaImageJson)new DataContractJsonSerializer(typeof(MediaImageJson)).ReadObject(stream);
                 send(media.data.file);
             }
 
-            public bool ProgressCallBackFail(JosnCallBackData str, int reqId)
+            public bool ProgressCallBackFail(JosnCallBackData data, int reqId)
             {
-                return back.ProgressCallBackFail(str, id);
+                return back.ProgressCallBackFail(data, id);
             }
         }
 

@@ -12,16 +12,16 @@ namespace syvinor.Network
         /// <summary>
         /// 通讯回调函数
         /// </summary>
-        /// <param name="str">返回的流</param>
+        /// <param name="stream">返回的流</param>
         /// <param name="id">请求的id</param>
-        void ProgressCallBack(Stream str, int id);
+        void ProgressCallBack(Stream stream, int id);
 
         /// <summary>
         /// 失败回调函数
         /// </summary>
-        /// <param name="str">失败返回数据类</param>
+        /// <param name="data">失败返回数据类</param>
         /// <param name="id">请求的id</param>
         /// <returns>返回有没有错误消息，如果返回true，请求方不在回调error</returns>
-        bool ProgressCallBackFail(JosnCallBackData str, int id);
+        bool ProgressCallBackFail(JosnCallBackData data, int id);
     }
 }
