@@ -95,7 +95,7 @@ namespace syvinor.Misc
             btnOK.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
             btnOK.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
 
-            btnOK.Click += new RoutedEventHandler((object oo, RoutedEventArgs xx) =>
+            btnOK.Click += new RoutedEventHandler((object sender, RoutedEventArgs e) =>
             {
                 method(MessageBoxResult.OK);
                 mp.Hide();
@@ -108,7 +108,7 @@ namespace syvinor.Misc
                 btnCancel.Width = 200;
                 btnCancel.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
                 btnCancel.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
-                btnCancel.Click += new RoutedEventHandler((object oo, RoutedEventArgs xx) =>
+                btnCancel.Click += new RoutedEventHandler((object sender, RoutedEventArgs e) =>
                 {
                     method(MessageBoxResult.Cancel);
                     mp.Hide();
