@@ -31,12 +31,12 @@ namespace syvinor.Misc
 
         List<string> failImageURL = new List<string>();
         private int failImgNum = 0;
-        private bool isDoubleClick = false;
+        private bool isSendingCDNError = false;
         DispatcherTimer timer = new DispatcherTimer();
 
         public  NetDownLoadImg(int wclNum )
         {
-            timer.Interval = TimeSpan.FromSeconds(60);
+            timer.Interval = TimeSpan.FromSeconds(ConstData.NETDOWNIMAGETIMER);
             timer.Tick += new EventHandler(timer_Tick);
         }
 
@@ -70,11 +70,11 @@ namespace syvinor.Misc
 
         private void SendCDNError()
         {
-            if (isDoubleClick)
+            if (isSendingCDNError)
             {
                 return;
             }
-            isDoubleClick = true;
+            isSendingCDNError = true;
                 
            
             string detail = "[";
@@ -82,7 +82,7 @@ namespace syvinor.Misc
             bool isNet = NetworkInterface.GetIsNetworkAvailable();
             if (failNum <= 0 || !isNet)
             {
-                isDoubleClick = false;
+                isSendingCDNError = false;
                 return;
             }
            
@@ -99,19 +99,19 @@ namespace syvinor.Misc
 
             App app = (App)Application.Current;
             app.netWork.SendCDNErrorLog("1",detail,null);
-            isDoubleClick = false;
+            isSendingCDNError = false;
         }
 
         
 
-        public int AddRequest(string uri, Image back)
+        public int AddRequest(string uri, Image img)
         {
             requestId++;
             
             NetImagePkg netPkg = new NetImagePkg();
             netPkg.requestId = requestId.ToString();
             
-            netPkg.img = back;
+            netPkg.img = img;
             netPkg.imgUri = uri;
 
             pkgs.Add(netPkg);
@@ -433,27 +433,27 @@ namespace syvinor.Misc
 
                     }
 
-                    IsolatedStorageFileStream fsippm = isolatedFile.CreateFile(localname);
+                    IsolatedStorageFileStream fileStream = isolatedFile.CreateFile(localname);
 
                     try
                     {
                         WriteableBitmap wb = new WriteableBitmap(bmp);
 
-                        wb.SaveJpeg(fsippm, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                        wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 100);
                     }
                     catch
                     {
-                        fsippm.Close();
+                        fileStream.Close();
                         isolatedFile.DeleteFile(localname);
                         throw;
                     }
-                    fsippm.Close();
+                    fileStream.Close();
                     imageNum++;
                     
 
                 }
                 
-                if (imageNum > 300)
+                if (imageNum > ConstData.TEMPIMAGENUM)
                 {
                     DeleteAllTmpimg();
                 }
@@ -476,7 +476,7 @@ namespace syvinor.Misc
 
             string localname = UriToLocalname(imageUri);
             localname = System.IO.Path.Combine(imagedirectory, localname);
-            string newaddName = localname.Insert(localname.Length - 4, "watermark");
+            string watermarkName = localname.Insert(localname.Length - 4, "watermark");
             
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -485,7 +485,7 @@ namespace syvinor.Misc
                 {
                     try
                     {
-                        using (IsolatedStorageFileStream _File = appStorage.OpenFile(localname, FileMode.Open, FileAccess.Read))
+                        using (IsolatedStorageFileStream sourceFile = appStorage.OpenFile(localname, FileMode.Open, FileAccess.Read))
                         {
                             
                             
@@ -495,9 +495,9 @@ namespace syvinor.Misc
 
                             if (fromName != ((App)Application.Current).login.data.DISPLAY_NAME)
                             {
-                                using IsolatedStorageFileStream targetFile = appStorage.CreateFile(newaddName);
+                                using IsolatedStorageFileStream targetFile = appStorage.CreateFile(watermarkName);
                                 BitmapImage bmp = new BitmapImage();  
-                                bmp.SetSource(_File);
+                                bmp.SetSource(sourceFile);
                                 Image img = new Image();
                                 img.Source = bmp;
                                 img.Width = bmp.PixelWidth;
@@ -525,18 +525,18 @@ namespace syvinor.Misc
                                 detail.Children.Add(iconImg);
                                 detail.Children.Add(textBlock);
 
-                                StackPanel temp = new StackPanel();
-                                temp.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
-                                temp.Height = img.Height;
-                                temp.Children.Add(img);
-                                temp.Children.Add(detail);
+                                StackPanel watermarkPanel = new StackPanel();
+                                watermarkPanel.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
+                                watermarkPanel.Height = img.Height;
+                                watermarkPanel.Children.Add(img);
+                                watermarkPanel.Children.Add(detail);
                                 
-                                WriteableBitmap writeBmp = new WriteableBitmap(temp, null);
+                                WriteableBitmap writeBmp = new WriteableBitmap(watermarkPanel, null);
                                 writeBmp.SaveJpeg(targetFile, bmp.PixelWidth, bmp.PixelHeight, 0, 100);
-                                _File.Close();
+                                sourceFile.Close();
                                 targetFile.Close();
 
-                                using (IsolatedStorageFileStream fileStreamTemp = appStorage.OpenFile(newaddName, FileMode.Open, FileAccess.Read))
+                                using (IsolatedStorageFileStream fileStreamTemp = appStorage.OpenFile(watermarkName, FileMode.Open, FileAccess.Read))
                                 {
                                     MediaLibrary library = new MediaLibrary();
                                     library.SavePicture(name, fileStreamTemp);
@@ -546,8 +546,8 @@ namespace syvinor.Misc
                             else
                             {
                                 MediaLibrary library = new MediaLibrary();
-                                library.SavePicture(name, _File);
-                                _File.Close();
+                                library.SavePicture(name, sourceFile);
+                                sourceFile.Close();
                             }  
                         }
                     }
@@ -618,11 +618,11 @@ namespace syvinor.Misc
                 {
                     failImgNum = 0;
                     failImageURL.Clear();
-                    string requestId = args.UserState as string;
+                    string completedId = args.UserState as string;
 
-                    int nowReqId = int.Parse(requestId);
+                    int nowReqId = int.Parse(completedId);
                     int minReqId = 0;
-                    int mintemp = 0;
+                    int pkgReqId = 0;
                     if (pkgs.Count > 0)
                     {
                         minReqId = int.Parse(pkgs[0].requestId);
@@ -630,13 +630,13 @@ namespace syvinor.Misc
                     
                     for (int i = 0; i <pkgs.Count; i++)
                     {
-                        mintemp = int.Parse(pkgs[i].requestId);
-                        if (minReqId > mintemp)
+                        pkgReqId = int.Parse(pkgs[i].requestId);
+                        if (minReqId > pkgReqId)
                         {
-                            minReqId = mintemp;
+                            minReqId = pkgReqId;
                         }
                     }
-                    if (!pkgs.Exists(p => p.requestId == requestId))
+                    if (!pkgs.Exists(p => p.requestId == completedId))
                         args.Result.Close();
                     if (nowReqId < minReqId)
                     {
@@ -647,20 +647,20 @@ namespace syvinor.Misc
                     {
                         
                         int reqIdtemp = int.Parse(pkgs[i].requestId);
-                        NetImagePkg iamgepkg = pkgs[i];
-                        if (requestId == iamgepkg.requestId)
+                        NetImagePkg imagePkg = pkgs[i];
+                        if (completedId == imagePkg.requestId)
                         {
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {                              
                                 BitmapImage bmi = new BitmapImage();
                                 bmi.SetSource(args.Result);
-                                SaveImage(iamgepkg.imgUri, bmi);
-                                if (iamgepkg.img != null)
-                                    iamgepkg.img.Source = bmi;
+                                SaveImage(imagePkg.imgUri, bmi);
+                                if (imagePkg.img != null)
+                                    imagePkg.img.Source = bmi;
                                 else
                                 {
-                                    if (iamgepkg.back != null)
-                                        iamgepkg.back.ProgressImgCallback(bmi, iamgepkg.requestId);
+                                    if (imagePkg.back != null)
+                                        imagePkg.back.ProgressImgCallback(bmi, imagePkg.requestId);
                                 }
                                 args.Result.Close();
 
@@ -668,7 +668,7 @@ namespace syvinor.Misc
                             });
 
                             
-                            pkgs.Remove(iamgepkg);
+                            pkgs.Remove(imagePkg);
                             break;
                           
                         }
