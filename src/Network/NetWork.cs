@@ -45,9 +45,9 @@ namespace syvinor.Network
         /// <summary>
         /// 服务器带回的数据
         /// </summary>
-        JosnCallBackData josnDataId;
+        JosnCallBackData responseData;
 
-        bool isResponse = false;  
+        bool isFailHandled = false;  
         /// <summary>
         /// 访问请求
         /// </summary>
@@ -81,7 +81,7 @@ namespace syvinor.Network
             webRequest.UserAgent = NetWork.requestUA;
             webRequest.Accept = "*/*";
             webRequest.ContentType = "application/x-www-form-urlencoded";
-            timer.Interval = TimeSpan.FromSeconds(30);
+            timer.Interval = TimeSpan.FromSeconds(ConstData.NETWORKTIMER);
             timer.Tick += new EventHandler(timer_Tick);
         }
 
@@ -110,7 +110,7 @@ namespace syvinor.Network
                     if (!NetworkInterface.GetIsNetworkAvailable())
                     {
                         MessageBox.Show(AppResource.NoNetworkTips);
-                        if (pkgs.Count > 0 && pkgs[0].back.ProgressCallBackFail(null, 2))
+                        if (pkgs.Count > 0 && pkgs[0].back.ProgressCallBackFail(null, ConstData.noNetError))
                             return;
                     }
                     if (pkgs.Count > 0)
@@ -140,7 +140,7 @@ namespace syvinor.Network
             pkgs.Clear();
             try                 //.NET 的 Abort 在请求体发送中会抛出异常，手机上不会
             {
-                webRequest.Abort();                 //终止当前的请求操work
+                webRequest.Abort();                 //终止当前的请求操作
             }
             catch (NullReferenceException) { }
             webRequest = (HttpWebRequest)HttpWebRequest.Create(new Uri(JosnUrL));                 //重新设置访问地址
@@ -205,44 +205,44 @@ namespace syvinor.Network
             Deployment.Current.Dispatcher.BeginInvoke(delegate()
             {
                 timer.Stop();
-                josnDataId = null;
-                isResponse = false;
+                responseData = null;
+                isFailHandled = false;
                 try
                 {
                     HttpWebRequest req = (HttpWebRequest)asyncResult.AsyncState;
                     HttpWebResponse resp = (HttpWebResponse)req.EndGetResponse(asyncResult);
-                    Stream str = resp.GetResponseStream();
+                    Stream responseStream = resp.GetResponseStream();
                     if (resp.Headers["Content-Encoding"] != null)
                     {
                         if (resp.Headers["Content-Encoding"].ToLower().Contains("gzip"))
                         {
-                            str = new SharpCompress.Compressors.Deflate.GZipStream(str, SharpCompress.Compressors.CompressionMode.Decompress);
+                            responseStream = new SharpCompress.Compressors.Deflate.GZipStream(responseStream, SharpCompress.Compressors.CompressionMode.Decompress);
                         }
                         else if (resp.Headers["Content-Encoding"].ToLower().Contains("deflate"))
                         {
-                            str = new SharpCompress.Compressors.Deflate.DeflateStream(str, SharpCompress.Compressors.CompressionMode.Decompress);                        
+                            responseStream = new SharpCompress.Compressors.Deflate.DeflateStream(responseStream, SharpCompress.Compressors.CompressionMode.Decompress);                        
                         }
                     }
                     List<byte> msBody = new List<byte>();
-                    int temp;
+                    int nextByte;
                     while (true)
                     {
-                        temp = str.ReadByte();
-                        if (-1 == temp)
+                        nextByte = responseStream.ReadByte();
+                        if (-1 == nextByte)
                             break;
-                        msBody.Add((byte)temp); 
+                        msBody.Add((byte)nextByte); 
                     }
                     resp.Close();
                     MemoryStream ms = new MemoryStream(msBody.ToArray());
 
-                    DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(JosnCallBackData));                 //使用一个Json解析的处理
-                    josnDataId = (JosnCallBackData)ser.ReadObject(ms);
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(JosnCallBackData));                 //使用一个Json解析的处理
+                    responseData = (JosnCallBackData)serializer.ReadObject(ms);
                     ms.Position = 0;
 
                     int reqId = 0;
-                    if (josnDataId.id != null)
-                        reqId = int.Parse(josnDataId.id);
-                    if (josnDataId.rsp == "1")
+                    if (responseData.id != null)
+                        reqId = int.Parse(responseData.id);
+                    if (responseData.rsp == "1")
                     {                       
                         for (int i = 0; i < pkgs.Count; i++)
                         {
@@ -254,9 +254,9 @@ namespace syvinor.Network
                                     pkgs.RemoveAt(i);
                             }
                         }
-                    }else if(josnDataId.rsp == "0")
+                    }else if(responseData.rsp == "0")
                     {
-                        isResponse = false;
+                        isFailHandled = false;
                         if (reqId != 0)
                         {
                             for (int i = 0; i < pkgs.Count; i++)
@@ -264,7 +264,7 @@ namespace syvinor.Network
                                 if (reqId == pkgs[i].requestId)
                                 {
                                     if (pkgs[i].back != null)
-                                        isResponse = pkgs[i].back.ProgressCallBackFail(josnDataId, reqId);
+                                        isFailHandled = pkgs[i].back.ProgressCallBackFail(responseData, reqId);
                                     pkgs.RemoveAt(i);
                                 }
                             }
@@ -272,7 +272,7 @@ namespace syvinor.Network
                         else
                         {
                             if (pkgs[0].back != null)
-                                isResponse = pkgs[0].back.ProgressCallBackFail(josnDataId, reqId);
+                                isFailHandled = pkgs[0].back.ProgressCallBackFail(responseData, reqId);
                             pkgs.RemoveAt(0);
                         }
                     }
@@ -285,7 +285,7 @@ namespace syvinor.Network
                         try
                         {
                             if (pkgs[0].back != null)
-                                isResponse = pkgs[0].back.ProgressCallBackFail(null, 2);
+                                isFailHandled = pkgs[0].back.ProgressCallBackFail(null, ConstData.noNetError);
                         }
                         catch
                         { }
@@ -298,10 +298,10 @@ namespace syvinor.Network
                         MessageBox.Show(ex.StackTrace);
                     }
                 }            
-                if (josnDataId !=null&&josnDataId.msg != null)
+                if (responseData !=null&&responseData.msg != null)
                 {
-                    if(!isResponse)
-                        MessageBox.Show(josnDataId.msg);
+                    if(!isFailHandled)
+                        MessageBox.Show(responseData.msg);
                 }
             }
             );
@@ -570,7 +570,7 @@ namespace syvinor.Network
         }
 
         /// <summary>
-        /// 增加“赞”操work
+        /// 增加“赞”操作
         /// </summary>
         public int AddPraiseRequest(string pictureId, INetCallBack back)
         {
@@ -1293,7 +1293,7 @@ namespace syvinor.Network
         /// <summary>
         /// 删除单个评论
         /// </summary>
-        public int DeletePraiseRequest(string comment_id, INetCallBack back)
+        public int DeleteCommentRequest(string comment_id, INetCallBack back)
         {
             requestId++;
             NetPackage pkg = new NetPackage();
