@@ -714,7 +714,7 @@ namespace syvinor
         public LoginJosn login;
 
         public string message_0 = "0"; // 消息数量
-        public string message_1 = "0"; // 消息内容
+        public string message_1 = "0"; // 提醒数量
         public string atFriend;
         public bool isVerify = false;
         public bool isEnglish = false;
