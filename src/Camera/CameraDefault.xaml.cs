@@ -110,7 +110,7 @@ namespace syvinor.Camera
         string loc_desc = null;
         bool setLocation = false;
 
-        double initialScale1;
+        double initialScale;
         double EllipseGridx = 240;
         double EllipseGridy = 240;
         bool isDrag = false;
@@ -1976,72 +1976,72 @@ namespace syvinor.Camera
                 EllipseTransform1.TranslateX += e.HorizontalChange;
                 EllipseTransform1.TranslateY += e.VerticalChange;
 
-                double bx = 240;
-                double vx = -240;
-                if (EllipseTransform.TranslateX > bx)
+                double maxOffset = 240;
+                double minOffset = -240;
+                if (EllipseTransform.TranslateX > maxOffset)
                 {
-                    EllipseTransform.TranslateX = bx;
-                    EllipseTransform1.TranslateX = bx;
+                    EllipseTransform.TranslateX = maxOffset;
+                    EllipseTransform1.TranslateX = maxOffset;
                 }
-                if (EllipseTransform.TranslateX < vx)
+                if (EllipseTransform.TranslateX < minOffset)
                 {
-                    EllipseTransform.TranslateX = vx;
-                    EllipseTransform1.TranslateX = vx;
+                    EllipseTransform.TranslateX = minOffset;
+                    EllipseTransform1.TranslateX = minOffset;
                 }
-                if (EllipseTransform.TranslateY > bx)
+                if (EllipseTransform.TranslateY > maxOffset)
                 {
-                    EllipseTransform.TranslateY = bx;
-                    EllipseTransform1.TranslateY = bx;
+                    EllipseTransform.TranslateY = maxOffset;
+                    EllipseTransform1.TranslateY = maxOffset;
                 }
-                if (EllipseTransform.TranslateY < vx)
+                if (EllipseTransform.TranslateY < minOffset)
                 {
-                    EllipseTransform.TranslateY = vx;
-                    EllipseTransform1.TranslateY = vx;
+                    EllipseTransform.TranslateY = minOffset;
+                    EllipseTransform1.TranslateY = minOffset;
                 }
             }
             else if (RectGrid1.Visibility == Visibility.Visible)
             {
                 rectTransform1.TranslateY += e.VerticalChange;
                 rectTransform2.TranslateY += e.VerticalChange;
-                double bx = 240;
-                if (rectTransform1.TranslateY > bx)
+                double maxOffset = 240;
+                if (rectTransform1.TranslateY > maxOffset)
                 {
-                    rectTransform1.TranslateY = bx;
-                    rectTransform2.TranslateY = bx;
+                    rectTransform1.TranslateY = maxOffset;
+                    rectTransform2.TranslateY = maxOffset;
                 }
-                if (rectTransform1.TranslateY < -bx)
+                if (rectTransform1.TranslateY < -maxOffset)
                 {
-                    rectTransform1.TranslateY = -bx;
-                    rectTransform2.TranslateY = -bx;
+                    rectTransform1.TranslateY = -maxOffset;
+                    rectTransform2.TranslateY = -maxOffset;
                 }
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
             {
                 rectTransform3.TranslateX += e.HorizontalChange;
                 rectTransform4.TranslateX += e.HorizontalChange;
-                double bx = 240;
-                if (rectTransform3.TranslateX > bx)
+                double maxOffset = 240;
+                if (rectTransform3.TranslateX > maxOffset)
                 {
-                    rectTransform3.TranslateX = bx;
-                    rectTransform4.TranslateX = bx;
+                    rectTransform3.TranslateX = maxOffset;
+                    rectTransform4.TranslateX = maxOffset;
                 }
-                if (rectTransform3.TranslateX < -bx)
+                if (rectTransform3.TranslateX < -maxOffset)
                 {
-                    rectTransform3.TranslateX = -bx;
-                    rectTransform4.TranslateX = -bx;
+                    rectTransform3.TranslateX = -maxOffset;
+                    rectTransform4.TranslateX = -maxOffset;
                 }
 
             }
         }
 
-        void BlurClick(bool isBlur)
+        void BlurClick(bool applyBlur)
         {
             if (!isDrag)
             {
                 return;
             }
             isDrag = false;
-            if (isBlur)
+            if (applyBlur)
             {
                 timer.Start();
                 ProgressPopup.IsOpen = true;
@@ -2059,24 +2059,24 @@ namespace syvinor.Camera
             }
             else if (RectGrid1.Visibility == Visibility.Visible)
             {
-                int EllipseGridx = (int)RectGrid1y;
+                int centerY = (int)RectGrid1y;
 
                 int height1 = (int)(smallRect.Height * rectTransform1.ScaleY / 2);
                 int height2 = (int)(bigRect.Height * rectTransform2.ScaleY / 2);
-                rect1 = new _Rect(0, EllipseGridx - height1, 616, EllipseGridx + height1);
-                rect2 = new _Rect(0, EllipseGridx - height2, 616, EllipseGridx + height2);
+                rect1 = new _Rect(0, centerY - height1, 616, centerY + height1);
+                rect2 = new _Rect(0, centerY - height2, 616, centerY + height2);
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
             {
-                int EllipseGridx = (int)RectGrid2x;
+                int centerX = (int)RectGrid2x;
 
                 int width1 = (int)(smallRect1.Width * rectTransform3.ScaleX) / 2;
                 int width2 = (int)(bigRect1.Width * rectTransform4.ScaleX) / 2;
-                rect3 = new _Rect(EllipseGridx - width1, 0, EllipseGridx + width1, 616);
-                rect4 = new _Rect(EllipseGridx - width1, 0, EllipseGridx + width1, 616);
+                rect3 = new _Rect(centerX - width1, 0, centerX + width1, 616);
+                rect4 = new _Rect(centerX - width1, 0, centerX + width1, 616);
             }
 
-            if (!isBlur)
+            if (!applyBlur)
             {
                 ClipImageToBlur();
                 isDrag = true;
@@ -2129,12 +2129,12 @@ namespace syvinor.Camera
                 {
                     RectGrid1y = 0;
                 }
-                int EllipseGridx = (int)RectGrid1y;
+                int centerY = (int)RectGrid1y;
 
                 int height1 = (int)(smallRect.Height * rectTransform1.ScaleY / 2);
                 int height2 = (int)(bigRect.Height * rectTransform2.ScaleY / 2);
-                rect1 = new _Rect(0, EllipseGridx - height1, 616, EllipseGridx + height1);
-                rect2 = new _Rect(0, EllipseGridx - height2, 616, EllipseGridx + height2);
+                rect1 = new _Rect(0, centerY - height1, 616, centerY + height1);
+                rect2 = new _Rect(0, centerY - height2, 616, centerY + height2);
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
             {
@@ -2148,12 +2148,12 @@ namespace syvinor.Camera
                 {
                     RectGrid2x = 0;
                 }
-                int EllipseGridx = (int)RectGrid2x;
+                int centerX = (int)RectGrid2x;
 
                 int width1 = (int)(smallRect1.Width * rectTransform3.ScaleX) / 2;
                 int width2 = (int)(bigRect1.Width * rectTransform4.ScaleX) / 2;
-                rect3 = new _Rect(EllipseGridx - width1, 0, EllipseGridx + width1, 616);
-                rect4 = new _Rect(EllipseGridx - width1, 0, EllipseGridx + width1, 616);
+                rect3 = new _Rect(centerX - width1, 0, centerX + width1, 616);
+                rect4 = new _Rect(centerX - width1, 0, centerX + width1, 616);
             }
 
             ClipImageToBlur();
@@ -2165,15 +2165,15 @@ namespace syvinor.Camera
         {
             if (EllipseGrid.Visibility == Visibility.Visible)
             {
-                initialScale1 = EllipseTransform.ScaleX;
+                initialScale = EllipseTransform.ScaleX;
             }
             else if (RectGrid1.Visibility == Visibility.Visible)
             {
-                initialScale1 = rectTransform2.ScaleY;
+                initialScale = rectTransform2.ScaleY;
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
             {
-                initialScale1 = rectTransform4.ScaleX;
+                initialScale = rectTransform4.ScaleX;
             }
         }
 
@@ -2181,7 +2181,7 @@ namespace syvinor.Camera
         {
             if (!IsHitTestVisible)
                 return;
-            double ll = 4.8;
+            double maxScale = 4.8;
             isDrag = true;
             if (EllipseGrid.Visibility == Visibility.Visible)
             {
@@ -2190,14 +2190,14 @@ namespace syvinor.Camera
 
                 EllipseTransform1.CenterY = ellipse2.ActualHeight / 2;
                 EllipseTransform1.CenterX = ellipse2.ActualWidth / 2;
-                EllipseTransform.ScaleY = EllipseTransform.ScaleX = this.initialScale1 * e.DistanceRatio;
+                EllipseTransform.ScaleY = EllipseTransform.ScaleX = this.initialScale * e.DistanceRatio;
 
-                EllipseTransform1.ScaleY = EllipseTransform1.ScaleX = this.initialScale1 * e.DistanceRatio;
-                if (EllipseTransform.ScaleX > ll)
+                EllipseTransform1.ScaleY = EllipseTransform1.ScaleX = this.initialScale * e.DistanceRatio;
+                if (EllipseTransform.ScaleX > maxScale)
                 {
-                    EllipseTransform.ScaleY = EllipseTransform.ScaleX = ll;
+                    EllipseTransform.ScaleY = EllipseTransform.ScaleX = maxScale;
 
-                    EllipseTransform1.ScaleY = EllipseTransform1.ScaleX = ll;
+                    EllipseTransform1.ScaleY = EllipseTransform1.ScaleX = maxScale;
                 }
             }
             else if (RectGrid1.Visibility == Visibility.Visible)
@@ -2208,12 +2208,12 @@ namespace syvinor.Camera
                 rectTransform1.CenterY = smallRect.ActualHeight / 2;
                 rectTransform1.CenterX = smallRect.ActualWidth / 2;
 
-                rectTransform1.ScaleY = this.initialScale1 * e.DistanceRatio;
-                rectTransform2.ScaleY = this.initialScale1 * e.DistanceRatio;
-                if (rectTransform1.ScaleY > ll)
+                rectTransform1.ScaleY = this.initialScale * e.DistanceRatio;
+                rectTransform2.ScaleY = this.initialScale * e.DistanceRatio;
+                if (rectTransform1.ScaleY > maxScale)
                 {
-                    rectTransform1.ScaleY = ll;
-                    rectTransform2.ScaleY = ll;
+                    rectTransform1.ScaleY = maxScale;
+                    rectTransform2.ScaleY = maxScale;
                 }
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
@@ -2222,12 +2222,12 @@ namespace syvinor.Camera
                 rectTransform4.CenterX = bigRect1.ActualWidth / 2;
                 rectTransform3.CenterY = smallRect1.ActualHeight / 2;
                 rectTransform3.CenterX = smallRect1.ActualWidth / 2;
-                rectTransform3.ScaleX = this.initialScale1 * e.DistanceRatio;
-                rectTransform4.ScaleX = this.initialScale1 * e.DistanceRatio;
-                if (rectTransform3.ScaleX > ll)
+                rectTransform3.ScaleX = this.initialScale * e.DistanceRatio;
+                rectTransform4.ScaleX = this.initialScale * e.DistanceRatio;
+                if (rectTransform3.ScaleX > maxScale)
                 {
-                    rectTransform3.ScaleX = ll;
-                    rectTransform4.ScaleX = ll;
+                    rectTransform3.ScaleX = maxScale;
+                    rectTransform4.ScaleX = maxScale;
                 }
             }
 
@@ -2252,21 +2252,21 @@ namespace syvinor.Camera
             }
             else if (RectGrid1.Visibility == Visibility.Visible)
             {
-                int EllipseGridx = (int)RectGrid1y;
+                int centerY = (int)RectGrid1y;
 
                 int height1 = (int)(smallRect.Height * rectTransform1.ScaleY) / 2;
                 int height2 = (int)(bigRect.Height * rectTransform2.ScaleY) / 2;
-                rect1 = new _Rect(0, EllipseGridx - height1, 616, EllipseGridx + height1);
-                rect2 = new _Rect(0, EllipseGridx - height2, 616, EllipseGridx + height2);
+                rect1 = new _Rect(0, centerY - height1, 616, centerY + height1);
+                rect2 = new _Rect(0, centerY - height2, 616, centerY + height2);
             }
             else if (RectGrid2.Visibility == Visibility.Visible)
             {
-                int EllipseGridx = (int)RectGrid2x;
+                int centerX = (int)RectGrid2x;
 
                 int width1 = (int)(smallRect1.Width * rectTransform3.ScaleX) / 2;
                 int width2 = (int)(bigRect1.Width * rectTransform4.ScaleX) / 2;
-                rect3 = new _Rect(EllipseGridx - width1, 0, EllipseGridx + width1, 616);
-                rect4 = new _Rect(EllipseGridx - width2, 0, EllipseGridx + width2, 616);
+                rect3 = new _Rect(centerX - width1, 0, centerX + width1, 616);
+                rect4 = new _Rect(centerX - width2, 0, centerX + width2, 616);
             }
 
             ClipImageToBlur();
