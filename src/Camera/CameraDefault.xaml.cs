@@ -1187,8 +1187,7 @@ namespace syvinor.Camera
 
         private int GetEffectByIndex(int index)
         {
-            int effectNumber = index - 1;
-            return effectNumber;
+            return index - 1;
         }
 
         #endregion
@@ -1296,7 +1295,7 @@ namespace syvinor.Camera
             (ApplicationBar.Buttons[3] as ApplicationBarIconButton).Text = AppResource.Sure;
             CompositeTransform ctf = new CompositeTransform();
             ctf.ScaleY = ctf.ScaleX = 1.28333333333333333333333333333333;
-            WriteableBitmap wbep = new WriteableBitmap((int)616, (int)616);
+            WriteableBitmap wbep = new WriteableBitmap(616, 616);
             wbep.Render(ImageBlurCanvas, ctf);
             wbep.Invalidate();
             if (100 == effect)
@@ -1906,7 +1905,7 @@ namespace syvinor.Camera
 
             ImageData.ImageFilter.Filter.setBitmap(image1.Source);
             ImageData.ImageFilter.BlurFilter.filter(bigBlur);
-            image2.Source = (WriteableBitmap)ImageData.ImageFilter.Filter.getBitmap_Clone();
+            image2.Source = ImageData.ImageFilter.Filter.getBitmap_Clone();
             ClipImageToBlur();
 
             //假设重画了，能移动了              
@@ -1942,9 +1941,7 @@ namespace syvinor.Camera
 
         public int TransToImage(double a)
         {
-            int answer;
-            answer = (int)(1.28333333333333333333333333333333 * a);
-            return answer;
+            return (int)(1.28333333333333333333333333333333 * a);
         }
 
         void OnTap1(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
@@ -2052,8 +2049,8 @@ namespace syvinor.Camera
                 int x = TransToImage(EllipseGridx);
                 int y = TransToImage(EllipseGridy);
 
-                int radius1 = (int)TransToImage(ellipse2.Height * EllipseTransform1.ScaleY) / 2;
-                int radius2 = (int)TransToImage(ellipse1.Height * EllipseTransform.ScaleY) / 2;
+                int radius1 = TransToImage(ellipse2.Height * EllipseTransform1.ScaleY) / 2;
+                int radius2 = TransToImage(ellipse1.Height * EllipseTransform.ScaleY) / 2;
                 c1 = new _Circle(x, y, radius1);
                 c2 = new _Circle(x, y, radius2);
             }
@@ -2113,8 +2110,8 @@ namespace syvinor.Camera
                 int x = TransToImage(EllipseGridx);
                 int y = TransToImage(EllipseGridy);
 
-                int radius1 = (int)TransToImage(ellipse2.Height * EllipseTransform1.ScaleY) / 2;
-                int radius2 = (int)TransToImage(ellipse1.Height * EllipseTransform.ScaleY) / 2;
+                int radius1 = TransToImage(ellipse2.Height * EllipseTransform1.ScaleY) / 2;
+                int radius2 = TransToImage(ellipse1.Height * EllipseTransform.ScaleY) / 2;
                 c1 = new _Circle(x, y, radius1);
                 c2 = new _Circle(x, y, radius2);
             }
@@ -3048,7 +3045,7 @@ namespace syvinor.Camera
 
         private void txtTags_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string s = ((object)txtTags.Text).ToString();
+            string s = txtTags.Text.ToString();
             if (s.Length > 70)
             {
                 txtTags.Text = s.Substring(0, 70);

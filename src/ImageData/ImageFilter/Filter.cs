@@ -297,8 +297,7 @@ namespace ImageData.ImageFilter
                 {
                     h = 4 + (rr - gg) / deltaValue;
                 }
-                float hh = (float)h;
-                h = hh * 60;
+                h = h * 60;
                 if (h < 0)
                 {
                     h = h + 360;
