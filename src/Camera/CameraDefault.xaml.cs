@@ -70,7 +70,7 @@ namespace syvinor.Camera
         int locationRequestId = 0;
         int uploadImageRequestId = 0;
         int uploadMediaImageRequestId = 0;
-        int uploadMediaImageRequestId2 = 0;
+        int addPicDetailRequestId = 0;
         bool isBlur = false;
         bool isRotate = false;
 
@@ -87,7 +87,7 @@ namespace syvinor.Camera
         NetUploadImg uploadImg;
 
         System.Windows.Controls.ProgressBar bar;
-        System.Windows.Controls.ProgressBar bar2;
+        System.Windows.Controls.ProgressBar filtersBar;
 
         List<string> filterArr = new List<string>();
 
@@ -127,12 +127,12 @@ namespace syvinor.Camera
         System.Windows.Controls.Image imgBlur = new System.Windows.Controls.Image();
         System.Windows.Controls.Image tmpImg = new System.Windows.Controls.Image();
 
-        DispatcherTimer timer = new DispatcherTimer();
+        DispatcherTimer blurTimer = new DispatcherTimer();
 
         #region 相机变量
         private PhotoCamera cam;
         private bool isShoot;
-        Thread ARGBFramesThread;
+        Thread quitThread;
         #endregion
         #region 录音变量
         bool isAudio = true;
@@ -142,17 +142,17 @@ namespace syvinor.Camera
         bool recordPlaying = false;
         SoundEffectInstance recordedSound;
         int shitingLength = 0;
-        DispatcherTimer timer1 = new DispatcherTimer();
+        DispatcherTimer recordTimer = new DispatcherTimer();
         #endregion
 
         #region 添加滤镜
 
-        List<System.Windows.Controls.Image> pkgs = new List<System.Windows.Controls.Image>();
-        List<int> idPkgs = new List<int>();
+        List<System.Windows.Controls.Image> marketIcons = new List<System.Windows.Controls.Image>();
+        List<int> marketIconRequestIds = new List<int>();
         int actFilterCount = IsolatedStorageHelper.GetObject<int>("actFilterCount");
         bool isDelting;
-        List<Button> down = new List<Button>();
-        DispatcherTimer download = new DispatcherTimer();
+        List<Button> downloadQueue = new List<Button>();
+        DispatcherTimer downloadTimer = new DispatcherTimer();
         Button btndown = new Button();
 
         #endregion
@@ -178,15 +178,15 @@ namespace syvinor.Camera
             }
             // Apply the style
             bar = new ProgressBar() { IsIndeterminate = true, Style = styleBar };
-            bar2 = new ProgressBar() { IsIndeterminate = true, Style = styleBar };
+            filtersBar = new ProgressBar() { IsIndeterminate = true, Style = styleBar };
             bar = new ProgressBar() { IsIndeterminate = true, Style = styleBar };
 
             // Position the ProgressBar
-            bar2.Margin = bar.Margin = new Thickness(0, 20, 0, -20);
+            filtersBar.Margin = bar.Margin = new Thickness(0, 20, 0, -20);
             LayoutRoot.Children.Add(bar);
-            Filters.Children.Add(bar2);
+            Filters.Children.Add(filtersBar);
             bar.Visibility = Visibility.Collapsed;
-            bar2.Visibility = Visibility.Collapsed;
+            filtersBar.Visibility = Visibility.Collapsed;
 
             lat = app.lat;
             lon = app.lon;
@@ -199,8 +199,8 @@ namespace syvinor.Camera
 
             this.BackKeyPress += new EventHandler<System.ComponentModel.CancelEventArgs>(CameraDefault_BackKeyPress);
 
-            timer.Interval = TimeSpan.FromSeconds(0.1);
-            timer.Tick += new EventHandler(timer_Tick);
+            blurTimer.Interval = TimeSpan.FromSeconds(0.1);
+            blurTimer.Tick += new EventHandler(blurTimer_Tick);
             userLocationSetting = IsolatedStorageHelper.GetObject<syvinor.Misc.ClassDataModel.UserLocationSetting>("UserLocationSetting");
             if (userLocationSetting == null)
             {
@@ -225,8 +225,8 @@ namespace syvinor.Camera
                 ApplicationBar.IsVisible = true;
                 ppFilterIntro.IsOpen = false;
                 list.SelectedIndex = 0;
-                download.Stop();
-                download.Tick -= new EventHandler(download_Tick);
+                downloadTimer.Stop();
+                downloadTimer.Tick -= new EventHandler(downloadTimer_Tick);
                 e.Cancel = true;
             }
             if (id == "4")
@@ -451,10 +451,10 @@ namespace syvinor.Camera
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MediaImageJson));
                         MediaImageJson getList = (MediaImageJson)serializer.ReadObject(str);
 
-                        uploadMediaImageRequestId2 = app.netWork.v2_place_addpicdetail(getList.data.file, getList.data.audio, audioLength, ConstData.GetEncodeString(title), tagsStr, connect_list, setLocation, loc_desc, isBlur, isRotate, effect, lat, lon, app.is_album, is_frame, this);
+                        addPicDetailRequestId = app.netWork.v2_place_addpicdetail(getList.data.file, getList.data.audio, audioLength, ConstData.GetEncodeString(title), tagsStr, connect_list, setLocation, loc_desc, isBlur, isRotate, effect, lat, lon, app.is_album, is_frame, this);
 
                     }
-                    else if (uploadMediaImageRequestId2 == id)
+                    else if (addPicDetailRequestId == id)
                     {
                         IsHitTestVisible = true;
 
@@ -1899,9 +1899,9 @@ namespace syvinor.Camera
             app.TagsChoosedNum++;
             txtTags.Text += "; ";
         }
-        private void timer_Tick(object sender, EventArgs e)
+        private void blurTimer_Tick(object sender, EventArgs e)
         {
-            timer.Stop();
+            blurTimer.Stop();
 
             ImageData.ImageFilter.Filter.setBitmap(image1.Source);
             ImageData.ImageFilter.BlurFilter.filter(bigBlur);
@@ -2040,7 +2040,7 @@ namespace syvinor.Camera
             isDrag = false;
             if (applyBlur)
             {
-                timer.Start();
+                blurTimer.Start();
                 ProgressPopup.IsOpen = true;
                 IsHitTestVisible = false;
             }
@@ -2689,7 +2689,7 @@ namespace syvinor.Camera
 
         static ManualResetEvent pauseFramesEvent = new ManualResetEvent(true);
 
-        private void PumpARGBFrames()
+        private void QuitApp()
         {
             app.Quit2();
         }
@@ -2739,8 +2739,8 @@ namespace syvinor.Camera
 
         private void CloseApp()
         {
-            ARGBFramesThread = new Thread(new ThreadStart(PumpARGBFrames));
-            ARGBFramesThread.Start();
+            quitThread = new Thread(new ThreadStart(QuitApp));
+            quitThread.Start();
         }
 
         private void closeBtn_Click(object sender, RoutedEventArgs e)
@@ -2903,8 +2903,8 @@ namespace syvinor.Camera
             app.isMediaImage = false;
             isAudio = true;
             isCancel = true;
-            timer1.Interval = TimeSpan.FromSeconds(1);
-            timer1.Tick += new EventHandler(timer1_Tick);
+            recordTimer.Interval = TimeSpan.FromSeconds(1);
+            recordTimer.Tick += new EventHandler(recordTimer_Tick);
         }
         private byte[] NormalizeWaveData(byte[] sourceData)
         {
@@ -2941,7 +2941,7 @@ namespace syvinor.Camera
                 if (app._microphone.State != Microsoft.Xna.Framework.Audio.MicrophoneState.Started)
                 {
                     app._microphone.Start();
-                    timer1.Start();
+                    recordTimer.Start();
                 }
             }
             else
@@ -2962,7 +2962,7 @@ namespace syvinor.Camera
             }
         }
 
-        void timer1_Tick(object sender, EventArgs e)
+        void recordTimer_Tick(object sender, EventArgs e)
         {
             if (audioLength == RadioLength)
             {
@@ -3000,7 +3000,7 @@ namespace syvinor.Camera
                 app._stream = new MemoryStream();
                 isAudio = true;
                 app._microphone.Stop();
-                timer1.Stop();
+                recordTimer.Stop();
             }
             else
             {
@@ -3008,7 +3008,7 @@ namespace syvinor.Camera
                 if (app._microphone.State != Microsoft.Xna.Framework.Audio.MicrophoneState.Stopped)
                 {
                     app._microphone.Stop();
-                    timer1.Stop();
+                    recordTimer.Stop();
                 }
                 if (app._stream == null || app._stream.Length == 0)
                 {
@@ -3039,7 +3039,7 @@ namespace syvinor.Camera
                 }
                 tbAudioLen.Text = AppResource.Recording0;
                 app._microphone.Stop();
-                timer1.Stop();
+                recordTimer.Stop();
             }
         }
 
@@ -3114,11 +3114,11 @@ namespace syvinor.Camera
         public void ProgressImgCallback(System.Windows.Media.Imaging.BitmapImage bmp, string id)
         {
             int iid = int.Parse(id);
-            for (int k = 0; k < idPkgs.Count(); ++k)
+            for (int k = 0; k < marketIconRequestIds.Count(); ++k)
             {
-                if (iid == idPkgs[k])
+                if (iid == marketIconRequestIds[k])
                 {
-                    pkgs[k].Source = bmp;
+                    marketIcons[k].Source = bmp;
                     return;
                 }
             }
@@ -3379,9 +3379,9 @@ namespace syvinor.Camera
 
                     //将Image 保留起来
                     fltimg.Source = app.placefilled100;
-                    int pkgid = app.netImg1.AddRequest(groupFilterArr[k].icon_url, this);
-                    pkgs.Add(fltimg);
-                    idPkgs.Add(pkgid);
+                    int iconRequestId = app.netImg1.AddRequest(groupFilterArr[k].icon_url, this);
+                    marketIcons.Add(fltimg);
+                    marketIconRequestIds.Add(iconRequestId);
                     stapn.Children.Add(fltimg);
                     System.Windows.Controls.Button checkAppBtn = new Button();
                     checkAppBtn.Name = "btnn" + i.ToString() + k.ToString();
@@ -3440,15 +3440,15 @@ namespace syvinor.Camera
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                bar2.Visibility = Visibility.Visible;
+                filtersBar.Visibility = Visibility.Visible;
                 if (Microsoft.Phone.Net.NetworkInformation.NetworkInterface.NetworkInterfaceType != Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType.None)
                 {
                     Button btnSelected = (Button)sender;
                     string str = btnSelected.Tag.ToString();
                     string[] arrStr = str.Split(',');
-                    if (!down.Contains(btnSelected))
+                    if (!downloadQueue.Contains(btnSelected))
                     {
-                        down.Add(btnSelected);
+                        downloadQueue.Add(btnSelected);
                     }
 
                     NewFiltersJsonDataFilterDataGroupFilter filter = filtersJson.data.filterdata[Convert.ToInt32(arrStr[0])].groupfilter[Convert.ToInt32(arrStr[1])];
@@ -3464,7 +3464,7 @@ namespace syvinor.Camera
                 else
                 {
                     MessageBox.Show(AppResource.NoNetworkTips);
-                    bar2.Visibility = Visibility.Collapsed;
+                    filtersBar.Visibility = Visibility.Collapsed;
                 }
             }));
         }
@@ -3588,13 +3588,13 @@ namespace syvinor.Camera
                 if (btn != null)
                 {
                     btndown = btn;
-                    download.Interval = TimeSpan.FromMilliseconds(300);
-                    download.Tick += new EventHandler(download_Tick);
-                    download.Start();
+                    downloadTimer.Interval = TimeSpan.FromMilliseconds(300);
+                    downloadTimer.Tick += new EventHandler(downloadTimer_Tick);
+                    downloadTimer.Start();
                 }
             });
         }
-        private void download_Tick(object sender, EventArgs e)
+        private void downloadTimer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -3610,18 +3610,18 @@ namespace syvinor.Camera
                         btn.Foreground = new SolidColorBrush(Colors.Black);
                         btn.Content = AppResource.Downloaded;
                         btn.IsEnabled = false;
-                        if (down.Contains(btn))
+                        if (downloadQueue.Contains(btn))
                         {
-                            down.Remove(btn);
+                            downloadQueue.Remove(btn);
                         }
-                        if (down.Count > 0)
+                        if (downloadQueue.Count > 0)
                         {
-                            btnDownload_Click(down[0], null);
+                            btnDownload_Click(downloadQueue[0], null);
                         }
-                        download.Stop();
-                        download.Tick -= new EventHandler(download_Tick);
+                        downloadTimer.Stop();
+                        downloadTimer.Tick -= new EventHandler(downloadTimer_Tick);
 
-                        bar2.Visibility = Visibility.Collapsed;
+                        filtersBar.Visibility = Visibility.Collapsed;
                     }
                 }
             }
