@@ -503,7 +503,7 @@ namespace syvinor.Camera
                         bar.Visibility = Visibility.Collapsed;
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(NewFiltersJson));
                         filtersJson = (NewFiltersJson)serializer.ReadObject(str);
-                        GetImageListItemNew2();
+                        LoadFilterList();
                         IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication();
                         string strR = string.Empty;
                         if (iss.FileExists(strFiltersPath + "/FilterMarket.txt"))
@@ -556,7 +556,7 @@ namespace syvinor.Camera
                         }
                         else
                         {
-                            GetImageListItemNew2();
+                            LoadFilterList();
                         }
 
                     }
@@ -598,7 +598,7 @@ namespace syvinor.Camera
         public void InitialImageList()
         {
             GetMarketLoca();
-            GetImageListItemNew2();
+            LoadFilterList();
             if (Microsoft.Phone.Net.NetworkInformation.NetworkInterface.NetworkInterfaceType != Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType.None)
             {
                 havenewmessageRequestId = app.netWork.GetHaveNewMessage(this);
@@ -998,19 +998,19 @@ namespace syvinor.Camera
             ChangeFilter();
         }
 
-        public void GetImageListItemNew2()
+        public void LoadFilterList()
         {
             locationRequestId = app.netWork.GetLocationDesc(this, app.lat, app.lon);
             filterArr = GetFilterList();
             AutoDownLoadPushFilter();
 
-            ArrangeFilters2(false, 0);
+            ArrangeFilters(false, 0);
             list.SelectedIndex = 0;
         }
 
         public List<string> GetFilterList()
         {
-            List<string> strTmp = new List<string>();
+            List<string> filterList = new List<string>();
 
             IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
             if (!isf.DirectoryExists(strFiltersPath) && !isf.FileExists(strFiltersPath + "/FilterListNew.txt"))
@@ -1060,13 +1060,13 @@ namespace syvinor.Camera
             }
 
             string[] strNewFiltersArr = strList.Split(',');
-            strTmp.Clear();
+            filterList.Clear();
 
             for (int i = 0; i < strNewFiltersArr.Length; ++i)
             {
-                strTmp.Add(strNewFiltersArr[i]);
+                filterList.Add(strNewFiltersArr[i]);
             }
-            return strTmp;
+            return filterList;
         }
 
         public void AutoDownLoadPushFilter()
@@ -1084,7 +1084,7 @@ namespace syvinor.Camera
                         {
                             if (!iss.DirectoryExists(strFiltersPath + "/" + groupFilterArr[i].id))
                             {
-                                DownloadFilter2(groupFilterArr[i].id, groupFilterArr[i].filters_url, null);
+                                DownloadFilter(groupFilterArr[i].id, groupFilterArr[i].filters_url, null);
                             }
                             else
                             {
@@ -1148,7 +1148,7 @@ namespace syvinor.Camera
                     }
                     else
                     {
-                        InitialFiltersMarket2();
+                        InitialFiltersMarket();
                     }
                     return;
                 }
@@ -3125,7 +3125,7 @@ namespace syvinor.Camera
         }
 
 
-        public void ArrangeFilters2(bool delFilter, int defaultSelected)
+        public void ArrangeFilters(bool delFilter, int defaultSelected)
         {
             ImageListItems.Clear();
             IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication();
@@ -3141,7 +3141,7 @@ namespace syvinor.Camera
                     List<string> tmpFilterList = GetFilterList();
                     tmpFilterList.Remove(filterArr[i]);
                     SaveFilterNormal(tmpFilterList);
-                    GetImageListItemNew2();
+                    LoadFilterList();
                     return;
                 }
 
@@ -3178,7 +3178,7 @@ namespace syvinor.Camera
                             List<string> tmpFilterList = GetFilterList();
                             tmpFilterList.Remove(filterArr[i]);
                             SaveFilterNormal(tmpFilterList);
-                            GetImageListItemNew2();
+                            LoadFilterList();
                             return;
                         }
                     }
@@ -3286,15 +3286,15 @@ namespace syvinor.Camera
             }
 
             string strFilters = string.Empty;
-            foreach (string arr in tmpFilterList)
+            foreach (string filterId in tmpFilterList)
             {
-                if (arr == "100")
+                if (filterId == "100")
                 {
-                    strFilters = arr;
+                    strFilters = filterId;
                 }
                 else
                 {
-                    strFilters += "," + arr;
+                    strFilters += "," + filterId;
                 }
             }
             using (IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication())
@@ -3335,11 +3335,11 @@ namespace syvinor.Camera
             }
         }
 
-        public void InitialFiltersMarket2()
+        public void InitialFiltersMarket()
         {
             BodyPanel.Children.Clear();
             isDelting = false;
-            GetImageListItemNew2();
+            LoadFilterList();
             Pivot pivfilters = new Pivot();
             pivfilters.Foreground = new SolidColorBrush(Color.FromArgb(Convert.ToByte("FF", 16)
                                                                       , Convert.ToByte("1B", 16)
@@ -3452,7 +3452,7 @@ namespace syvinor.Camera
                     }
 
                     NewFiltersJsonDataFilterDataGroupFilter filter = filtersJson.data.filterdata[Convert.ToInt32(arrStr[0])].groupfilter[Convert.ToInt32(arrStr[1])];
-                    DownloadFilter2(filter.id, filter.filters_url, btnSelected);
+                    DownloadFilter(filter.id, filter.filters_url, btnSelected);
                     this.Dispatcher.BeginInvoke(() =>
                     {
                         if (ppFilterIntro.IsOpen)
@@ -3510,7 +3510,7 @@ namespace syvinor.Camera
             ppFilterIntro.IsOpen = false;
         }
 
-        private void DownloadFilter2(string filterId, string uri, Button btn)
+        private void DownloadFilter(string filterId, string uri, Button btn)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
@@ -3572,7 +3572,7 @@ namespace syvinor.Camera
                                     }
                                     SaveFilterNormal(tmpFilterList);
                                 }
-                                GetImageListItemNew2();
+                                LoadFilterList();
 
                             }
 
@@ -3628,18 +3628,18 @@ namespace syvinor.Camera
             catch { }
         }
 
-        public void SaveFilterNormal(List<string> arr)
+        public void SaveFilterNormal(List<string> filterList)
         {
-            string strF = string.Empty;
-            foreach (string tmp in arr)
+            string strFilters = string.Empty;
+            foreach (string filterId in filterList)
             {
-                if (tmp == "100")
+                if (filterId == "100")
                 {
-                    strF = "100";
+                    strFilters = "100";
                 }
                 else
                 {
-                    strF += "," + tmp;
+                    strFilters += "," + filterId;
                 }
             }
             using (IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication())
@@ -3648,7 +3648,7 @@ namespace syvinor.Camera
                 {
                     using (System.IO.StreamWriter sw = new System.IO.StreamWriter(isfs))
                     {
-                        sw.WriteLine(strF);
+                        sw.WriteLine(strFilters);
                         sw.Flush();
                         sw.Close();
                     }
