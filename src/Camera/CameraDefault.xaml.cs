@@ -449,9 +449,9 @@ namespace syvinor.Camera
                         bar.Visibility = Visibility.Collapsed;
 
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MediaImageJson));
-                        MediaImageJson getList = (MediaImageJson)serializer.ReadObject(str);
+                        MediaImageJson mediaImage = (MediaImageJson)serializer.ReadObject(str);
 
-                        addPicDetailRequestId = app.netWork.v2_place_addpicdetail(getList.data.file, getList.data.audio, audioLength, ConstData.GetEncodeString(title), tagsStr, connect_list, setLocation, loc_desc, isBlur, isRotate, effect, lat, lon, app.is_album, is_frame, this);
+                        addPicDetailRequestId = app.netWork.v2_place_addpicdetail(mediaImage.data.file, mediaImage.data.audio, audioLength, ConstData.GetEncodeString(title), tagsStr, connect_list, setLocation, loc_desc, isBlur, isRotate, effect, lat, lon, app.is_album, is_frame, this);
 
                     }
                     else if (addPicDetailRequestId == id)
@@ -546,8 +546,8 @@ namespace syvinor.Camera
                     }
                     else if (havenewmessageRequestId == id)
                     {
-                        DataContractJsonSerializer serializer1 = new DataContractJsonSerializer(typeof(HaveNewMessageJson));
-                        MsgJson = (HaveNewMessageJson)serializer1.ReadObject(str);
+                        DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(HaveNewMessageJson));
+                        MsgJson = (HaveNewMessageJson)serializer.ReadObject(str);
                         GetMarketLoca();
                         if (filtersJson == null || MsgJson.data.new_filter != filtersJson.data.version)
                         {
@@ -781,29 +781,29 @@ namespace syvinor.Camera
                 {
                     for (int i = 0; i < tagsJosn.data.activity_tag_list.Count(); i++)
                     {
-                        TagsButton textBl = new TagsButton();
-                        textBl.Tag = tagsJosn.data.activity_tag_list[i];
-                        textBl.Click += new EventHandler<RoutedEventArgs>(btn_Click);
-                        textBl.SetText(tagsJosn.data.activity_tag_list[i]);
+                        TagsButton tagButton = new TagsButton();
+                        tagButton.Tag = tagsJosn.data.activity_tag_list[i];
+                        tagButton.Click += new EventHandler<RoutedEventArgs>(btn_Click);
+                        tagButton.SetText(tagsJosn.data.activity_tag_list[i]);
                         if (tagsText.Text.Contains(tagsJosn.data.activity_tag_list[i]))
                         {
-                            textBl.SetFocus(true);
+                            tagButton.SetFocus(true);
                         }
-                        wrapPanel.Children.Add(textBl);
+                        wrapPanel.Children.Add(tagButton);
                     }
 
                     for (int i = 0; i < tagsJosn.data.tag_list.Count(); i++)
                     {
-                        TagsButton textBl = new TagsButton();
-                        textBl.Tag = tagsJosn.data.tag_list[i];
-                        textBl.Click += new EventHandler<RoutedEventArgs>(btn_Click);
+                        TagsButton tagButton = new TagsButton();
+                        tagButton.Tag = tagsJosn.data.tag_list[i];
+                        tagButton.Click += new EventHandler<RoutedEventArgs>(btn_Click);
 
-                        textBl.SetText(tagsJosn.data.tag_list[i]);
+                        tagButton.SetText(tagsJosn.data.tag_list[i]);
                         if (tagsText.Text.Contains(tagsJosn.data.tag_list[i]))
                         {
-                            textBl.SetFocus(true);
+                            tagButton.SetFocus(true);
                         }
-                        wrapPanel.Children.Add(textBl);
+                        wrapPanel.Children.Add(tagButton);
                     }
                 }
                 else
@@ -814,31 +814,31 @@ namespace syvinor.Camera
                         {
                             for (int j = 0; j < tagsJosn.data.activity_tag_list.Count(); j++)
                             {
-                                TagsButton textBl = new TagsButton();
-                                textBl.Tag = tagsJosn.data.activity_tag_list[j];
-                                textBl.Click += new EventHandler<RoutedEventArgs>(btn_Click);
-                                textBl.SetText(tagsJosn.data.activity_tag_list[j]);
+                                TagsButton tagButton = new TagsButton();
+                                tagButton.Tag = tagsJosn.data.activity_tag_list[j];
+                                tagButton.Click += new EventHandler<RoutedEventArgs>(btn_Click);
+                                tagButton.SetText(tagsJosn.data.activity_tag_list[j]);
                                 if (tagsText.Text.Contains(tagsJosn.data.activity_tag_list[j]))
                                 {
-                                    textBl.SetFocus(true);
+                                    tagButton.SetFocus(true);
                                 }
-                                wrapPanel.Children.Add(textBl);
+                                wrapPanel.Children.Add(tagButton);
                             }
                         }
                         if (app.msgJson.data.tags[i].tag_type == "system_tag_list")
                         {
                             for (int j = 0; j < tagsJosn.data.tag_list.Count(); j++)
                             {
-                                TagsButton textBl = new TagsButton();
-                                textBl.Tag = tagsJosn.data.tag_list[j];
-                                textBl.Click += new EventHandler<RoutedEventArgs>(btn_Click);
+                                TagsButton tagButton = new TagsButton();
+                                tagButton.Tag = tagsJosn.data.tag_list[j];
+                                tagButton.Click += new EventHandler<RoutedEventArgs>(btn_Click);
 
-                                textBl.SetText(tagsJosn.data.tag_list[j]);
+                                tagButton.SetText(tagsJosn.data.tag_list[j]);
                                 if (tagsText.Text.Contains(tagsJosn.data.tag_list[j]))
                                 {
-                                    textBl.SetFocus(true);
+                                    tagButton.SetFocus(true);
                                 }
-                                wrapPanel.Children.Add(textBl);
+                                wrapPanel.Children.Add(tagButton);
                             }
                         }
 
@@ -894,37 +894,37 @@ namespace syvinor.Camera
                         case "facebook":
                         case "twitter":
                         case "douban":
-                            string title = forward_conn.en;
-                            if (title == "163")
+                            string switchName = forward_conn.en;
+                            if (switchName == "163")
                             {
-                                title = "l163";
+                                switchName = "l163";
                             }
                             if (isCI == 1)
                             {
-                                (FindName(title) as ToggleSwitch).Content =
+                                (FindName(switchName) as ToggleSwitch).Content =
                                     AppResource.OpenShare;
                                 if (isBack)
                                 {
-                                    if ((FindName(title) as ToggleSwitch).IsChecked == true)
+                                    if ((FindName(switchName) as ToggleSwitch).IsChecked == true)
                                     {
-                                        (FindName(title) as ToggleSwitch).IsChecked = true;
+                                        (FindName(switchName) as ToggleSwitch).IsChecked = true;
                                     }
                                     else
                                     {
-                                        (FindName(title) as ToggleSwitch).IsChecked = false;
-                                        (FindName(title) as ToggleSwitch).Content =
+                                        (FindName(switchName) as ToggleSwitch).IsChecked = false;
+                                        (FindName(switchName) as ToggleSwitch).Content =
                                         AppResource.CloseShare;
                                     }
                                 }
                                 else
                                 {
-                                    (FindName(title) as ToggleSwitch).IsChecked = true;
+                                    (FindName(switchName) as ToggleSwitch).IsChecked = true;
                                 }
                             }
                             else
                             {
-                                (FindName(title) as ToggleSwitch).IsChecked = false;
-                                (FindName(title) as ToggleSwitch).Content =
+                                (FindName(switchName) as ToggleSwitch).IsChecked = false;
+                                (FindName(switchName) as ToggleSwitch).Content =
                                     AppResource.CloseShare;
                             }
                             break;
@@ -1665,7 +1665,7 @@ namespace syvinor.Camera
             string result = "[";
             int len = app.login.data.connect_list.Count();
             int isC = 0;
-            bool flag = true;
+            bool isFirst = true;
             for (int i = 0; i < len; ++i)
             {
                 Login1JosnConnestList conn = app.login.data.connect_list[i];
@@ -1675,9 +1675,9 @@ namespace syvinor.Camera
                 if ((FindName(key) as ToggleSwitch).IsChecked == true)
                 {
                     if (key == "l163") key = "163";
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                         result += "\"" + key +
                         "\"";
                     }
@@ -1773,9 +1773,9 @@ namespace syvinor.Camera
 
         private void ApplicationBarIconAtFriend_Click(object sender, EventArgs e)
         {
-            string uri1 = "/Message/AtFriendPage.xaml";
+            string uri = "/Message/AtFriendPage.xaml";
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            if (frame != null) frame.Navigate(new Uri(uri1, UriKind.Relative));
+            if (frame != null) frame.Navigate(new Uri(uri, UriKind.Relative));
         }
 
         private void RotationImageBtn_Click(object sender, RoutedEventArgs e)
@@ -1852,9 +1852,9 @@ namespace syvinor.Camera
 
         private void atBtn_Click(object sender, RoutedEventArgs e)
         {
-            string uri1 = "/Message/AtFriendPage.xaml";
+            string uri = "/Message/AtFriendPage.xaml";
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            if (frame != null) frame.Navigate(new Uri(uri1, UriKind.Relative));
+            if (frame != null) frame.Navigate(new Uri(uri, UriKind.Relative));
         }
 
         private void txtName_GotFocus(object sender, RoutedEventArgs e)
@@ -2569,9 +2569,9 @@ namespace syvinor.Camera
                     if (cam.IsFocusAtPointSupported)
                     {
                         var pos = e.GetPosition(viewfinderCanvas);
-                        var p = pos.X / viewfinderCanvas.Width;
+                        var x = pos.X / viewfinderCanvas.Width;
                         var y = pos.Y / viewfinderCanvas.Height;
-                        cam.FocusAtPoint(p, y);
+                        cam.FocusAtPoint(x, y);
                         isShoot = true;
                     }
                     else
@@ -2592,14 +2592,14 @@ namespace syvinor.Camera
             {
                 if (cam != null)
                 {
-                    int rote = 270;
+                    int angle = 270;
                     if (cam.CameraType == CameraType.FrontFacing)
                     {
-                        rote = -180;
+                        angle = -180;
                     }
                     if (e.Orientation == PageOrientation.LandscapeRight)
                     {
-                        RotateTransform rotate = new RotateTransform() { CenterX = 0.5, CenterY = 0.5, Angle = rote };
+                        RotateTransform rotate = new RotateTransform() { CenterX = 0.5, CenterY = 0.5, Angle = angle };
                         viewfinderBrush.RelativeTransform = rotate;
                     }
                     else
@@ -3063,7 +3063,7 @@ namespace syvinor.Camera
             }
         }
 
-        private void list_Hold(object sender, System.Windows.Input.GestureEventArgs e1)
+        private void list_Hold(object sender, System.Windows.Input.GestureEventArgs e)
         {
             if (!isDelting)
             {
