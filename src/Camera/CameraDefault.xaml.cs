@@ -47,7 +47,7 @@ namespace syvinor.Camera
         private const int AverageBytesPerSecond = 32000;
         private const int RadioLength = 60;
 
-        private Image img = new Image();
+        private Image originalImage = new Image();
 
         App app = Application.Current as App;
         public string id = "0";
@@ -956,7 +956,7 @@ namespace syvinor.Camera
                 var image = new BitmapImage();
                 image.SetSource(e.ChosenPhoto);
                 image1.Source = image;
-                img.Source = image;
+                originalImage.Source = image;
                 using (IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     if (iss.FileExists("tmpChooseImg.jpg"))
@@ -1134,7 +1134,7 @@ namespace syvinor.Camera
             if (index == 0)
             {
                 ImageFrame.Source = null;
-                image1.Source = img.Source;
+                image1.Source = originalImage.Source;
             }
             else
             {
@@ -1173,12 +1173,12 @@ namespace syvinor.Camera
                 if (strDefaultFilters.Contains(ImageListItems[index].Id))
                 {
                     ImageFrame.Source = new BitmapImage(new System.Uri("/syvinor;component/Images/Filters/" + ImageListItems[index].Id + "/photoframe.png", UriKind.Relative));
-                    image1.Source = syvinor.ImageFilter.FilterNew.SetFilter(new BitmapImage(new System.Uri("/syvinor;component/Images/Filters/" + ImageListItems[index].Id + "/render.png", UriKind.RelativeOrAbsolute)), img.Source, ImageListItems[index].Id);
+                    image1.Source = syvinor.ImageFilter.FilterNew.SetFilter(new BitmapImage(new System.Uri("/syvinor;component/Images/Filters/" + ImageListItems[index].Id + "/render.png", UriKind.RelativeOrAbsolute)), originalImage.Source, ImageListItems[index].Id);
                 }
                 else
                 {
                     ImageFrame.Source = GetBitMapImg(strFiltersPath + "/" + ImageListItems[index].Id + "/photoframe.png");
-                    image1.Source = syvinor.ImageFilter.FilterNew.SetFilter(GetBitMapImg(strFiltersPath + "/" + ImageListItems[index].Id + "/render.png"), img.Source, ImageListItems[index].Id);
+                    image1.Source = syvinor.ImageFilter.FilterNew.SetFilter(GetBitMapImg(strFiltersPath + "/" + ImageListItems[index].Id + "/render.png"), originalImage.Source, ImageListItems[index].Id);
                 }
             }
             list.SelectedIndex = index;
@@ -1261,7 +1261,7 @@ namespace syvinor.Camera
             (ApplicationBar.Buttons[0] as ApplicationBarIconButton).Text = AppResource.Cancel;
 
             tmpImg.Source = image1.Source;
-            imgBlur.Source = img.Source;
+            imgBlur.Source = originalImage.Source;
             isDrag = true;
             BlurClick(true);
         }
@@ -1300,7 +1300,7 @@ namespace syvinor.Camera
             wbep.Invalidate();
             if (100 == effect)
             {
-                img.Source = wbep;
+                originalImage.Source = wbep;
             }
             image1.Source = wbep;
             image1.Clip = null;
@@ -2653,7 +2653,7 @@ namespace syvinor.Camera
                     WriteableBitmap bmp;
                     bmp = new WriteableBitmap(imagePanel, null);
                     image1.Source = bmp;
-                    img.Source = bmp;
+                    originalImage.Source = bmp;
                     imagetmp.Source = bmp;
                     imageAA.Source = null;
                 }
