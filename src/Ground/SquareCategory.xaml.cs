@@ -1131,15 +1131,15 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz.comment_good == "false")
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData.comment_good == "false")
             {
-                app.netWork.AddPraiseRequest(jz.target_id, this);
-                int count = int.Parse(jz.target_place_good_count);
+                app.netWork.AddPraiseRequest(itemData.target_id, this);
+                int count = int.Parse(itemData.target_place_good_count);
                 count++;
-                jz.target_place_good_count = count.ToString();
-                jz.comment_good = "true";
-                this.detailListItems[itemIndex].Praise = jz.target_place_good_count + " " + AppResource.Praise;
+                itemData.target_place_good_count = count.ToString();
+                itemData.comment_good = "true";
+                this.detailListItems[itemIndex].Praise = itemData.target_place_good_count + " " + AppResource.Praise;
                 this.detailListItems[itemIndex].Yizan = System.Windows.Visibility.Visible;
                 this.detailListItems[itemIndex].Weizan = System.Windows.Visibility.Collapsed;
             }
@@ -1163,8 +1163,8 @@ namespace syvinor.Ground
             string openPage = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
             openPage += img.Tag;
 
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
 
         }
 
@@ -1321,12 +1321,12 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
-            string openPage = "/Person/OtherPersonPage.xaml?id=" + jz.user_id;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
+            string openPage = "/Person/OtherPersonPage.xaml?id=" + itemData.user_id;
 
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
         //更改地点图标按钮点击后执行此事件
@@ -1351,13 +1351,13 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
-            if (jz.target_creator_thumbnail_url.Length > 0) return;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
+            if (itemData.target_creator_thumbnail_url.Length > 0) return;
             string openPage = "/Person/OtherPersonPage.xaml?id=";
-            openPage += jz.target_user_id;
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            openPage += itemData.target_user_id;
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
 
@@ -1383,16 +1383,16 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
 
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
-            openPage += jz.target_id;//编号
-            openPage += "&reply_uid=" + jz.target_commentlist[0].user_id;
-            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[0].comment);
+            openPage += itemData.target_id;//编号
+            openPage += "&reply_uid=" + itemData.target_commentlist[0].user_id;
+            openPage += "&old_comment=" + Uri.EscapeDataString(itemData.target_commentlist[0].comment);
 
             replyComment.Tag = openPage;//发表回复
-            visitHome.Tag = jz.target_commentlist[0].user_id;//用户编号
+            visitHome.Tag = itemData.target_commentlist[0].user_id;//用户编号
 
             ppReplyComment.IsOpen = true;
             this.BodyPanel.IsHitTestVisible = false;
@@ -1420,16 +1420,16 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
-            if (jz.target_commentlist.Count() < 2) return;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
+            if (itemData.target_commentlist.Count() < 2) return;
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
-            openPage += jz.target_id;//编号
-            openPage += "&reply_uid=" + jz.target_commentlist[1].user_id;
-            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[1].comment);
+            openPage += itemData.target_id;//编号
+            openPage += "&reply_uid=" + itemData.target_commentlist[1].user_id;
+            openPage += "&old_comment=" + Uri.EscapeDataString(itemData.target_commentlist[1].comment);
 
             replyComment.Tag = openPage;//发表回复
-            visitHome.Tag = jz.target_commentlist[1].user_id;//用户编号
+            visitHome.Tag = itemData.target_commentlist[1].user_id;//用户编号
 
             ppReplyComment.IsOpen = true;
             this.BodyPanel.IsHitTestVisible = false;
@@ -1457,16 +1457,16 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
-            if (jz.target_commentlist.Count() < 3) return;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
+            if (itemData.target_commentlist.Count() < 3) return;
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复页面
-            openPage += jz.target_id;//编号
-            openPage += "&reply_uid=" + jz.target_commentlist[2].user_id;
-            openPage += "&old_comment=" + Uri.EscapeDataString(jz.target_commentlist[2].comment);
+            openPage += itemData.target_id;//编号
+            openPage += "&reply_uid=" + itemData.target_commentlist[2].user_id;
+            openPage += "&old_comment=" + Uri.EscapeDataString(itemData.target_commentlist[2].comment);
 
             replyComment.Tag = openPage;//发表回复
-            visitHome.Tag = jz.target_commentlist[2].user_id;//用户编号
+            visitHome.Tag = itemData.target_commentlist[2].user_id;//用户编号
 
             ppReplyComment.IsOpen = true;
             this.BodyPanel.IsHitTestVisible = false;
@@ -1494,12 +1494,12 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
-            if (jz == null) return;
+            EventsItemData itemData = detailList.data.data[itemIndex];
+            if (itemData == null) return;
             string openPage = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
-            openPage += jz.target_id + "&index=1";
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            openPage += itemData.target_id + "&index=1";
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
         private void MoreBtn_Click(object sender, RoutedEventArgs e)
@@ -1524,15 +1524,15 @@ namespace syvinor.Ground
                 return;
             }
 
-            EventsItemData jz = detailList.data.data[itemIndex];
+            EventsItemData itemData = detailList.data.data[itemIndex];
 
-            if (jz == null) return;
+            if (itemData == null) return;
 
-            this.placeId = jz.target_id;
-            this.userId = jz.user_id;
-            this.placeUrl = jz.target_thumbnail_url;
-            this.displayName = jz.display_name;
-            if (jz.user_id == app.login.data.USER_ID)
+            this.placeId = itemData.target_id;
+            this.userId = itemData.user_id;
+            this.placeUrl = itemData.target_thumbnail_url;
+            this.displayName = itemData.display_name;
+            if (itemData.user_id == app.login.data.USER_ID)
             {
                 ProgressPopupSelf.IsOpen = true;
             }
@@ -1564,17 +1564,17 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
+            EventsItemData itemData = detailList.data.data[itemIndex];
 
 
             string openPage = "/Message/ReplyComment.xaml?id=";//发表回复
-            openPage += jz.target_id;
+            openPage += itemData.target_id;
             openPage += "&reply_uid=0";
             openPage += "&old_comment=0";
 
 
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
         /// <summary>
@@ -1603,12 +1603,12 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
+            EventsItemData itemData = detailList.data.data[itemIndex];
 
             string openPage = "/Message/ForwardPage.xaml?id=";
-            openPage += jz.target_id;
-            PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-            IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+            openPage += itemData.target_id;
+            PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
         /// <summary>
@@ -1641,29 +1641,29 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];
+            EventsItemData itemData = detailList.data.data[itemIndex];
 
-            if (jz.comment_good == "false")
+            if (itemData.comment_good == "false")
             {
 
-                app.netWork.AddPraiseRequest(jz.target_id, this);
-                int count = int.Parse(jz.target_place_good_count);
+                app.netWork.AddPraiseRequest(itemData.target_id, this);
+                int count = int.Parse(itemData.target_place_good_count);
                 count++;
                 //此时就是显示已经已赞了，UI数据的变化
-                jz.target_place_good_count = count.ToString();
-                jz.comment_good = "true";
-                this.detailListItems[itemIndex].Praise = jz.target_place_good_count + " " + AppResource.Praise;
+                itemData.target_place_good_count = count.ToString();
+                itemData.comment_good = "true";
+                this.detailListItems[itemIndex].Praise = itemData.target_place_good_count + " " + AppResource.Praise;
                 this.detailListItems[itemIndex].Yizan = System.Windows.Visibility.Visible;
                 this.detailListItems[itemIndex].Weizan = System.Windows.Visibility.Collapsed;
             }
             else
             {
-                app.netWork.AddPraiseRequest(jz.target_id, this);
-                int count = int.Parse(jz.target_place_good_count);
+                app.netWork.AddPraiseRequest(itemData.target_id, this);
+                int count = int.Parse(itemData.target_place_good_count);
                 count--;
-                jz.target_place_good_count = count.ToString();
-                jz.comment_good = "false";
-                this.detailListItems[itemIndex].Praise = jz.target_place_good_count + " " + AppResource.Praise;
+                itemData.target_place_good_count = count.ToString();
+                itemData.comment_good = "false";
+                this.detailListItems[itemIndex].Praise = itemData.target_place_good_count + " " + AppResource.Praise;
                 this.detailListItems[itemIndex].Yizan = System.Windows.Visibility.Collapsed;
                 this.detailListItems[itemIndex].Weizan = System.Windows.Visibility.Visible;
             }
@@ -1785,8 +1785,8 @@ namespace syvinor.Ground
                 if (text != null)
                 {
                     string openPage = text.Tag.ToString();//发表回复页面
-                    PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-                    IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+                    PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+                    frame.Navigate(new Uri(openPage, UriKind.Relative));
                 }
 
             }
@@ -1807,8 +1807,8 @@ namespace syvinor.Ground
 
                     string openPage = "/Person/OtherPersonPage.xaml?id=";
                     openPage += text.Tag;
-                    PhoneApplicationFrame IsUp = Application.Current.RootVisual as PhoneApplicationFrame;
-                    IsUp.Navigate(new Uri(openPage, UriKind.Relative));
+                    PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+                    frame.Navigate(new Uri(openPage, UriKind.Relative));
                 }
 
             }
@@ -1850,17 +1850,17 @@ namespace syvinor.Ground
             {
                 return;
             }
-            EventsItemData jz = detailList.data.data[itemIndex];//此对象存储很多数据行
+            EventsItemData itemData = detailList.data.data[itemIndex];//此对象存储很多数据行
             if (MediaPlayer.State == MediaState.Stopped || PlayMedia.notIsPlaying)
             {
-                app.netWork.V2_Place_Play(app.login.data.USER_ID, jz.target_id, this);
-                if (jz.is_play == "false" || !PlayMedia.isPrevious)
+                app.netWork.V2_Place_Play(app.login.data.USER_ID, itemData.target_id, this);
+                if (itemData.is_play == "false" || !PlayMedia.isPrevious)
                 {
-                    int count = int.Parse(jz.play_count);
+                    int count = int.Parse(itemData.play_count);
                     count++;
-                    jz.play_count = count.ToString();
-                    this.detailListItems[itemIndex].Play_Count = jz.play_count + AppResource.PlayTimes;
-                    jz.is_play = "true";
+                    itemData.play_count = count.ToString();
+                    this.detailListItems[itemIndex].Play_Count = itemData.play_count + AppResource.PlayTimes;
+                    itemData.is_play = "true";
                 }
             }
 
