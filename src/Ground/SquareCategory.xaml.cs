@@ -329,10 +329,10 @@ namespace syvinor.Ground
                             item.Is_MediaImage = System.Windows.Visibility.Collapsed;
                             item.Play_CountVis = System.Windows.Visibility.Collapsed;
                         }
-                        int target_place_comment_count = 0;
-                        int.TryParse(itemData.target_place_comment_count, out target_place_comment_count);
-                        item.totalNum = AppResource.LookAll + target_place_comment_count.ToString() + " " + AppResource.TiaoComment;
-                        if (target_place_comment_count > 3)
+                        int commentCount = 0;
+                        int.TryParse(itemData.target_place_comment_count, out commentCount);
+                        item.totalNum = AppResource.LookAll + commentCount.ToString() + " " + AppResource.TiaoComment;
+                        if (commentCount > 3)
                         {
                             item.totalNumVisibility = System.Windows.Visibility.Visible;//共多少条评论有显示
                         }
@@ -348,11 +348,11 @@ namespace syvinor.Ground
 
                         for (int j = 0; j < itemData.target_tag_new.Count(); j++)
                         {
-                            string tag_new = itemData.target_tag_new[j];
-                            if (!string.IsNullOrEmpty(tag_new))
+                            string tag = itemData.target_tag_new[j];
+                            if (!string.IsNullOrEmpty(tag))
                             {
-                                tag_new = tag_new.Trim();
-                                if (!string.IsNullOrEmpty(tag_new))
+                                tag = tag.Trim();
+                                if (!string.IsNullOrEmpty(tag))
                                 {
                                     item.Tags += "#" + itemData.target_tag_new[j] + " ";
                                 }
@@ -426,8 +426,8 @@ namespace syvinor.Ground
 
                         if (itemData.target_creator_thumbnail_url.Length > 0)
                         {
-                            double map_lat, map_lon;
-                            if (!double.TryParse(itemData.target_lat, out map_lat) || !double.TryParse(itemData.target_lon, out map_lon))
+                            double latitude, longitude;
+                            if (!double.TryParse(itemData.target_lat, out latitude) || !double.TryParse(itemData.target_lon, out longitude))
                             {
                                 item.PicturePlace = null;
                             }
@@ -470,11 +470,11 @@ namespace syvinor.Ground
                         for (int j = 0; j < comments; j++)
                         {
 
-                            PlaceDetailJosnDataCommentsArray jzrecommentitem = itemData.target_commentlist[j];
+                            PlaceDetailJosnDataCommentsArray commentData = itemData.target_commentlist[j];
                             if (j == 0)
                             {
-                                item.commentOneName = jzrecommentitem.display_name + "：" + jzrecommentitem.comment;
-                                if (string.IsNullOrEmpty(jzrecommentitem.audio))
+                                item.commentOneName = commentData.display_name + "：" + commentData.comment;
+                                if (string.IsNullOrEmpty(commentData.audio))
                                 {
                                     item.commentOneAudioVis = System.Windows.Visibility.Collapsed;
 
@@ -487,11 +487,11 @@ namespace syvinor.Ground
                                         item.commentOneName = StringHelper.GetSubString(item.commentOneName, 30) + "... ";
                                     }
 
-                                    item.commentOneAudio = jzrecommentitem.audio;
-                                    item.commentOneAudio_Length = jzrecommentitem.audio_length + "\"";
+                                    item.commentOneAudio = commentData.audio;
+                                    item.commentOneAudio_Length = commentData.audio_length + "\"";
 
                                 }
-                                item.commentOne = jzrecommentitem.comment;
+                                item.commentOne = commentData.comment;
                                 item.oneVisibility = System.Windows.Visibility.Visible;
                                 item.twoVisibility = System.Windows.Visibility.Collapsed;
                                 item.threeVisibility = System.Windows.Visibility.Collapsed;
@@ -500,8 +500,8 @@ namespace syvinor.Ground
                             }
                             if (j == 1)
                             {
-                                item.commentTwoName = jzrecommentitem.display_name + "：" + jzrecommentitem.comment;
-                                if (string.IsNullOrEmpty(jzrecommentitem.audio))
+                                item.commentTwoName = commentData.display_name + "：" + commentData.comment;
+                                if (string.IsNullOrEmpty(commentData.audio))
                                 {
                                     item.commentTwoAudioVis = System.Windows.Visibility.Collapsed;
 
@@ -514,17 +514,17 @@ namespace syvinor.Ground
                                         item.commentTwoName = StringHelper.GetSubString(item.commentTwoName, 30) + "... ";
                                     }
 
-                                    item.commentTwoAudio = jzrecommentitem.audio;
-                                    item.commentTwoAudio_Length = jzrecommentitem.audio_length + "\"";
+                                    item.commentTwoAudio = commentData.audio;
+                                    item.commentTwoAudio_Length = commentData.audio_length + "\"";
 
                                 }
-                                item.commentTwo = jzrecommentitem.comment;
+                                item.commentTwo = commentData.comment;
                                 item.twoVisibility = System.Windows.Visibility.Visible;
                             }
                             if (j == 2)
                             {
-                                item.commentThreeName = jzrecommentitem.display_name + "：" + jzrecommentitem.comment;
-                                if (string.IsNullOrEmpty(jzrecommentitem.audio))
+                                item.commentThreeName = commentData.display_name + "：" + commentData.comment;
+                                if (string.IsNullOrEmpty(commentData.audio))
                                 {
                                     item.commentThreeAudioVis = System.Windows.Visibility.Collapsed;
 
@@ -537,17 +537,17 @@ namespace syvinor.Ground
                                         item.commentThreeName = StringHelper.GetSubString(item.commentThreeName, 30) + "... ";
                                     }
 
-                                    item.commentThreeAudio = jzrecommentitem.audio;
-                                    item.commentThreeAudio_Length = jzrecommentitem.audio_length + "\"";
+                                    item.commentThreeAudio = commentData.audio;
+                                    item.commentThreeAudio_Length = commentData.audio_length + "\"";
 
                                 }
-                                item.commentThree = jzrecommentitem.comment;
+                                item.commentThree = commentData.comment;
                                 item.threeVisibility = System.Windows.Visibility.Visible;
                             }
                             if (j == 3)
                             {
-                                item.commentFourName = jzrecommentitem.display_name + "：" + jzrecommentitem.comment;
-                                if (string.IsNullOrEmpty(jzrecommentitem.audio))
+                                item.commentFourName = commentData.display_name + "：" + commentData.comment;
+                                if (string.IsNullOrEmpty(commentData.audio))
                                 {
                                     item.commentFourAudioVis = System.Windows.Visibility.Collapsed;
 
@@ -560,18 +560,18 @@ namespace syvinor.Ground
                                         item.commentFourName = StringHelper.GetSubString(item.commentFourName, 30) + "... ";
                                     }
 
-                                    item.commentFourAudio = jzrecommentitem.audio;
-                                    item.commentFourAudio_Length = jzrecommentitem.audio_length + "\"";
+                                    item.commentFourAudio = commentData.audio;
+                                    item.commentFourAudio_Length = commentData.audio_length + "\"";
 
                                 }
-                                item.commentFour = jzrecommentitem.comment;
+                                item.commentFour = commentData.comment;
 
                                 item.fourVisibility = System.Windows.Visibility.Visible;
                             }
                             if (j == 4)
                             {
-                                item.commentFiveName = jzrecommentitem.display_name + "：" + jzrecommentitem.comment;
-                                if (string.IsNullOrEmpty(jzrecommentitem.audio))
+                                item.commentFiveName = commentData.display_name + "：" + commentData.comment;
+                                if (string.IsNullOrEmpty(commentData.audio))
                                 {
                                     item.commentFiveAudioVis = System.Windows.Visibility.Collapsed;
 
@@ -584,11 +584,11 @@ namespace syvinor.Ground
                                         item.commentFiveName = StringHelper.GetSubString(item.commentFiveName, 30) + "... ";
                                     }
 
-                                    item.commentFiveAudio = jzrecommentitem.audio;
-                                    item.commentFiveAudio_Length = jzrecommentitem.audio_length + "\"";
+                                    item.commentFiveAudio = commentData.audio;
+                                    item.commentFiveAudio_Length = commentData.audio_length + "\"";
 
                                 }
-                                item.commentFive = jzrecommentitem.comment;
+                                item.commentFive = commentData.comment;
                                 item.fiveVisibility = System.Windows.Visibility.Visible;
 
                             }
@@ -639,9 +639,9 @@ namespace syvinor.Ground
         {
             return GetScrollItemIndex(listScrollPosition);
         }
-        private int GetScrollItemIndex(double positon)
+        private int GetScrollItemIndex(double position)
         {
-            int index = Convert.ToInt32(positon / defaultScrollItemHigh) - 1;
+            int index = Convert.ToInt32(position / defaultScrollItemHigh) - 1;
             return index;
         }
 
@@ -663,7 +663,7 @@ namespace syvinor.Ground
         {
             RefreshLoadMainImg(0, scrollStopDistanceItem);
         }
-        private void RefreshLoadMainImg(double oldPositon, int distance)
+        private void RefreshLoadMainImg(double oldPosition, int distance)
         {
             if (detailListItems == null || detailList == null || detailList.data == null || detailList.data.data == null)
             {
@@ -675,9 +675,9 @@ namespace syvinor.Ground
                 return;
             }
             int currentIndex = GetScrollItemIndex();
-            int oldIndex = GetScrollItemIndex(oldPositon);
+            int oldIndex = GetScrollItemIndex(oldPosition);
 
-            if (oldPositon <= listScrollPosition)
+            if (oldPosition <= listScrollPosition)
             {
 
                 for (int c = currentIndex - errorDistanceItem; c <= currentIndex + distance; c++)//加一个误差范围
@@ -772,8 +772,8 @@ namespace syvinor.Ground
         }
         private void RemovePageItem(bool fromTop)
         {
-            int forPageary = this.photoList.Count / 20;
-            if (forPageary > maxPageIndex && photoList.Count >= 20)
+            int pageCount = this.photoList.Count / 20;
+            if (pageCount > maxPageIndex && photoList.Count >= 20)
             {
                 if (fromTop)
                 {
@@ -850,8 +850,8 @@ namespace syvinor.Ground
             {
                 //此对象为人员
                 string name = run.Text.Substring(1, run.Text.Length - 1);
-                string openPipare = "/Person/OtherPersonPage.xaml?username=" + name;
-                this.NavigationService.Navigate(new Uri(openPipare, UriKind.Relative));
+                string openPage = "/Person/OtherPersonPage.xaml?username=" + name;
+                this.NavigationService.Navigate(new Uri(openPage, UriKind.Relative));
                 bar.Visibility = System.Windows.Visibility.Collapsed;
             }
             else
@@ -880,30 +880,30 @@ namespace syvinor.Ground
         {
             if (this.detailsRequestId == id)
             {
-                System.Runtime.Serialization.Json.DataContractJsonSerializer josn = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(syvinor.HomePage.EventListJosn));
-                syvinor.HomePage.EventListJosn jzlist1 = (syvinor.HomePage.EventListJosn)josn.ReadObject(str);
+                System.Runtime.Serialization.Json.DataContractJsonSerializer serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(syvinor.HomePage.EventListJosn));
+                syvinor.HomePage.EventListJosn newDetailList = (syvinor.HomePage.EventListJosn)serializer.ReadObject(str);
                 // 保存最后的更新时间
-                this.updateTime = jzlist1.data.update_time;
+                this.updateTime = newDetailList.data.update_time;
 
                 // 创建新的数据集合，将缓存的数据和新数据全部合并
                 int count = (this.isRefresh || this.detailList.data == null || this.detailList.data.data == null) ? 0 : this.detailList.data.data.Count();
-                EventsItemData[] newJzArry = new EventsItemData[count + jzlist1.data.data.Count()];
+                EventsItemData[] mergedData = new EventsItemData[count + newDetailList.data.data.Count()];
                 int index = 0;
                 // 如果缓存数据不为空，并且不刷新，则加载缓存数据
                 if (!this.isRefresh && this.detailList.data != null && this.detailList.data.data != null)
                 {
-                    foreach (EventsItemData li in this.detailList.data.data)
+                    foreach (EventsItemData cachedItem in this.detailList.data.data)
                     {
-                        newJzArry[index++] = li;
+                        mergedData[index++] = cachedItem;
                     }
                 }
                 // 加载新数据
-                foreach (EventsItemData li1 in jzlist1.data.data)
+                foreach (EventsItemData newItem in newDetailList.data.data)
                 {
-                    newJzArry[index++] = li1;
+                    mergedData[index++] = newItem;
                 }
                 // 保存缓存数据
-                this.detailList = jzlist1;
+                this.detailList = newDetailList;
                 if (locationSetting.isLoadBigImage)
                 {
                     this.lazyDetailList.Visibility = Visibility.Visible;
@@ -915,18 +915,18 @@ namespace syvinor.Ground
                     this.svPhotoWall.Visibility = Visibility.Visible;
                 }
                 // 数据初始化
-                InitializeDetailList(jzlist1.data);
+                InitializeDetailList(newDetailList.data);
                 RemovePageItem(true);
-                InitializePhotoList(jzlist1.data);
-                this.detailList.data.data = newJzArry;
-                if (jzlist1.data.data.Count() > 0)
+                InitializePhotoList(newDetailList.data);
+                this.detailList.data.data = mergedData;
+                if (newDetailList.data.data.Count() > 0)
                 {
-                    this.place_id = jzlist1.data.data[0].target_id;
+                    this.place_id = newDetailList.data.data[0].target_id;
                 }
                 this.detailsOffset += 20;
                 this.BtnPictureMore.Content = AppResource.LoadMore;
                 // 按钮状态变更
-                if (jzlist1.data.havenextpage == "false")
+                if (newDetailList.data.havenextpage == "false")
                 {
                     this.BtnPictureMore.Visibility = Visibility.Collapsed;
                 }
@@ -974,11 +974,11 @@ namespace syvinor.Ground
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int idNum = Convert.ToInt32(id);
-            var enumarator = photoList.Where(p => { return p.thumbnailId == idNum; });
-            if (enumarator.Count() > 0)
+            int imageId = Convert.ToInt32(id);
+            var thumbnailItems = photoList.Where(p => { return p.thumbnailId == imageId; });
+            if (thumbnailItems.Count() > 0)
             {
-                foreach (var v in enumarator)
+                foreach (var v in thumbnailItems)
                 {
                     v.thumbnailImg.Source = bmp;
                 }
@@ -986,10 +986,10 @@ namespace syvinor.Ground
                 return;
             }
 
-            var enumarator1 = detailListItems.Where(p => { return p.MainPictureId == idNum; });//如果说数组中拥有它则返回true
-            if (enumarator1.Count() > 0)
+            var mainPictureItems = detailListItems.Where(p => { return p.MainPictureId == imageId; });//如果说数组中拥有它则返回true
+            if (mainPictureItems.Count() > 0)
             {
-                foreach (var v in enumarator1)
+                foreach (var v in mainPictureItems)
                 {
                     int index = detailListItems.IndexOf(v);//取得索引值
                     int rangeDistance = (lazyDetailList.IsScrolling) ? scrollRollDistanceItem : scrollStopDistanceItem;//判断在高速或者低速的条件下取值
@@ -1004,11 +1004,11 @@ namespace syvinor.Ground
                 return;
             }
 
-            var enumarator2 = detailListItems.Where(p => { return p.HeadImageId == idNum; });
-            if (enumarator2.Count() > 0)
+            var headImageItems = detailListItems.Where(p => { return p.HeadImageId == imageId; });
+            if (headImageItems.Count() > 0)
             {
 
-                foreach (var v in enumarator2)
+                foreach (var v in headImageItems)
                 {
                     v.HeadImage = bmp;
                 }
@@ -1249,9 +1249,9 @@ namespace syvinor.Ground
 
                     if (remain > 1 && listScrollPosition - value > defaultScrollItemHigh || listScrollPosition - value < -defaultScrollItemHigh)
                     {
-                        var oldDown = listScrollPosition;
+                        var oldPosition = listScrollPosition;
                         listScrollPosition = value;
-                        RefreshLoadMainImg(oldDown, scrollStopDistanceItem);
+                        RefreshLoadMainImg(oldPosition, scrollStopDistanceItem);
                     }
                     if (remain <= 1)//计算高度
                     {
@@ -1719,8 +1719,8 @@ namespace syvinor.Ground
 
         private void delete_MouseEnter(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            MessageBoxResult r = MessageBox.Show(AppResource.IsDeletePic, AppResource.TiShi, MessageBoxButton.OKCancel);
-            if (r == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(AppResource.IsDeletePic, AppResource.TiShi, MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
                 this.delPicRequestId = app.netWork.DelPlace(this.placeId, this);
             }
@@ -1755,8 +1755,8 @@ namespace syvinor.Ground
             {
                 return;
             }
-            SavePhotoEnum r = NetDownLoadImg.SavePhotoToPhone(this.placeUrl, this.displayName);
-            switch (r)
+            SavePhotoEnum result = NetDownLoadImg.SavePhotoToPhone(this.placeUrl, this.displayName);
+            switch (result)
             {
                 case SavePhotoEnum.SaveSuccess:
                     MessageBox.Show(AppResource.SavePhotoSuccess);
