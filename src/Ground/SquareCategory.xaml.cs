@@ -641,8 +641,7 @@ namespace syvinor.Ground
         }
         private int GetScrollItemIndex(double position)
         {
-            int index = Convert.ToInt32(position / defaultScrollItemHigh) - 1;
-            return index;
+            return Convert.ToInt32(position / defaultScrollItemHigh) - 1;
         }
 
         private bool IsShouldLoadMainImg(int itemIndex, int distance)
@@ -688,7 +687,6 @@ namespace syvinor.Ground
                         && detailList.data.data.Count() > c
                         && detailList.data.data[c].target_url.Length > 0)
                     {
-                        Action action = null;
                         int index = c;
                         var fs = app.netImgSquareBig.GetPhotoStreamByUrl(detailList.data.data[index].target_thumbnail_url);
                         if (fs == null)
@@ -698,15 +696,14 @@ namespace syvinor.Ground
                         else
                         {
                             this.Dispatcher.BeginInvoke(
-                                action == null ? action = () =>
+                                () =>
                                 {
                                     BitmapImage bmp = new BitmapImage();
                                     bmp.SetSource(fs);
                                     detailListItems[index].MainPicture = bmp;
                                     fs.Close();
                                     fs.Dispose();
-                                }
-                                : action);
+                                });
                         }
                     }
 
@@ -723,7 +720,6 @@ namespace syvinor.Ground
                        && detailList.data.data.Count() > c
                        && detailList.data.data[c].target_url.Length > 0)
                     {
-                        Action action = null;
                         int index = c;
                         var fs = app.netImgSquareBig.GetPhotoStreamByUrl(detailList.data.data[index].target_thumbnail_url);
                         if (fs == null)
@@ -734,15 +730,14 @@ namespace syvinor.Ground
                         else
                         {
                             this.Dispatcher.BeginInvoke(
-                                action == null ? action = () =>
+                                () =>
                                 {
                                     BitmapImage bmp = new BitmapImage();
                                     bmp.SetSource(fs);
                                     detailListItems[index].MainPicture = bmp;
                                     fs.Close();
                                     fs.Dispose();
-                                }
-                                : action);
+                                });
                         }
                     }
                 }
