@@ -83,12 +83,12 @@ namespace syvinor.Ground
             InitializeComponent();
 
             //设置进度条
-            Style s = (Style)Application.Current.Resources["PerformanceProgressBar"];
-            if (s == null)
+            Style style = (Style)Application.Current.Resources["PerformanceProgressBar"];
+            if (style == null)
             {
                  throw new InvalidOperationException("The style was not found.");
             }
-            bar = new ProgressBar() { IsIndeterminate = true, Style = s };
+            bar = new ProgressBar() { IsIndeterminate = true, Style = style };
             LayoutRoot.Children.Add(bar);
             bar.Visibility = Visibility.Collapsed;
             this.Loaded += new RoutedEventHandler(StarStation_Loaded);
@@ -198,23 +198,23 @@ namespace syvinor.Ground
             if (list == null || list.IsScrolling)
                 return;
 
-            List<ScrollBar> list1 = Misc.ConstData.GetVisualChildCollection<ScrollBar>(list);
+            List<ScrollBar> scrollBars = Misc.ConstData.GetVisualChildCollection<ScrollBar>(list);
 
-            foreach (ScrollBar bar in list1)
+            foreach (ScrollBar scrollBar in scrollBars)
             {
-                object value = bar.GetValue(ScrollBar.ValueProperty);
-                object maximum = bar.GetValue(ScrollBar.MaximumProperty);
+                object valueObj = scrollBar.GetValue(ScrollBar.ValueProperty);
+                object maximumObj = scrollBar.GetValue(ScrollBar.MaximumProperty);
 
-                if (value != null && maximum != null)
+                if (valueObj != null && maximumObj != null)
                 {
-                    double value1 = (double)value;
-                    double maximum1 = (double)maximum;
-                    if (value1 == 0)
+                    double value = (double)valueObj;
+                    double maximum = (double)maximumObj;
+                    if (value == 0)
                         continue;
 
-                    double red = value1 - maximum1;
+                    double offsetFromEnd = value - maximum;
 
-                    if (red < -1 || this.bar.Visibility == Visibility.Visible)
+                    if (offsetFromEnd < -1 || this.bar.Visibility == Visibility.Visible)
                         continue;
 
                     if (resList.data == null || resList.data.has_next == null || resList.data.has_next != "true" || isExecGetChildCalculate)
@@ -226,15 +226,15 @@ namespace syvinor.Ground
                     {
                         try
                         {
-                            object obj = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(list, 0), 0), 0), 0), 0), 0), i);
-                            if (obj == null)
+                            object child = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(list, 0), 0), 0), 0), 0), 0), i);
+                            if (child == null)
                             {
                                 ListBtnPictureMore_Click(null, null);
                                 isExecGetChildCalculate = false;
                                 break;
                             }
 
-                            Button btn = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild((DependencyObject)obj, 0), 0), 0), 0), 2) as Button;
+                            Button btn = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild((DependencyObject)child, 0), 0), 0), 0), 2) as Button;
 
                             if (btn != null && btn.Visibility == Visibility.Visible)
                             {
@@ -387,7 +387,7 @@ namespace syvinor.Ground
             if (starItemList.Count > 0)
                 starItemList[starItemList.Count - 1].IsHasNextPage = Visibility.Collapsed;
 
-            foreach (var one in res.list)
+            foreach (var star in res.list)
             {
                 StarItem item = new StarItem();
 
@@ -398,26 +398,26 @@ namespace syvinor.Ground
 
                 i++;
 
-                item.UserId = one.user_id;
-                item.FansNum = one.fan_count;
+                item.UserId = star.user_id;
+                item.FansNum = star.fan_count;
                 item.HeadImage = app.headPictrue;
-                item.HeadImageId = app.netImg.AddRequest(one.thumbnail_url, this);
-                item.Nickname = one.display_name;
-                item.PhotosNum = one.place_count;
+                item.HeadImageId = app.netImg.AddRequest(star.thumbnail_url, this);
+                item.Nickname = star.display_name;
+                item.PhotosNum = star.place_count;
 
-                if (one.is_organization == "true")
+                if (star.is_organization == "true")
                 {
                     item.Star_blue = Visibility.Visible;
                     item.Star_red = Visibility.Collapsed;
                     item.Star_yellow = Visibility.Collapsed;
                 }
-                else if (one.is_super_star == "true")
+                else if (star.is_super_star == "true")
                 {
                     item.Star_yellow = Visibility.Visible;
                     item.Star_red = Visibility.Collapsed;
                     item.Star_blue = Visibility.Collapsed;
                 }
-                else if (one.is_vip == "true")
+                else if (star.is_vip == "true")
                 {
                     item.Star_red = Visibility.Visible;
                     item.Star_blue = Visibility.Collapsed;
@@ -430,22 +430,22 @@ namespace syvinor.Ground
                     item.Star_yellow = Visibility.Collapsed;
                 }
 
-                if (one.gender.ToLower() == "m")
+                if (star.gender.ToLower() == "m")
                     item.SexImage = app.people_malePicture;
                 else
                     item.SexImage = app.people_femalePicture;
 
-                item.IsFollowed = one.is_follow == "false" ? false : true;
+                item.IsFollowed = star.is_follow == "false" ? false : true;
 
-                if (one.user_id == app.login.data.USER_ID)
+                if (star.user_id == app.login.data.USER_ID)
                 {
                     item.FollowVisibility = Visibility.Collapsed;
                     item.UnFollowVisibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    item.FollowVisibility = one.is_follow == "false" ? Visibility.Visible : Visibility.Collapsed;
-                    item.UnFollowVisibility = one.is_follow != "false" ? Visibility.Visible : Visibility.Collapsed;
+                    item.FollowVisibility = star.is_follow == "false" ? Visibility.Visible : Visibility.Collapsed;
+                    item.UnFollowVisibility = star.is_follow != "false" ? Visibility.Visible : Visibility.Collapsed;
                 }
 
                 InitFollowBtn(item.IsFollowed, item);
@@ -453,7 +453,7 @@ namespace syvinor.Ground
                 item.HotPlaceImg4 = Visibility.Collapsed;
                 item.HotPlaceImg5 = Visibility.Collapsed;
 
-                switch (one.hot_place.Length)
+                switch (star.hot_place.Length)
                 {
                     case 0:
                         item.hotPlace1Width = 0;
@@ -485,13 +485,13 @@ namespace syvinor.Ground
                         break;
                 }
 
-                for (int j = 0; j < one.hot_place.Length; j++)
+                for (int j = 0; j < star.hot_place.Length; j++)
                 {
                     if (j == 2)
                         item.HotPlaceImg4 = Visibility.Visible;
 
-                    item["HotPlaceId" + (j + 1)] = app.netImg.AddRequest(one.hot_place[j].thumbnail_url, this);
-                    item["PlaceId" + (j + 1)] = one.hot_place[j].id;
+                    item["HotPlaceId" + (j + 1)] = app.netImg.AddRequest(star.hot_place[j].thumbnail_url, this);
+                    item["PlaceId" + (j + 1)] = star.hot_place[j].id;
                 }
 
                 starItemList.Add(item);
@@ -527,15 +527,15 @@ namespace syvinor.Ground
         {
             if (starStationId == id)
             {
-                DataContractJsonSerializer josn = new DataContractJsonSerializer(typeof(ResJsonInfo<ResStarDataInfo>));
-                resList = josn.ReadObject(str) as ResJsonInfo<ResStarDataInfo>;
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ResJsonInfo<ResStarDataInfo>));
+                resList = serializer.ReadObject(str) as ResJsonInfo<ResStarDataInfo>;
                 starStationOffset += 10;
                 InitializeList();
             }
             else if (addFollowId == id)
             {
-                DataContractJsonSerializer josn = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                ClassDataModel.PeopleFollowJosn res = josn.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
+                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
                 if (res.data.follow == "SUCCESS" && dictFollowInfo.ContainsKey(addFollowId))
                 {
                     dictFollowInfo[addFollowId].IsEnabled = true;
@@ -551,8 +551,8 @@ namespace syvinor.Ground
             }
             else if (delFollowId == id)
             {
-                DataContractJsonSerializer josn = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                ClassDataModel.PeopleFollowJosn res = josn.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
+                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
                 if (res.data.follow == "SUCCESS" && dictFollowInfo.ContainsKey(delFollowId))
                 {
                     dictFollowInfo[delFollowId].IsEnabled = true;
@@ -591,25 +591,25 @@ namespace syvinor.Ground
         /// <param name="id"></param>
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int cId = Convert.ToInt32(id);
-            StarItem item = starItemList.SingleOrDefault(p => p.HeadImageId == cId);
+            int imageId = Convert.ToInt32(id);
+            StarItem item = starItemList.SingleOrDefault(p => p.HeadImageId == imageId);
             if (item != null)
             {
                 item.HeadImage = bmp;
             }
             else
             {
-                StarItem item1 = starItemList.SingleOrDefault(p => p.HotPlaceId1 == cId);
+                StarItem item1 = starItemList.SingleOrDefault(p => p.HotPlaceId1 == imageId);
                 if (item1 != null)
                     item1.HotPlaceImg1 = bmp;
                 else
                 {
-                    StarItem item2 = starItemList.SingleOrDefault(p => p.HotPlaceId2 == cId);
+                    StarItem item2 = starItemList.SingleOrDefault(p => p.HotPlaceId2 == imageId);
                     if (item2 != null)
                         item2.HotPlaceImg2 = bmp;
                     else
                     {
-                        StarItem item3 = starItemList.SingleOrDefault(p => p.HotPlaceId3 == cId);
+                        StarItem item3 = starItemList.SingleOrDefault(p => p.HotPlaceId3 == imageId);
                         if (item3 != null)
                             item3.HotPlaceImg3 = bmp;
                     }
