@@ -13,12 +13,12 @@ namespace syvinor.Ground
     {
         #region INotifyPropertyChanged Members
 
-        private PropertyChangedEventHandler dp = null;
+        private PropertyChangedEventHandler propertyChanged = null;
         private void OnPropertyChanged(string propertyName)
         {
-            if (null != dp)
+            if (null != propertyChanged)
             {
-                dp(this, new PropertyChangedEventArgs(propertyName));
+                propertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -26,25 +26,25 @@ namespace syvinor.Ground
         {
             add
             {
-                PropertyChangedEventHandler current = dp;
-                PropertyChangedEventHandler pe;
+                PropertyChangedEventHandler current = propertyChanged;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    pe = current;
-                    PropertyChangedEventHandler com = (PropertyChangedEventHandler)Delegate.Combine(pe, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref dp, com, pe);
-                } while (pe != current);
+                    previous = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, previous);
+                } while (previous != current);
             }
             remove
             {
-                PropertyChangedEventHandler current = dp;
-                PropertyChangedEventHandler pe;
+                PropertyChangedEventHandler current = propertyChanged;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    pe = current;
-                    PropertyChangedEventHandler com = (PropertyChangedEventHandler)Delegate.Remove(pe, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref dp, com, pe);
-                } while (pe != current);
+                    previous = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, previous);
+                } while (previous != current);
             }
         }
 
