@@ -188,14 +188,14 @@ namespace syvinor.Ground
             itemList.Clear();
             ResStarDataInfo data = dictResInfo[pageIndex].data;
             
-            foreach (var u in data.list)
+            foreach (var user in data.list)
             {
                 NearbyUserItem newItem = new NearbyUserItem();
-                newItem.UserId = u.user_id;
-                newItem.HeadImageId = app.netImg.AddRequest(u.thumbnail_url, this);
-                newItem.Nickname = u.display_name;
+                newItem.UserId = user.user_id;
+                newItem.HeadImageId = app.netImg.AddRequest(user.thumbnail_url, this);
+                newItem.Nickname = user.display_name;
                 newItem.HeadImage = app.headBigPictrue;
-                if (u.is_online == "false")
+                if (user.is_online == "false")
                 {
                     newItem.IsOnline = Visibility.Collapsed;
                 }
@@ -218,9 +218,7 @@ namespace syvinor.Ground
             {
                 DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(ResJsonInfo<ResStarDataInfo>));
 
-                ResJsonInfo<ResStarDataInfo> info = (ResJsonInfo<ResStarDataInfo>)json.ReadObject(str);
-
-                dictResInfo[requestPageIndex] = info;
+                dictResInfo[requestPageIndex] = (ResJsonInfo<ResStarDataInfo>)json.ReadObject(str);
 
                 InitializeList();
                 bar.Visibility = Visibility.Collapsed;
@@ -239,11 +237,11 @@ namespace syvinor.Ground
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int cId = Convert.ToInt32(id);
-            NearbyUserItem nItem = itemList.SingleOrDefault(p => p.HeadImageId == cId);
-            if (null != nItem)
+            int imageId = Convert.ToInt32(id);
+            NearbyUserItem item = itemList.SingleOrDefault(p => p.HeadImageId == imageId);
+            if (null != item)
             {
-                nItem.HeadImage = bmp;
+                item.HeadImage = bmp;
             }
         }
 
