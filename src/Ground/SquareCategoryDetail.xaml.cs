@@ -170,10 +170,10 @@ namespace syvinor.Ground
             Image img = (Image)sender;
             if (img == null) return;
             //进入地风云，该地点的详细和评价
-            string property = "/PlaceDetail/PlaceDetailDefault.xaml?id=";               
-            property = property + img.Tag;
+            string openPage = "/PlaceDetail/PlaceDetailDefault.xaml?id=";               
+            openPage = openPage + img.Tag;
             Microsoft.Phone.Controls.PhoneApplicationFrame frame = App.Current.RootVisual as Microsoft.Phone.Controls.PhoneApplicationFrame;
-            frame.Navigate(new Uri(property, UriKind.Relative));
+            frame.Navigate(new Uri(openPage, UriKind.Relative));
         }
 
         /// 加载更多按钮
@@ -208,38 +208,38 @@ namespace syvinor.Ground
                 if (detailsRequestId == id)
                 {
                     DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(CategoryJson));
-                    CategoryJson item = (CategoryJson)json.ReadObject(str);
+                    CategoryJson reply = (CategoryJson)json.ReadObject(str);
 
-                    this.updateTime = item.data.update_time;
+                    this.updateTime = reply.data.update_time;
 
                     // 准备数组
                     int oldCount = cateJson == null ? 0 : (isRefresh ? 0 : (cateJson.data != null && cateJson.data.list != null ? cateJson.data.list.Count() : 0));
-                    CategoryJsonDataList[] shop = new CategoryJsonDataList[oldCount + item.data.list.Count()];
+                    CategoryJsonDataList[] mergedList = new CategoryJsonDataList[oldCount + reply.data.list.Count()];
                     // 插入旧数据
                     int index = 0;
                     if (!isRefresh && cateJson.data != null && cateJson.data.list != null)
                     {
-                        foreach (var isItem in cateJson.data.list)
+                        foreach (var listItem in cateJson.data.list)
                         {
-                            shop[index++] = isItem;
+                            mergedList[index++] = listItem;
                         }
                     }
 
-                    foreach (CategoryJsonDataList isItem in item.data.list)
+                    foreach (CategoryJsonDataList listItem in reply.data.list)
                     {
-                        shop[index++] = isItem;
+                        mergedList[index++] = listItem;
                     }
 
-                    cateJson = item;
+                    cateJson = reply;
 
-                    InitializePhotoList(item.data);
+                    InitializePhotoList(reply.data);
 
-                    cateJson.data.list = shop;
-                    since_id = item.data.since_id;
+                    cateJson.data.list = mergedList;
+                    since_id = reply.data.since_id;
 
 
                     BtnPictureMore.Content = AppResource.LoadMore;
-                    if (item.data.havenextpage == "false")
+                    if (reply.data.havenextpage == "false")
                     {
                         BtnPictureMore.Visibility = Visibility.Collapsed;
                     }
@@ -272,11 +272,11 @@ namespace syvinor.Ground
         /// 图片下载回调函数
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int imgid = int.Parse(id);
-            var item = from p in photoList where p.thumbnailId == imgid select p;
+            int imageId = int.Parse(id);
+            var photoItems = from p in photoList where p.thumbnailId == imageId select p;
 
-            if (item.Count() > 0)
-                foreach (PhotoItem photoItem in item)
+            if (photoItems.Count() > 0)
+                foreach (PhotoItem photoItem in photoItems)
                 {
                     int index = photoList.IndexOf(photoItem);
                     photoItem.thumbnailImg.Source = bmp;
