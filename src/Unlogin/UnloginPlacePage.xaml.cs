@@ -123,9 +123,9 @@ namespace syvinor.Unlogin
                     Praise.Text += ("(" + userPlaceData.good_count + ")");
                     Praise.Visibility = Visibility.Visible;
 
-                    syvinor.Misc.ClassDataModel.PlaceDetailJosnDataCommentsArray[] com = placeDetail.data.comments.commentarray;
+                    syvinor.Misc.ClassDataModel.PlaceDetailJosnDataCommentsArray[] comments = placeDetail.data.comments.commentarray;
 
-                    if (com.Count() > 0)
+                    if (comments.Count() > 0)
                     {
                         commentList.Visibility = Visibility.Visible;
                         nocomment.Visibility = Visibility.Collapsed;
@@ -136,15 +136,15 @@ namespace syvinor.Unlogin
                         nocomment.Visibility = Visibility.Visible;
                     }
 
-                    for (int i = 0; i < com.Count(); i++)
+                    for (int i = 0; i < comments.Count(); i++)
                     {
-                        PlaceDetailCommentItem pdc = new PlaceDetailCommentItem();
-                        pdc.CommentUserName = com[i].display_name;
-                        pdc.CommentTimes = com[i].creation_datetime;
-                        pdc.Comment_Displayname = com[i].comment;
-                        pdc.HeadImage = app.headPictrue;
-                        pdc.HeadImageId = app.netImg.AddRequest(com[i].thumbnail_url, this);
-                        commentItems.Add(pdc);
+                        PlaceDetailCommentItem commentItem = new PlaceDetailCommentItem();
+                        commentItem.CommentUserName = comments[i].display_name;
+                        commentItem.CommentTimes = comments[i].creation_datetime;
+                        commentItem.Comment_Displayname = comments[i].comment;
+                        commentItem.HeadImage = app.headPictrue;
+                        commentItem.HeadImageId = app.netImg.AddRequest(comments[i].thumbnail_url, this);
+                        commentItems.Add(commentItem);
                     }
                     commentList.ItemsSource = commentItems;
                 }
@@ -178,10 +178,10 @@ namespace syvinor.Unlogin
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int createId = int.Parse(id);
+            int imageId = int.Parse(id);
             for (int i = 0; i < commentItems.Count; i++)
             {
-                if (createId == commentItems[i].HeadImageId)
+                if (imageId == commentItems[i].HeadImageId)
                 {
                     commentItems[i].HeadImage = bmp;
                     return;
@@ -227,18 +227,18 @@ namespace syvinor.Unlogin
         {
             app.isNeedLogin = true;
             app.isVerify = false;
-            String URL = "/MainPage.xaml?index=0";
+            String uri = "/MainPage.xaml?index=0";
             PhoneApplicationFrame root = Application.Current.RootVisual as PhoneApplicationFrame;
-            root.Navigate(new Uri(URL, UriKind.Relative));
+            root.Navigate(new Uri(uri, UriKind.Relative));
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
         {
             app.isNeedLogin = true;
             app.isVerify = false;
-            String URL = "/MainPage.xaml?index=1";
+            String uri = "/MainPage.xaml?index=1";
             PhoneApplicationFrame root = Application.Current.RootVisual as PhoneApplicationFrame;
-            root.Navigate(new Uri(URL, UriKind.Relative));
+            root.Navigate(new Uri(uri, UriKind.Relative));
         }
     }
 }
