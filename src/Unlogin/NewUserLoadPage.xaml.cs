@@ -24,18 +24,18 @@ namespace syvinor.Unlogin
 
         private void Panorama_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            UIElement u = sender as UIElement;
+            UIElement element = sender as UIElement;
             newPanorama.IsHitTestVisible = true;//right
-            if (u != null)
-                downPt = e.GetPosition(u);
+            if (element != null)
+                downPt = e.GetPosition(element);
         }
 
         private void Panorama_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            UIElement u = sender as UIElement;
-            if (u != null)
+            UIElement element = sender as UIElement;
+            if (element != null)
             {
-                upPt = e.GetPosition(u);
+                upPt = e.GetPosition(element);
             }
             double moveValue = upPt.X - downPt.X;
             newPanorama.IsHitTestVisible = true;
@@ -44,10 +44,10 @@ namespace syvinor.Unlogin
 
         private void Panorama_MouseMove(object sender, MouseEventArgs e)
         {
-            UIElement u = sender as UIElement;
-            if (u != null)
+            UIElement element = sender as UIElement;
+            if (element != null)
             {
-                movePt = e.GetPosition(u);
+                movePt = e.GetPosition(element);
                 if (movePt.X - downPt.X > 0)
                 {
                     if (newPanorama.SelectedIndex == 0)
