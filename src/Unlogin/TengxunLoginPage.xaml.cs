@@ -52,10 +52,10 @@ namespace syvinor.Unlogin
         /// </summary>
         public string userName;
         public string userPassword;
-        private int ThirdLoginRequestId;
+        private int thirdLoginRequestId;
         private int uncheckRequestId;
-        private Misc.ClassDataModel.SetConnectJosn josn;
-        UrlJson uri;
+        private Misc.ClassDataModel.SetConnectJosn connectReply;
+        UrlJson urlJson;
         ProgressBar bar;
         public TengxunLoginPage()
         {
@@ -132,9 +132,9 @@ namespace syvinor.Unlogin
                                         {
                                             StreamReader read = new StreamReader(eArgs.Result);
                                             DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(UrlJson));
-                                            uri = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
+                                            urlJson = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
                                             read.ReadToEnd();
-                                            this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                                            this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                                         }
                                         else
                                         {
@@ -163,9 +163,9 @@ namespace syvinor.Unlogin
                                         {
                                             StreamReader read = new StreamReader(eArgs.Result);
                                             DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(UrlJson));
-                                            uri = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
+                                            urlJson = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
                                             read.ReadToEnd();
-                                            this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                                            this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                                         }
                                         else
                                         {
@@ -249,18 +249,18 @@ namespace syvinor.Unlogin
             try
             {
                 this.bar.Visibility = Visibility.Collapsed;
-                if (ThirdLoginRequestId == id)
+                if (thirdLoginRequestId == id)
                 {
-                    bool isBig = true;
-                    PushServerEnum isToast = PushServerEnum.EOnlyTile;
+                    bool isBigImage = true;
+                    PushServerEnum isToastOpen = PushServerEnum.EOnlyTile;
                     var isOpenLocation = true;
                     var isSaveImage = true;
                     List<SearchMyFollowJosnDataItme> nearAtfriend = null;
 
                     if ((Application.Current as App).login != null && (Application.Current as App).login.data != null)
                     {
-                        isBig = (Application.Current as App).login.data.isBigImage;
-                        isToast = (Application.Current as App).login.data.isToastOpen;
+                        isBigImage = (Application.Current as App).login.data.isBigImage;
+                        isToastOpen = (Application.Current as App).login.data.isToastOpen;
                         isOpenLocation = (Application.Current as App).login.data.isOpenLocation;
                         nearAtfriend = (Application.Current as App).login.data.nearAtfriend;
                         isSaveImage = (Application.Current as App).login.data.isSaveImage;
@@ -271,8 +271,8 @@ namespace syvinor.Unlogin
                     (Application.Current as App).login.data.username = (userName);
                     (Application.Current as App).login.data.userpassword = "";
                     (Application.Current as App).login.data.userpassword2 = userPassword;
-                    (Application.Current as App).login.data.isToastOpen = isToast;
-                    (Application.Current as App).login.data.isBigImage = isBig;
+                    (Application.Current as App).login.data.isToastOpen = isToastOpen;
+                    (Application.Current as App).login.data.isBigImage = isBigImage;
                     (Application.Current as App).login.data.isSaveImage = isSaveImage;
                     (Application.Current as App).login.data.isOpenLocation = isOpenLocation;
                     (Application.Current as App).login.data.nearAtfriend = nearAtfriend;
@@ -308,8 +308,8 @@ namespace syvinor.Unlogin
                 if (uncheckRequestId == id)
                 {
                     DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(Misc.ClassDataModel.SetConnectJosn));
-                    josn = datacontractJsonSerializer.ReadObject(str) as Misc.ClassDataModel.SetConnectJosn;
-                    if (josn.data.connect=="SUCCESS")
+                    connectReply = datacontractJsonSerializer.ReadObject(str) as Misc.ClassDataModel.SetConnectJosn;
+                    if (connectReply.data.connect=="SUCCESS")
                     {
                         UpdataConnectsns();
                         if (this.NavigationService.CanGoBack)
@@ -354,23 +354,23 @@ namespace syvinor.Unlogin
             string urlstr = e.Uri.OriginalString;
             Uri uri = new Uri(urlstr);
             string query = uri.Query;
-            Dictionary<string, string> ret = ConstData.GetUrlParams(query);
-            if (ret != null && ret.Count() > 0)
+            Dictionary<string, string> urlParams = ConstData.GetUrlParams(query);
+            if (urlParams != null && urlParams.Count() > 0)
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(ret["username"]))
+                    if (!string.IsNullOrEmpty(urlParams["username"]))
                     {
-                        userName = HttpUtility.UrlDecode(ret["username"]);
+                        userName = HttpUtility.UrlDecode(urlParams["username"]);
                     }
-                    userPassword = ret["password"];
+                    userPassword = urlParams["password"];
                     if (!string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(userPassword))
                     {
                         this.bar.Visibility = Visibility.Visible;
                         if (login)
                         {
                             userPassword = EncryptHelper.EncryptTripleDES(userPassword);
-                            ThirdLoginRequestId = (App.Current as App).netWork.ThirdLogin(userName, userPassword, ntype, this);
+                            thirdLoginRequestId = (App.Current as App).netWork.ThirdLogin(userName, userPassword, ntype, this);
                         }
                         else
                         {
@@ -415,7 +415,7 @@ namespace syvinor.Unlogin
             {
                 try
                 {
-                    if (uri == null || string.IsNullOrEmpty(uri.url))
+                    if (urlJson == null || string.IsNullOrEmpty(urlJson.url))
                     {
                         WebClient request = new WebClient();
                         request.OpenReadAsync(new Uri(facebookHttpLogin, UriKind.Absolute));
@@ -425,10 +425,10 @@ namespace syvinor.Unlogin
                             {
                                 StreamReader read = new StreamReader(eArgs.Result);
                                 DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(UrlJson));
-                                uri = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
+                                urlJson = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
 
                                 read.ReadToEnd();
-                                this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                                this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                             }
                             else
                             {
@@ -438,7 +438,7 @@ namespace syvinor.Unlogin
                     }
                     else
                     {
-                        this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                        this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                     }
                 }
                 catch { }
@@ -451,7 +451,7 @@ namespace syvinor.Unlogin
             {
                 try
                 {
-                    if (uri == null || string.IsNullOrEmpty(uri.url))
+                    if (urlJson == null || string.IsNullOrEmpty(urlJson.url))
                     {
                         WebClient request = new WebClient();
                         request.OpenReadAsync(new Uri(facebookHttpContent, UriKind.Absolute));
@@ -461,10 +461,10 @@ namespace syvinor.Unlogin
                             {
                                 StreamReader read = new StreamReader(eArgs.Result);
                                 DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(UrlJson));
-                                uri = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
+                                urlJson = datacontractJsonSerializer.ReadObject(eArgs.Result) as UrlJson;
 
                                 read.ReadToEnd();
-                                this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                                this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                             }
                             else
                             {
@@ -474,7 +474,7 @@ namespace syvinor.Unlogin
                     }
                     else
                     {
-                        this.webBrowser1.Navigate(new Uri(uri.url, UriKind.Absolute));
+                        this.webBrowser1.Navigate(new Uri(urlJson.url, UriKind.Absolute));
                     }
                 }
                 catch { }
@@ -514,14 +514,14 @@ namespace syvinor.Unlogin
         /// </summary>
         public void UpdataConnectsns()
         {
-            List<Login1JosnConnestList> conList = (Application.Current as App).login.data.connect_list.ToList();
-            int num = conList.Count();
-            for (int i = 0; i < num; i++)
+            List<Login1JosnConnestList> connectList = (Application.Current as App).login.data.connect_list.ToList();
+            int count = connectList.Count();
+            for (int i = 0; i < count; i++)
             {
-                Login1JosnConnestList con = conList[i];
-                if (con.en == ntype)
+                Login1JosnConnestList connect = connectList[i];
+                if (connect.en == ntype)
                 {
-                    con.is_connected = "1";
+                    connect.is_connected = "1";
                     break;
                 }
             }
