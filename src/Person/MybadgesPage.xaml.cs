@@ -69,10 +69,10 @@ namespace syvinor.Person
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int assignID = int.Parse(id);
+            int imageId = int.Parse(id);
             for (int i = 0; i < badgeListItems.Count; i++)
             {
-                if (assignID == badgeListItems[i].BadgeImgId)
+                if (imageId == badgeListItems[i].BadgeImgId)
                 {
                     badgeListItems[i].BadgeImg = bmp;
                     return;
@@ -86,16 +86,16 @@ namespace syvinor.Person
             int count = badgeListJosn.data.data.Count();
             for (int i = 0; i < count; i++)
             {
-                BadgeListJosnDataData temp = badgeListJosn.data.data[i];
-                hello.Misc.BadgeListItem badgeTemp = new BadgeListItem();
-                if (temp.thumbnail_url.Length > 0)
+                BadgeListJosnDataData badge = badgeListJosn.data.data[i];
+                hello.Misc.BadgeListItem badgeItem = new BadgeListItem();
+                if (badge.thumbnail_url.Length > 0)
                 {
-                    badgeTemp.BadgeImgId = app.netImg.AddRequest(temp.thumbnail_url,this);
+                    badgeItem.BadgeImgId = app.netImg.AddRequest(badge.thumbnail_url,this);
                 }
-                badgeTemp.BageText = temp.badge_level_name;
-                badgeTemp.Bagetime = temp.create_date;
-                badgeTemp.UpgradeDesc = temp.upgrade_desc;
-                badgeListItems.Add(badgeTemp); 
+                badgeItem.BageText = badge.badge_level_name;
+                badgeItem.Bagetime = badge.create_date;
+                badgeItem.UpgradeDesc = badge.upgrade_desc;
+                badgeListItems.Add(badgeItem); 
             }
             this.Badgelist.ItemsSource = badgeListItems;
         }
