@@ -26,7 +26,7 @@ namespace syvinor.Person
         private string personId;
         private int offset = 0;
         private PlaceListJosn placeListJosn = null;
-        private PlaceListJosn temJosn = null;
+        private PlaceListJosn nextPageJosn = null;
         #endregion
 
         #region 成员
@@ -48,7 +48,7 @@ namespace syvinor.Person
             if (this.NavigationContext.QueryString.Count > 0&&placeListJosn==null)
             {
                 personId = this.NavigationContext.QueryString["id"].ToString();
-                app.netWork.GetPlaceList(personId, 20, offset, this);
+                app.netWork.GetPlaceList(personId, ConstData.PLACE_LIST_NUM, offset, this);
                 this.ApplicationBar.IsVisible = false;
             }
         }
@@ -67,18 +67,18 @@ namespace syvinor.Person
                 else
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(PlaceListJosn));
-                    temJosn = (PlaceListJosn)ser.ReadObject(str);
+                    nextPageJosn = (PlaceListJosn)ser.ReadObject(str);
                     int placeCount = placeListJosn.data.array.Count();
-                    int temCount= temJosn.data.array.Count();
-                    PlaceListJosnDataArray[] temArray = new PlaceListJosnDataArray[placeCount + temCount];
+                    int nextPageCount= nextPageJosn.data.array.Count();
+                    PlaceListJosnDataArray[] allPlaces = new PlaceListJosnDataArray[placeCount + nextPageCount];
 
-                    placeListJosn.data.array.CopyTo(temArray, 0);
-                    for (int i = placeCount; i < placeCount + temCount; i++)
+                    placeListJosn.data.array.CopyTo(allPlaces, 0);
+                    for (int i = placeCount; i < placeCount + nextPageCount; i++)
                     {
-                        temArray[i] = temJosn.data.array[i - placeCount];
+                        allPlaces[i] = nextPageJosn.data.array[i - placeCount];
                     }
-                    placeListJosn.data.array = temArray;
-                    placeListJosn.data.havenextpage = temJosn.data.havenextpage;
+                    placeListJosn.data.array = allPlaces;
+                    placeListJosn.data.havenextpage = nextPageJosn.data.havenextpage;
 
                 }
                 this.ApplicationBar.IsVisible = true;
@@ -96,13 +96,13 @@ namespace syvinor.Person
         private void InitializePlaceList()
         {
             placeListItems.Clear();
-            int i = 20 > (placeListJosn.data.array.Count() - offset) ? (placeListJosn.data.array.Count() - offset) : 20;
-            for (int k = offset; k < i + offset; k++)
+            int pageCount = ConstData.PLACE_LIST_NUM > (placeListJosn.data.array.Count() - offset) ? (placeListJosn.data.array.Count() - offset) : ConstData.PLACE_LIST_NUM;
+            for (int k = offset; k < pageCount + offset; k++)
             {
-                PlaceListJosnDataArray temPlaceList = placeListJosn.data.array[k];
-                PopularListItem temPopularListItem = new PopularListItem();
-                temPopularListItem.ImageId = app.netImg.AddRequest(temPlaceList.thumbnail_url, this);
-                placeListItems.Add(temPopularListItem);
+                PlaceListJosnDataArray place = placeListJosn.data.array[k];
+                PopularListItem placeItem = new PopularListItem();
+                placeItem.ImageId = app.netImg.AddRequest(place.thumbnail_url, this);
+                placeListItems.Add(placeItem);
             }
             this.placelist.ItemsSource = placeListItems;
         }
@@ -126,14 +126,14 @@ namespace syvinor.Person
                 return;
             if (this.placelist.SelectedIndex < 0)
                 return;
-            int i = this.placelist.SelectedIndex;
+            int index = this.placelist.SelectedIndex;
             this.placelist.SelectedIndex = -1;
-            i += offset;
-            if (i > placeListJosn.data.array.Count())
+            index += offset;
+            if (index > placeListJosn.data.array.Count())
                 return;
             string url;
             url = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
-            url += placeListJosn.data.array[i].id;
+            url += placeListJosn.data.array[index].id;
             PhoneApplicationFrame rootFrame;
             rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
             rootFrame.Navigate(new Uri(url, UriKind.Relative));
@@ -141,9 +141,9 @@ namespace syvinor.Person
 
         private void ApplicationBarIconBack_Click(object sender, EventArgs e)
         {
-            if (offset >= 20)
+            if (offset >= ConstData.PLACE_LIST_NUM)
             {
-                offset -= 20;
+                offset -= ConstData.PLACE_LIST_NUM;
                 InitializePlaceList();
             }
             else
@@ -155,14 +155,14 @@ namespace syvinor.Person
         private void ApplicationBarIconNext_Click(object sender, EventArgs e)
         {
             int total = int.Parse(placeListJosn.data.total);
-            if (placeListJosn.data.havenextpage == "true" && offset + 20 >= placeListJosn.data.array.Count())
+            if (placeListJosn.data.havenextpage == "true" && offset + ConstData.PLACE_LIST_NUM >= placeListJosn.data.array.Count())
             {
-                offset += 20;
-                app.netWork.GetPlaceList(personId,20, offset, this);
+                offset += ConstData.PLACE_LIST_NUM;
+                app.netWork.GetPlaceList(personId,ConstData.PLACE_LIST_NUM, offset, this);
             }
-            else if (offset + 20 < total)
+            else if (offset + ConstData.PLACE_LIST_NUM < total)
             {
-                offset += 20;
+                offset += ConstData.PLACE_LIST_NUM;
                 InitializePlaceList();
             }
             else
