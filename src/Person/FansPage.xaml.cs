@@ -17,7 +17,7 @@ namespace syvinor.Person
     {
         FansListJosn fansJosn;
         App app = Application.Current as App;
-        private System.Collections.ObjectModel.ObservableCollection<hello.Misc.StarItem> messageItems1 =
+        private System.Collections.ObjectModel.ObservableCollection<hello.Misc.StarItem> fansItems =
                      new System.Collections.ObjectModel.ObservableCollection<hello.Misc.StarItem>();
 
         private ProgressBar bar;
@@ -61,7 +61,7 @@ namespace syvinor.Person
                 {
                     bar.Visibility = Visibility.Visible;
 
-                    fansRequest = app.netWork.GetFansList(personId, 10, 0, this);
+                    fansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, 0, this);
 
                 }
             }
@@ -91,18 +91,18 @@ namespace syvinor.Person
                 {
                     System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                               new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn tmpFansList = (FansListJosn)ser.ReadObject(str);
-                    fansJosn.data.havenextpage = tmpFansList.data.havenextpage;
+                    FansListJosn moreFans = (FansListJosn)ser.ReadObject(str);
+                    fansJosn.data.havenextpage = moreFans.data.havenextpage;
 
-                    int newSize = tmpFansList.data.array.Count() + fansJosn.data.array.Count();
+                    int newSize = moreFans.data.array.Count() + fansJosn.data.array.Count();
                     var newArray = new FansListJosnDataData[newSize];
 
                     fansJosn.data.array.CopyTo(newArray, 0);
 
-                    int tmpArraySize = fansJosn.data.array.Count();
-                    for (int i = tmpArraySize; i < newSize; i++)
+                    int oldSize = fansJosn.data.array.Count();
+                    for (int i = oldSize; i < newSize; i++)
                     {
-                        newArray[i] = tmpFansList.data.array[i - tmpArraySize];
+                        newArray[i] = moreFans.data.array[i - oldSize];
                     }
 
                     fansJosn.data.array = newArray;
@@ -127,7 +127,7 @@ namespace syvinor.Person
             if (isRefresh)
             {
                 fansOffset = 0;
-                messageItems1.Clear();
+                fansItems.Clear();
             }
 
             var count = fansJosn.data.array.Count();
@@ -159,21 +159,21 @@ namespace syvinor.Person
                 }
                 
                 starItem.ImageId = app.netImg.AddRequest(item.thumbnail_url, this);
-                messageItems1.Add(starItem);
+                fansItems.Add(starItem);
             }
 
-            Fanslist.ItemsSource = messageItems1;
+            Fanslist.ItemsSource = fansItems;
 
         }
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            int id1 = int.Parse(id);
-            for (int i = 0; i < messageItems1.Count; i++)
+            int imageId = int.Parse(id);
+            for (int i = 0; i < fansItems.Count; i++)
             {
-                if (id1 == messageItems1[i].ImageId)
+                if (imageId == fansItems[i].ImageId)
                 {
-                    this.messageItems1[i].Image = bmp;
+                    this.fansItems[i].Image = bmp;
                     break;
                 }
             }
@@ -201,10 +201,10 @@ namespace syvinor.Person
             string userId = fansJosn.data.array[index].user_id;
             addFellowRequest = app.netWork.AddFellow(userId, this);
 
-            messageItems1[index].showAdd = Visibility.Collapsed;
-            messageItems1[index].showFellowed = Visibility.Visible;
+            fansItems[index].showAdd = Visibility.Collapsed;
+            fansItems[index].showFellowed = Visibility.Visible;
 
-            Fanslist.ItemsSource = messageItems1;
+            Fanslist.ItemsSource = fansItems;
         }
 
         private void Fellow2_Click(object sender, RoutedEventArgs e)
@@ -229,10 +229,10 @@ namespace syvinor.Person
             string userId = fansJosn.data.array[index].user_id;
             delFellowRequest = app.netWork.DelFollow(userId, this);
 
-            messageItems1[index].showAdd = Visibility.Visible;
-            messageItems1[index].showFellowed = Visibility.Collapsed;
+            fansItems[index].showAdd = Visibility.Visible;
+            fansItems[index].showFellowed = Visibility.Collapsed;
 
-            Fanslist.ItemsSource = messageItems1;
+            Fanslist.ItemsSource = fansItems;
         }
 
         private void refreshPanel_RefreshRequested(object sender, EventArgs e)
@@ -240,7 +240,7 @@ namespace syvinor.Person
             refreshPanel.IsRefreshing = true;
             bar.Visibility = Visibility.Visible;
 
-            fansRequest = app.netWork.GetFansList(personId, 10, 0, this);
+            fansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, 0, this);
 
             refreshPanel.IsRefreshing = false;
         }
@@ -264,7 +264,7 @@ namespace syvinor.Person
             fansOffset = fansJosn.data.array.Count();
 
             bar.Visibility = Visibility.Visible;
-            addFansRequest = app.netWork.GetFansList(personId, 10, fansOffset, this);
+            addFansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, fansOffset, this);
 
             refreshPanel.IsRefreshing = false;
         }
@@ -278,7 +278,7 @@ namespace syvinor.Person
                 return;
             }
 
-            if (messageItems1.Count() == 0 || Fanslist.SelectedIndex < 0)
+            if (fansItems.Count() == 0 || Fanslist.SelectedIndex < 0)
             {
                 return;
             }
