@@ -17,7 +17,7 @@ namespace syvinor.Person
     {
         
         private App app = Application.Current as App;
-        private ObservableCollection<hello.Misc.StarItem> messageItems1 = new ObservableCollection<hello.Misc.StarItem>();
+        private ObservableCollection<hello.Misc.StarItem> followItems = new ObservableCollection<hello.Misc.StarItem>();
 
         private FansListJosn followJosn;
         private ProgressBar bar;
@@ -29,7 +29,7 @@ namespace syvinor.Person
         private int addListRequest;
         private int addFellowRequest;
         private int delFellowRequest;
-        private int fansOffset;
+        private int followOffset;
         private string personId;
 
         // 构造函数
@@ -85,19 +85,19 @@ namespace syvinor.Person
                 else if (id == addListRequest)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn temp = (FansListJosn)ser.ReadObject(str);
-                    this.followJosn.data.havenextpage = temp.data.havenextpage;
+                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(str);
+                    this.followJosn.data.havenextpage = moreFollows.data.havenextpage;
 
-                    int count = temp.data.array.Count() + this.followJosn.data.array.Count();
-                    FansListJosnDataData[] tempIntArr = new FansListJosnDataData[count];
-                    this.followJosn.data.array.CopyTo(tempIntArr, 0);
+                    int count = moreFollows.data.array.Count() + this.followJosn.data.array.Count();
+                    FansListJosnDataData[] allFollows = new FansListJosnDataData[count];
+                    this.followJosn.data.array.CopyTo(allFollows, 0);
 
                     int countOld = this.followJosn.data.array.Count();
                     for (int i = countOld; i < count; i++)
                     {
-                        tempIntArr[i] = temp.data.array[i - countOld];
+                        allFollows[i] = moreFollows.data.array[i - countOld];
                     }
-                    this.followJosn.data.array = tempIntArr;
+                    this.followJosn.data.array = allFollows;
 
                     this.InitializeFansList(false);
                     this.bar.Visibility = Visibility.Collapsed;
@@ -105,19 +105,19 @@ namespace syvinor.Person
                 else if (id == MorefollowRequest)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn temp = (FansListJosn)ser.ReadObject(str);
-                    this.followJosn.data.havenextpage = temp.data.havenextpage;
+                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(str);
+                    this.followJosn.data.havenextpage = moreFollows.data.havenextpage;
 
-                    int count = temp.data.array.Count() + this.followJosn.data.array.Count();
-                    FansListJosnDataData[] tempIntArr = new FansListJosnDataData[count];
-                    this.followJosn.data.array.CopyTo(tempIntArr, 0);
+                    int count = moreFollows.data.array.Count() + this.followJosn.data.array.Count();
+                    FansListJosnDataData[] allFollows = new FansListJosnDataData[count];
+                    this.followJosn.data.array.CopyTo(allFollows, 0);
 
                     int countOld = this.followJosn.data.array.Count();
                     for (int i = countOld; i < count; i++)
                     {
-                        tempIntArr[i] = temp.data.array[i - countOld];
+                        allFollows[i] = moreFollows.data.array[i - countOld];
                     }
-                    this.followJosn.data.array = tempIntArr;
+                    this.followJosn.data.array = allFollows;
 
                     this.InitializeFansList(true);
                     this.bar.Visibility = Visibility.Collapsed;
@@ -142,25 +142,25 @@ namespace syvinor.Person
         
             if (isRefresh == true)
             {
-                this.fansOffset = 0;
-                this.messageItems1.Clear();
+                this.followOffset = 0;
+                this.followItems.Clear();
             }
             int count = followJosn.data.array.Count();
-            for (int i = fansOffset; i < count; i++)
+            for (int i = followOffset; i < count; i++)
             {
-                FansListJosnDataData temp = followJosn.data.array[i];
+                FansListJosnDataData followed = followJosn.data.array[i];
                 hello.Misc.StarItem star = new hello.Misc.StarItem();
-                star.TextOne = " " + temp.locdesc + " " + temp.age;
-                star.TextThree = temp.display_name;
-                if (temp.gender == AppResource.Male)
+                star.TextOne = " " + followed.locdesc + " " + followed.age;
+                star.TextThree = followed.display_name;
+                if (followed.gender == AppResource.Male)
                 {
                     star.Gender = new BitmapImage(new Uri("../Images/people_male.png", UriKind.Relative));
                 }
-                if (temp.gender == AppResource.Female)
+                if (followed.gender == AppResource.Female)
                 {
                     star.Gender = new BitmapImage(new Uri("../Images/people_female.png", UriKind.Relative));
                 }
-                if (temp.isfollow == "true")
+                if (followed.isfollow == "true")
                 {
                     star.showAdd = Visibility.Collapsed;
                     star.showFellowed = Visibility.Visible;
@@ -170,21 +170,21 @@ namespace syvinor.Person
                     star.showAdd = Visibility.Visible;
                     star.showFellowed = Visibility.Collapsed;
                 }
-                star.ImageId = app.netImg.AddRequest(temp.thumbnail_url, this as Misc.INetImgCallback);
-                messageItems1.Add(star);
+                star.ImageId = app.netImg.AddRequest(followed.thumbnail_url, this);
+                followItems.Add(star);
                 
             }
-            this.Followlist.ItemsSource = this.messageItems1;
+            this.Followlist.ItemsSource = this.followItems;
         }
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-                   int assignID = int.Parse(id);
-                   for (int i = 0; i < messageItems1.Count; i++)
+                   int imageId = int.Parse(id);
+                   for (int i = 0; i < followItems.Count; i++)
                    {
-                       if (assignID == messageItems1[i].ImageId)
+                       if (imageId == followItems[i].ImageId)
                        {
-                           messageItems1[i].Image = bmp;
+                           followItems[i].Image = bmp;
                            return;
                        }
                    }
@@ -201,17 +201,17 @@ namespace syvinor.Person
             var parent6 = System.Windows.Media.VisualTreeHelper.GetParent(parent5);
             var parent7 = System.Windows.Media.VisualTreeHelper.GetParent(parent6);
             var parent8 = System.Windows.Media.VisualTreeHelper.GetParent(parent7);
-            ListBoxItem NewListBoxItem = System.Windows.Media.VisualTreeHelper.GetParent(parent4) as ListBoxItem;
-            int selectIndex = Followlist.ItemContainerGenerator.IndexFromContainer(NewListBoxItem);
+            ListBoxItem listBoxItem = System.Windows.Media.VisualTreeHelper.GetParent(parent4) as ListBoxItem;
+            int selectIndex = Followlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (Followlist == null || selectIndex < 0 || selectIndex >= followJosn.data.array.Count())
             {
                 return;
             }
             string userId = followJosn.data.array[selectIndex].user_id;
             addFellowRequest = app.netWork.AddFellow(userId, this);
-            this.messageItems1[selectIndex].showAdd = Visibility.Collapsed;
-            this.messageItems1[selectIndex].showFellowed = Visibility.Visible;
-            this.Followlist.ItemsSource = this.messageItems1;
+            this.followItems[selectIndex].showAdd = Visibility.Collapsed;
+            this.followItems[selectIndex].showFellowed = Visibility.Visible;
+            this.Followlist.ItemsSource = this.followItems;
         }
 
         private void Fellow2_Click(object sender, RoutedEventArgs e)
@@ -225,17 +225,17 @@ namespace syvinor.Person
             var parent6 = System.Windows.Media.VisualTreeHelper.GetParent(parent5);
             var parent7 = System.Windows.Media.VisualTreeHelper.GetParent(parent6);
             var parent8 = System.Windows.Media.VisualTreeHelper.GetParent(parent7);
-            ListBoxItem NewListBoxItem = System.Windows.Media.VisualTreeHelper.GetParent(parent4) as ListBoxItem;
-            int selectIndex = Followlist.ItemContainerGenerator.IndexFromContainer(NewListBoxItem);
+            ListBoxItem listBoxItem = System.Windows.Media.VisualTreeHelper.GetParent(parent4) as ListBoxItem;
+            int selectIndex = Followlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (Followlist == null || selectIndex < 0 || selectIndex >= followJosn.data.array.Count())
             {
                 return;
             }
             string userId = followJosn.data.array[selectIndex].user_id;
             delFellowRequest = app.netWork.DelFollow(userId, this);
-            this.messageItems1[selectIndex].showAdd = Visibility.Visible;
-            this.messageItems1[selectIndex].showFellowed = Visibility.Collapsed;
-            this.Followlist.ItemsSource = this.messageItems1;
+            this.followItems[selectIndex].showAdd = Visibility.Visible;
+            this.followItems[selectIndex].showFellowed = Visibility.Collapsed;
+            this.Followlist.ItemsSource = this.followItems;
         }
 
         private void refreshPanel_RefreshRequested(object sender, EventArgs e)
@@ -250,7 +250,7 @@ namespace syvinor.Person
         {
             this.refreshPanel.IsRefreshing = true;
 
-            if (Followlist == null || followJosn == null || fansOffset >= followJosn.data.array.Count() || followJosn.data.havenextpage == "false")
+            if (Followlist == null || followJosn == null || followOffset >= followJosn.data.array.Count() || followJosn.data.havenextpage == "false")
             {
                 if (followJosn != null && followJosn.data.havenextpage == "false")
                 {
@@ -259,9 +259,9 @@ namespace syvinor.Person
                 this.refreshPanel.IsRefreshing = false;
                 return;
             }
-            fansOffset = followJosn.data.array.Count();
+            followOffset = followJosn.data.array.Count();
             bar.Visibility = Visibility.Visible;
-            addListRequest = app.netWork.GetFollowList(personId, 10, fansOffset, this);
+            addListRequest = app.netWork.GetFollowList(personId, 10, followOffset, this);
             this.refreshPanel.IsRefreshing = false;
         }
 
@@ -271,16 +271,16 @@ namespace syvinor.Person
             {
                 return;
             }
-            if (messageItems1.Count() == 0 || Followlist.SelectedIndex < 0)
+            if (followItems.Count() == 0 || Followlist.SelectedIndex < 0)
             {
                 return;
             }
             int selectIndex = Followlist.SelectedIndex;
             Followlist.SelectedIndex = -1;
 
-            FansListJosnDataData temp = followJosn.data.array[selectIndex];
+            FansListJosnDataData followed = followJosn.data.array[selectIndex];
             string url = "/Person/OtherPersonPage.xaml?id=";
-                url += temp.user_id;
+                url += followed.user_id;
             PhoneApplicationFrame rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
             rootFrame.Navigate(new Uri(url, UriKind.Relative));
         }
