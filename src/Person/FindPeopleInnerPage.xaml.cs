@@ -16,7 +16,7 @@ namespace syvinor.Person
 {
     public partial class FindPeopleInnerPage : PhoneApplicationPage, INetCallBack, Misc.INetImgCallback
     {
-        private System.Collections.ObjectModel.ObservableCollection<hello.Misc.MessageItem> UserDataItem =
+        private System.Collections.ObjectModel.ObservableCollection<hello.Misc.MessageItem> userItems =
                                  new System.Collections.ObjectModel.ObservableCollection<hello.Misc.MessageItem>();
 
         App app = Application.Current as App;
@@ -24,7 +24,7 @@ namespace syvinor.Person
         int addRequestId;
         int offset;
         string searchKey;
-        UserJson UserData;
+        UserJson userJson;
         private bool isBack;
 
         private System.Windows.Controls.ProgressBar bar;
@@ -88,8 +88,8 @@ namespace syvinor.Person
 
         private void BuildApplicationBar()
         {
-            var appBarMenuBtn1 = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
-            appBarMenuBtn1.Text = AppResource.Refresh;
+            var refreshButton = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
+            refreshButton.Text = AppResource.Refresh;
         }
 
         void SetAddMoreVisible(bool isVisible)
@@ -113,7 +113,7 @@ namespace syvinor.Person
             {
                 System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                           new DataContractJsonSerializer(typeof(UserJson));
-                UserData = (UserJson)ser.ReadObject(str);
+                userJson = (UserJson)ser.ReadObject(str);
                 InitializeUsers(true);
             }
 
@@ -121,22 +121,22 @@ namespace syvinor.Person
             {
                 System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                     new DataContractJsonSerializer(typeof(UserJson));
-                UserJson tmpUserData = (UserJson)ser.ReadObject(str);
-                offset = UserData.data.peoplearray.Count();
+                UserJson moreUsers = (UserJson)ser.ReadObject(str);
+                offset = userJson.data.peoplearray.Count();
 
-                UserData.data.havenextpage = tmpUserData.data.havenextpage;
+                userJson.data.havenextpage = moreUsers.data.havenextpage;
 
-                var newCount = UserData.data.peoplearray.Count() + tmpUserData.data.peoplearray.Count();
+                var newCount = userJson.data.peoplearray.Count() + moreUsers.data.peoplearray.Count();
                 var newArray = new UserJsonDatapeoplearray[newCount];
 
-                UserData.data.peoplearray.CopyTo(newArray, 0);
+                userJson.data.peoplearray.CopyTo(newArray, 0);
                 
-                for (int i = UserData.data.peoplearray.Count(); i < newCount; i++)
+                for (int i = userJson.data.peoplearray.Count(); i < newCount; i++)
                 {
-                    newArray[i] = tmpUserData.data.peoplearray[i - UserData.data.peoplearray.Count()];
+                    newArray[i] = moreUsers.data.peoplearray[i - userJson.data.peoplearray.Count()];
                 }
 
-                UserData.data.peoplearray = newArray;
+                userJson.data.peoplearray = newArray;
 
                 InitializeUsers(false);
             }
@@ -153,27 +153,27 @@ namespace syvinor.Person
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
-            var id1 = int.Parse(id);
-            for (int i = 0; i < UserDataItem.Count(); i++)
+            var imageId = int.Parse(id);
+            for (int i = 0; i < userItems.Count(); i++)
             {
-                if (id1 == UserDataItem[i].ImageId)
+                if (imageId == userItems[i].ImageId)
                 {
-                    this.UserDataItem[i].Image = bmp;
+                    this.userItems[i].Image = bmp;
                 }
             }
         }
 
-        public void InitializeUsers(bool isRefalsh)
+        public void InitializeUsers(bool isRefresh)
         {
-            if (UserData == null) return;
+            if (userJson == null) return;
 
-            if (isRefalsh)
+            if (isRefresh)
             {
                 offset = 0;
-                UserDataItem.Clear();
+                userItems.Clear();
             }
 
-            if (UserData.data.peoplearray.Count() <= 0)
+            if (userJson.data.peoplearray.Count() <= 0)
             {
                 MessageBox.Show(AppResource.SearchPictureNoPersonTips1);
                 if (this.NavigationService.CanGoBack)
@@ -183,10 +183,10 @@ namespace syvinor.Person
                 return;
             }
 
-            for (int i = offset; i < UserData.data.peoplearray.Count(); i++)
+            for (int i = offset; i < userJson.data.peoplearray.Count(); i++)
             {
                 hello.Misc.MessageItem msgItem = new hello.Misc.MessageItem();
-                UserJsonDatapeoplearray item = UserData.data.peoplearray[i];
+                UserJsonDatapeoplearray item = userJson.data.peoplearray[i];
                 msgItem.TextOne = item.username;
                 msgItem.TextThree = " " + item.locdesc + " " + item.birthday;
 
@@ -203,8 +203,8 @@ namespace syvinor.Person
                     msgItem.ImageId = app.netImg.AddRequest(item.userurl, this);
                 }
 
-                UserDataItem.Add(msgItem);
-                listUser.ItemsSource = UserDataItem;
+                userItems.Add(msgItem);
+                listUser.ItemsSource = userItems;
             }
         }
 
@@ -227,7 +227,7 @@ namespace syvinor.Person
             listUser.SelectedIndex = -1;
 
             string applicationUrl = "/Person/OtherPersonPage.xaml?id=";
-            applicationUrl += UserData.data.peoplearray[index].userid;
+            applicationUrl += userJson.data.peoplearray[index].userid;
 
             this.NavigationService.Navigate(new Uri(applicationUrl, UriKind.Relative));
         }
@@ -247,12 +247,12 @@ namespace syvinor.Person
 
         public void GetMoreUser()
         {
-            if (UserData == null)
+            if (userJson == null)
             {
                 return;
             }
-            var total = UserData.data.peoplearray.Count();
-            if (offset < total && UserData.data.havenextpage.CompareTo("true") == 0)
+            var total = userJson.data.peoplearray.Count();
+            if (offset < total && userJson.data.havenextpage.CompareTo("true") == 0)
             {
                 bar.Visibility = Visibility.Visible;
                 SetAddMoreVisible(true);
@@ -263,26 +263,26 @@ namespace syvinor.Person
 
         private void listUser_ScrollingStateChanged(object sender, LazyListBox.ScrollingStateChangedEventArgs e)
         {
-            LazyListBox.LazyListBox lb = sender as LazyListBox.LazyListBox;
+            LazyListBox.LazyListBox listBox = sender as LazyListBox.LazyListBox;
 
-            if (lb != null && !lb.IsScrolling)
+            if (listBox != null && !listBox.IsScrolling)
             {
-                var childs = syvinor.Misc.ConstData.GetVisualChildCollection<ScrollBar>(lb);
-                foreach (var sb in childs)
+                var scrollBars = syvinor.Misc.ConstData.GetVisualChildCollection<ScrollBar>(listBox);
+                foreach (var scrollBar in scrollBars)
                 {
-                    var pos = sb.GetValue(RangeBase.ValueProperty);
-                    var entWidth = sb.GetValue(RangeBase.MaximumProperty);
+                    var valueObj = scrollBar.GetValue(RangeBase.ValueProperty);
+                    var maximumObj = scrollBar.GetValue(RangeBase.MaximumProperty);
 
-                    if (pos != null && entWidth != null)
+                    if (valueObj != null && maximumObj != null)
                     {
-                        double dPos = (double)pos;
-                        double dEntWidth = (double)entWidth;
+                        double value = (double)valueObj;
+                        double maximum = (double)maximumObj;
                         // it wont skip the first time
-                        if (dPos != 0)
+                        if (value != 0)
                         {
-                            var gap = dPos - dEntWidth;
+                            var gap = value - maximum;
 
-                            if (gap >= -1)//find the end of the lb
+                            if (gap >= -1)//find the end of the listBox
                             {
                                 GetMoreUser();
 
