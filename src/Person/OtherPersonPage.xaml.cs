@@ -45,7 +45,7 @@ namespace syvinor.Person
         private int blockId;
         private int unblockId;
         MyDetailJosn personDetail;
-        ObservableCollection<StarItem> fansItems1 = new ObservableCollection<StarItem>();
+        ObservableCollection<StarItem> fansItems = new ObservableCollection<StarItem>();
         private bool isUpdate = false;
         private int calendarRequestId;
         CalendarListJosn calendarListJosn;
@@ -55,17 +55,17 @@ namespace syvinor.Person
         int addFansRequest;
         FansListJosn followJosn;
         int followRequest;
-        int MorefollowRequest;
-        int moreoffset;
-        List<Image> pkgs = new List<Image>();
-        List<int> idPkgs = new List<int>();
+        int moreFollowRequest;
+        int followOffset;
+        List<Image> calendarImages = new List<Image>();
+        List<int> calendarImageIds = new List<int>();
         private App app = Application.Current as App;
-        ObservableCollection<StarItem> followItems1 = new ObservableCollection<StarItem>();
-        ObservableCollection<StarItem> visitorItems1 = new ObservableCollection<StarItem>();
+        ObservableCollection<StarItem> followItems = new ObservableCollection<StarItem>();
+        ObservableCollection<StarItem> visitorItems = new ObservableCollection<StarItem>();
         VisitorListJosn visitorJosn;
         int visitorId;
         int moreVisitorRequest;
-        int moreVisitoroffset;
+        int visitorOffset;
         ObservableCollection<BadgeListItem> badgeListItems = new ObservableCollection<BadgeListItem>();
         ProgressBar bar;
         ObservableCollection<CalendarListItem> calendarListItem = new ObservableCollection<CalendarListItem>();
@@ -235,20 +235,20 @@ namespace syvinor.Person
                 else if (addCalendarRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CalendarListJosn));
-                    CalendarListJosn temp = (CalendarListJosn)serializer.ReadObject(str);
-                    calendarListJosn.data.from_date = temp.data.from_date;
-                    calendarListJosn.data.havenextpage = temp.data.havenextpage;
-                    int tempCount1 = temp.data.data.Count();
-                    int tempCount2 = calendarListJosn.data.data.Count();
-                    int tempTotalCount = tempCount1 + tempCount2;
-                    CalendarListJosnDataData[] allArray = new CalendarListJosnDataData[tempTotalCount];
+                    CalendarListJosn moreDays = (CalendarListJosn)serializer.ReadObject(str);
+                    calendarListJosn.data.from_date = moreDays.data.from_date;
+                    calendarListJosn.data.havenextpage = moreDays.data.havenextpage;
+                    int newCount = moreDays.data.data.Count();
+                    int oldCount = calendarListJosn.data.data.Count();
+                    int totalCount = newCount + oldCount;
+                    CalendarListJosnDataData[] allArray = new CalendarListJosnDataData[totalCount];
                     calendarListJosn.data.data.CopyTo(allArray, 0);
-                    for (int i = tempCount2; i < tempTotalCount; i++)
+                    for (int i = oldCount; i < totalCount; i++)
                     {
-                        allArray[i] = temp.data.data[i - tempCount2];
+                        allArray[i] = moreDays.data.data[i - oldCount];
                     }
                     calendarListJosn.data.data = allArray;
-                    AddMyDetail(temp);
+                    AddMyDetail(moreDays);
                 }
                 else if (visitorId == id)
                 {
@@ -260,16 +260,16 @@ namespace syvinor.Person
                 else if (moreVisitorRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(VisitorListJosn));
-                    VisitorListJosn temp = (VisitorListJosn)serializer.ReadObject(str);
-                    moreVisitoroffset = visitorJosn.data.visitorarr.Count();
-                    visitorJosn.data.havenextpage = temp.data.havenextpage;
-                    int tempCount1 = temp.data.visitorarr.Count() + visitorJosn.data.visitorarr.Count();
-                    ClassDataModel.VisitorListJosnDataArrayItem[] allArray = new ClassDataModel.VisitorListJosnDataArrayItem[tempCount1];
+                    VisitorListJosn moreVisitors = (VisitorListJosn)serializer.ReadObject(str);
+                    visitorOffset = visitorJosn.data.visitorarr.Count();
+                    visitorJosn.data.havenextpage = moreVisitors.data.havenextpage;
+                    int totalCount = moreVisitors.data.visitorarr.Count() + visitorJosn.data.visitorarr.Count();
+                    ClassDataModel.VisitorListJosnDataArrayItem[] allArray = new ClassDataModel.VisitorListJosnDataArrayItem[totalCount];
                     visitorJosn.data.visitorarr.CopyTo(allArray, 0);
-                    int tempCount2 = visitorJosn.data.visitorarr.Count();
-                    for (int i = tempCount2; i < tempCount1; i++)
+                    int oldCount = visitorJosn.data.visitorarr.Count();
+                    for (int i = oldCount; i < totalCount; i++)
                     {
-                        allArray[i] = temp.data.visitorarr[i - tempCount2];
+                        allArray[i] = moreVisitors.data.visitorarr[i - oldCount];
                     }
                     visitorJosn.data.visitorarr = allArray;
                     InitializeVisitorList(false);
@@ -369,16 +369,16 @@ namespace syvinor.Person
                 else if (addFansRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn temp = (FansListJosn)serializer.ReadObject(str);
+                    FansListJosn moreFans = (FansListJosn)serializer.ReadObject(str);
                     fansOffset = fansJosn.data.array.Count();
-                    fansJosn.data.havenextpage = temp.data.havenextpage;
-                    int tempCount1=temp.data.array.Count()+fansJosn.data.array.Count();
-                    FansListJosnDataData[] allArray = new FansListJosnDataData[tempCount1];
+                    fansJosn.data.havenextpage = moreFans.data.havenextpage;
+                    int totalCount=moreFans.data.array.Count()+fansJosn.data.array.Count();
+                    FansListJosnDataData[] allArray = new FansListJosnDataData[totalCount];
                     fansJosn.data.array.CopyTo(allArray, 0);
-                    int tempCount2=fansJosn.data.array.Count();
-                    for (int i = tempCount2; i < tempCount1; i++)
+                    int oldCount=fansJosn.data.array.Count();
+                    for (int i = oldCount; i < totalCount; i++)
                     {
-                        allArray[i] = temp.data.array[i - tempCount2];
+                        allArray[i] = moreFans.data.array[i - oldCount];
                     }
                     fansJosn.data.array = allArray;
                     InitializeFansList(false);
@@ -400,19 +400,19 @@ namespace syvinor.Person
                     InitializeFollowList(true);
                     bar.Visibility = Visibility.Collapsed;
                 }
-                else if (MorefollowRequest == id)
+                else if (moreFollowRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn temp = (FansListJosn)serializer.ReadObject(str);
-                    followJosn.data.havenextpage = temp.data.havenextpage;
-                    moreoffset = followJosn.data.array.Count();
-                    int tempCount1 = temp.data.array.Count() + followJosn.data.array.Count();
-                    FansListJosnDataData[] allArray = new FansListJosnDataData[tempCount1];
+                    FansListJosn moreFollows = (FansListJosn)serializer.ReadObject(str);
+                    followJosn.data.havenextpage = moreFollows.data.havenextpage;
+                    followOffset = followJosn.data.array.Count();
+                    int totalCount = moreFollows.data.array.Count() + followJosn.data.array.Count();
+                    FansListJosnDataData[] allArray = new FansListJosnDataData[totalCount];
                     followJosn.data.array.CopyTo(allArray, 0);
-                    int tempCount2 = followJosn.data.array.Count();
-                    for (int i = tempCount2; i < tempCount1; i++)
+                    int oldCount = followJosn.data.array.Count();
+                    for (int i = oldCount; i < totalCount; i++)
                     {
-                        allArray[i] = temp.data.array[i - tempCount2];
+                        allArray[i] = moreFollows.data.array[i - oldCount];
                     }
                     followJosn.data.array = allArray;
                     InitializeFollowList(false);
@@ -449,7 +449,7 @@ namespace syvinor.Person
         }
         public void UpdataFollowList(int index,bool addFollow)
         {
-            if (index < 0 || index > followItems1.Count)
+            if (index < 0 || index > followItems.Count)
             {
                 return;
             }
@@ -459,14 +459,14 @@ namespace syvinor.Person
             }
             if (addFollow)
             {
-                followItems1[index].showAdd = Visibility.Collapsed;
-                followItems1[index].showFellowed = Visibility.Collapsed;
+                followItems[index].showAdd = Visibility.Collapsed;
+                followItems[index].showFellowed = Visibility.Collapsed;
                 followJosn.data.array[index].isfollow = "true";
             }
             else
             {
-                followItems1[index].showAdd = Visibility.Collapsed;
-                followItems1[index].showFellowed = Visibility.Collapsed;
+                followItems[index].showAdd = Visibility.Collapsed;
+                followItems[index].showFellowed = Visibility.Collapsed;
                 followJosn.data.array[index].isfollow = "false";
             }
             isUpdate = true;
@@ -476,7 +476,7 @@ namespace syvinor.Person
 
         public void UpdataFansList(int index, bool addFollow)
         {
-            if (index < 0 || index > fansItems1.Count)
+            if (index < 0 || index > fansItems.Count)
             {
                 return;
             }
@@ -486,14 +486,14 @@ namespace syvinor.Person
             }
             if (addFollow)
             {
-                fansItems1[index].showAdd = Visibility.Collapsed;
-                fansItems1[index].showFellowed = Visibility.Visible;
+                fansItems[index].showAdd = Visibility.Collapsed;
+                fansItems[index].showFellowed = Visibility.Visible;
                 fansJosn.data.array[index].isfollow = "true";
             }
             else
             {
-                fansItems1[index].showAdd = Visibility.Visible;
-                fansItems1[index].showFellowed = Visibility.Collapsed;
+                fansItems[index].showAdd = Visibility.Visible;
+                fansItems[index].showFellowed = Visibility.Collapsed;
                 fansJosn.data.array[index].isfollow = "false";
             }
             isUpdate = true;
@@ -582,45 +582,45 @@ namespace syvinor.Person
 
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {           
-                int tempId = int.Parse(id);
+                int imageId = int.Parse(id);
                 for (int i = 0; i < badgeListItems.Count; i++)
                 {
-                    if (tempId == badgeListItems[i].BadgeImgId)
+                    if (imageId == badgeListItems[i].BadgeImgId)
                     {
                         badgeListItems[i].BadgeImg = bmp;
                         return;
                     }
                 }
-                for (int i = 0; i < fansItems1.Count; i++)
+                for (int i = 0; i < fansItems.Count; i++)
                 {
-                    if (tempId == fansItems1[i].ImageId)
+                    if (imageId == fansItems[i].ImageId)
                     {
-                        fansItems1[i].Image = bmp;
+                        fansItems[i].Image = bmp;
                         return;
                     }
                 }
-                for (int i = 0; i < followItems1.Count; i++)
+                for (int i = 0; i < followItems.Count; i++)
                 {
-                    if (tempId == followItems1[i].ImageId)
+                    if (imageId == followItems[i].ImageId)
                     {
-                        followItems1[i].Image = bmp;
+                        followItems[i].Image = bmp;
                         return;
                     }
                 }
-                for (int i = 0; i < visitorItems1.Count; i++)
+                for (int i = 0; i < visitorItems.Count; i++)
                 {
-                    if (tempId == visitorItems1[i].ImageId)
+                    if (imageId == visitorItems[i].ImageId)
                     {
-                        visitorItems1[i].Image = bmp;
+                        visitorItems[i].Image = bmp;
                         return;
                     }
                 }
 
-                for (int i = 0; i < idPkgs.Count(); i++)
+                for (int i = 0; i < calendarImageIds.Count(); i++)
                 {
-                    if (tempId == idPkgs[i])
+                    if (imageId == calendarImageIds[i])
                     {
-                        pkgs[i].Source = bmp;
+                        calendarImages[i].Source = bmp;
                         return;
                     }
                 }
@@ -634,11 +634,11 @@ namespace syvinor.Person
                 }
                 if (isRefresh)
                 {
-                    moreVisitoroffset = 0;
-                    visitorItems1.Clear();
+                    visitorOffset = 0;
+                    visitorItems.Clear();
                 }
-                int tempCount = visitorJosn.data.visitorarr.Count();
-                if (tempCount > 0)
+                int count = visitorJosn.data.visitorarr.Count();
+                if (count > 0)
                 {
                     VisitorList.Visibility = Visibility.Visible;
                     noVistitors.Visibility = Visibility.Collapsed;
@@ -648,36 +648,36 @@ namespace syvinor.Person
                     VisitorList.Visibility = Visibility.Collapsed;
                     noVistitors.Visibility = Visibility.Visible;
                 }
-                for (int i = moreVisitoroffset; i < tempCount; i++)
+                for (int i = visitorOffset; i < count; i++)
                 {
-                    ClassDataModel.VisitorListJosnDataArrayItem galleryData = visitorJosn.data.visitorarr[i];
+                    ClassDataModel.VisitorListJosnDataArrayItem visitor = visitorJosn.data.visitorarr[i];
                     StarItem item = new StarItem();
-                    item.TextOne = " " + galleryData.locdesc;
-                    item.TextThree = galleryData.name + " " + galleryData.age;
-                    item.VisitorTime = galleryData.viewedtime;
-                    if (galleryData.distance_android != "-1")
+                    item.TextOne = " " + visitor.locdesc;
+                    item.TextThree = visitor.name + " " + visitor.age;
+                    item.VisitorTime = visitor.viewedtime;
+                    if (visitor.distance_android != "-1")
                     {
-                       item.DistanceText = galleryData.distance_android;
+                       item.DistanceText = visitor.distance_android;
                     }
-                    if (galleryData.gender == AppResource.Male)
+                    if (visitor.gender == AppResource.Male)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_male.png", UriKind.Relative));
                     }
-                    if (galleryData.gender == AppResource.Female)
+                    if (visitor.gender == AppResource.Female)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_female.png", UriKind.Relative));
                     }
                     item.showAdd = Visibility.Collapsed;
                     item.showFellowed = Visibility.Collapsed;
                     item.Image = app.headPictrue;
-                    if (!string.IsNullOrEmpty(galleryData.thumbnail_url))
+                    if (!string.IsNullOrEmpty(visitor.thumbnail_url))
                     {
-                        item.ImageId = app.netImg1.AddRequest(galleryData.thumbnail_url, this);
+                        item.ImageId = app.netImg1.AddRequest(visitor.thumbnail_url, this);
                     }
-                    visitorItems1.Add(item);
+                    visitorItems.Add(item);
 
                 }
-                VisitorList.ItemsSource = visitorItems1;
+                VisitorList.ItemsSource = visitorItems;
                 if (isRefresh)
                 {
                     Dispatcher.BeginInvoke(() =>
@@ -701,11 +701,11 @@ namespace syvinor.Person
                 if (isRefresh)
                 {
                     wrapPanel.Children.Clear();
-                    pkgs.Clear();
-                    idPkgs.Clear();
+                    calendarImages.Clear();
+                    calendarImageIds.Clear();
                 }
-                int tempCount = calendarListJosn.data.data.Count();
-                if (tempCount > 0)
+                int count = calendarListJosn.data.data.Count();
+                if (count > 0)
                 {
                     picture.Visibility = Visibility.Visible;
                     nopicture.Visibility = Visibility.Collapsed;
@@ -715,31 +715,31 @@ namespace syvinor.Person
                     picture.Visibility = Visibility.Collapsed;
                     nopicture.Visibility = Visibility.Visible;
                 }
-                for (int i = 0; i < tempCount; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    CalendarListItem tempListItem = new CalendarListItem();
-                    CalendarListJosnDataData tempData = calendarListJosn.data.data[i];
-                    syvinor.Controls.TimeStackPanelControl TimeStackPanel = new syvinor.Controls.TimeStackPanelControl();
-                    TimeStackPanel.SetTextValue(tempData.day, tempData.week, tempData.year);
-                    wrapPanel.Children.Add(TimeStackPanel);
-                    tempListItem.Day = tempData.day;
-                    tempListItem.Year = tempData.year;
-                    tempListItem.Week = tempData.week;
-                    int tempCount1 = tempData.picture.Count();
-                    for (int j = 0; j < tempCount1; j++)
+                    CalendarListItem calendarItem = new CalendarListItem();
+                    CalendarListJosnDataData calendarDay = calendarListJosn.data.data[i];
+                    syvinor.Controls.TimeStackPanelControl timeStackPanel = new syvinor.Controls.TimeStackPanelControl();
+                    timeStackPanel.SetTextValue(calendarDay.day, calendarDay.week, calendarDay.year);
+                    wrapPanel.Children.Add(timeStackPanel);
+                    calendarItem.Day = calendarDay.day;
+                    calendarItem.Year = calendarDay.year;
+                    calendarItem.Week = calendarDay.week;
+                    int pictureCount = calendarDay.picture.Count();
+                    for (int j = 0; j < pictureCount; j++)
                     {
-                        Image tempImage = new Image();
-                        tempImage.Margin = new Thickness(5, 5, 5, 5);
-                        tempImage.Width = 100;
-                        tempImage.Height = 100;
-                        tempImage.Source = app.placefilled100;
-                         int addPicture = app.netImg1.AddRequest(tempData.picture[j].thumbnail_url, this);
-                        pkgs.Add(tempImage);
-                        idPkgs.Add(addPicture);
-                        tempImage.Tag = tempData.picture[j].id;
-                        GestureListener gesListener = GestureService.GetGestureListener(tempImage);
+                        Image pictureImage = new Image();
+                        pictureImage.Margin = new Thickness(5, 5, 5, 5);
+                        pictureImage.Width = 100;
+                        pictureImage.Height = 100;
+                        pictureImage.Source = app.placefilled100;
+                         int pictureRequestId = app.netImg1.AddRequest(calendarDay.picture[j].thumbnail_url, this);
+                        calendarImages.Add(pictureImage);
+                        calendarImageIds.Add(pictureRequestId);
+                        pictureImage.Tag = calendarDay.picture[j].id;
+                        GestureListener gesListener = GestureService.GetGestureListener(pictureImage);
                         gesListener.Tap += new EventHandler<GestureEventArgs>(WrapPanelSample_Tap);
-                        wrapPanel.Children.Add(tempImage);
+                        wrapPanel.Children.Add(pictureImage);
 
 
                         
@@ -831,8 +831,8 @@ namespace syvinor.Person
                 {
                     pictureTitle.SetPersonAdd(string.Empty);
                 }
-                string tempShorm = personDetail.data.about_me.Trim();
-                if (string.IsNullOrEmpty(tempShorm))
+                string aboutMe = personDetail.data.about_me.Trim();
+                if (string.IsNullOrEmpty(aboutMe))
                 {
                     pictureTitle.SelfIntrodouct.Visibility = Visibility.Visible;
                     if (personId == app.login.data.USER_ID)
@@ -858,8 +858,8 @@ namespace syvinor.Person
                 MyPlaceBtn.SetBtnNum(personDetail.data.placecount);
                 if (personDetail.data.places.Count() > 0)
                 {
-                    int tempCount = personDetail.data.places.Count();
-                    for (int i = 0; i < tempCount; i++)
+                    int placeCount = personDetail.data.places.Count();
+                    for (int i = 0; i < placeCount; i++)
                     {
                         if (!string.IsNullOrEmpty(personDetail.data.places[i].thumbnail_url))
                         app.netImg1.AddRequest(personDetail.data.places[i].thumbnail_url, this.MyPlaceBtn.GetBtnImg(i));
@@ -882,10 +882,10 @@ namespace syvinor.Person
                 if (isRefresh)
                 {
                     fansOffset = 0;                
-                    fansItems1.Clear();
+                    fansItems.Clear();
                 }
-                int tempCount = fansJosn.data.array.Count();
-                if (tempCount > 0)
+                int count = fansJosn.data.array.Count();
+                if (count > 0)
                 {
                     FansList.Visibility = Visibility.Visible;
                     nofans.Visibility = Visibility.Collapsed;
@@ -895,28 +895,28 @@ namespace syvinor.Person
                     FansList.Visibility = Visibility.Collapsed;
                     nofans.Visibility = Visibility.Visible;
                 }
-                for (int i = fansOffset; i < tempCount; i++)
+                for (int i = fansOffset; i < count; i++)
                 {
-                    FansListJosnDataData galleryData = fansJosn.data.array[i];
+                    FansListJosnDataData fan = fansJosn.data.array[i];
                     StarItem item = new StarItem();
-                    item.TextOne = " " + galleryData.locdesc;
-                    item.TextThree = galleryData.display_name + " " + galleryData.age;
-                    if (galleryData.gender == AppResource.Male)
+                    item.TextOne = " " + fan.locdesc;
+                    item.TextThree = fan.display_name + " " + fan.age;
+                    if (fan.gender == AppResource.Male)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_male.png", UriKind.Relative));
                     }
-                    if (galleryData.gender == AppResource.Female)
+                    if (fan.gender == AppResource.Female)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_female.png", UriKind.Relative));
                     }
-                    if (galleryData.user_id == app.login.data.USER_ID)
+                    if (fan.user_id == app.login.data.USER_ID)
                     {
                         item.showAdd = Visibility.Collapsed;
                         item.showFellowed = Visibility.Collapsed;
                     }
                     else
                     {
-                        if (galleryData.isfollow == "true")
+                        if (fan.isfollow == "true")
                         {
                             item.showAdd = Visibility.Collapsed;
                             item.showFellowed = Visibility.Visible;
@@ -928,11 +928,11 @@ namespace syvinor.Person
                         }
                     }
                     item.Image = app.headPictrue;
-                    item.ImageId = app.netImg1.AddRequest(galleryData.thumbnail_url, this);
-                    fansItems1.Add(item);
+                    item.ImageId = app.netImg1.AddRequest(fan.thumbnail_url, this);
+                    fansItems.Add(item);
 
                 }
-                FansList.ItemsSource = fansItems1;                
+                FansList.ItemsSource = fansItems;                
                 if (isRefresh && !isUpdate)
                 {
                     Dispatcher.BeginInvoke(() =>
@@ -961,11 +961,11 @@ namespace syvinor.Person
                 }
                 if (isRefresh)
                 {
-                    moreoffset = 0;
-                    followItems1.Clear();
+                    followOffset = 0;
+                    followItems.Clear();
                 }
-                int tempCount = followJosn.data.array.Count();
-                if (tempCount > 0)
+                int count = followJosn.data.array.Count();
+                if (count > 0)
                 {
                     FellowList.Visibility = Visibility.Visible;
                     nofellow.Visibility = Visibility.Collapsed;
@@ -975,28 +975,28 @@ namespace syvinor.Person
                     FellowList.Visibility = Visibility.Collapsed;
                     nofellow.Visibility = Visibility.Visible;
                 }
-                for (int i = moreoffset; i < tempCount; i++)
+                for (int i = followOffset; i < count; i++)
                 {
-                    FansListJosnDataData galleryData = followJosn.data.array[i];
+                    FansListJosnDataData followed = followJosn.data.array[i];
                     StarItem item = new StarItem();
-                    item.TextOne = " " + galleryData.locdesc;
-                    item.TextThree = galleryData.display_name + " " + galleryData.age;
-                    if (galleryData.gender == AppResource.Male)
+                    item.TextOne = " " + followed.locdesc;
+                    item.TextThree = followed.display_name + " " + followed.age;
+                    if (followed.gender == AppResource.Male)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_male.png", UriKind.Relative));
                     }
-                    if (galleryData.gender == AppResource.Female)
+                    if (followed.gender == AppResource.Female)
                     {
                         item.Gender = new BitmapImage(new Uri("../Images/people_female.png", UriKind.Relative));
                     }
-                    if (galleryData.user_id == app.login.data.USER_ID)
+                    if (followed.user_id == app.login.data.USER_ID)
                     {
                         item.showAdd = Visibility.Collapsed;
                         item.showFellowed = Visibility.Collapsed;
                     }
                     else
                     {
-                        if (galleryData.isfollow == "true")
+                        if (followed.isfollow == "true")
                         {
                             item.showAdd = Visibility.Collapsed;
                             item.showFellowed = Visibility.Visible;
@@ -1008,11 +1008,11 @@ namespace syvinor.Person
                         }
                     }
                     item.Image = app.headPictrue;
-                    item.ImageId = app.netImg1.AddRequest(galleryData.thumbnail_url, this);
-                    followItems1.Add(item);
+                    item.ImageId = app.netImg1.AddRequest(followed.thumbnail_url, this);
+                    followItems.Add(item);
 
                 }
-                FellowList.ItemsSource = followItems1;                
+                FellowList.ItemsSource = followItems;                
                 if (isRefresh && !isUpdate)
                 {
                     Dispatcher.BeginInvoke(() =>
@@ -1039,32 +1039,32 @@ namespace syvinor.Person
                     return;
                 }
 
-                int tempCount = dataJosn.data.data.Count();
-                for (int i = 0; i < tempCount; i++)
+                int count = dataJosn.data.data.Count();
+                for (int i = 0; i < count; i++)
                 {
-                    CalendarListItem tempListItem = new CalendarListItem();
-                    CalendarListJosnDataData tempData = dataJosn.data.data[i];
-                    syvinor.Controls.TimeStackPanelControl TimeStackPanel = new syvinor.Controls.TimeStackPanelControl();
-                    TimeStackPanel.SetTextValue(tempData.day, tempData.week, tempData.year);
-                    wrapPanel.Children.Add(TimeStackPanel);
-                    tempListItem.Day = tempData.day;
-                    tempListItem.Year = tempData.year;
-                    tempListItem.Week = tempData.week;
-                    int tempCount1 = tempData.picture.Count();
-                    for (int j = 0; j < tempCount1; j++)
+                    CalendarListItem calendarItem = new CalendarListItem();
+                    CalendarListJosnDataData calendarDay = dataJosn.data.data[i];
+                    syvinor.Controls.TimeStackPanelControl timeStackPanel = new syvinor.Controls.TimeStackPanelControl();
+                    timeStackPanel.SetTextValue(calendarDay.day, calendarDay.week, calendarDay.year);
+                    wrapPanel.Children.Add(timeStackPanel);
+                    calendarItem.Day = calendarDay.day;
+                    calendarItem.Year = calendarDay.year;
+                    calendarItem.Week = calendarDay.week;
+                    int pictureCount = calendarDay.picture.Count();
+                    for (int j = 0; j < pictureCount; j++)
                     {
-                        Image tempImage = new Image();
-                        tempImage.Margin = new Thickness(5, 5, 5, 5);
-                        tempImage.Width = 100;
-                        tempImage.Height = 100;
-                        tempImage.Source = app.placefilled100;
-                        int addPicture = app.netImg1.AddRequest(tempData.picture[j].thumbnail_url, this);
-                        pkgs.Add(tempImage);
-                        idPkgs.Add(addPicture);
-                        tempImage.Tag = tempData.picture[j].id;
-                        GestureListener gesListener = GestureService.GetGestureListener(tempImage);
+                        Image pictureImage = new Image();
+                        pictureImage.Margin = new Thickness(5, 5, 5, 5);
+                        pictureImage.Width = 100;
+                        pictureImage.Height = 100;
+                        pictureImage.Source = app.placefilled100;
+                        int pictureRequestId = app.netImg1.AddRequest(calendarDay.picture[j].thumbnail_url, this);
+                        calendarImages.Add(pictureImage);
+                        calendarImageIds.Add(pictureRequestId);
+                        pictureImage.Tag = calendarDay.picture[j].id;
+                        GestureListener gesListener = GestureService.GetGestureListener(pictureImage);
                         gesListener.Tap += new EventHandler<GestureEventArgs>(WrapPanelSample_Tap);
-                        wrapPanel.Children.Add(tempImage);
+                        wrapPanel.Children.Add(pictureImage);
 
                     }
                 }
@@ -1113,7 +1113,7 @@ namespace syvinor.Person
                 return;
             }
             int addOffset = followJosn.data.array.Count();
-            if (moreoffset >= addOffset)
+            if (followOffset >= addOffset)
             {
                 return;
             }
@@ -1123,7 +1123,7 @@ namespace syvinor.Person
             }
             bar.Visibility = Visibility.Visible;
             SetAddMoreVisible(true);
-            MorefollowRequest = app.netWork.GetFollowList(personId, 10, addOffset, this);
+            moreFollowRequest = app.netWork.GetFollowList(personId, 10, addOffset, this);
 
         }
         public void AddVisitorList()
@@ -1133,7 +1133,7 @@ namespace syvinor.Person
                 return;
             }
             int addOffset = visitorJosn.data.visitorarr.Count();
-            if (moreVisitoroffset >= addOffset)
+            if (visitorOffset >= addOffset)
             {
                 return;
             }
@@ -1148,15 +1148,15 @@ namespace syvinor.Person
 
         void WrapPanelSample_Tap(object sender, GestureEventArgs e)
         {
-            Image temp = sender as Image;
-            if (temp == null)
+            Image picture = sender as Image;
+            if (picture == null)
             {
                 return;
             }
-            string Nav = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
-            Nav += temp.Tag;
+            string url = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
+            url += picture.Tag;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            frame.Navigate(new Uri(Nav, UriKind.Relative));
+            frame.Navigate(new Uri(url, UriKind.Relative));
         }
 
 
@@ -1237,9 +1237,9 @@ namespace syvinor.Person
             }
             if (personId == app.login.data.USER_ID)
             {
-                string Nav = "/Settings/SettingPage.xaml";
+                string url = "/Settings/SettingPage.xaml";
                 PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-                frame.Navigate(new Uri(Nav, UriKind.Relative));
+                frame.Navigate(new Uri(url, UriKind.Relative));
                 return;
             }
             if (personDetail.data.isfollow == "true")
@@ -1353,10 +1353,10 @@ namespace syvinor.Person
             {
                 return;
             }
-            string Nav = "/Message/ReplyMessage.xaml?id=";
-            Nav += personDetail.data.id;
+            string url = "/Message/ReplyMessage.xaml?id=";
+            url += personDetail.data.id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            frame.Navigate(new Uri(Nav, UriKind.Relative));
+            frame.Navigate(new Uri(url, UriKind.Relative));
         }
 
         private void ApplicationBarIconFollow_Click(object sender, EventArgs e)
@@ -1413,9 +1413,9 @@ namespace syvinor.Person
             DependencyObject itemsControl = VisualTreeHelper.GetParent(border2);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(itemsControl);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index1 = FansList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (fansJosn == null || index1 < 0 || index1 >= fansJosn.data.array.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FansList.ItemContainerGenerator.IndexFromContainer(container);
+            if (fansJosn == null || index < 0 || index >= fansJosn.data.array.Count())
             {
                 return;
             }
@@ -1424,9 +1424,9 @@ namespace syvinor.Person
                 return;
             }
             bar.Visibility = Visibility.Visible;
-            listIndex = index1;
-            string nUserId = fansJosn.data.array[index1].user_id;
-            addFollowListFansId = app.netWork.AddFellow(nUserId, this);
+            listIndex = index;
+            string userId = fansJosn.data.array[index].user_id;
+            addFollowListFansId = app.netWork.AddFellow(userId, this);
 
         }
 
@@ -1442,9 +1442,9 @@ namespace syvinor.Person
             DependencyObject itemsControl = VisualTreeHelper.GetParent(border2);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(itemsControl);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index1 = FansList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (fansJosn == null || index1 < 0 || index1 >= fansJosn.data.array.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FansList.ItemContainerGenerator.IndexFromContainer(container);
+            if (fansJosn == null || index < 0 || index >= fansJosn.data.array.Count())
             {
                 return;
             }
@@ -1453,9 +1453,9 @@ namespace syvinor.Person
                 return;
             }
             bar.Visibility = Visibility.Visible;
-            listIndex = index1;
-            string nUserId = fansJosn.data.array[index1].user_id;
-            delFollowListFansId = app.netWork.DelFollow(nUserId, this);
+            listIndex = index;
+            string userId = fansJosn.data.array[index].user_id;
+            delFollowListFansId = app.netWork.DelFollow(userId, this);
         }
 
         private void Fellow1_Click(object sender, RoutedEventArgs e)
@@ -1470,9 +1470,9 @@ namespace syvinor.Person
             DependencyObject itemsControl = VisualTreeHelper.GetParent(border2);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(itemsControl);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index1 = FellowList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (followJosn == null || index1 < 0 || index1 >= followJosn.data.array.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FellowList.ItemContainerGenerator.IndexFromContainer(container);
+            if (followJosn == null || index < 0 || index >= followJosn.data.array.Count())
             {                
                 return;
             }
@@ -1481,9 +1481,9 @@ namespace syvinor.Person
                 return;
             }
             bar.Visibility = Visibility.Visible;
-            listIndex = index1;
-            string nUserId = followJosn.data.array[index1].user_id;
-            addFollowListId = app.netWork.AddFellow(nUserId, this);
+            listIndex = index;
+            string userId = followJosn.data.array[index].user_id;
+            addFollowListId = app.netWork.AddFellow(userId, this);
         }
 
         private void Fellow2_Click(object sender, RoutedEventArgs e)
@@ -1498,9 +1498,9 @@ namespace syvinor.Person
             DependencyObject itemsControl = VisualTreeHelper.GetParent(border2);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(itemsControl);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index1 = FellowList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (followJosn == null || index1 < 0 || index1 >= followJosn.data.array.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FellowList.ItemContainerGenerator.IndexFromContainer(container);
+            if (followJosn == null || index < 0 || index >= followJosn.data.array.Count())
             {
                 return;
             }
@@ -1509,9 +1509,9 @@ namespace syvinor.Person
                 return;
             }
             bar.Visibility = Visibility.Visible;
-            listIndex = index1;
-            string nUserId = followJosn.data.array[index1].user_id;
-            delFollowListId = app.netWork.DelFollow(nUserId, this);
+            listIndex = index;
+            string userId = followJosn.data.array[index].user_id;
+            delFollowListId = app.netWork.DelFollow(userId, this);
         }
 
         private void FellowList_ScrollingStateChanged(object sender, ScrollingStateChangedEventArgs e)
@@ -1524,15 +1524,15 @@ namespace syvinor.Person
                     List<ScrollBar> scrollBars = ConstData.GetVisualChildCollection<ScrollBar>(listBox);
                     foreach (ScrollBar scrollBar in scrollBars)
                     {   
-                        object val = scrollBar.GetValue(RangeBase.ValueProperty);
-                        object val1 = scrollBar.GetValue(RangeBase.MaximumProperty);
-                        if (val != null && val1 != null)
+                        object valueObj = scrollBar.GetValue(RangeBase.ValueProperty);
+                        object maximumObj = scrollBar.GetValue(RangeBase.MaximumProperty);
+                        if (valueObj != null && maximumObj != null)
                         {                            
-                            double am = (double)val;
-                            double am1 = (double)val1;
-                            if (am != 0)
+                            double value = (double)valueObj;
+                            double maximum = (double)maximumObj;
+                            if (value != 0)
                             {
-                                double difference = am - am1;
+                                double difference = value - maximum;
                                 if (difference >= -0.1)
                                 {
                                     AddFollowList();
@@ -1554,15 +1554,15 @@ namespace syvinor.Person
                     List<ScrollBar> scrollBars = ConstData.GetVisualChildCollection<ScrollBar>(listBox);
                     foreach (ScrollBar scrollBar in scrollBars)
                     {
-                        object val = scrollBar.GetValue(RangeBase.ValueProperty);
-                        object val1 = scrollBar.GetValue(RangeBase.MaximumProperty);
-                        if (val != null && val1 != null)
+                        object valueObj = scrollBar.GetValue(RangeBase.ValueProperty);
+                        object maximumObj = scrollBar.GetValue(RangeBase.MaximumProperty);
+                        if (valueObj != null && maximumObj != null)
                         {
-                            double am = (double)val;
-                            double am1 = (double)val1;
-                            if (am != 0)
+                            double value = (double)valueObj;
+                            double maximum = (double)maximumObj;
+                            if (value != 0)
                             {
-                                double difference = am - am1;
+                                double difference = value - maximum;
                                 if (difference >= -0.1)
                                 {
                                     AddFansList();
@@ -1584,15 +1584,15 @@ namespace syvinor.Person
                     List<ScrollBar> scrollBars = ConstData.GetVisualChildCollection<ScrollBar>(listBox);
                     foreach (ScrollBar scrollBar in scrollBars)
                     {
-                        object val = scrollBar.GetValue(RangeBase.ValueProperty);
-                        object val1 = scrollBar.GetValue(RangeBase.MaximumProperty);
-                        if (val != null && val1 != null)
+                        object valueObj = scrollBar.GetValue(RangeBase.ValueProperty);
+                        object maximumObj = scrollBar.GetValue(RangeBase.MaximumProperty);
+                        if (valueObj != null && maximumObj != null)
                         {
-                            double am = (double)val;
-                            double am1 = (double)val1;
-                            if (am != 0)
+                            double value = (double)valueObj;
+                            double maximum = (double)maximumObj;
+                            if (value != 0)
                             {
-                                double difference = am - am1;
+                                double difference = value - maximum;
                                 if (difference >= -0.1)
                                 {
                                     AddVisitorList();
@@ -1613,21 +1613,21 @@ namespace syvinor.Person
             DependencyObject border1 = VisualTreeHelper.GetParent(stackPanel1);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(border1);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index = FellowList.ItemContainerGenerator.IndexFromContainer(temp);
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FellowList.ItemContainerGenerator.IndexFromContainer(container);
             if (followJosn == null || index < 0 || index >= followJosn.data.array.Count())
             {
                 return;
             }
-            FansListJosnDataData temp1 = followJosn.data.array[index];
-            if (temp1 == null)
+            FansListJosnDataData followed = followJosn.data.array[index];
+            if (followed == null)
             {
                 return;
             }
-            string Nav = "/Person/OtherPersonPage.xaml?id=";
-            Nav += temp1.user_id;
+            string url = "/Person/OtherPersonPage.xaml?id=";
+            url += followed.user_id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            frame.Navigate(new Uri(Nav, UriKind.Relative));
+            frame.Navigate(new Uri(url, UriKind.Relative));
         }
         private void FansHeadImageBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -1638,21 +1638,21 @@ namespace syvinor.Person
             DependencyObject border1 = VisualTreeHelper.GetParent(stackPanel1);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(border1);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index = FansList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (fansItems1 == null || index < 0 || index >= fansJosn.data.array.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = FansList.ItemContainerGenerator.IndexFromContainer(container);
+            if (fansItems == null || index < 0 || index >= fansJosn.data.array.Count())
             {
                 return;
             }
-            FansListJosnDataData temp1 = fansJosn.data.array[index];
-            if (temp1 == null)
+            FansListJosnDataData fan = fansJosn.data.array[index];
+            if (fan == null)
             {
                 return;
             }
-            string Nav = "/Person/OtherPersonPage.xaml?id=";
-            Nav += temp1.user_id;
+            string url = "/Person/OtherPersonPage.xaml?id=";
+            url += fan.user_id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            frame.Navigate(new Uri(Nav, UriKind.Relative));            
+            frame.Navigate(new Uri(url, UriKind.Relative));            
         }
         private void VisitorHeadImageBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -1663,21 +1663,21 @@ namespace syvinor.Person
             DependencyObject border1 = VisualTreeHelper.GetParent(stackPanel1);
             DependencyObject listBoxItem = VisualTreeHelper.GetParent(border1);
             DependencyObject selector = VisualTreeHelper.GetParent(listBoxItem);
-            ListBoxItem temp = VisualTreeHelper.GetParent(border1) as ListBoxItem;
-            int index = VisitorList.ItemContainerGenerator.IndexFromContainer(temp);
-            if (visitorItems1 == null || index < 0 || index >= visitorJosn.data.visitorarr.Count())
+            ListBoxItem container = VisualTreeHelper.GetParent(border1) as ListBoxItem;
+            int index = VisitorList.ItemContainerGenerator.IndexFromContainer(container);
+            if (visitorItems == null || index < 0 || index >= visitorJosn.data.visitorarr.Count())
             {
                 return;
             }
-            ClassDataModel.VisitorListJosnDataArrayItem temp1 = visitorJosn.data.visitorarr[index];
-            if (temp1 == null)
+            ClassDataModel.VisitorListJosnDataArrayItem visitor = visitorJosn.data.visitorarr[index];
+            if (visitor == null)
             {
                 return;
             }
-            string Nav = "/Person/OtherPersonPage.xaml?id=";
-            Nav += temp1.id;
+            string url = "/Person/OtherPersonPage.xaml?id=";
+            url += visitor.id;
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
-            frame.Navigate(new Uri(Nav, UriKind.Relative));            
+            frame.Navigate(new Uri(url, UriKind.Relative));            
         }
 
         private void jiangshiImage_Tap(object sender, System.Windows.Input.GestureEventArgs e)
