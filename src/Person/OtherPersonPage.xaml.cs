@@ -103,7 +103,7 @@ namespace syvinor.Person
             {
                 try
                 {
-                    string indexString = ((string)NavigationContext.QueryString["index"]).ToString();
+                    string indexString = NavigationContext.QueryString["index"].ToString();
                     if (!string.IsNullOrEmpty(indexString))
                     {
                         OtherPersonPanorama.SelectedIndex = int.Parse(indexString);
@@ -153,11 +153,11 @@ namespace syvinor.Person
             {
                 try
                 {
-                    personId = ((string)NavigationContext.QueryString["id"]).ToString();
+                    personId = NavigationContext.QueryString["id"].ToString();
                 }
                 catch (Exception )
                 {
-                    username = ((string)NavigationContext.QueryString["username"]).ToString();
+                    username = NavigationContext.QueryString["username"].ToString();
                 }
                 if (!string.IsNullOrEmpty(personId))
                 {
@@ -177,7 +177,7 @@ namespace syvinor.Person
                     }
                     try
                     {
-                        string indexString = ((string)NavigationContext.QueryString["index"]).ToString();
+                        string indexString = NavigationContext.QueryString["index"].ToString();
                         if (!string.IsNullOrEmpty(indexString))
                         {
                             OtherPersonPanorama.SelectedIndex = int.Parse(indexString);
@@ -280,8 +280,7 @@ namespace syvinor.Person
                     PeopleWaveJosn peopleWaveJosn = (PeopleWaveJosn)serializer.ReadObject(str);
                     if (peopleWaveJosn.data.data == "SUCCESS" && personDetail != null)
                     {
-                        string tempString = AppResource.HaveAWaveSuccess1+" "+personDetail.data.name+AppResource.HaveAWaveSuccess2;
-                        MessageBox.Show(tempString);
+                        MessageBox.Show(AppResource.HaveAWaveSuccess1+" "+personDetail.data.name+AppResource.HaveAWaveSuccess2);
                     }
                 }
                 else if (addFollowId == id)
@@ -1103,7 +1102,7 @@ namespace syvinor.Person
             int addOffset = fansJosn.data.array.Count();
             bar.Visibility = Visibility.Visible;
             SetAddMoreVisible(true);
-            addFansRequest = app.netWork.GetFansList(personId, 10, addOffset, this);
+            addFansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, addOffset, this);
         }
 
         public void AddFollowList()
@@ -1143,7 +1142,7 @@ namespace syvinor.Person
             }
             bar.Visibility = Visibility.Visible;
             SetAddMoreVisible(true);
-            moreVisitorRequest = app.netWork.GetVisitorList(personId, 10, addOffset, this);
+            moreVisitorRequest = app.netWork.GetVisitorList(personId, ConstData.VISITOR_LIST_NUM, addOffset, this);
         }
 
         void WrapPanelSample_Tap(object sender, GestureEventArgs e)
@@ -1199,14 +1198,14 @@ namespace syvinor.Person
                     if (fansJosn == null)
                     {
                         bar.Visibility = Visibility.Visible;
-                        fansRequest = app.netWork.GetFansList(personId, 10, 0, this);
+                        fansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, 0, this);
                     }
                     break;
                 case 4:
                     if (visitorJosn == null)
                     {
                         bar.Visibility = Visibility.Visible;                        
-                        visitorId = app.netWork.GetVisitorList(personId, 10, 0, this);
+                        visitorId = app.netWork.GetVisitorList(personId, ConstData.VISITOR_LIST_NUM, 0, this);
                     }
                     break;
                 default:
@@ -1317,13 +1316,13 @@ namespace syvinor.Person
                 case 3:
                     {
                         bar.Visibility = Visibility.Visible;
-                        fansRequest = app.netWork.GetFansList(personId, 10, 0, this);
+                        fansRequest = app.netWork.GetFansList(personId, ConstData.FANSLISTNUM, 0, this);
                     }
                     break;
                 case 4:
                     {
                         bar.Visibility = Visibility.Visible;
-                        visitorId = app.netWork.GetVisitorList(personId, 10, 0, this);
+                        visitorId = app.netWork.GetVisitorList(personId, ConstData.VISITOR_LIST_NUM, 0, this);
                     }
                     break;
                 case 5:
