@@ -190,7 +190,7 @@ namespace syvinor.HomePage
         {
             if (!isBack)
             {
-                placeNewRequestId = app.netWork.GetPlaceNews(24, 0, this);
+                placeNewRequestId = app.netWork.GetPlaceNews(ConstData.NewPlaceListNum, 0, this);
             }
             bar.IsIndeterminate = true;
             isBack = true;
@@ -204,8 +204,8 @@ namespace syvinor.HomePage
                 bar.Visibility = Visibility.Collapsed; 
                 if (placeNewRequestId == id)
                 {
-                    DataContractJsonSerializer s = new DataContractJsonSerializer(typeof(PopularListJosn));
-                    popularListJosn = (PopularListJosn)s.ReadObject(str);
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(PopularListJosn));
+                    popularListJosn = (PopularListJosn)serializer.ReadObject(str);
                     this.InitializePopularList();
                 }
             }
@@ -243,22 +243,22 @@ namespace syvinor.HomePage
             try
             {
                 popularListItems.Clear();
-                PopularListJosnData thisdata = popularListJosn.data;
-                if (thisdata != null)
+                PopularListJosnData listData = popularListJosn.data;
+                if (listData != null)
                 {
-                    int count = 24;
-                    if (thisdata.data.Count() < count)
+                    int count = ConstData.NewPlaceListNum;
+                    if (listData.data.Count() < count)
                     {
-                        count = thisdata.data.Count();
+                        count = listData.data.Count();
                     }
                     for (int i = 0; i < count; i++)
                     {
                         PopularListItem listItem = new PopularListItem();
-                        PopularListJosnDataData thisListItem = thisdata.data[i];
+                        PopularListJosnDataData place = listData.data[i];
                         listItem.Image = app.placefilled100;
-                        if (!string.IsNullOrEmpty(thisListItem.thumbnail_url))
+                        if (!string.IsNullOrEmpty(place.thumbnail_url))
                         {
-                            listItem.ImageId = app.netImg.AddRequest(thisListItem.thumbnail_url, this);
+                            listItem.ImageId = app.netImg.AddRequest(place.thumbnail_url, this);
                         }
                         this.popularListItems.Add(listItem);
                     }
@@ -280,7 +280,7 @@ namespace syvinor.HomePage
         private void ApplicationBarIconRefresh_Click(object sender, EventArgs e)
         {
             bar.Visibility = Visibility.Visible;
-            placeNewRequestId = app.netWork.GetPlaceNews(24, 0, this);
+            placeNewRequestId = app.netWork.GetPlaceNews(ConstData.NewPlaceListNum, 0, this);
         }
         private void PopularList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
