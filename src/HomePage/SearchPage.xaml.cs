@@ -34,7 +34,7 @@ namespace syvinor.HomePage
         private bool isBack;
         ProgressBar bar;
         private App app = App.Current as App;
-        private ObservableCollection<MessageItem> UserDataItem = new ObservableCollection<MessageItem>();
+        private ObservableCollection<MessageItem> hotTagItems = new ObservableCollection<MessageItem>();
         public SearchPage()
         {
             InitializeComponent();
@@ -72,8 +72,8 @@ namespace syvinor.HomePage
                 bar.Visibility = Visibility.Collapsed;
                 if (hotTagsRequestId == id)
                 {
-                    System.Runtime.Serialization.Json.DataContractJsonSerializer s = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(PeopleTagsJosn));
-                    peopleTagsJosn = (PeopleTagsJosn)s.ReadObject(str);
+                    System.Runtime.Serialization.Json.DataContractJsonSerializer serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(PeopleTagsJosn));
+                    peopleTagsJosn = (PeopleTagsJosn)serializer.ReadObject(str);
                     InitializeHotTagsList();
                 }
             }
@@ -97,9 +97,9 @@ namespace syvinor.HomePage
                 {
                     MessageItem tagItem = new MessageItem();
                     tagItem.TextOne = peopleTagsJosn.data.hot_tag_list[i];
-                    this.UserDataItem.Add(tagItem);
+                    this.hotTagItems.Add(tagItem);
                 }
-                this.hotTagsList.ItemsSource = UserDataItem;
+                this.hotTagsList.ItemsSource = hotTagItems;
             }
         }
         private void Pivot_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -148,7 +148,7 @@ namespace syvinor.HomePage
             try
             {
                 if (this.hotTagsList.SelectedItem == null) return;
-                if (UserDataItem.Count() == 0 || this.hotTagsList.SelectedIndex < 0) return;
+                if (hotTagItems.Count() == 0 || this.hotTagsList.SelectedIndex < 0) return;
                 int index = this.hotTagsList.SelectedIndex;
                 this.hotTagsList.SelectedIndex = -1;
                 string url = "/HomePage/SearchPlaceResultPage.xaml?searchKey=";
