@@ -62,7 +62,7 @@ namespace syvinor.HomePage
                     if (!string.IsNullOrEmpty(searchKey))
                     {
                         PageTitle.Text = searchKey;
-                        searchPlaceRequestId = app.netWork.SearchPlaces(24, 0, searchKey, this);
+                        searchPlaceRequestId = app.netWork.SearchPlaces(SearchPageCount, 0, searchKey, this);
                     }
                 }
                 isBack = true;
@@ -88,17 +88,17 @@ namespace syvinor.HomePage
                 else if (addSearchRequestId == id)
                 {
                     DataContractJsonSerializer jsonSearch = new DataContractJsonSerializer(typeof(SearchPlaceListJosn));
-                    SearchPlaceListJosn p = (SearchPlaceListJosn)jsonSearch.ReadObject(str);
+                    SearchPlaceListJosn morePlaces = (SearchPlaceListJosn)jsonSearch.ReadObject(str);
                     offset = placeListJosn.data.data.Count();
-                    int count = offset + p.data.data.Count();
-                    SearchPlaceListJosnDataData[] list = new SearchPlaceListJosnDataData[count];
-                    placeListJosn.data.data.CopyTo(list, 0);
+                    int count = offset + morePlaces.data.data.Count();
+                    SearchPlaceListJosnDataData[] allPlaces = new SearchPlaceListJosnDataData[count];
+                    placeListJosn.data.data.CopyTo(allPlaces, 0);
                     for (int i = offset; i < count; i++)
                     {
-                        list[i] = p.data.data[i - offset];
+                        allPlaces[i] = morePlaces.data.data[i - offset];
                     }
-                    placeListJosn.data.data = list;
-                    placeListJosn.data.havenextpage = p.data.havenextpage;
+                    placeListJosn.data.data = allPlaces;
+                    placeListJosn.data.havenextpage = morePlaces.data.havenextpage;
 
                     InitializePopularList(false);
                 }
@@ -121,11 +121,11 @@ namespace syvinor.HomePage
         public void ProgressImgCallback(BitmapImage bmp, string id)
         {
 
-            int iid = int.Parse(id);
+            int imageId = int.Parse(id);
 
             for (int i = 0; i < popularListItems.Count; i++)
             {
-                if (iid == popularListItems[i].ImageId)
+                if (imageId == popularListItems[i].ImageId)
                 {
                     popularListItems[i].Image = bmp;
                     break;
@@ -160,11 +160,11 @@ namespace syvinor.HomePage
                     for (int i = offset; i < page + offset; i++)
                     {
                         PopularListItem listitem = new PopularListItem();
-                        SearchPlaceListJosnDataData p = content.data[i];
+                        SearchPlaceListJosnDataData place = content.data[i];
                         listitem.Image = app.placefilled100;
-                        if (!string.IsNullOrEmpty(p.thumbnail_url))
+                        if (!string.IsNullOrEmpty(place.thumbnail_url))
                         {
-                            listitem.ImageId = app.netImg.AddRequest(p.thumbnail_url, this);
+                            listitem.ImageId = app.netImg.AddRequest(place.thumbnail_url, this);
                         }
 
                         popularListItems.Add(listitem);
@@ -204,7 +204,7 @@ namespace syvinor.HomePage
         {
             this.bar.Visibility = Visibility.Visible;
             offset = 0;
-            searchPlaceRequestId = app.netWork.SearchPlaces(24, 0, searchKey, this);
+            searchPlaceRequestId = app.netWork.SearchPlaces(SearchPageCount, 0, searchKey, this);
         }
         private void ApplicationBarIconBack_Click(object sender, EventArgs e)
         {
@@ -237,13 +237,13 @@ namespace syvinor.HomePage
             }
             else if (placeListJosn.data.havenextpage == "true")
             {
-                int bugoffset = offset + SearchPageCount;
+                int nextPageOffset = offset + SearchPageCount;
                 int total = int.Parse(placeListJosn.data.total);
-                if (count < total && count < bugoffset)
+                if (count < total && count < nextPageOffset)
                 {
-                    count = bugoffset;
+                    count = nextPageOffset;
                 }
-                addSearchRequestId = app.netWork.SearchPlaces(24, count, searchKey, this);
+                addSearchRequestId = app.netWork.SearchPlaces(SearchPageCount, count, searchKey, this);
             }
 
             BulidApplicationBar();
@@ -258,14 +258,14 @@ namespace syvinor.HomePage
             if (popularListItems.Count() == 0 || polularlist.SelectedIndex < 0)
                 return;
 
-            int sid = polularlist.SelectedIndex + offset;
+            int index = polularlist.SelectedIndex + offset;
             polularlist.SelectedIndex = -1;
-            string r = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
-            if (sid < placeListJosn.data.data.Count())
+            string url = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
+            if (index < placeListJosn.data.data.Count())
             {
-                r += placeListJosn.data.data[sid].id;
-                PhoneApplicationFrame frame2 = Application.Current.RootVisual as PhoneApplicationFrame;
-                frame2.Navigate(new Uri(r, UriKind.Relative));
+                url += placeListJosn.data.data[index].id;
+                PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
+                frame.Navigate(new Uri(url, UriKind.Relative));
             }
         }
     }
