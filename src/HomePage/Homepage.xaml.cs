@@ -181,24 +181,24 @@ namespace syvinor.HomePage
         {
             try
             {
-                var resouse = ((ApplicationBarIconButton)ApplicationBar.Buttons[0]);
-                resouse.Text = AppResource.Refresh;
-                resouse = ((ApplicationBarIconButton)ApplicationBar.Buttons[1]);
-                resouse.Text = AppResource.Camera;
-                resouse = ((ApplicationBarIconButton)ApplicationBar.Buttons[2]);
-                resouse.Text = AppResource.ChoosePhoto;
-                resouse = ((ApplicationBarIconButton)ApplicationBar.Buttons[3]);
-                resouse.Text = AppResource.Message;
+                var button = ((ApplicationBarIconButton)ApplicationBar.Buttons[0]);
+                button.Text = AppResource.Refresh;
+                button = ((ApplicationBarIconButton)ApplicationBar.Buttons[1]);
+                button.Text = AppResource.Camera;
+                button = ((ApplicationBarIconButton)ApplicationBar.Buttons[2]);
+                button.Text = AppResource.ChoosePhoto;
+                button = ((ApplicationBarIconButton)ApplicationBar.Buttons[3]);
+                button.Text = AppResource.Message;
                 var shortCut = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("id=0"));
                 if (shortCut == null)
                 {
                     //如果没有，才创建
                     if (ApplicationBar.MenuItems.Count <= 8)
                     {
-                        var menuItem1 = new ApplicationBarMenuItem();
-                        menuItem1.Click += this.ApplicationBarPutToStar_Click;
-                        menuItem1.Text = AppResource.PutToStart;
-                        ApplicationBar.MenuItems.Insert(0, menuItem1);
+                        var menuItem = new ApplicationBarMenuItem();
+                        menuItem.Click += this.ApplicationBarPutToStar_Click;
+                        menuItem.Text = AppResource.PutToStart;
+                        ApplicationBar.MenuItems.Insert(0, menuItem);
                     }
                     ((ApplicationBarMenuItem)ApplicationBar.MenuItems[0]).Text = AppResource.PutToStart;
                     ((ApplicationBarMenuItem)ApplicationBar.MenuItems[1]).Text = AppResource.Search;
@@ -310,25 +310,25 @@ namespace syvinor.HomePage
                     jump = NavigationContext.QueryString["jump"].ToString();
                     if (!string.IsNullOrEmpty(jump))
                     {
-                        string[] sArray = jump.Split('/');
+                        string[] jumpParts = jump.Split('/');
                         string gotoUri;
-                        switch (sArray[0])
+                        switch (jumpParts[0])
                         {
                             case "place":
-                                if (sArray[1] == "detail")
+                                if (jumpParts[1] == "detail")
                                 {
                                     gotoUri = "/PlaceDetail/PlaceDetailDefault.xaml?id=";
-                                    gotoUri += sArray[2];
+                                    gotoUri += jumpParts[2];
                                     var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
                                     rootFrame.Navigate(new Uri(gotoUri, UriKind.Relative));
                                 }
                                 break;
                             case "user":
-                                if (sArray[1] == "detail")
+                                if (jumpParts[1] == "detail")
                                 {
-                                    string user = "/Person/OtherPersonPage.xaml?id=";
-                                    user += sArray[2];
-                                    NavigationService.Navigate(new Uri(user, UriKind.Relative));
+                                    string userUri = "/Person/OtherPersonPage.xaml?id=";
+                                    userUri += jumpParts[2];
+                                    NavigationService.Navigate(new Uri(userUri, UriKind.Relative));
                                 }
                                 break;
                         }
@@ -527,16 +527,16 @@ namespace syvinor.HomePage
                 else if (addFellowEventRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(EventListJosn));
-                    EventListJosn tmp = (EventListJosn)ser.ReadObject(str);
+                    EventListJosn moreEvents = (EventListJosn)ser.ReadObject(str);
                     fellowEventOffset = fellowEventList.data.data.Count();
-                    fellowEventList.data.havenextpage = tmp.data.havenextpage;
-                    fellowEventList.data.from_date = tmp.data.from_date;
-                    int bufferCount = fellowEventList.data.data.Count() + tmp.data.data.Count();
+                    fellowEventList.data.havenextpage = moreEvents.data.havenextpage;
+                    fellowEventList.data.from_date = moreEvents.data.from_date;
+                    int bufferCount = fellowEventList.data.data.Count() + moreEvents.data.data.Count();
                     EventsItemData[] appendArray = new EventsItemData[bufferCount];
                     fellowEventList.data.data.CopyTo(appendArray, 0);
                     for (int i = fellowEventList.data.data.Count(); i < appendArray.Count(); i++)
                     {
-                        appendArray[i] = tmp.data.data[i - fellowEventList.data.data.Count()];
+                        appendArray[i] = moreEvents.data.data[i - fellowEventList.data.data.Count()];
                     }
                     fellowEventList.data.data = appendArray;
                     InitializeFelloEventList(false);
@@ -699,26 +699,26 @@ namespace syvinor.HomePage
 
         public void InitializeLocationSetting()
         {
-            UserLocationSetting set = IsolatedStorageHelper.GetObject<UserLocationSetting>("UserLocationSetting");
-            if (set == null)
+            UserLocationSetting setting = IsolatedStorageHelper.GetObject<UserLocationSetting>("UserLocationSetting");
+            if (setting == null)
             {
-                set = new UserLocationSetting();
-                set.isGetLocation = true;
-                set.uploadPhotoShare = app.login.data.connect_list;
-                set.forwardPhotoShare = app.login.data.connect_list;
-                set.version = "2.2.3";
+                setting = new UserLocationSetting();
+                setting.isGetLocation = true;
+                setting.uploadPhotoShare = app.login.data.connect_list;
+                setting.forwardPhotoShare = app.login.data.connect_list;
+                setting.version = "2.2.3";
             }
             else
             {
-                if (string.IsNullOrEmpty(set.version) || set.version != "2.2.3")
+                if (string.IsNullOrEmpty(setting.version) || setting.version != "2.2.3")
                 {
-                    set.isGetLocation = true;
-                    set.uploadPhotoShare = app.login.data.connect_list;
-                    set.forwardPhotoShare = app.login.data.connect_list;
-                    set.version = "2.2.3";
+                    setting.isGetLocation = true;
+                    setting.uploadPhotoShare = app.login.data.connect_list;
+                    setting.forwardPhotoShare = app.login.data.connect_list;
+                    setting.version = "2.2.3";
                 }
             }
-            IsolatedStorageHelper.SaveObject<UserLocationSetting>("UserLocationSetting", set);
+            IsolatedStorageHelper.SaveObject<UserLocationSetting>("UserLocationSetting", setting);
         }
 
         private void InitializeFelloEventList(bool refresh)
@@ -895,8 +895,8 @@ namespace syvinor.HomePage
                     {
                         eventItem.MainPictureId = app.netImgSquareBig.AddRequest(item.target_thumbnail_url, this);
                     }
-                    int num = item.target_commentlist.Count();
-                    if (num == 0)
+                    int commentCount = item.target_commentlist.Count();
+                    if (commentCount == 0)
                     {
                         eventItem.oneVisibility = Visibility.Collapsed;
                         eventItem.twoVisibility = Visibility.Collapsed;
@@ -910,13 +910,13 @@ namespace syvinor.HomePage
                         eventItem.commentFiveAudioVis = Visibility.Collapsed;
 
                     }
-                    for (int j = 0; j < num; j++)
+                    for (int j = 0; j < commentCount; j++)
                     {
-                        PlaceDetailJosnDataCommentsArray cm = item.target_commentlist[j];
+                        PlaceDetailJosnDataCommentsArray comment = item.target_commentlist[j];
                         if (j == 0)
                         {
-                            eventItem.commentOneName = cm.display_name + "：" + cm.comment;
-                            if (string.IsNullOrEmpty(cm.audio))
+                            eventItem.commentOneName = comment.display_name + "：" + comment.comment;
+                            if (string.IsNullOrEmpty(comment.audio))
                             {
                                 eventItem.commentOneAudioVis = Visibility.Collapsed;
                             }
@@ -927,10 +927,10 @@ namespace syvinor.HomePage
                                 {
                                     eventItem.commentOneName = StringHelper.GetSubString(eventItem.commentOneName, 30) + "... ";
                                 }
-                                eventItem.commentOneAudio = cm.audio;
-                                eventItem.commentOneAudio_Length = cm.audio_length + "\"";
+                                eventItem.commentOneAudio = comment.audio;
+                                eventItem.commentOneAudio_Length = comment.audio_length + "\"";
                             }
-                            eventItem.commentOne = cm.comment;
+                            eventItem.commentOne = comment.comment;
                             eventItem.oneVisibility = Visibility.Visible;
                             eventItem.twoVisibility = Visibility.Collapsed;
                             eventItem.threeVisibility = Visibility.Collapsed;
@@ -939,9 +939,9 @@ namespace syvinor.HomePage
                         }
                         if (j == 1)
                         {
-                            eventItem.commentTwoName = cm.display_name + "：" + cm.comment;
-                            eventItem.commentTwo = cm.comment;
-                            if (string.IsNullOrEmpty(cm.audio))
+                            eventItem.commentTwoName = comment.display_name + "：" + comment.comment;
+                            eventItem.commentTwo = comment.comment;
+                            if (string.IsNullOrEmpty(comment.audio))
                             {
                                 eventItem.commentTwoAudioVis = Visibility.Collapsed;
                             }
@@ -952,16 +952,16 @@ namespace syvinor.HomePage
                                 {
                                     eventItem.commentTwoName = StringHelper.GetSubString(eventItem.commentTwoName, 30) + "... ";
                                 }
-                                eventItem.commentTwoAudio = cm.audio;
-                                eventItem.commentTwoAudio_Length = cm.audio_length + "\"";
+                                eventItem.commentTwoAudio = comment.audio;
+                                eventItem.commentTwoAudio_Length = comment.audio_length + "\"";
                             }
                             eventItem.twoVisibility = Visibility.Visible;
                         }
                         if (j == 2)
                         {
-                            eventItem.commentThreeName = cm.display_name + "：" + cm.comment;
-                            eventItem.commentThree = cm.comment;
-                            if (string.IsNullOrEmpty(cm.audio))
+                            eventItem.commentThreeName = comment.display_name + "：" + comment.comment;
+                            eventItem.commentThree = comment.comment;
+                            if (string.IsNullOrEmpty(comment.audio))
                             {
                                 eventItem.commentThreeAudioVis = Visibility.Collapsed;
                             }
@@ -972,16 +972,16 @@ namespace syvinor.HomePage
                                 {
                                     eventItem.commentThreeName = StringHelper.GetSubString(eventItem.commentThreeName, 30) + "... ";
                                 }
-                                eventItem.commentThreeAudio = cm.audio;
-                                eventItem.commentThreeAudio_Length = cm.audio_length + "\"";
+                                eventItem.commentThreeAudio = comment.audio;
+                                eventItem.commentThreeAudio_Length = comment.audio_length + "\"";
                             }
                             eventItem.threeVisibility = Visibility.Visible;
                         }
                         if (j == 3)
                         {
-                            eventItem.commentFourName = cm.display_name + "：" + cm.comment;
-                            eventItem.commentFour = cm.comment;
-                            if (string.IsNullOrEmpty(cm.audio))
+                            eventItem.commentFourName = comment.display_name + "：" + comment.comment;
+                            eventItem.commentFour = comment.comment;
+                            if (string.IsNullOrEmpty(comment.audio))
                             {
                                 eventItem.commentFourAudioVis = Visibility.Collapsed;
                             }
@@ -992,16 +992,16 @@ namespace syvinor.HomePage
                                 {
                                     eventItem.commentFourName = StringHelper.GetSubString(eventItem.commentFourName, 30) + "... ";
                                 }
-                                eventItem.commentFourAudio = cm.audio;
-                                eventItem.commentFourAudio_Length = cm.audio_length + "\"";
+                                eventItem.commentFourAudio = comment.audio;
+                                eventItem.commentFourAudio_Length = comment.audio_length + "\"";
                             }
                             eventItem.fourVisibility = Visibility.Visible;
                         }
                         if (j == 4)
                         {
-                            eventItem.commentFiveName = cm.display_name + "：" + cm.comment;
-                            eventItem.commentFive = cm.comment;
-                            if (string.IsNullOrEmpty(cm.audio))
+                            eventItem.commentFiveName = comment.display_name + "：" + comment.comment;
+                            eventItem.commentFive = comment.comment;
+                            if (string.IsNullOrEmpty(comment.audio))
                             {
                                 eventItem.commentFiveAudioVis = Visibility.Collapsed;
                             }
@@ -1012,8 +1012,8 @@ namespace syvinor.HomePage
                                 {
                                     eventItem.commentFiveName = StringHelper.GetSubString(eventItem.commentFiveName, 30) + "... ";
                                 }
-                                eventItem.commentFiveAudio = cm.audio;
-                                eventItem.commentFiveAudio_Length = cm.audio_length + "\"";
+                                eventItem.commentFiveAudio = comment.audio;
+                                eventItem.commentFiveAudio_Length = comment.audio_length + "\"";
                             }
                             eventItem.fiveVisibility = Visibility.Visible;
                         }
@@ -1358,20 +1358,20 @@ namespace syvinor.HomePage
                 }
                 scroll1.Visibility = Visibility.Visible;
                 StopAnimate();
-                int num = 0;
+                int placeCount = 0;
                 if (placeSquareJosn.data.list[0] != null && placeSquareJosn.data.list[0].category != null)
                 {
                     tuijian.SetText(placeSquareJosn.data.list[0].title);
-                    num = placeSquareJosn.data.list[0].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[0].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[0].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[0].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         tuijian.SetImage1Url(placeSquareJosn.data.list[0].placelist[0].thumbnail_url);
                         tuijian.SetImage2Url(placeSquareJosn.data.list[0].placelist[1].thumbnail_url);
@@ -1381,16 +1381,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[1] != null && placeSquareJosn.data.list[1].category != null)
                 {
                     renqi.SetText(placeSquareJosn.data.list[1].title);
-                    num = placeSquareJosn.data.list[1].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[1].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[1].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[1].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         renqi.SetImage1Url(placeSquareJosn.data.list[1].placelist[0].thumbnail_url);
                         renqi.SetImage2Url(placeSquareJosn.data.list[1].placelist[1].thumbnail_url);
@@ -1400,16 +1400,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[2] != null && placeSquareJosn.data.list[2].category != null)
                 {
                     suibiankankan.SetText(placeSquareJosn.data.list[2].title);
-                    num = placeSquareJosn.data.list[2].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[2].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[2].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[2].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         suibiankankan.SetImage1Url(placeSquareJosn.data.list[2].placelist[0].thumbnail_url);
                         suibiankankan.SetImage2Url(placeSquareJosn.data.list[2].placelist[1].thumbnail_url);
@@ -1423,16 +1423,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[3] != null && placeSquareJosn.data.list[3].category != null)
                 {
                     xingkezhan.SetText(placeSquareJosn.data.list[3].title);
-                    num = placeSquareJosn.data.list[3].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[3].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[3].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[3].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         xingkezhan.SetImage1Url(placeSquareJosn.data.list[3].placelist[0].thumbnail_url);
                         xingkezhan.SetImage2Url(placeSquareJosn.data.list[3].placelist[1].thumbnail_url);
@@ -1446,16 +1446,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[4] != null && placeSquareJosn.data.list[4].category != null)
                 {
                     fashion.SetText(placeSquareJosn.data.list[4].title);
-                    num = placeSquareJosn.data.list[4].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[4].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[4].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[4].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         fashion.SetImage1Url(placeSquareJosn.data.list[4].placelist[0].thumbnail_url);
                         fashion.SetImage2Url(placeSquareJosn.data.list[4].placelist[1].thumbnail_url);
@@ -1469,16 +1469,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[5] != null && placeSquareJosn.data.list[5].category != null)
                 {
                     chongwu.SetText(placeSquareJosn.data.list[5].title);
-                    num = placeSquareJosn.data.list[5].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[5].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[5].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[5].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         chongwu.SetImage1Url(placeSquareJosn.data.list[5].placelist[0].thumbnail_url);
                         chongwu.SetImage2Url(placeSquareJosn.data.list[5].placelist[1].thumbnail_url);
@@ -1492,16 +1492,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[6] != null && placeSquareJosn.data.list[6].category != null)
                 {
                     remenpaike.SetText(placeSquareJosn.data.list[6].title);
-                    num = placeSquareJosn.data.list[6].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[6].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[6].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[6].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         remenpaike.SetImage1Url(placeSquareJosn.data.list[6].placelist[0].thumbnail_url);
                         remenpaike.SetImage2Url(placeSquareJosn.data.list[6].placelist[1].thumbnail_url);
@@ -1515,16 +1515,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[7] != null && placeSquareJosn.data.list[7].category != null)
                 {
                     meinv.SetText(placeSquareJosn.data.list[7].title);
-                    num = placeSquareJosn.data.list[7].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[7].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[7].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[7].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         meinv.SetImage1Url(placeSquareJosn.data.list[7].placelist[0].thumbnail_url);
                         meinv.SetImage2Url(placeSquareJosn.data.list[7].placelist[1].thumbnail_url);
@@ -1538,16 +1538,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[8] != null && placeSquareJosn.data.list[8].category != null)
                 {
                     jietou.SetText(placeSquareJosn.data.list[8].title);
-                    num = placeSquareJosn.data.list[8].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[8].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[8].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[8].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         jietou.SetImage1Url(placeSquareJosn.data.list[8].placelist[0].thumbnail_url);
                         jietou.SetImage2Url(placeSquareJosn.data.list[8].placelist[1].thumbnail_url);
@@ -1561,16 +1561,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[9] != null && placeSquareJosn.data.list[9].category != null)
                 {
                     feilin.SetText(placeSquareJosn.data.list[9].title);
-                    num = placeSquareJosn.data.list[9].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[9].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[9].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[9].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         feilin.SetImage1Url(placeSquareJosn.data.list[9].placelist[0].thumbnail_url);
                         feilin.SetImage2Url(placeSquareJosn.data.list[9].placelist[1].thumbnail_url);
@@ -1584,16 +1584,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[10] != null && placeSquareJosn.data.list[10].category != null)
                 {
                     fujindingyou.SetText(placeSquareJosn.data.list[10].title);
-                    num = placeSquareJosn.data.list[10].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[10].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[10].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[10].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         fujindingyou.SetImage1Url(placeSquareJosn.data.list[10].placelist[0].thumbnail_url);
                         fujindingyou.SetImage2Url(placeSquareJosn.data.list[10].placelist[1].thumbnail_url);
@@ -1607,16 +1607,16 @@ namespace syvinor.HomePage
                 if (placeSquareJosn.data.list[11] != null && placeSquareJosn.data.list[11].category != null)
                 {
                     shenghuo.SetText(placeSquareJosn.data.list[11].title);
-                    num = placeSquareJosn.data.list[11].placelist.Count();
+                    placeCount = placeSquareJosn.data.list[11].placelist.Count();
                     if (isLocationText)
                     {
-                        num = 1;
+                        placeCount = 1;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < placeCount; i++)
                     {
                         placeSquareJosn.data.list[11].placelist[i].imgid = app.netImg.AddRequest(placeSquareJosn.data.list[11].placelist[i].thumbnail_url, this);
                     }
-                    if (num >= 3)
+                    if (placeCount >= 3)
                     {
                         shenghuo.SetImage1Url(placeSquareJosn.data.list[11].placelist[0].thumbnail_url);
                         shenghuo.SetImage2Url(placeSquareJosn.data.list[11].placelist[1].thumbnail_url);
@@ -1865,10 +1865,10 @@ namespace syvinor.HomePage
         private void ApplicationBarIconCamera_Click(object sender, EventArgs e)
         {
             var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
-            string str1 = "/Camera/CameraDefault.xaml?id=";
-            str1 += "1";
+            string url = "/Camera/CameraDefault.xaml?id=";
+            url += "1";
             app.is_album = "0";
-            rootFrame.Navigate(new Uri(str1, UriKind.Relative));
+            rootFrame.Navigate(new Uri(url, UriKind.Relative));
         }
 
         private void ApplicationBarIconFolder_Click(object sender, EventArgs e)
@@ -1876,10 +1876,10 @@ namespace syvinor.HomePage
             if (isAllowUploadImg)
             {
                 var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
-                string str1 = "/Camera/CameraDefault.xaml?id=";
-                str1 += "2";
+                string url = "/Camera/CameraDefault.xaml?id=";
+                url += "2";
                 app.is_album = "1";
-                rootFrame.Navigate(new Uri(str1, UriKind.Relative));
+                rootFrame.Navigate(new Uri(url, UriKind.Relative));
             }
             else
             {
@@ -1890,10 +1890,10 @@ namespace syvinor.HomePage
                     isAllowUploadImg = true;
                     IsolatedStorageHelper.SaveObject<bool>("AllowUploadImg", isAllowUploadImg);
                     var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
-                    string str1 = "/Camera/CameraDefault.xaml?id=";
-                    str1 += "2";
+                    string url = "/Camera/CameraDefault.xaml?id=";
+                    url += "2";
                     app.is_album = "1";
-                    rootFrame.Navigate(new Uri(str1, UriKind.Relative));
+                    rootFrame.Navigate(new Uri(url, UriKind.Relative));
                 }
             }
         }
@@ -1901,8 +1901,8 @@ namespace syvinor.HomePage
         private void ApplicationBarIconSearch_Click(object sender, EventArgs e)
         {
             var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
-            string str1 = "/HomePage/SearchPage.xaml";
-            rootFrame.Navigate(new Uri(str1, UriKind.Relative));
+            string url = "/HomePage/SearchPage.xaml";
+            rootFrame.Navigate(new Uri(url, UriKind.Relative));
         }
 
         private void photoChooserTask_Completed(object sender, PhotoResult e)
@@ -2043,13 +2043,13 @@ namespace syvinor.HomePage
             var shortCut = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("id=0"));
             if (shortCut == null)
             {
-                StandardTileData stDate = new StandardTileData
+                StandardTileData tileData = new StandardTileData
                 {
                     BackgroundImage = new Uri("shortcutIcon.png", UriKind.Relative),
                     Title = AppResource.SendPhotoToBelrenor,
                     Count = 0,
                 };
-                ShellTile.Create(new Uri("/Camera/CameraDefault.xaml?id=0", UriKind.Relative), stDate);
+                ShellTile.Create(new Uri("/Camera/CameraDefault.xaml?id=0", UriKind.Relative), tileData);
             }
         }
 
@@ -2109,8 +2109,8 @@ namespace syvinor.HomePage
 
         private void PlaceSquarePhoto_Click(object sender, RoutedEventArgs e)
         {
-            Control ImageGroup = sender as Control;
-            if (ImageGroup == null)
+            Control imageGroup = sender as Control;
+            if (imageGroup == null)
             {
                 return;
             }
@@ -2118,10 +2118,10 @@ namespace syvinor.HomePage
             string subType = string.Empty;
             string title = string.Empty;
             string category_ext = string.Empty;
-            int k = Convert.ToInt32(ImageGroup.Tag);
-            if (placeSquareJosn.data.list[k] != null && placeSquareJosn.data.list[k].category != null)
+            int categoryIndex = Convert.ToInt32(imageGroup.Tag);
+            if (placeSquareJosn.data.list[categoryIndex] != null && placeSquareJosn.data.list[categoryIndex].category != null)
             {
-                PlaceSquareJsonDataList item = placeSquareJosn.data.list[k];
+                PlaceSquareJsonDataList item = placeSquareJosn.data.list[categoryIndex];
                 type = item.type;
                 subType = item.value;
                 title = item.title;
@@ -2194,8 +2194,8 @@ namespace syvinor.HomePage
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var listBox = VisualTreeHelper.GetParent(stackPanel1);
             var contentPresenter = VisualTreeHelper.GetParent(listBox);
-            var Item = VisualTreeHelper.GetParent(contentPresenter) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(contentPresenter) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2218,8 +2218,8 @@ namespace syvinor.HomePage
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var listBox = VisualTreeHelper.GetParent(stackPanel1);
             var contentPresenter = VisualTreeHelper.GetParent(listBox);
-            var Item = VisualTreeHelper.GetParent(contentPresenter) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(contentPresenter) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2240,8 +2240,8 @@ namespace syvinor.HomePage
             var grid = VisualTreeHelper.GetParent(stackPanel2);
             var stackPanel1 = VisualTreeHelper.GetParent(grid);
             var grid0 = VisualTreeHelper.GetParent(stackPanel1);
-            var Item = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2249,11 +2249,11 @@ namespace syvinor.HomePage
             EventsItemData item = fellowEventList.data.data[index];
             if (item.comment_good == "false")
             {
-                int num;
+                int goodCount;
                 app.netWork.AddPraiseRequest(item.target_id, this);
-                num = int.Parse(item.target_place_good_count);
-                num = num + 1;
-                item.target_place_good_count = num.ToString();
+                goodCount = int.Parse(item.target_place_good_count);
+                goodCount = goodCount + 1;
+                item.target_place_good_count = goodCount.ToString();
                 item.comment_good = "true";
                 fellowEventListItems[index].Praise = item.target_place_good_count + " " + AppResource.Praise;
                 fellowEventListItems[index].Yizan = Visibility.Visible;
@@ -2261,11 +2261,11 @@ namespace syvinor.HomePage
             }
             else
             {
-                int num;
+                int goodCount;
                 app.netWork.AddPraiseRequest(item.target_id, this);
-                num = int.Parse(item.target_place_good_count);
-                num = num - 1;
-                item.target_place_good_count = num.ToString();
+                goodCount = int.Parse(item.target_place_good_count);
+                goodCount = goodCount - 1;
+                item.target_place_good_count = goodCount.ToString();
                 item.comment_good = "false";
                 fellowEventListItems[index].Praise = item.target_place_good_count + " " + AppResource.Praise;
                 fellowEventListItems[index].Yizan = Visibility.Collapsed;
@@ -2287,8 +2287,8 @@ namespace syvinor.HomePage
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var grid = VisualTreeHelper.GetParent(stackPanel1);
             var grid0 = VisualTreeHelper.GetParent(grid);
-            var Item = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2316,8 +2316,8 @@ namespace syvinor.HomePage
             var grid3 = VisualTreeHelper.GetParent(stackPanel3);
             var grid0 = VisualTreeHelper.GetParent(grid3);
             var grid5 = VisualTreeHelper.GetParent(grid0);
-            var Item = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2336,16 +2336,16 @@ namespace syvinor.HomePage
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Button Button1 = sender as Button;
-            var stackPanel4 = VisualTreeHelper.GetParent(Button1);
+            Button button = sender as Button;
+            var stackPanel4 = VisualTreeHelper.GetParent(button);
             var stackPanel3 = VisualTreeHelper.GetParent(stackPanel4);
             var grid3 = VisualTreeHelper.GetParent(stackPanel3);
             var stackPanel2 = VisualTreeHelper.GetParent(grid3);
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var grid0 = VisualTreeHelper.GetParent(stackPanel1);
             var grid5 = VisualTreeHelper.GetParent(grid0);
-            var Item = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2367,16 +2367,16 @@ namespace syvinor.HomePage
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            Button Button2 = sender as Button;
-            var stackPanel4 = VisualTreeHelper.GetParent(Button2);
+            Button button = sender as Button;
+            var stackPanel4 = VisualTreeHelper.GetParent(button);
             var stackPanel3 = VisualTreeHelper.GetParent(stackPanel4);
             var grid3 = VisualTreeHelper.GetParent(stackPanel3);
             var stackPanel2 = VisualTreeHelper.GetParent(grid3);
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var grid0 = VisualTreeHelper.GetParent(stackPanel1);
             var grid5 = VisualTreeHelper.GetParent(grid0);
-            var Item = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2402,16 +2402,16 @@ namespace syvinor.HomePage
 
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
-            Button Button3 = sender as Button;
-            var stackPanel4 = VisualTreeHelper.GetParent(Button3);
+            Button button = sender as Button;
+            var stackPanel4 = VisualTreeHelper.GetParent(button);
             var stackPanel3 = VisualTreeHelper.GetParent(stackPanel4);
             var grid3 = VisualTreeHelper.GetParent(stackPanel3);
             var stackPanel2 = VisualTreeHelper.GetParent(grid3);
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var grid0 = VisualTreeHelper.GetParent(stackPanel1);
             var grid5 = VisualTreeHelper.GetParent(grid0);
-            var Item = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid5) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2444,8 +2444,8 @@ namespace syvinor.HomePage
             var stackPanel2 = VisualTreeHelper.GetParent(grid3);
             var stackPanel1 = VisualTreeHelper.GetParent(stackPanel2);
             var grid0 = VisualTreeHelper.GetParent(stackPanel1);
-            var Item = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2500,15 +2500,15 @@ namespace syvinor.HomePage
 
         private void Button_Click_5(object sender, RoutedEventArgs e)
         {
-            Button Button5 = sender as Button;
-            var stackPanel = VisualTreeHelper.GetParent(Button5);
+            Button button = sender as Button;
+            var stackPanel = VisualTreeHelper.GetParent(button);
             var grid1 = VisualTreeHelper.GetParent(stackPanel);
             var grid0 = VisualTreeHelper.GetParent(grid1);
             var grid3 = VisualTreeHelper.GetParent(grid0);
             var grid2 = VisualTreeHelper.GetParent(grid3);
             var listBox = VisualTreeHelper.GetParent(grid2);
-            var Item = VisualTreeHelper.GetParent(listBox) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(listBox) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2581,18 +2581,18 @@ namespace syvinor.HomePage
             {
                 if (Math.Abs(value - i) < 2)
                 {
-                    var strm = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[i].target_thumbnail_url);
-                    if (strm == null)
+                    var photoStream = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[i].target_thumbnail_url);
+                    if (photoStream == null)
                     {
                         fellowEventListItems[i].MainPictureId = app.netImgSquareBig.AddRequest(fellowEventList.data.data[i].target_thumbnail_url, 0, this);
                     }
                     else
                     {
                         BitmapImage bmp = new BitmapImage();
-                        bmp.SetSource(strm);
+                        bmp.SetSource(photoStream);
                         fellowEventListItems[i].MainPicture = bmp;
-                        strm.Close();
-                        strm.Dispose();
+                        photoStream.Close();
+                        photoStream.Dispose();
                     }
                 }
                 else
@@ -2613,8 +2613,8 @@ namespace syvinor.HomePage
                         && fellowEventList.data.data.Count() > i && fellowEventList.data.data[i].target_url.Length > 0)
                     {
                         int index = i;
-                        var fs = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[index].target_thumbnail_url);
-                        if (fs == null)
+                        var photoStream = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[index].target_thumbnail_url);
+                        if (photoStream == null)
                         {
                             fellowEventListItems[index].MainPictureId =
                                 app.netImgSquareBig.AddRequest(fellowEventList.data.data[index].target_thumbnail_url, 0, this);
@@ -2624,10 +2624,10 @@ namespace syvinor.HomePage
                             Dispatcher.BeginInvoke(() =>
                             {
                                 BitmapImage bmp = new BitmapImage();
-                                bmp.SetSource(fs);
+                                bmp.SetSource(photoStream);
                                 fellowEventListItems[index].MainPicture = bmp;
-                                fs.Close();
-                                fs.Dispose();
+                                photoStream.Close();
+                                photoStream.Dispose();
                             });
                         }
                     }
@@ -2641,8 +2641,8 @@ namespace syvinor.HomePage
                         && fellowEventList.data.data.Count() > i && fellowEventList.data.data[i].target_url.Length > 0)
                     {
                         int index = i;
-                        var fs = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[index].target_thumbnail_url);
-                        if (fs == null)
+                        var photoStream = app.netImgSquareBig.GetPhotoStreamByUrl(fellowEventList.data.data[index].target_thumbnail_url);
+                        if (photoStream == null)
                         {
                             fellowEventListItems[index].MainPictureId =
                                 app.netImgSquareBig.AddRequest(fellowEventList.data.data[index].target_thumbnail_url, 0, this);
@@ -2652,10 +2652,10 @@ namespace syvinor.HomePage
                             Dispatcher.BeginInvoke(() =>
                             {
                                 BitmapImage bmp = new BitmapImage();
-                                bmp.SetSource(fs);
+                                bmp.SetSource(photoStream);
                                 fellowEventListItems[index].MainPicture = bmp;
-                                fs.Close();
-                                fs.Dispose();
+                                photoStream.Close();
+                                photoStream.Dispose();
                             });
                         }
                     }
@@ -2732,8 +2732,8 @@ namespace syvinor.HomePage
             var grid2 = VisualTreeHelper.GetParent(grid3);
             var grid1 = VisualTreeHelper.GetParent(grid2);
             Animation1.Begin();
-            var Item = VisualTreeHelper.GetParent(grid1) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid1) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2741,11 +2741,11 @@ namespace syvinor.HomePage
             EventsItemData item = fellowEventList.data.data[index];
             if (item.comment_good == "false")
             {
-                int num;
+                int goodCount;
                 app.netWork.AddPraiseRequest(item.target_id, this);
-                num = int.Parse(item.target_place_good_count);
-                num = num + 1;
-                item.target_place_good_count = num.ToString();
+                goodCount = int.Parse(item.target_place_good_count);
+                goodCount = goodCount + 1;
+                item.target_place_good_count = goodCount.ToString();
                 item.comment_good = "true";
                 fellowEventListItems[index].Praise = item.target_place_good_count + " " + AppResource.Praise;
                 fellowEventListItems[index].Yizan = Visibility.Visible;
@@ -2895,8 +2895,8 @@ namespace syvinor.HomePage
             var grid2 = VisualTreeHelper.GetParent(grid3);
             var grid1 = VisualTreeHelper.GetParent(grid2);
             var grid0 = VisualTreeHelper.GetParent(grid1);
-            var Item = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
-            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(Item);
+            var listBoxItem = VisualTreeHelper.GetParent(grid0) as ListBoxItem;
+            int index = fellowEventstlist.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             if (fellowEventstlist == null || index < 0 || index >= fellowEventList.data.data.Count())
             {
                 return;
@@ -2908,10 +2908,10 @@ namespace syvinor.HomePage
             }
             if (item.is_play == "false")
             {
-                int num;
-                num = int.Parse(item.play_count);
-                num = num + 1;
-                item.play_count = num.ToString();
+                int playCount;
+                playCount = int.Parse(item.play_count);
+                playCount = playCount + 1;
+                item.play_count = playCount.ToString();
                 fellowEventListItems[index].Play_Count = item.play_count + AppResource.PlayTimes;
                 item.is_play = "true";
                 if (PlayMedia.isPrevious)
