@@ -274,7 +274,7 @@ namespace syvinor.HomePage
                                                    InitializeFelloEventList(true);
                                                    bar.Visibility = Visibility.Visible;
                                                    fellowEventRequestId = app.netWork.GetEventList(
-                                                       "", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                                                       "", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
                                                });
                 }
                 app.UpdataTile();
@@ -434,7 +434,7 @@ namespace syvinor.HomePage
             if (app.isNeedLogin || fellowEventList == null || fellowEventList.data == null)
             {
                 bar.Visibility = Visibility.Visible;
-                fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
             }
             app.isNeedLogin = false;
         }
@@ -488,7 +488,7 @@ namespace syvinor.HomePage
                     ShowAnimate();
                     if (fellowEventList == null)
                     {
-                        fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                        fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
                     }
                     break;
                 case 1:
@@ -594,7 +594,7 @@ namespace syvinor.HomePage
                     IsolatedStorageHelper.SaveObject<LoginJosn>("LoginInfo", app.login);
 
                     bar.Visibility = Visibility.Visible;
-                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
                 }
                 else if (delPicRequestId == id)
                 {
@@ -602,14 +602,14 @@ namespace syvinor.HomePage
                     BodyPanel.IsHitTestVisible = true;
                     ProgressPopupSelf.IsOpen = false;
                     myDetailJosn = null;
-                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
                 }
                 else if (reportRequestId == id)
                 {
                     MessageBox.Show(AppResource.ReportPicSuccess);
                     BodyPanel.IsHitTestVisible = true;
                     ProgressPopupOther.IsOpen = false;
-                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+                    fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
                 }
                 else if (uploadImageRequestId == id)
                 {
@@ -2161,7 +2161,7 @@ namespace syvinor.HomePage
             {
                 fellowEventListItems[fellowEventListItems.Count - 1].LoadingMore = AppResource.Reloading;
             }
-            addFellowEventRequestId = app.netWork.GetEventList(fellowEventList.data.from_date, "follow", app.lon.ToString(), app.lat.ToString(), 10, total, this);
+            addFellowEventRequestId = app.netWork.GetEventList(fellowEventList.data.from_date, "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, total, this);
         }
 
         private void RefreshEventList()
@@ -2172,7 +2172,7 @@ namespace syvinor.HomePage
             }
             valueoffset = 0;
             bar.Visibility = Visibility.Visible;
-            fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), 10, 0, this);
+            fellowEventRequestId = app.netWork.GetEventList("", "follow", app.lon.ToString(), app.lat.ToString(), ConstData.FELLOWEVENTLISTNUM, 0, this);
             if (fellowEventstlist != null && fellowEventstlist.Items.Count() > 0)
             {
                 fellowEventstlist.ScrollIntoView(fellowEventstlist.Items[0]);
