@@ -421,7 +421,7 @@ namespace syvinor.Camera
             }
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
@@ -449,7 +449,7 @@ namespace syvinor.Camera
                         bar.Visibility = Visibility.Collapsed;
 
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MediaImageJson));
-                        MediaImageJson mediaImage = (MediaImageJson)serializer.ReadObject(str);
+                        MediaImageJson mediaImage = (MediaImageJson)serializer.ReadObject(stream);
 
                         addPicDetailRequestId = app.netWork.v2_place_addpicdetail(mediaImage.data.file, mediaImage.data.audio, audioLength, ConstData.GetEncodeString(title), tagsStr, connect_list, setLocation, loc_desc, isBlur, isRotate, effect, lat, lon, app.is_album, is_frame, this);
 
@@ -475,7 +475,7 @@ namespace syvinor.Camera
                         bar.Visibility = Visibility.Collapsed;
 
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(LocdescJosn));
-                        locdescJosn = (LocdescJosn)serializer.ReadObject(str);
+                        locdescJosn = (LocdescJosn)serializer.ReadObject(stream);
                         if (app.login.data.isOpenLocation && app.isShowLocation)
                         {
                             haslocationBtnImage.Visibility = System.Windows.Visibility.Collapsed;
@@ -494,7 +494,7 @@ namespace syvinor.Camera
                     {
                         bar.Visibility = Visibility.Collapsed;
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(PeopleTagsJosn));
-                        tagsJosn = (PeopleTagsJosn)serializer.ReadObject(str);
+                        tagsJosn = (PeopleTagsJosn)serializer.ReadObject(stream);
                         InitializeTags();
                         ChangeId("4");
                     }
@@ -502,7 +502,7 @@ namespace syvinor.Camera
                     {
                         bar.Visibility = Visibility.Collapsed;
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(NewFiltersJson));
-                        filtersJson = (NewFiltersJson)serializer.ReadObject(str);
+                        filtersJson = (NewFiltersJson)serializer.ReadObject(stream);
                         LoadFilterList();
                         IsolatedStorageFile iss = IsolatedStorageFile.GetUserStoreForApplication();
                         string strR = string.Empty;
@@ -547,7 +547,7 @@ namespace syvinor.Camera
                     else if (havenewmessageRequestId == id)
                     {
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(HaveNewMessageJson));
-                        MsgJson = (HaveNewMessageJson)serializer.ReadObject(str);
+                        MsgJson = (HaveNewMessageJson)serializer.ReadObject(stream);
                         GetMarketLoca();
                         if (filtersJson == null || MsgJson.data.new_filter != filtersJson.data.version)
                         {
@@ -571,16 +571,16 @@ namespace syvinor.Camera
             });
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             IsHitTestVisible = true;
 
             if (id != 2)// 2不弹提示
             {
-                if (str != null && str.msg != null)
+                if (data != null && data.msg != null)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                 }
                 else
                 {

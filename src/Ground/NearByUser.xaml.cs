@@ -212,13 +212,13 @@ namespace syvinor.Ground
 
         #region INetCallBack接口
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             if (requestId == id)
             {
                 DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(ResJsonInfo<ResStarDataInfo>));
 
-                dictResInfo[requestPageIndex] = (ResJsonInfo<ResStarDataInfo>)json.ReadObject(str);
+                dictResInfo[requestPageIndex] = (ResJsonInfo<ResStarDataInfo>)json.ReadObject(stream);
 
                 InitializeList();
                 bar.Visibility = Visibility.Collapsed;
@@ -226,7 +226,7 @@ namespace syvinor.Ground
 
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             return false;

@@ -871,12 +871,12 @@ namespace syvinor.Ground
         #region 回掉
 
         // 请求成功
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             if (this.detailsRequestId == id)
             {
                 System.Runtime.Serialization.Json.DataContractJsonSerializer serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(syvinor.HomePage.EventListJosn));
-                syvinor.HomePage.EventListJosn newDetailList = (syvinor.HomePage.EventListJosn)serializer.ReadObject(str);
+                syvinor.HomePage.EventListJosn newDetailList = (syvinor.HomePage.EventListJosn)serializer.ReadObject(stream);
                 // 保存最后的更新时间
                 this.updateTime = newDetailList.data.update_time;
 
@@ -957,10 +957,10 @@ namespace syvinor.Ground
         /// <summary>
         /// 数据有问题，或者其他问题
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="data"></param>
         /// <param name="id"></param>
         /// <returns></returns>
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = System.Windows.Visibility.Collapsed;
             this.BtnPictureMore.Content = AppResource.LoadMore;

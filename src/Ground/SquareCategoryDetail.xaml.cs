@@ -201,14 +201,14 @@ namespace syvinor.Ground
 
 
         /// 按分类返回的地风云详解
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
                 if (detailsRequestId == id)
                 {
                     DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(CategoryJson));
-                    CategoryJson reply = (CategoryJson)json.ReadObject(str);
+                    CategoryJson reply = (CategoryJson)json.ReadObject(stream);
 
                     this.updateTime = reply.data.update_time;
 
@@ -262,7 +262,7 @@ namespace syvinor.Ground
             }
             bar.Visibility = Visibility.Collapsed;
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             BtnPictureMore.Content = AppResource.LoadMore;

@@ -521,21 +521,21 @@ namespace syvinor.Ground
         /// <summary>
         /// 回调
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="stream"></param>
         /// <param name="id"></param>
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             if (starStationId == id)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ResJsonInfo<ResStarDataInfo>));
-                resList = serializer.ReadObject(str) as ResJsonInfo<ResStarDataInfo>;
+                resList = serializer.ReadObject(stream) as ResJsonInfo<ResStarDataInfo>;
                 starStationOffset += 10;
                 InitializeList();
             }
             else if (addFollowId == id)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
+                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(stream) as ClassDataModel.PeopleFollowJosn;
                 if (res.data.follow == "SUCCESS" && dictFollowInfo.ContainsKey(addFollowId))
                 {
                     dictFollowInfo[addFollowId].IsEnabled = true;
@@ -552,7 +552,7 @@ namespace syvinor.Ground
             else if (delFollowId == id)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(str) as ClassDataModel.PeopleFollowJosn;
+                ClassDataModel.PeopleFollowJosn res = serializer.ReadObject(stream) as ClassDataModel.PeopleFollowJosn;
                 if (res.data.follow == "SUCCESS" && dictFollowInfo.ContainsKey(delFollowId))
                 {
                     dictFollowInfo[delFollowId].IsEnabled = true;
@@ -570,7 +570,7 @@ namespace syvinor.Ground
             bar.Visibility = Visibility.Collapsed;
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             if (addFollowId == id && dictFollowInfo.ContainsKey(id))
             {

@@ -511,7 +511,7 @@ namespace syvinor.HomePage
             }
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -519,7 +519,7 @@ namespace syvinor.HomePage
                 if (fellowEventRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(EventListJosn));
-                    fellowEventList = (EventListJosn)ser.ReadObject(str);
+                    fellowEventList = (EventListJosn)ser.ReadObject(stream);
                     InitializeFelloEventList(true);
                     IsolatedStorageHelper.SaveObject<EventListJosn>("FellowEventList", fellowEventList);
                     disTimerRequestId = app.netWork.GetHaveNewMessage(this);
@@ -527,7 +527,7 @@ namespace syvinor.HomePage
                 else if (addFellowEventRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(EventListJosn));
-                    EventListJosn moreEvents = (EventListJosn)ser.ReadObject(str);
+                    EventListJosn moreEvents = (EventListJosn)ser.ReadObject(stream);
                     fellowEventOffset = fellowEventList.data.data.Count();
                     fellowEventList.data.havenextpage = moreEvents.data.havenextpage;
                     fellowEventList.data.from_date = moreEvents.data.from_date;
@@ -544,18 +544,18 @@ namespace syvinor.HomePage
                 else if (placeSquerRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(PlaceSquareJosn));
-                    placeSquareJosn = (PlaceSquareJosn)ser.ReadObject(str);
+                    placeSquareJosn = (PlaceSquareJosn)ser.ReadObject(stream);
                     InitializePlaceSuqare(false);
                 }
                 else if (calendarRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(MyDetailJosn));
-                    myDetailJosn = (MyDetailJosn)ser.ReadObject(str);
+                    myDetailJosn = (MyDetailJosn)ser.ReadObject(stream);
                     InitializeMyDetail();
                 }
                 else if (loginRequestId == id)
                 {
-                    ProcessLogin(str);
+                    ProcessLogin(stream);
                 }
                 else if (thirdloginRequestId == id)
                 {
@@ -569,7 +569,7 @@ namespace syvinor.HomePage
                     var isOpenLocation = app.login.data.isOpenLocation;
                     var nearAtfriend = app.login.data.nearAtfriend;
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(LoginJosn));
-                    app.login = (LoginJosn)ser.ReadObject(str);
+                    app.login = (LoginJosn)ser.ReadObject(stream);
                     app.login.data.username = name;
                     app.login.data.userpassword = "";
                     app.login.data.userpassword2 = pass;
@@ -614,7 +614,7 @@ namespace syvinor.HomePage
                 else if (uploadImageRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(UploadHeadImageJosn));
-                    UploadHeadImageJosn josn = (UploadHeadImageJosn)ser.ReadObject(str);
+                    UploadHeadImageJosn josn = (UploadHeadImageJosn)ser.ReadObject(stream);
                     if (josn != null && josn.data != null && !string.IsNullOrEmpty(josn.data.thumbnail_url))
                     {
                         app.login.data.THUMBNAIL_URL = josn.data.thumbnail_url;
@@ -625,7 +625,7 @@ namespace syvinor.HomePage
                 else if (disTimerRequestId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(HaveNewMessageJson));
-                    app.msgJson = (HaveNewMessageJson)ser.ReadObject(str);
+                    app.msgJson = (HaveNewMessageJson)ser.ReadObject(stream);
                     app.Action_Chain = string.Empty;
                     TitleControl.SetMessageNum(app.msgJson.data.unread_0);
                     TitleControl.SetRemindNum(app.msgJson.data.unread_1);
@@ -642,29 +642,29 @@ namespace syvinor.HomePage
             bar.Visibility = Visibility.Collapsed;
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             if (fellowEventListItems == null || fellowEventListItems.Count > 0)
             {
                 fellowEventListItems[fellowEventListItems.Count - 1].LoadingMore = string.Empty;
             }
-            if (id != 2 && str != null && str.msg != null)
+            if (id != 2 && data != null && data.msg != null)
             {
                 if (loginRequestId != 0 && loginRequestId == id)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                     GotoLoginPage();
 
                 }
                 else if (thirdloginRequestId == id && thirdloginRequestId != 0)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                     GotoLoginPage();
                 }
                 else
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                 }
             }
             return true;

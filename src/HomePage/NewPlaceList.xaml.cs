@@ -197,7 +197,7 @@ namespace syvinor.HomePage
             BulidApplicationBar();
             base.OnNavigatedTo(e);
         }
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace syvinor.HomePage
                 if (placeNewRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(PopularListJosn));
-                    popularListJosn = (PopularListJosn)serializer.ReadObject(str);
+                    popularListJosn = (PopularListJosn)serializer.ReadObject(stream);
                     this.InitializePopularList();
                 }
             }
@@ -217,12 +217,12 @@ namespace syvinor.HomePage
                 });
             }
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (id != (int)RequestIdEnum.token && str != null && str.msg != null)
+            if (id != (int)RequestIdEnum.token && data != null && data.msg != null)
             {
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
             }
             return true;
         }

@@ -65,7 +65,7 @@ namespace syvinor.HomePage
             isBack = true;
             base.OnNavigatedTo(e);
         }
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             try
             {
@@ -73,18 +73,18 @@ namespace syvinor.HomePage
                 if (hotTagsRequestId == id)
                 {
                     System.Runtime.Serialization.Json.DataContractJsonSerializer serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(PeopleTagsJosn));
-                    peopleTagsJosn = (PeopleTagsJosn)serializer.ReadObject(str);
+                    peopleTagsJosn = (PeopleTagsJosn)serializer.ReadObject(stream);
                     InitializeHotTagsList();
                 }
             }
             catch (Exception){}
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (id != (int)RequestIdEnum.token && str != null && str.msg != null)
+            if (id != (int)RequestIdEnum.token && data != null && data.msg != null)
             {
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
             }
             return true;
         }

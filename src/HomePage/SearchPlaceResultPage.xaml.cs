@@ -73,7 +73,7 @@ namespace syvinor.HomePage
             }
             base.OnNavigatedTo(e);
         }
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -82,13 +82,13 @@ namespace syvinor.HomePage
                 if (searchPlaceRequestId == id)
                 {
                     DataContractJsonSerializer jsonSearch = new DataContractJsonSerializer(typeof(SearchPlaceListJosn));
-                    placeListJosn = (SearchPlaceListJosn)jsonSearch.ReadObject(str);
+                    placeListJosn = (SearchPlaceListJosn)jsonSearch.ReadObject(stream);
                     InitializePopularList(true);
                 }
                 else if (addSearchRequestId == id)
                 {
                     DataContractJsonSerializer jsonSearch = new DataContractJsonSerializer(typeof(SearchPlaceListJosn));
-                    SearchPlaceListJosn morePlaces = (SearchPlaceListJosn)jsonSearch.ReadObject(str);
+                    SearchPlaceListJosn morePlaces = (SearchPlaceListJosn)jsonSearch.ReadObject(stream);
                     offset = placeListJosn.data.data.Count();
                     int count = offset + morePlaces.data.data.Count();
                     SearchPlaceListJosnDataData[] allPlaces = new SearchPlaceListJosnDataData[count];
@@ -109,12 +109,12 @@ namespace syvinor.HomePage
                 this.Dispatcher.BeginInvoke(() => { MessageBox.Show(AppResource.DataError); });
             }
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (id != 2 && str != null && str.msg != null)
+            if (id != 2 && data != null && data.msg != null)
             {
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
             }
             return true;
         }

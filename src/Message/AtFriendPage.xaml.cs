@@ -57,7 +57,7 @@ namespace syvinor.Message
             base.OnNavigatedFrom(e);
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace syvinor.Message
                 if (searchRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SearchMyFollowJosn));
-                    searchMyFellowJosn = serializer.ReadObject(str) as SearchMyFollowJosn;
+                    searchMyFellowJosn = serializer.ReadObject(stream) as SearchMyFollowJosn;
                     InitSearchList();
                     return;
                 }
@@ -156,7 +156,7 @@ namespace syvinor.Message
             SearchAtFriendsList.ItemsSource = searchMyFellowListItems;
         }
 
-        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData data, int id)
         {
             base.Dispatcher.BeginInvoke(delegate
             {
@@ -165,9 +165,9 @@ namespace syvinor.Message
                 {
                     return;
                 }
-                if (str != null && str.msg != null)
+                if (data != null && data.msg != null)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                 }
             });
             return true;

@@ -104,7 +104,7 @@ namespace syvinor.Message
 
         #region INetCallBack Members
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -119,12 +119,12 @@ namespace syvinor.Message
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (str != null && str.msg != null)
+            if (data != null && data.msg != null)
             {
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
             }
             else
             {

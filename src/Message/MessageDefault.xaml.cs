@@ -125,7 +125,7 @@ namespace syvinor.Message
         }
 
         // 执行请求的回调
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -134,21 +134,21 @@ namespace syvinor.Message
             if (id == remindsRequestId)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MessageJosn));
-                reminds = (MessageJosn)serializer.ReadObject(str);
+                reminds = (MessageJosn)serializer.ReadObject(stream);
                 InitializeMessages(true);
                 bar.Visibility = Visibility.Collapsed;
             }
             else if (id == contactsRequestId)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ContactsJosn));
-                contacts = (ContactsJosn)serializer.ReadObject(str);
+                contacts = (ContactsJosn)serializer.ReadObject(stream);
                 InitializeContacts(true);
                 bar.Visibility = Visibility.Collapsed;
             }
             else if (id == moreContactsRequestId)
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ContactsJosn));
-                ContactsJosn nextPage = (ContactsJosn)serializer.ReadObject(str);
+                ContactsJosn nextPage = (ContactsJosn)serializer.ReadObject(stream);
                 contactsOffset = contacts.data.data.Count();
                 contacts.data.havenextpage = nextPage.data.havenextpage;
                 int total_count = contacts.data.data.Count() + nextPage.data.data.Count();
@@ -165,7 +165,7 @@ namespace syvinor.Message
             else if (id == moreRemindsRequestId)
             {
                  DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MessageJosn));
-                 MessageJosn nextPage = (MessageJosn)serializer.ReadObject(str);
+                 MessageJosn nextPage = (MessageJosn)serializer.ReadObject(stream);
                  remindsOffset = reminds.data.data.Count();
                  reminds.data.havenextpage = nextPage.data.havenextpage;
                  reminds.data.since_id = nextPage.data.since_id;
@@ -183,7 +183,7 @@ namespace syvinor.Message
             else if(delWarnRequestId == id)
             {
                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(DeleteWarnJson));
-               DeleteWarnJson data = (DeleteWarnJson)serializer.ReadObject(str);
+               DeleteWarnJson data = (DeleteWarnJson)serializer.ReadObject(stream);
                if (data.data.data == "success")
                {
                    MessageBox.Show(AppResource.DeletePicSuccess);
@@ -207,15 +207,15 @@ namespace syvinor.Message
                 
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str,int id)
+        public bool ProgressCallBackFail(JosnCallBackData data,int id)
         {
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
             if (id != ConstData.noNetError)                                //2代表用户登录没注册时的，异步回调，此时没有弹框提示
             {
-                if (str != null && str.msg != null)
+                if (data != null && data.msg != null)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                     return true;
                 }
                 return false;

@@ -69,7 +69,7 @@ namespace syvinor.Message
 
         #region INetCallBack 成员
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             MessageBox.Show(AppResource.SendMessageSuccess);
             bar.Visibility = Visibility.Collapsed;
@@ -77,12 +77,12 @@ namespace syvinor.Message
                 NavigationService.GoBack();
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (str != null && str.msg != null)
+            if (data != null && data.msg != null)
             {
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
             }
             else
             {

@@ -109,7 +109,7 @@ namespace syvinor.Message
 
 
         #region NetCallbackClass Method
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace syvinor.Message
                 if (converRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ConversationJosn));
-                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(str);
+                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(stream);
                     if (converJosn == null)
                     {
                         converJosn = conversation;
@@ -135,7 +135,7 @@ namespace syvinor.Message
                 else if(addConverRequestId==id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ConversationJosn));
-                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(str);
+                    ConversationJosn conversation = (ConversationJosn)serializer.ReadObject(stream);
 
                     if (conversation.data.data.Count() <= 0)
                     {
@@ -219,7 +219,7 @@ namespace syvinor.Message
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             return false;

@@ -67,7 +67,7 @@ namespace syvinor.Person
             }
         }
 
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
@@ -75,7 +75,7 @@ namespace syvinor.Person
                 {
                     System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                             new DataContractJsonSerializer(typeof(FansListJosn));
-                    fansJosn = (FansListJosn)ser.ReadObject(str);
+                    fansJosn = (FansListJosn)ser.ReadObject(stream);
                     InitializeFansList(true);
                     bar.Visibility = Visibility.Collapsed;
                 }
@@ -91,7 +91,7 @@ namespace syvinor.Person
                 {
                     System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                               new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn moreFans = (FansListJosn)ser.ReadObject(str);
+                    FansListJosn moreFans = (FansListJosn)ser.ReadObject(stream);
                     fansJosn.data.havenextpage = moreFans.data.havenextpage;
 
                     int newSize = moreFans.data.array.Count() + fansJosn.data.array.Count();
@@ -114,7 +114,7 @@ namespace syvinor.Person
             );
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             return false;

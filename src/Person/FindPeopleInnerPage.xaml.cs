@@ -104,7 +104,7 @@ namespace syvinor.Person
             }
         }
 
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
@@ -113,7 +113,7 @@ namespace syvinor.Person
             {
                 System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                           new DataContractJsonSerializer(typeof(UserJson));
-                userJson = (UserJson)ser.ReadObject(str);
+                userJson = (UserJson)ser.ReadObject(stream);
                 InitializeUsers(true);
             }
 
@@ -121,7 +121,7 @@ namespace syvinor.Person
             {
                 System.Runtime.Serialization.Json.DataContractJsonSerializer ser =
                     new DataContractJsonSerializer(typeof(UserJson));
-                UserJson moreUsers = (UserJson)ser.ReadObject(str);
+                UserJson moreUsers = (UserJson)ser.ReadObject(stream);
                 offset = userJson.data.peoplearray.Count();
 
                 userJson.data.havenextpage = moreUsers.data.havenextpage;
@@ -144,7 +144,7 @@ namespace syvinor.Person
         }
 
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);

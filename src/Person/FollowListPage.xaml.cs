@@ -61,7 +61,7 @@ namespace syvinor.Person
 
         #region INetCallBack 成员
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
 
             this.Dispatcher.BeginInvoke(() =>
@@ -69,7 +69,7 @@ namespace syvinor.Person
                 if (id == followRequest)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
-                    followJosn = (FansListJosn)ser.ReadObject(str);
+                    followJosn = (FansListJosn)ser.ReadObject(stream);
                     moreoffset = 0;
                     InitializeFansList(true);
                     bar.Visibility = Visibility.Collapsed;
@@ -85,7 +85,7 @@ namespace syvinor.Person
                 else if (id == addListRequest)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(str);
+                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(stream);
                     this.followJosn.data.havenextpage = moreFollows.data.havenextpage;
 
                     int count = moreFollows.data.array.Count() + this.followJosn.data.array.Count();
@@ -105,7 +105,7 @@ namespace syvinor.Person
                 else if (id == MorefollowRequest)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(str);
+                    FansListJosn moreFollows = (FansListJosn)ser.ReadObject(stream);
                     this.followJosn.data.havenextpage = moreFollows.data.havenextpage;
 
                     int count = moreFollows.data.array.Count() + this.followJosn.data.array.Count();
@@ -125,7 +125,7 @@ namespace syvinor.Person
             });
         } 
 
-        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             return false;

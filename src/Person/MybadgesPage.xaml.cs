@@ -45,21 +45,21 @@ namespace syvinor.Person
 
         #region INetCallBack 成员
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
                 if (badgeId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(BadgeListJosn));
-                    this.badgeListJosn = (BadgeListJosn)ser.ReadObject(str);
+                    this.badgeListJosn = (BadgeListJosn)ser.ReadObject(stream);
                     this.InitializeBadgeList();
                 }
                 this.bar.Visibility = Visibility.Collapsed;
             });
         } 
 
-        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(syvinor.Network.JosnCallBackData data, int id)
         {
             return false;
         }

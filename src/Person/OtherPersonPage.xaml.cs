@@ -214,7 +214,7 @@ namespace syvinor.Person
             }
         }        
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {          
             try
             {
@@ -223,19 +223,19 @@ namespace syvinor.Person
                 if (personDetailId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(MyDetailJosn));
-                    personDetail = (MyDetailJosn)serializer.ReadObject(str);
+                    personDetail = (MyDetailJosn)serializer.ReadObject(stream);
                     InitializeMyDetail();
                 }
                 else if (calendarRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CalendarListJosn));
-                    calendarListJosn = (CalendarListJosn)serializer.ReadObject(str);
+                    calendarListJosn = (CalendarListJosn)serializer.ReadObject(stream);
                     InitializeCalendarList(true);
                 }
                 else if (addCalendarRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CalendarListJosn));
-                    CalendarListJosn moreDays = (CalendarListJosn)serializer.ReadObject(str);
+                    CalendarListJosn moreDays = (CalendarListJosn)serializer.ReadObject(stream);
                     calendarListJosn.data.from_date = moreDays.data.from_date;
                     calendarListJosn.data.havenextpage = moreDays.data.havenextpage;
                     int newCount = moreDays.data.data.Count();
@@ -253,14 +253,14 @@ namespace syvinor.Person
                 else if (visitorId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(VisitorListJosn));
-                    visitorJosn = (VisitorListJosn)serializer.ReadObject(str);
+                    visitorJosn = (VisitorListJosn)serializer.ReadObject(stream);
                     isUpdate = false;
                     InitializeVisitorList(true);
                 }
                 else if (moreVisitorRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(VisitorListJosn));
-                    VisitorListJosn moreVisitors = (VisitorListJosn)serializer.ReadObject(str);
+                    VisitorListJosn moreVisitors = (VisitorListJosn)serializer.ReadObject(stream);
                     visitorOffset = visitorJosn.data.visitorarr.Count();
                     visitorJosn.data.havenextpage = moreVisitors.data.havenextpage;
                     int totalCount = moreVisitors.data.visitorarr.Count() + visitorJosn.data.visitorarr.Count();
@@ -277,7 +277,7 @@ namespace syvinor.Person
                 else if (waveId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(PeopleWaveJosn));
-                    PeopleWaveJosn peopleWaveJosn = (PeopleWaveJosn)serializer.ReadObject(str);
+                    PeopleWaveJosn peopleWaveJosn = (PeopleWaveJosn)serializer.ReadObject(stream);
                     if (peopleWaveJosn.data.data == "SUCCESS" && personDetail != null)
                     {
                         MessageBox.Show(AppResource.HaveAWaveSuccess1+" "+personDetail.data.name+AppResource.HaveAWaveSuccess2);
@@ -286,7 +286,7 @@ namespace syvinor.Person
                 else if (addFollowId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         if (personDetail != null)
@@ -299,7 +299,7 @@ namespace syvinor.Person
                 else if (delFollowId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         if (personDetail != null)
@@ -312,7 +312,7 @@ namespace syvinor.Person
                 else if (addFollowListId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         UpdataFollowList(listIndex,true);
@@ -322,7 +322,7 @@ namespace syvinor.Person
                 else if (delFollowListId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         UpdataFollowList(listIndex, false);
@@ -332,7 +332,7 @@ namespace syvinor.Person
                 else if (addFollowListFansId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         UpdataFansList(listIndex, true);
@@ -342,7 +342,7 @@ namespace syvinor.Person
                 else if (delFollowListFansId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ClassDataModel.PeopleFollowJosn));
-                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(str);
+                    ClassDataModel.PeopleFollowJosn peopleFollowJosn = (ClassDataModel.PeopleFollowJosn)serializer.ReadObject(stream);
                     if (peopleFollowJosn.data.follow == "SUCCESS")
                     {
                         UpdataFansList(listIndex, false);
@@ -352,7 +352,7 @@ namespace syvinor.Person
                 else if (fansRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    fansJosn = (FansListJosn)serializer.ReadObject(str);
+                    fansJosn = (FansListJosn)serializer.ReadObject(stream);
                     if (personId == app.login.data.USER_ID)
                     {
                         meitFans.Text = AppResource.NoFans_Me;
@@ -368,7 +368,7 @@ namespace syvinor.Person
                 else if (addFansRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn moreFans = (FansListJosn)serializer.ReadObject(str);
+                    FansListJosn moreFans = (FansListJosn)serializer.ReadObject(stream);
                     fansOffset = fansJosn.data.array.Count();
                     fansJosn.data.havenextpage = moreFans.data.havenextpage;
                     int totalCount=moreFans.data.array.Count()+fansJosn.data.array.Count();
@@ -386,7 +386,7 @@ namespace syvinor.Person
                 else if (followRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    followJosn = (FansListJosn)serializer.ReadObject(str);
+                    followJosn = (FansListJosn)serializer.ReadObject(stream);
                     if (personId == app.login.data.USER_ID)
                     {
                         meitFellow.Text = AppResource.NoFellow_Me;
@@ -402,7 +402,7 @@ namespace syvinor.Person
                 else if (moreFollowRequest == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FansListJosn));
-                    FansListJosn moreFollows = (FansListJosn)serializer.ReadObject(str);
+                    FansListJosn moreFollows = (FansListJosn)serializer.ReadObject(stream);
                     followJosn.data.havenextpage = moreFollows.data.havenextpage;
                     followOffset = followJosn.data.array.Count();
                     int totalCount = moreFollows.data.array.Count() + followJosn.data.array.Count();
@@ -434,7 +434,7 @@ namespace syvinor.Person
                 else if (ShakeRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ZombieJson));
-                    ZombieJson zombieJson = (ZombieJson)serializer.ReadObject(str);
+                    ZombieJson zombieJson = (ZombieJson)serializer.ReadObject(stream);
                     MessageBox.Show(zombieJson.data.msg);
                     personDetailId = app.netWork.GetPersonDetail(personId, "calendar", app.lon.ToString(), app.lat.ToString(), this);
                 }
@@ -499,7 +499,7 @@ namespace syvinor.Person
             InitializeFansList(true);
             isUpdate = false;
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
             return false;

@@ -53,7 +53,7 @@ namespace syvinor.Person
             }
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             this.Dispatcher.BeginInvoke(
             () =>
@@ -62,12 +62,12 @@ namespace syvinor.Person
                 if (offset == 0)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(PlaceListJosn));
-                    placeListJosn = (PlaceListJosn)ser.ReadObject(str);
+                    placeListJosn = (PlaceListJosn)ser.ReadObject(stream);
                 }
                 else
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(PlaceListJosn));
-                    nextPageJosn = (PlaceListJosn)ser.ReadObject(str);
+                    nextPageJosn = (PlaceListJosn)ser.ReadObject(stream);
                     int placeCount = placeListJosn.data.array.Count();
                     int nextPageCount= nextPageJosn.data.array.Count();
                     PlaceListJosnDataArray[] allPlaces = new PlaceListJosnDataArray[placeCount + nextPageCount];
@@ -86,7 +86,7 @@ namespace syvinor.Person
             });
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             return false;
         }

@@ -236,9 +236,9 @@ namespace syvinor.PlaceDetail
         /// <summary>
         /// 网络数据处理
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="stream"></param>
         /// <param name="id"></param>
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -248,7 +248,7 @@ namespace syvinor.PlaceDetail
                 {
 
                     DataContractJsonSerializer serial = new DataContractJsonSerializer(typeof(PlaceDetailJosn));
-                    placeDetail = (PlaceDetailJosn)serial.ReadObject(str);
+                    placeDetail = (PlaceDetailJosn)serial.ReadObject(stream);
 
                     BulidApplicationBar();
 
@@ -259,7 +259,7 @@ namespace syvinor.PlaceDetail
                 {
 
                     DataContractJsonSerializer serial = new DataContractJsonSerializer(typeof(PlaceCommentJosn));
-                    PlaceCommentJosn commentPage = (PlaceCommentJosn)serial.ReadObject(str);
+                    PlaceCommentJosn commentPage = (PlaceCommentJosn)serial.ReadObject(stream);
 
                     placeDetail.data.comments.havenextpage = commentPage.data.havenextpage;
                     int total = commentPage.data.commentarray.Count() + placeDetail.data.comments.commentarray.Count();
@@ -297,15 +297,15 @@ namespace syvinor.PlaceDetail
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bool handled = true;
             bar.Visibility = Visibility.Collapsed;
             SetAddMoreVisible(false);
-            if (str != null)
+            if (data != null)
             {
                 handled = true;
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
                 if (NavigationService.CanGoBack)
                 {
                     NavigationService.GoBack();

@@ -60,12 +60,12 @@ namespace syvinor.Settings
             ApplicationBar.Buttons.Add(sendButton);
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             Dispatcher.BeginInvoke(() =>
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(backJson));
-                backJson feedbackResult = serializer.ReadObject(str) as backJson;
+                backJson feedbackResult = serializer.ReadObject(stream) as backJson;
                 this.bar.Visibility = System.Windows.Visibility.Collapsed;
                 if (feedbackResult.data.back == "SUCCESS")
                 {
@@ -78,7 +78,7 @@ namespace syvinor.Settings
             );
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             this.bar.Visibility = System.Windows.Visibility.Collapsed;
             return false;

@@ -63,14 +63,14 @@ namespace syvinor.Settings
             NavigationService.Navigate(new Uri(urlstr, UriKind.Relative));
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             Dispatcher.BeginInvoke(() =>
                {
                    if (CountryRequestId == id)
                    {
                        DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CountryJson));
-                       countryJson = serializer.ReadObject(str) as CountryJson;
+                       countryJson = serializer.ReadObject(stream) as CountryJson;
                        CountryJsonDataData[] countries = countryJson.data.data;
                        if (countries.Count() > 0)
                        {
@@ -87,7 +87,7 @@ namespace syvinor.Settings
                    if (ProvinceRequestId == id)
                    {
                        DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ProvinceJson));
-                       provinceJson = serializer.ReadObject(str) as ProvinceJson;
+                       provinceJson = serializer.ReadObject(stream) as ProvinceJson;
                        ProvinceJsonDataData[] provinces = provinceJson.data.data;
                        if (provinces.Count() > 0)
                        {
@@ -104,7 +104,7 @@ namespace syvinor.Settings
                    if (CityRequestId == id)
                    {
                        DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(CityJson));
-                       cityJson = serializer.ReadObject(str) as CityJson;
+                       cityJson = serializer.ReadObject(stream) as CityJson;
                        CityJsonDataData[] cities = cityJson.data.data;
                        if (cities.Count() > 0)
                        {
@@ -122,7 +122,7 @@ namespace syvinor.Settings
             );
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             return false;
         }

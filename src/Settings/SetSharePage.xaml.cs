@@ -139,7 +139,7 @@ namespace syvinor.Settings
         #region CallBack
         private int connectRequestId;
         private SetConnectJosn josn;
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -147,7 +147,7 @@ namespace syvinor.Settings
                 if (connectRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SetConnectJosn));
-                    josn = (SetConnectJosn)serializer.ReadObject(str);
+                    josn = (SetConnectJosn)serializer.ReadObject(stream);
                     if (josn.data.connect == "SUCCESS")
                     {
                         UpdataConnectsns();
@@ -172,7 +172,7 @@ namespace syvinor.Settings
             }
 
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             this.bar.Visibility = Visibility.Collapsed;
             return false;

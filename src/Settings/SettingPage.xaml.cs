@@ -217,14 +217,14 @@ namespace syvinor.Settings
         {
         }
 
-        public void ProgressCallBack(System.IO.Stream str, int id)
+        public void ProgressCallBack(System.IO.Stream stream, int id)
         {
             Dispatcher.BeginInvoke(() =>
             {
                 if (GetSettingRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(GetSettingJson));
-                    setting = (GetSettingJson)serializer.ReadObject(str);
+                    setting = (GetSettingJson)serializer.ReadObject(stream);
                     if (this.NavigationContext.QueryString.ContainsKey("country"))   //SelectAddress选择的地址
                     {
                         setting.data.country = this.NavigationContext.QueryString["country"];
@@ -312,7 +312,7 @@ namespace syvinor.Settings
             });
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             return false;
         }

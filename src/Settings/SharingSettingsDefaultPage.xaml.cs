@@ -83,14 +83,14 @@ namespace syvinor.Settings
             }
         }
         #region 后台连接回调
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
                 if (uncheckRequestId == id)
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SetConnectJosn));
-                    josn = (SetConnectJosn)serializer.ReadObject(str);
+                    josn = (SetConnectJosn)serializer.ReadObject(stream);
                     if (josn.data.connect == "SUCCESS")
                     {
                         UpdataConnectsns();
@@ -106,7 +106,7 @@ namespace syvinor.Settings
                 this.bar.Visibility = Visibility.Collapsed;
             });
         }
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             InitializeToggleSwitch();
             this.bar.Visibility = Visibility.Collapsed;

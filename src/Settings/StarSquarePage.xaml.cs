@@ -43,13 +43,13 @@ namespace syvinor.Settings
             newestRequest = app.netWork.GetStarNewset(ConstData.STAR_LIST_NUM, 0, this);
         }
 
-        public void ProgressCallBack(System.IO.Stream str,int id)
+        public void ProgressCallBack(System.IO.Stream stream,int id)
         {
             this.Dispatcher.BeginInvoke(delegate {
                 if (id == newestRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    starNewestJosn = jsonSerializer.ReadObject(str) as StarJosn;
+                    starNewestJosn = jsonSerializer.ReadObject(stream) as StarJosn;
                     refresh = true;
                     InitializeStarNewest();
                     refresh = false;
@@ -58,7 +58,7 @@ namespace syvinor.Settings
                 else if (id == popularRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    starPopularJosn = jsonSerializer.ReadObject(str) as StarJosn;
+                    starPopularJosn = jsonSerializer.ReadObject(stream) as StarJosn;
                     refresh = true;
                     InitializeStarPopular();
                     refresh = false;
@@ -67,7 +67,7 @@ namespace syvinor.Settings
                 else if (id == activestRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    starActivestJosn = jsonSerializer.ReadObject(str) as StarJosn;
+                    starActivestJosn = jsonSerializer.ReadObject(stream) as StarJosn;
                     refresh = true;
                     InitializeStarActivest();
                     refresh = false;
@@ -76,7 +76,7 @@ namespace syvinor.Settings
                 else if (id == addNewestRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    StarJosn star = jsonSerializer.ReadObject(str) as StarJosn;
+                    StarJosn star = jsonSerializer.ReadObject(stream) as StarJosn;
                     starNewestJosn.data.havenextpage = star.data.havenextpage;
                     int all = star.data.data.Count() + starNewestJosn.data.data.Count();
                     StarJosnDataData[] data = new StarJosnDataData[all];
@@ -94,7 +94,7 @@ namespace syvinor.Settings
                 else if (id == addPopularRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    StarJosn star = jsonSerializer.ReadObject(str) as StarJosn;
+                    StarJosn star = jsonSerializer.ReadObject(stream) as StarJosn;
                     starPopularJosn.data.havenextpage = star.data.havenextpage;
                     int all = star.data.data.Count() + starPopularJosn.data.data.Count();
                     StarJosnDataData[] data = new StarJosnDataData[all];
@@ -112,7 +112,7 @@ namespace syvinor.Settings
                 else if (id == addActivestRequest)
                 {
                     DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(StarJosn));
-                    StarJosn star = jsonSerializer.ReadObject(str) as StarJosn;
+                    StarJosn star = jsonSerializer.ReadObject(stream) as StarJosn;
                     starActivestJosn.data.havenextpage = star.data.havenextpage;
                     int all = star.data.data.Count() + starActivestJosn.data.data.Count();
                     StarJosnDataData[] data = new StarJosnDataData[all];
@@ -137,7 +137,7 @@ namespace syvinor.Settings
             
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             return false;
         }

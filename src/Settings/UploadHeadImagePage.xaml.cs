@@ -113,7 +113,7 @@ namespace syvinor.Settings
             }
         }
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -139,15 +139,15 @@ namespace syvinor.Settings
 
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = System.Windows.Visibility.Collapsed;//隐藏进度条
             IsHitTestVisible = true;
             if (id != ConstData.noNetError)
             {
-                if (str != null && str.msg != null)
+                if (data != null && data.msg != null)
                 {
-                    MessageBox.Show(str.msg);
+                    MessageBox.Show(data.msg);
                 }
                 else
                 {

@@ -240,11 +240,11 @@ namespace syvinor.Unlogin
         /// <summary>
         /// 登录反馈
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="stream"></param>
         /// <param name="id"></param>
         #region INetCallBack 成员
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
@@ -266,7 +266,7 @@ namespace syvinor.Unlogin
                         isSaveImage = (Application.Current as App).login.data.isSaveImage;
                     }
                     DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(LoginJosn));
-                    (Application.Current as App).login = datacontractJsonSerializer.ReadObject(str) as LoginJosn;
+                    (Application.Current as App).login = datacontractJsonSerializer.ReadObject(stream) as LoginJosn;
                     (Application.Current as App).login.data.sid = HttpUtility.UrlEncode((Application.Current as App).login.data.sid);
                     (Application.Current as App).login.data.username = (userName);
                     (Application.Current as App).login.data.userpassword = "";
@@ -308,7 +308,7 @@ namespace syvinor.Unlogin
                 if (uncheckRequestId == id)
                 {
                     DataContractJsonSerializer datacontractJsonSerializer = new DataContractJsonSerializer(typeof(Misc.ClassDataModel.SetConnectJosn));
-                    connectReply = datacontractJsonSerializer.ReadObject(str) as Misc.ClassDataModel.SetConnectJosn;
+                    connectReply = datacontractJsonSerializer.ReadObject(stream) as Misc.ClassDataModel.SetConnectJosn;
                     if (connectReply.data.connect=="SUCCESS")
                     {
                         UpdataConnectsns();
@@ -328,7 +328,7 @@ namespace syvinor.Unlogin
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -338,9 +338,9 @@ namespace syvinor.Unlogin
                 {
                     return;//绑定腾讯 刷新页面的时候不弹框 目前只有腾讯系的可以关联 facebook需求
                 }
-                if (str != null && str.msg != null)
+                if (data != null && data.msg != null)
                 {
-                    System.Windows.MessageBox.Show(str.msg);
+                    System.Windows.MessageBox.Show(data.msg);
                 }
             }));
             return true;

@@ -78,14 +78,14 @@ namespace syvinor.Unlogin
 
         #region 通讯返回处理==========
 
-        public void ProgressCallBack(Stream str, int id)
+        public void ProgressCallBack(Stream stream, int id)
         {
             try
             {
                 if (getPictrueDetailId == id)
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(PlaceDetailJosn));
-                    placeDetail = (PlaceDetailJosn)ser.ReadObject(str);
+                    placeDetail = (PlaceDetailJosn)ser.ReadObject(stream);
                     commentItems.Clear();
                     syvinor.PlaceDetail.PlaceDetailJosnDataPlaceData userPlaceData = placeDetail.data.placedata;
                     HeadImg.Source = app.headPictrue;
@@ -160,14 +160,14 @@ namespace syvinor.Unlogin
             }
         }
 
-        public bool ProgressCallBackFail(JosnCallBackData str, int id)
+        public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bool ret = true;
 
-            if (str != null)
+            if (data != null)
             {
                 ret = true;
-                MessageBox.Show(str.msg);
+                MessageBox.Show(data.msg);
                 if (this.NavigationService.CanGoBack)
                 {
                     this.NavigationService.GoBack();
