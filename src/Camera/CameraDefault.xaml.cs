@@ -576,7 +576,7 @@ namespace syvinor.Camera
             bar.Visibility = Visibility.Collapsed;
             IsHitTestVisible = true;
 
-            if (id != 2)// 2不弹提示
+            if (id != ConstData.noNetError)// 2不弹提示
             {
                 if (data != null && data.msg != null)
                 {

@@ -649,7 +649,7 @@ namespace syvinor.HomePage
             {
                 fellowEventListItems[fellowEventListItems.Count - 1].LoadingMore = string.Empty;
             }
-            if (id != 2 && data != null && data.msg != null)
+            if (id != ConstData.noNetError && data != null && data.msg != null)
             {
                 if (loginRequestId != 0 && loginRequestId == id)
                 {

@@ -112,7 +112,7 @@ namespace syvinor.HomePage
         public bool ProgressCallBackFail(JosnCallBackData data, int id)
         {
             bar.Visibility = Visibility.Collapsed;
-            if (id != 2 && data != null && data.msg != null)
+            if (id != ConstData.noNetError && data != null && data.msg != null)
             {
                 MessageBox.Show(data.msg);
             }

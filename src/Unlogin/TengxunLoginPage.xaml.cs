@@ -334,7 +334,7 @@ namespace syvinor.Unlogin
             {
                 this.bar.Visibility = Visibility.Collapsed;
 
-                if (id == 2)
+                if (id == ConstData.noNetError)
                 {
                     return;//绑定腾讯 刷新页面的时候不弹框 目前只有腾讯系的可以关联 facebook需求
                 }
