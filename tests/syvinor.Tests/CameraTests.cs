@@ -64,6 +64,14 @@ namespace syvinor.Tests
             using (var store = IsolatedStorageFile.GetUserStoreForApplication()) return store.FileExists(file);
         }
 
+        /// <summary>Taps the switch button until the viewfinder shows the given camera, then waits for it to open: a tap
+        /// while the camera still focuses is let go, as on the phone.</summary>
+        static void Turn(PhoneSession phone, VideoBrush brush, Popup opening, CameraType type)
+        {
+            for (int i = 0; i < 30 && ((PhotoCamera)brush.Source).CameraType != type; i++) phone.Run("tap AFButton");
+            Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == type && !opening.IsOpen));
+        }
+
         static int R(int argb) { return (argb >> 16) & 0xff; }
         static int B(int argb) { return argb & 0xff; }
 
@@ -75,10 +83,8 @@ namespace syvinor.Tests
             var brush = (VideoBrush)phone.Host.Page.FindName("viewfinderBrush");
             var opening = (Popup)phone.Host.Find("ProgressPopupCamera");
             Assert.True(phone.Host.WaitFor(() => brush.Source is PhotoCamera && !opening.IsOpen));
-            phone.Run("tap AFButton");                     // the front camera opens as the back one did, and so does the back one again
-            Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == CameraType.FrontFacing && !opening.IsOpen));
-            phone.Run("tap AFButton");
-            Assert.True(phone.Host.WaitFor(() => ((PhotoCamera)brush.Source).CameraType == CameraType.Primary && !opening.IsOpen));
+            Turn(phone, brush, opening, CameraType.FrontFacing);    // the front camera opens as the back one did, and so does the back one again
+            Turn(phone, brush, opening, CameraType.Primary);
             phone.Run("tap ShutterButton");
             Shows(phone, "Image image1 Picture=480x480");
             Assert.Equal(Visibility.Collapsed, phone.Host.Find("ChooseImage").Visibility);
