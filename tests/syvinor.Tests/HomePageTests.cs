@@ -174,6 +174,7 @@ namespace syvinor.Tests
             var other = NewUser(places: 1);
             var phone = LogIn(NewUser(follows: other.Id));
             string place = PhoneSession.Server.State.Places.Values.Single(p => p.UserId == other.Id).Id;
+            Assert.True(phone.Host.WaitFor(() => Feed(phone).RealizedContainers.Count == 1));   // the feed is kept for the next home page, whose own request the place's page ends
             phone.Run("go /HomePage/HomePage.xaml?jump=place/detail/" + place);
             phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + place);
             phone.Run("back", "wait 1");
