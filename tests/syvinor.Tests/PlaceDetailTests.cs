@@ -134,7 +134,7 @@ namespace syvinor.Tests
 
             Assert.True(phone.Host.WaitFor(() => phone.Host.Page is syvinor.PlaceDetail.PlaceDetailDefault));
             phone.Run("appbar 0", "select PlaceDetailPrivot 1");
-            WaitShows(phone, "items=2");
+            WaitShows(phone, "LazyListBox commentList SelectedIndex=-1 items=2");   // the pivot too shows items=2
             var marks = ((System.Windows.Controls.ItemsControl)phone.Host.Find("commentList")).ItemsSource.Cast<hello.Misc.PlaceDetailCommentItem>()
                 .Select(c => (c.Star_yellow, c.Star_blue, c.Star_red));
             Assert.Equal(new[] { (Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed), (Visibility.Visible, Visibility.Collapsed, Visibility.Collapsed) }, marks);
