@@ -131,7 +131,9 @@ namespace syvinor.Tests
             newest.Picture = null;                          // the reply gives it no thumbnail
             try
             {
-                phone.Run("appbar 0", "wait 1", "select polularlist 0");
+                phone.Run("appbar 0");
+                Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // the refresh is answered
+                phone.Run("select polularlist 0");
                 phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
             }
             finally { lock (State) State.Places.Remove(newest.Id); }
