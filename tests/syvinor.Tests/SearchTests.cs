@@ -76,7 +76,9 @@ namespace syvinor.Tests
             Assert.DoesNotContain("Next (disabled)", phone.Show());
 
             var newest = AddPlace("new " + key, new DateTime(2000, 1, 2));
-            phone.Run("appbar 1", "wait 1", "select polularlist 0");
+            phone.Run("appbar 1");
+            Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // the refresh is answered
+            phone.Run("select polularlist 0");
             phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
 
             phone.Run("go /HomePage/SearchPlaceResultPage.xaml", "appbar 1");     // no key: the search is refused

@@ -126,6 +126,7 @@ namespace syvinor.Tests
             Until(phone, () => { lock (State) return mine.Praises.Contains(me.Id); });
             phone.Run("tap lazyDetailList 0 playbtn");
             Until(phone, () => { lock (State) return mine.PlayCount == 1; });
+            Until(phone, () => ((ItemsControl)phone.Host.Find("lazyDetailList")).ItemsSource.Cast<hello.Misc.EventListItem>().First().MainPicture != phone.Host.App.mainPicture);   // saved from the downloaded picture
             phone.Run("tap lazyDetailList 0 MoreBtn", "tap savePhoto1");
             phone.WaitFor("MessageBox: Photo saved.");
             phone.Run("tap lazyDetailList 0 MoreBtn", "tap delete");
