@@ -134,7 +134,7 @@ namespace syvinor.Tests
             var phone = LogIn(me);
             Assert.True(phone.Host.WaitFor(() => phone.Host.Find("noEventLists").Visibility == Visibility.Visible));
             phone.Run("wait 1");   // the feed's answer may have just sent a poll, whose timer starts on the next round
-            Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // no request under way, whose 30 s timeout the minute would end
+            phone.Answered();   // no request under way, whose 30 s timeout the minute would end
             lock (PhoneSession.Server.State)
                 PhoneSession.Server.State.Messages.Add(new BelrenorServer.Message { Id = "poll" + me.Id, FromId = "2", ToId = me.Id, Body = "hello" });
             System.Windows.Deployment.Current.Dispatcher.Elapse(TimeSpan.FromSeconds(60));

@@ -190,9 +190,7 @@ namespace syvinor.Tests
             var pat = NewUser("Pat", places: 45);
             var phone = LoggedIn();
             Open(phone, "/Person/PlaceListPage.xaml?id=" + pat.Id, () => Items(phone, "placelist") == 20);
-            phone.Run("appbar 1");
-            Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // the second page is answered, and shown on the next round
-            phone.Run("wait 1", "appbar 0", "appbar 1", "wait 1", "appbar 1");     // the second page again, as it was loaded
+            phone.Run("appbar 1").Answered().Run("appbar 0", "appbar 1", "wait 1", "appbar 1");     // the second page again, as it was loaded
             Assert.True(phone.Host.WaitFor(() => Items(phone, "placelist") == 5));
             phone.Run("appbar 1");
             phone.WaitFor("MessageBox: This is the last page.");

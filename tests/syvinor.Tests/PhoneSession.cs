@@ -62,6 +62,14 @@ namespace syvinor.Tests
             return this;
         }
 
+        /// <summary>Pumps until no request is under way, then once more, as a page may show the answer on the next round.</summary>
+        public PhoneSession Answered()
+        {
+            Assert.True(Host.WaitFor(() => !Host.App.netWork.timer.IsEnabled));
+            Host.Pump(0.3);
+            return this;
+        }
+
         /// <summary>Pumps until a printed line holds the text; fails the test after the time is up.</summary>
         public string WaitFor(string text, double seconds = 10)
         {

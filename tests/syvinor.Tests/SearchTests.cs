@@ -76,9 +76,7 @@ namespace syvinor.Tests
             Assert.DoesNotContain("Next (disabled)", phone.Show());
 
             var newest = AddPlace("new " + key, new DateTime(2000, 1, 2));
-            phone.Run("appbar 1");
-            Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // the refresh is answered
-            phone.Run("select polularlist 0");
+            phone.Run("appbar 1").Answered().Run("select polularlist 0");     // the refresh is answered
             phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
 
             phone.Run("go /HomePage/SearchPlaceResultPage.xaml", "appbar 1");     // no key: the search is refused
@@ -133,9 +131,7 @@ namespace syvinor.Tests
             newest.Picture = null;                          // the reply gives it no thumbnail
             try
             {
-                phone.Run("appbar 0");
-                Assert.True(phone.Host.WaitFor(() => !phone.Host.App.netWork.timer.IsEnabled));   // the refresh is answered
-                phone.Run("select polularlist 0");
+                phone.Run("appbar 0").Answered().Run("select polularlist 0");     // the refresh is answered
                 phone.WaitFor("Navigated: /PlaceDetail/PlaceDetailDefault.xaml?id=" + newest.Id);
             }
             finally { lock (State) State.Places.Remove(newest.Id); }
